@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace IngameUnitFunc
+{
+    class HealUnitFunc : BaseUnitFunc
+    {
+        public HealUnitFunc() { }
+
+        protected override void DoInnerAction() {
+            DoActionToAll();
+        }
+
+        protected override void DoActionTo(IngameUnitPieceController to)
+        {
+            // Only sub type IgnoreHealMin sets the flag passed to Heal.
+            bool isIgnoreHealMin = unitFuncModel.FuncSubType == (int)IUnitFuncModelExt.SubType1.IgnoreHealMin;
+            int gain = GetGain(actor, unitFuncModel, GainType.Heal, to);
+            to.Heal(actor, gain, isIgnoreHealMin);
+        }
+    }
+}

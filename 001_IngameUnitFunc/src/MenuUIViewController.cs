@@ -1,0 +1,13 @@
+using UnityEngine;
+using EncounterFightDataManage;
+
+public class MenuUIViewController : MonoBehaviour
+{
+    /// <summary>
+    /// Plays only the OK sound, whatever object is passed.
+    /// </summary>
+    private void TriggerItem(GameObject obj)
+    {
+        SingletonMonoBehaviour<SoundManager>.Instance.PlayOK();
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Persisted request id.
+/// </summary>
+public class RequestSaveDataModel
+{
+	public int requestId;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty base type for parameters handed to a scene.
+/// </summary>
+public class SceneParameterModel
+{
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Wizard;
+
+/// <summary>
+/// Server response for fusing units. It carries only the coin field.
+/// </summary>
+public class UnitFusionResultModel : WWWModel
+{
+	public int coin;
+}
