@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using EasingFuncs;
+using static EasingFuncs;
 using UniRx;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using MiniJSON;
 
 public class AssetBundleBaseModel
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Types;
-using Amoeba;
 
 public class BonusEventMasterModel : BonusEventMasterBaseModel
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Types;
-using Amoeba;
 
 public class BunitMasterModel : BunitMasterBaseModel 
 {

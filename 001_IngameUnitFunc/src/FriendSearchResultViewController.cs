@@ -7,7 +7,6 @@ using System.Collections.Generic;
 
 using UniRx;
 using FriendList;
-using FriendPresets;
 using FriendOperation;
 
 /// <summary>

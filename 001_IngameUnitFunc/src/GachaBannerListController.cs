@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using OperationResultModels;
 
 /// <summary>
 /// Shows one child banner at a time. Swiping cycles through them and wraps at both ends.

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Extensions;
-using Cute;
 
 /// <summary>
 /// Reveals drawn units one at a time. Taps move AnimPhase forward, and each finished reveal runs

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Cute;
 
 public class HiScoreController : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MasterDataTable;
 using UO_XY = Vector2I;
 
 /// <summary>

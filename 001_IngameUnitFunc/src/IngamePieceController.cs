@@ -1,11 +1,8 @@
-using Mst;
 using System;
 using System.Linq;
 using UniRx;
 using UnityEngine;
-using Modules.Devkit.Console;
 
-using Elephant;
 using Extensions;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UniRx;
-using Mst;
-using Elephant;
 using Extensions;
 
 /// <summary>

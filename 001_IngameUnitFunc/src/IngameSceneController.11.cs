@@ -357,6 +357,10 @@ public partial class IngameSceneController : SceneController
 	public class FloorStartOption
 	{
 		public bool isNeedUnitStartEffect { get; set; }
+		/// <summary>
+		/// Resuming the player's position is the default; callers opt out.
+		/// </summary>
+		public bool isResumePlayerPosition = true;
 	}
 
 	IEnumerator Routine_LoadFloorStart(UniRx.IObserver<FloorStartOption> onComplete)

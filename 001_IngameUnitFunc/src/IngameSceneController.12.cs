@@ -5,9 +5,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using OnePF;
 using UniRx;
-using Fbx;
 
 public partial class IngameSceneController : SceneController
 {

@@ -218,16 +218,6 @@ public partial class IngameSceneController : SceneController
 
 
 
-  #region FloorStartOption
-  private class FloorStartOption
-  {
-    public bool isNeedUnitStartEffect;
-    /// <summary>
-    /// Resuming the player's position is the default; callers opt out.
-    /// </summary>
-    public bool isResumePlayerPosition = true;
-  }
-  #endregion
 
 
 

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UniRx;
-using EldeNexUtil;
 
 public partial class IngameSceneController : SceneController {
 

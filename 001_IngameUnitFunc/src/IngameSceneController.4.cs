@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using CommonData;
 using UnityEngine;
 using UniRx;
 using UnityEngine.SceneManagement;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 
-using Sky;
 
 /// <summary>
 /// インゲームのシーンコントローラで、局所的で細かい動作を扱う

@@ -1,11 +1,7 @@
 using UnityEngine;
-using Network;
 using System;
 using UnityEngine.UI;
-using PaperModelMasterPack.GPRG;
-using SRDebugger;
 using Defs;
-using RG.Scene.Story;
 
 public partial class IngameSceneController : SceneController
 {

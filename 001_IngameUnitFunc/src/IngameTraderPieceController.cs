@@ -1,7 +1,5 @@
 using UnityEngine;
 using UniRx;
-using Mst;
-using Elephant;
 using Extensions;
 
 public class IngameTraderPieceController : IngamePieceController

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using DynamicObject = System.Object;
 using System.Text.RegularExpressions;
-using GrobalDefine;
 using System;
 
 /// <summary>

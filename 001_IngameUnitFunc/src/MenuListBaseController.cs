@@ -1,4 +1,3 @@
-using EncounterFightDataManage;
 using System;
 using System.Collections.Generic;
 using UniRx;
@@ -57,7 +56,7 @@ public class MenuListBaseController : MenuViewController
     /// Subclasses must override this and return a non-null list, because ForEach runs on the
     /// result. Each tuple holds a label and the action for that item.
     /// </summary>
-    protected virtual List<Tuple<string, Action>> GetListItems()
+    protected virtual List<UniRx.Tuple<string, Action>> GetListItems()
     {
         return null;
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EncounterFightDataManage;
 using System;
 
 public class MenuUIController : MonoBehaviour

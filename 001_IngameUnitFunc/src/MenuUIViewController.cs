@@ -1,5 +1,4 @@
 using UnityEngine;
-using EncounterFightDataManage;
 
 public class MenuUIViewController : MonoBehaviour
 {

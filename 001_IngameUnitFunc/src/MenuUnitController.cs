@@ -1,4 +1,3 @@
-using EncounterFightDataManage;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// クエスト選択（イベント）ビューコントローラクラス

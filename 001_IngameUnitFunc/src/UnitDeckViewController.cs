@@ -6,7 +6,6 @@ using UnityEngine;
 using Types = Constants.Types;
 using System;
 using System.Linq;
-using UROBOS;
 
 
 public class UnitDeckViewController : MenuViewController 

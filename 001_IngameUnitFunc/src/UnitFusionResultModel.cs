@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wizard;
 
 /// <summary>
 /// Server response for fusing units. It carries only the coin field.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wizard;
 
 public class UnitImgMasterModel : UnitImgMasterBaseModel
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wizard;
 
 /// <summary>
 /// ユニットをソウル化しためのリリース結果

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Wizard;
-using Network;
 
 /// <summary>
 /// スポーントリガー種類のユーティリティ

@@ -1,8 +1,4 @@
-using Valrador.CSV;
-using Valrador.Log;
-using Valrador.Tool;
 using Valrador;
-using Valrador.CSV.JSON;
 using Types;
 
 

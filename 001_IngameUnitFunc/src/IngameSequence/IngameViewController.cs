@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using tk2dRuntime.TileMap;
 using System;
-using PuzzleCollaborationLib;
 using IngameSequence;
 
 namespace IngameSequence

@@ -6,7 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnitFuncConst;
+using static UnitFuncConst;
 
 namespace IngameUnitFunc {
 	//=========================================
