@@ -14,6 +14,12 @@ public class BonusEventMasterModel : BonusEventMasterBaseModel
 	public const int QuestBonus_UnitExp = 12;       // ユニット経験値バフ
 	public const int QuestBonus_Coin = 14;			// コインバフ
 
+	/// <summary>Bonus event targets: the unit bonuses above are target 1.</summary>
+	public static class BONUS
+	{
+		public const int STRENGTHEN = 1;
+	}
+
 	/// <summary>
 	/// 「さらなる饗宴」用のテキストID．
 	/// 0は「無効」を表す。

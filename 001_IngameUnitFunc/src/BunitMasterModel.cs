@@ -237,7 +237,7 @@ public class BunitMasterModel : BunitMasterBaseModel
 		public int HpMax {
 			// Each stat comes from the growth table for growType at this Lv, starting from the
 			// master's min value.
-			get { return UnitGrowMasterManager.Instance.CalcParam(Master.growType, Lv, (int)IndiceType.HP_1, Master.hpMin); }
+			get { return UnitGrowMasterManager.Instance.CalcParam(Master.growType, Lv, Constants.UnitParameterId.HP, Master.hpMin); }
 		}
 
 		public int Hp {
@@ -250,15 +250,15 @@ public class BunitMasterModel : BunitMasterBaseModel
 		}
 
 		public int Atk {
-			get { return UnitGrowMasterManager.Instance.CalcParam(Master.growType, Lv, (int)IndiceType.ATK_3, Master.atkMin); }
+			get { return UnitGrowMasterManager.Instance.CalcParam(Master.growType, Lv, Constants.UnitParameterId.ATK, Master.atkMin); }
 		}
 
 		public int Dfs {
-			get { return UnitGrowMasterManager.Instance.CalcParam(Master.growType, Lv, (int)IndiceType.DSF_4, Master.dfsMin); }
+			get { return UnitGrowMasterManager.Instance.CalcParam(Master.growType, Lv, Constants.UnitParameterId.DFS, Master.dfsMin); }
 		}
 
 		public int AvoidProb {
-			get { return UnitGrowMasterManager.Instance.CalcParam(Master.growType, Lv, (int)IndiceType.AVOID_5, Master.avoidProb); }
+			get { return UnitGrowMasterManager.Instance.CalcParam(Master.growType, Lv, Constants.UnitParameterId.AVOID, Master.avoidProb); }
 		}
 
 		public int DressCap {

@@ -1,4 +1,3 @@
-using Model;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UniRx;
-using Constants;
+using static Constants;
 using System.IO;
 using System.Reflection;
 using System.Text;

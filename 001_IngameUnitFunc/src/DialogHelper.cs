@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class DialogHelper
 {
-    public static void ShowInputDialog(Action<string> onSubmit, Action onCanceled)
+    public static void ShowInputDialog(Action<string> onSubmit, Action onCanceled = null)
     {
         // onCanceled is passed both to the dialog and to the manager's own cancel path.
         SingletonMonoBehaviour<DialogManager>.Instance.ShowDialogWithName<InputDialogController>("InputDialog", delegate (InputDialogController dialog)
@@ -12,7 +12,7 @@ public static class DialogHelper
         }, onCanceled, true);
     }
 
-    public static void ShowCommonDialog(string title, string explain, Action onComplete)
+    public static void ShowCommonDialog(string title, string explain, Action onComplete = null)
     {
         SingletonMonoBehaviour<DialogManager>.Instance.ShowDialogWithName<CommonDialogController>("CommonDialog", delegate (CommonDialogController dialog)
         {
@@ -20,7 +20,7 @@ public static class DialogHelper
         }, null, true);
     }
 
-    public static void ShowInviteDialog(Action<string> onSubmit, Action onCanceled)
+    public static void ShowInviteDialog(Action<string> onSubmit, Action onCanceled = null)
     {
         SingletonMonoBehaviour<DialogManager>.Instance.ShowDialogWithName<InviteDialogController>("InviteDialog", delegate (InviteDialogController dialog)
         {
@@ -33,7 +33,7 @@ public static class DialogHelper
         SingletonMonoBehaviour<DialogManager>.Instance.ShowWebOpenDialog(url, onCompleted);
     }
 
-    public static void ShowYesNo(string title, string explain, Action whenYes, Action whenNo)
+    public static void ShowYesNo(string title, string explain, Action whenYes, Action whenNo = null)
     {
         SingletonMonoBehaviour<DialogManager>.Instance.ShowYesNoDialog(title, explain, whenYes, whenNo, true);
     }

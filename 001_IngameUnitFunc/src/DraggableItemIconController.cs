@@ -20,6 +20,8 @@ public class DraggableItemIconController : MonoBehaviour {
 	public enum DragItemType {
 		SetItem,
 		ListItem,
+		// The slot icons, as the drag controller names them.
+		Default = SetItem,
 	}
 
 	public int itemId { get; private set; }

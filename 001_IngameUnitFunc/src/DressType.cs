@@ -25,6 +25,24 @@ public class DressType
 	};
 
 
+	// Dress type ids the battle code names; the values are rows of the table below.
+	public const int UnitMoveCntUp = UnitFuncConst.FuncSubType.DressInturnMoveCntUp;
+	public const int CounterAttack = UnitFuncConst.FuncSubType.DressCounterFunc;
+	public const int Drain = UnitFuncConst.FuncSubType.DressDrain;
+	public const int UnitSleep = UnitFuncConst.FuncSubType.DressSleep;
+	public const int UnitChangeElem = UnitFuncConst.FuncSubType.DressChangeElem;
+	public const int PominousSign = UnitFuncConst.FuncSubType.DressApZero;
+	public const int UnitChangeAttackRange = UnitFuncConst.FuncSubType.DressChangeAtkRange;
+
+	// Dress types that only the battle code sets and reads: no master row uses them, so they have
+	// no row below and show no name or icon.
+	public const int AttackUpAtSameRoom = 6001;
+	public const int NoMoveAtSameRoom = 6002;
+	public const int NoAiRoomMove = 6003;
+	public const int UnitSummonLimitCount = 6004;
+	public const int UnitSetAttackData = 6005;
+	public const int UnitSummonOneTimeUseAllUnitSetAttackData = 6006;
+
 	/// <summary>ID</summary>
 	public int id;
 

@@ -56,7 +56,7 @@ public static class EeafSdkHelper
 
         // A purchase is always reported under the TIMESV_ALL id, with the user id and the sales
         // string passed through as is.
-        eeafPlugin.CPA(AppId, ((int)RewardIdOfficial.TIMESV_ALL).ToString(), SingletonMonoBehaviour<UserManager>.Instance.User.id.ToString(), sales);
+        eeafPlugin.CPA(AppId, ((int)Defs.EeafSdkId.EeafSdk_Cp_Purchase).ToString(), SingletonMonoBehaviour<UserManager>.Instance.User.id.ToString(), sales);
     }
 
     public static void QuestCPA(int sectorId)
@@ -66,15 +66,15 @@ public static class EeafSdkHelper
         // of the three returns before anything is sent.
         if (SingletonMonoBehaviour<SettingManager>.Instance.Settings.root_EeafSdk_QuestID1 == sectorId)
         {
-            trackedSectorId = (int)RewardIdOfficial.TIMESV_QUESTEND_CHAPTER2_2;
+            trackedSectorId = (int)Defs.EeafSdkId.EeafSdk_Cp_Quest1;
         }
         else if (SingletonMonoBehaviour<SettingManager>.Instance.Settings.root_EeafSdk_QuestID2 == sectorId)
         {
-            trackedSectorId = (int)RewardIdOfficial.TIMESV_QUESTEND_CHAPTER2_3;
+            trackedSectorId = (int)Defs.EeafSdkId.EeafSdk_Cp_Quest2;
         }
         else if (SingletonMonoBehaviour<SettingManager>.Instance.Settings.root_EeafSdk_QuestID3 == sectorId)
         {
-            trackedSectorId = (int)RewardIdOfficial.TIMESV_QUESTEND_CHAPTER2_4;
+            trackedSectorId = (int)Defs.EeafSdkId.EeafSdk_Cp_Quest3;
         }
         else
         {

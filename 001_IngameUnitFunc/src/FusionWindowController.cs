@@ -25,8 +25,8 @@ public class FusionSlotController : MonoBehaviour {
 	
 	tk2dUIItem uiItem;
 	
-	UniRx.IObservable<UniRx.Unit> clickStream;
-	public UniRx.IObservable<UniRx.Unit> ClickStream { get { return clickStream; } }
+	IObservable<UniRx.Unit> clickStream;
+	public IObservable<UniRx.Unit> ClickStream { get { return clickStream; } }
 	
 	void Awake() {
 		// 背景

@@ -96,7 +96,7 @@ public static class IngameAtkRangeHelper
         // Cast to IList so the cells can be replaced by the dress function's range below.
         var cells = (IList<UnitAtkRangeCell>)unitAction.AtkRange.GetCells(gridRect, gridDir);
         var unit = actor as IngameUnitPieceController;
-        if (unit != null && unit.Dresser.HasDress((int)DressClass.EnableSkillExtent))
+        if (unit != null && unit.Dresser.HasDress(UnitFuncConst.FuncSubType.DressChangeAtkRange))
         {
             var isDummyAttack = false;
             // A range mask of 1 with a single cell on the actor's own position keeps that range;
@@ -108,7 +108,7 @@ public static class IngameAtkRangeHelper
 
             if (!isDummyAttack)
             {
-                var dress = unit.Dresser.GetOrNull((int)DressClass.EnableSkillExtent);
+                var dress = unit.Dresser.GetOrNull(UnitFuncConst.FuncSubType.DressChangeAtkRange);
                 // A prmValue2 of 0 applies the dress to every act type; any other value applies it
                 // only to the matching ActTypeId.
                 var checkAndEnabled = (dress.prmValue2 == 0) || (dress.prmValue2 == unitAction.ActTypeId);

@@ -162,7 +162,7 @@ public class IngameAtkRangeMarker : MonoBehaviour
     {
         var ret = new Dictionary<Vector2I, int>();
         var cells = unitFunc.AtkRange.GetCells(unit.GridRect, unit.GridDir);
-        if (!isWithoutDress && unit.Dresser.HasDress((int)DressClass.EnableSkillExtent))
+        if (!isWithoutDress && unit.Dresser.HasDress(UnitFuncConst.FuncSubType.DressChangeAtkRange))
         {
             var isDummyAttack = false;
             if (cells.Count == 1)
@@ -172,7 +172,7 @@ public class IngameAtkRangeMarker : MonoBehaviour
 
             if (!isDummyAttack)
             {
-                var dress = unit.Dresser.GetOrNull((int)DressClass.EnableSkillExtent);
+                var dress = unit.Dresser.GetOrNull(UnitFuncConst.FuncSubType.DressChangeAtkRange);
                 var checkAndEnabled = (dress.prmValue2 == 0) || (dress.prmValue2 == unitFunc.ActTypeId);
                 var func = SingletonMonoBehaviour<UnitManager>.Instance.UnitFuncMasters.GetOrNullWithAssert(dress.prmValue);
                 if (func != null)

@@ -137,7 +137,7 @@ public static class IngameDir8 {
     public static Vector2I Normalize8Dir(Vector2I v) {
         var v0 = VectorHelper.XY_to_XY0(v);
         var v00 = Normalize8Dir(v0);
-        return VectorHelper.XYZ_to_XY(v00);
+        return (Vector2I)VectorHelper.XYZ_to_XY(v00);
     }
 
 	public static Vector3 Normalize8Dir(Vector3 v) {
@@ -174,7 +174,7 @@ public static class IngameDir8 {
     {
         var v0 = VectorHelper.XY_to_XY0(v);
         var v00 = Normalize4Dir(v0);
-        return VectorHelper.XYZ_to_XY(v00);
+        return (Vector2I)VectorHelper.XYZ_to_XY(v00);
     }
     public static Vector3 Normalize4Dir(Vector3 v)
     {

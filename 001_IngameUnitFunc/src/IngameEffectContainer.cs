@@ -13,7 +13,7 @@ public class IngameEffectContainer : MonoBehaviour {
 
 //-------------------------------------------let's spilt line----------------------------------------------------
     //トレジャー出現
-    public static IEnumerator Routine_Effect_GetItem(IngameEffectContainer cont, float delaySec, Action onEnd) {
+    public static IEnumerator Routine_Effect_GetItem(IngameEffectContainer cont, float delaySec = 0f, Action onEnd = null) {
         // Scales below are relative to this base. The rise grows from 1 to 1.5, the pop to 1.8
         // (1.5 × 1.2), and the last step shrinks to 0. The 1.5 set on the next line is replaced on
         // the rise's first frame, which starts at 1.
@@ -92,7 +92,7 @@ public class IngameEffectContainer : MonoBehaviour {
 
 //-------------------------------------------let's spilt line----------------------------------------------------
     //ドロップユニットの出現
-    public static IEnumerator Routine_Effect_DropedUnit(IngameEffectContainer cont, float delaySec, Func<Vector3> getEndPosition, Action onEnd) {
+    public static IEnumerator Routine_Effect_DropedUnit(IngameEffectContainer cont, Func<Vector3> getDstPos, Action onArrived, float delaySec = 0f) {
         // The effect stays hidden through the delay and appears together with the pop sound.
         cont.effect.SetActive(false);
         yield return IngameHelper.SecToFxFrame(delaySec);
@@ -122,7 +122,7 @@ public class IngameEffectContainer : MonoBehaviour {
             int i = 0;
             while (i <= frameMax) {
                 //ゲットした場所に動かす
-                Vector3 endPos = getEndPosition();
+                Vector3 endPos = getDstPos();
                 Vector3 curPos = VectorHelper.Lerp(startPos, endPos, (float)i / frameMax, EasingFuncs.EaseInSine);
                 cont.transform.position = curPos;
                 yield return null;
@@ -158,10 +158,10 @@ public class IngameEffectContainer : MonoBehaviour {
             }
         }
 
-        // Unity defers Destroy to the end of the current frame, so onEnd still runs while cont is
-        // intact.
+        // Unity defers Destroy to the end of the current frame, so onArrived still runs while cont
+        // is intact.
         GameObject.Destroy(cont.gameObject);
-        onEnd();
+        onArrived();
         yield break;
     }
 

@@ -15,17 +15,24 @@ public class IngameFailDialogController : DialogController {
 	public enum LayoutFlags {
 		None	= 0,
 		Continue	= (1<<0),
-		Rescue		= (1<<1)
+		Rescue		= (1<<1),
+		Resume		= (1<<2),	// the rescue button: ask for a rescue and resume once rescued
+		Recover		= (1<<3),	// a recovery item of the player's is used on continue
+		SelfSale	= (1<<4),	// the player brought an item to sell by oneself
 	}
 	/// <summary>
-	/// Values index uiTouches, so they must stay contiguous from 0, with IndexCount last as the
-	/// array size.
+	/// Values before IndexCount index uiTouches, so they must stay contiguous from 0, with
+	/// IndexCount after them as the array size.
 	/// </summary>
 	public enum ResultType {
 		Continue,
 		Rescue,
 		Retire,
 		IndexCount,
+		// The rescue button under the Resume layout: a rescue that already came is taken at once
+		// (RescueContinue), otherwise one is asked for (RescueResume).
+		RescueResume,
+		RescueContinue,
 	}
 
 	[SerializeField]
@@ -131,12 +138,15 @@ public class IngameFailDialogController : DialogController {
 		// The result is sent only once hiding has finished, and completion follows so subscribers
 		// see a single value.
 		this.Hide( () => {
+			if( resultTypeIndex == ResultType.Rescue && this.IsEnableLayout( LayoutFlags.Resume ) ) {
+				resultTypeIndex = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.IsInRescueRecover ? ResultType.RescueContinue : ResultType.RescueResume;
+			}
 			this.clickStream.OnNext( resultTypeIndex );
 			this.clickStream.OnCompleted();
 		} );
 	}
 
-	public UniRx.IObservable<ResultType> Setup( LayoutFlags _layoutFlags ) {
+	public IObservable<ResultType> Setup( LayoutFlags _layoutFlags ) {
 		this.layoutFlags = _layoutFlags;
 		
 		// テキストの初期化
@@ -170,7 +180,7 @@ public class IngameFailDialogController : DialogController {
 
 		// 各ボタンの有効無効
 		bool isEnableContinue	= this.IsEnableLayout( LayoutFlags.Continue );
-		bool isEnableRescue		= this.IsEnableLayout( LayoutFlags.Rescue );
+		bool isEnableRescue		= this.IsEnableLayout( LayoutFlags.Rescue | LayoutFlags.Resume );
 		
 		// Each disabled choice shows its mask in place of the button. Graying above is separate
 		// and applies only to shown buttons.

@@ -1,9 +1,16 @@
-using Elements;
 using System.Collections.Generic;
 using UnityEngine;
 
 public static class IngameHelper
 {
+    /// <summary>
+    /// A step of the in-game flow, written to the log.
+    /// </summary>
+    public static void AppLog(string message)
+    {
+        Debug.Log("[Ingame] " + message);
+    }
+
     // 自身のグリッドから、隣接する上下左右のグリッド座標をリストで取得
     public static readonly Vector2I[] Around4Grid = new Vector2I[]
     {
@@ -418,7 +425,7 @@ public static class IngameHelper
 	/// <param name="baseLayer">レイヤー</param>
 	/// <param name="baseSortingLayerName">ソートレイヤー名</param>
 	/// <param name="baseSortingOrder">ソートオーダー</param>
-	public static void SetLayerParams(GameObject rootObj, int baseLayer, string baseSortingLayerName, int baseSortingOrder)
+	public static void SetLayerParams(this GameObject rootObj, int baseLayer, string baseSortingLayerName, int baseSortingOrder)
 	{
 		int rendererCnt = 0;
 		var firstSortingOrder = 0;
@@ -442,7 +449,7 @@ public static class IngameHelper
 			}
 		});
 	}
-	public static void SetLayerParams(GameObject rootObj, string layerName, string sortingLayerName, int sortingOrder)
+	public static void SetLayerParams(this GameObject rootObj, string layerName, string sortingLayerName, int sortingOrder)
 	{
 		SetLayerParams(rootObj, LayerMask.NameToLayer(layerName), sortingLayerName, sortingOrder);
 	}
@@ -451,7 +458,7 @@ public static class IngameHelper
 	/// <param name="baseLayer">レイヤー</param>
 	/// <param name="sortingLayerName">ソートレイヤー名</param>
 	/// <param name="sortingOrder">ソートオーダー</param>
-	public static void SetLayerParams2(GameObject rootObj, int baseLayer, string sortingLayerName, int sortingOrder)
+	public static void SetLayerParams2(this GameObject rootObj, int baseLayer, string sortingLayerName = "Default", int sortingOrder = 0)
 	{
 		int rendererCnt = 0;
 		GameObjectHelper.ForEachChildrenWithSelf(rootObj.transform, (obj) =>
@@ -467,8 +474,8 @@ public static class IngameHelper
 			}
 		});
 	}
-	public static void SetLayerParams2(GameObject rootObj, string layerName, string sortingLayerName, int sortingOrder)
+	public static void SetLayerParams2(this GameObject rootObj, string inLayer, string worldEffectLayer, int sortingOrder = 0)
 	{
-		SetLayerParams2(rootObj, LayerMask.NameToLayer(layerName), sortingLayerName, sortingOrder);
+		SetLayerParams2(rootObj, LayerMask.NameToLayer(inLayer), worldEffectLayer, sortingOrder);
 	}
 }

@@ -32,7 +32,7 @@ public class IngameInputControllerA : MonoBehaviour
         {
             var dir = IngameDir8.Normalize8Dir(this.ingameTouch.touchScreen.DeltaPos).normalized;
             // A zero drag has no direction, so the marker points up.
-            if (dir == Vector2.zero)
+            if (dir == Vector3.zero)
             {
                 dir = UnityEngine.Vector2.up;
             }

@@ -48,7 +48,7 @@ public class IngameInputControllerB : MonoBehaviour
             var startPos = this.ingameTouch.forUI.StartPos;
             var endPos = this.ingameTouch.forUI.EndPos;
             var dir = IngameDir8.Normalize8Dir(this.ingameTouch.touchScreen.DeltaPos).normalized;
-            if (dir == Vector2.zero)
+            if (dir == Vector3.zero)
             {
                 dir = UnityEngine.Vector2.up;
             }

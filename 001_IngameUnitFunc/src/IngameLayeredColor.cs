@@ -82,7 +82,7 @@ public class IngameLayeredColor
 
 	// setters
 
-	public void SetEnable(int layerIndex, bool isEnable)
+	public void SetEnable(int layerIndex, bool isEnable = true)
 	{
 		GetLayer(layerIndex).isEnable = isEnable;
 

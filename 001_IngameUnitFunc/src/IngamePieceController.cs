@@ -42,6 +42,11 @@ public class IngamePieceController : IngameUnitFunc.IActor
         TakeDamageInfo = new TakeDamageInfoForScore();
     }
 
+    // PieceTypeId values, as IngamePieceTypeIds gives them (the grave is the rescue piece).
+    public const int TYPE_RESCUE = IngamePieceTypeIds.Grave;
+    public const int TYPE_TREASURE = IngamePieceTypeIds.Tresure;
+    public const int TYPE_TRAP = IngamePieceTypeIds.Trap;
+
     public static int GetStagePieceId<T>(T piece) where T : IngamePieceController
     {
         return piece.StagePieceId;

@@ -32,4 +32,9 @@ public static class IngamePieceTypeIds
     /// 交換キャラ
     /// </summary>
     public const int Trader = 6;
+
+    /// <summary>
+    /// 小動物の障害物 (ノックバックで押し込めない)
+    /// </summary>
+    public const int CritterObstacle = 7;
 }

@@ -72,7 +72,7 @@ public class IngamePopupController : MonoBehaviour
 		float show_time = 0.2f;
 		while( this.counter < show_time )
 		{
-			this.windowObj.transform.localScale = VectorHelper.Lerp( Vector3.zero, Vector3.one, this.counter / show_time, new Func<float, float>( EasingFuncs.EaseOutSine ) );
+			this.windowObj.transform.localScale = VectorHelper.Lerp( Vector3.zero, Vector3.one, this.counter / show_time, EasingFuncs.EaseOutSine );
 			yield return null;
 			this.counter += Time.deltaTime;
 		}

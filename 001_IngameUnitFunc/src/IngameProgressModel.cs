@@ -127,6 +127,88 @@ public class IngameProgressModel
 		return FixedDeckModel.CreateBy(units);
 	}
 
+	/// <summary>
+	/// What the player got on which floor of this quest.
+	/// </summary>
+	public PlayerQuestLogModel playerQuestLog = new PlayerQuestLogModel();
+
+	public PlayerQuestLogModel PlayerQuestLog
+	{
+		get
+		{
+			// Saves made before the log existed load without it.
+			if (playerQuestLog == null) { playerQuestLog = new PlayerQuestLogModel(); }
+			return playerQuestLog;
+		}
+	}
+
+	/// <summary>
+	/// Floor index on which the quest's treasure was got; -1 while it has not been.
+	/// </summary>
+	public int treasureGotFloorIndex = -1;
+
+	public int TreasureGotFloorIndex { get { return treasureGotFloorIndex; } }
+
+	/// <summary>
+	/// The absolute floor number of the quest's first floor (its sector's floorStart).
+	/// </summary>
+	public int FloorBase
+	{
+		get { return SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.sector.floorStart; }
+	}
+
+	/// <summary>
+	/// The quest reached clearedFloorCount floors past its first: the deepest floor of the quest
+	/// state moves on to it.
+	/// </summary>
+	public void ApplyClearedFloor(int clearedFloorCount)
+	{
+		var questState = PlayerQuestState;
+		questState.currentFloor = Mathf.Max(questState.currentFloor, FloorBase + clearedFloorCount);
+	}
+
+	/// <summary>
+	/// The map's limited item still drops on this floor: a map quest whose item has not been got
+	/// on the floor yet.
+	/// </summary>
+	public bool IsMapLimitedDrop(int floorIndex)
+	{
+		return preStartInfo.questFormatType == Types.QuestFormatType.Map
+			&& playSector != null && playSector.rItem != null && playSector.rItem.itemId != 0
+			&& !PlayerQuestLog.MapLimitedItemGotRecord.IsCleard(floorIndex);
+	}
+
+	/// <summary>
+	/// Every quest of this game is played against the dungeon; none is player against player.
+	/// </summary>
+	public bool IsPvp { get { return false; } }
+
+	/// <summary>
+	/// A failed quest may ask for a rescue: the sector allows it and requests are left.
+	/// </summary>
+	public bool IsEnableRescueRecover()
+	{
+		return playSector != null && playSector.isRescue && 0 < UserManager.Instance.GetRescueRequestRemain();
+	}
+
+	/// <summary>
+	/// A failed quest may be continued: the sector allows it.
+	/// </summary>
+	public bool IsEnableContinue()
+	{
+		return playSector != null && playSector.isContinue;
+	}
+
+	/// <summary>
+	/// The unit id of the own party's leader: the first unit of the player's own.
+	/// </summary>
+	public int GetOwnLeaderUnitId()
+	{
+		var mine = preStartInfo.GetMineUnits();
+		if (0 < mine.Count) { return mine[0].unitId; }
+		return 0 < preStartInfo.ownUnits.Count ? preStartInfo.ownUnits[0].unitId : 0;
+	}
+
 	public void OnLoad()
 	{
 		// Fills questType for saves where it is 0, working it out from questFormatType.

@@ -62,6 +62,11 @@ public class IngameRoom
 
 	public QuestIngameConcepts.RoomModel ConceptRoom;
 
+	/// <summary>
+	/// How the party is shown arriving here; Concentrate plays the unit start effect.
+	/// </summary>
+	public IngameState.RoomLocationEffectType locationEffectType;
+
 	public bool IsRoomFuncStarted
 	{
 		get;

@@ -763,17 +763,17 @@ public partial class IngameSceneController : SceneController
 
         // The add-colour layer has to be enabled before its colour is animated. Alpha fades from
         // the base value to 0.
-        unitBody.BodyColor.SetEnable(BodyColorUnit.AddColor, true);
+        unitBody.BodyColor.SetEnable(IngameUnitViewController.BodyColorLayers.Damage, true);
 
         for (int frameI = 0; frameI < fadeFrame; frameI++)
         {
             Color32 color = Color32.Lerp(startColor, endColor, (float) frameI / fadeFrame);
-            unitBody.BodyColor.SetColor(BodyColorUnit.AddColor, color);
+            unitBody.BodyColor.SetColor(IngameUnitViewController.BodyColorLayers.Damage, color);
             yield return null;
         }
 
         // The loop stops short of t = 1, so the final transparent colour is set here.
-        unitBody.BodyColor.SetColor(BodyColorUnit.AddColor, endColor);
+        unitBody.BodyColor.SetColor(IngameUnitViewController.BodyColorLayers.Damage, endColor);
 
         // ちょっと間を開けて消す
         yield return IngameHelper.SecToFxFrame(0.1f);

@@ -363,7 +363,7 @@ public partial class IngameSceneController : SceneController
 		public bool isResumePlayerPosition = true;
 	}
 
-	IEnumerator Routine_LoadFloorStart(UniRx.IObserver<FloorStartOption> onComplete)
+	IEnumerator Routine_LoadFloorStart(IObserver<FloorStartOption> onComplete)
 	{
 		var startOption = new FloorStartOption();
 		try{
@@ -393,6 +393,11 @@ public partial class IngameSceneController : SceneController
 
 			// ユニットはフロアスタートで読む
 			unitManager.LoadUnits(rule.loadUnitResourceSet);
+
+			// フロア生成: a boss floor has its own generation; both build from the floor's seeds
+			var setupFloor = rule.FloorModel.bossFloorIndex > 0 ? SetupBossFloor() : SetupConceptFloor();
+			while (setupFloor.MoveNext()) { yield return setupFloor.Current; }
+			rule.rooms.Set(stage.rooms);
 			
 			// ------------------------------
 			// スロットフロアの判定
@@ -416,7 +421,7 @@ public partial class IngameSceneController : SceneController
 				var pql = progress.PlayerQuestLog;
 				// The record is written at most once per floor, and floorIndex + 1 is marked as
 				// cleared.
-				if (GameState.StateIngameExit.IsDone && !pql.MapLimitedItemGotRecord.IsCleard(floorIndex))
+				if (IsGameResume && !pql.MapLimitedItemGotRecord.IsCleard(floorIndex))
 				{
 					pql.MapLimitedItemGotRecord.SetGot(floorIndex);
 					progress.ApplyClearedFloor(floorIndex + 1);
@@ -479,7 +484,7 @@ public partial class IngameSceneController : SceneController
 						
 						// Safety chests always get the PLUSV box visual, whichever slot is chosen.
 						if (mapLimitedSlot.button.itemKind == Types.ItemKind.safetyChest)
-							mapLimitedSlot.button.visual = Global.BONUS_BOX_VISUAL_PLUSV;
+							mapLimitedSlot.button.visual = Global.BonusBoxVisual.PLUSV;
 
 						endRoom.bonusItemId = mapLimitedSlot.button.itemId;
 						endRoom.bonusItemNum = mapLimitedSlot.bonusNum;
@@ -493,7 +498,7 @@ public partial class IngameSceneController : SceneController
 						var itemKind = backupSlot.bonusKind;
 
 						if (backupSlot.button.itemKind == Types.ItemKind.safetyChest)
-							backupSlot.button.visual = Global.BONUS_BOX_VISUAL_PLUSV;
+							backupSlot.button.visual = Global.BonusBoxVisual.PLUSV;
 
 						endRoom.bonusItemId = backupSlot.button.itemId;
 						endRoom.bonusItemNum = backupSlot.bonusNum;
@@ -503,7 +508,7 @@ public partial class IngameSceneController : SceneController
 						endRoom.handleList = backupSlot.button.handleList;
 						
 					}
-					endRoom.colorType = Types.GetColorType(endRoom.button.itemKind, endRoom.button.itemId);
+					endRoom.colorType = Types.ItemKind.GetColorType(endRoom.button.itemKind, endRoom.button.itemId);
 					// Item bonuses use the fixed box count; other kinds use the bonus amount.
 					endRoom.transformValue = (endRoom.bonusKind == MapBonusKind.Item) ? MapConst.BONUS_BOX_ITEM_CNT : endRoom.bonusItemNum;
 				}
@@ -524,7 +529,7 @@ public partial class IngameSceneController : SceneController
 			};
 			// On resume, both slots are built from the end room's button; only the visual differs
 			// (current one against backup).
-			if (GameState.StateIngameExit.IsDone) {
+			if (IsGameResume) {
 				// 再開モードかつ初クリアなら、ポイントに関する演出を開始
 				allowaedGotSlot(
 					endRoom.bonusItemId,
@@ -573,7 +578,7 @@ public partial class IngameSceneController : SceneController
 			// ------------------------------
 			// 友人情報
 			// ------------------------------
-			unitManager.SetUnitCameraRefData(unitManager.ownUnit.Leader.UnitBodyEffect.effect2.targetCamera, this.canvasCamera);
+			unitManager.SetUnitCameraRefData(worldCamera.camera, uiCamera);
 			RefleshUnitHud();
 		}
 		finally
@@ -898,7 +903,7 @@ public partial class IngameSceneController : SceneController
 	IEnumerator Routine_RescueFlow(Action<bool> onComplete)
 	{
 		bool isOk = false;
-		string resumeMessage = string.Format(TextHelper.Get(5100), SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.rescueState.rescueCost);
+		string resumeMessage = string.Format(TextHelper.Get(5100), SingletonMonoBehaviour<UserManager>.Instance.GetRescueRequestRemain());
 
 		SingletonMonoBehaviour<DialogManager>.Instance.ShowConfirmDialog(
 			true, resumeMessage, 
@@ -1009,8 +1014,8 @@ public partial class IngameSceneController : SceneController
 											RefleshIngameProgress();
 											SaveResumeModel();
 											rule.endFlags &= ~IngameSceneController.EnEndFlags.IsGameOvering;
-											IngameSceneState continueState = new IngameContinueState();
-											sm.SwitchStateWithUpdate(continueState.GetState());
+											// A continue starts a new turn, as RecoverByContinue does.
+											sm.SwitchStateWithUpdate(EnState.TurnStart);
 
 											RefleshUnitHud();
 										}
@@ -1038,7 +1043,7 @@ public partial class IngameSceneController : SceneController
 									}));
 								}else{
 									//もどらないなら
-									SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.SetState(IngameProgressStates.Rescue);
+									SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.SetState(IngameProgressStates.WaitRescue);
 									isEnd = true;
 									OnResultOver();
 								}

@@ -112,7 +112,7 @@ public partial class IngameSceneController : SceneController
             GUILayout.TextArea(unitInfoText.ToString());
 
             // The func test controls are drawn only while the state machine is in testUnitFunc.
-            var isTestFuncMode = (sm.StateId == IngameStateMachine.StateId.testUnitFunc);
+            var isTestFuncMode = (sm.StateId == EnState.TestUnitFunc);
             if (isTestFuncMode)
             {
                 debug_FuncIdStr = GUILayout.TextField(debug_FuncIdStr);
@@ -404,10 +404,10 @@ public partial class IngameSceneController : SceneController
                 {
                     // The state machine is moved to default_ first, and the scene load is deferred
                     // through Wait.
-                    sm.ChangeState(IngameStateMachine.StateId.default_);
+                    sm.ChangeState(EnState.None);
                     Wait(delegate
                     {
-                        CommonUtility.SafeLoadScene("Menus", true);
+                        SingletonMonoBehaviour<SceneManager>.Instance.StartScene(Constants.Scene.Menu);
                     });
                 }
             }
@@ -450,10 +450,10 @@ public partial class IngameSceneController : SceneController
 
                 var dress = new IngameUnitFunc.Dress();
                 dress.dressType = dressId;
-                dress.gainRelationType = Def1_GainRelationType.Constant;
+                dress.gainRelationType = UnitFuncConst.GainRelationType.Fixed;
                 dress.gainValue = gainValue;
                 dress.prmValue = prmValue;
-                dress.durationType = Def1_UnitFuncMasterDurationType.Turn;
+                dress.durationType = UnitFuncConst.DressDurationType.AnyActCnt;
                 dress.durationValue = turn;
                 dress.isProtect = false;
                 dress.duplicationType = IngameUnitFunc.Dress.GetDuplicationTypeByDressType(dress.dressType);

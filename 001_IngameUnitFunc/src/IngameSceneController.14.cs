@@ -8,7 +8,7 @@ public partial class IngameSceneController : SceneController
 {
   #region IngameRule
 
-  public class IngameRule
+  public partial class IngameRule
   {
     public int turnIndex;
     public int standActCount;
@@ -477,7 +477,7 @@ public partial class IngameSceneController : SceneController
 						if (partyEffect) {
 							// For party effects the text shows only over the leader when its last
 							// action was not a move; the coroutine does not wait for it.
-							var isLeader = unit.LastSelectedActionType != UnitActionType.Move;
+							var isLeader = unit.LastSelectedActionType != UnitFuncConst.ActionType.Move;
 							if (isLeader) {
 								// parent unit instance
 								effect.transform.parent = unit.Leader.BodyObj.transform;

@@ -42,7 +42,7 @@ public partial class IngameSceneController : SceneController
 
 			// The leader's last action decides the move advance for the whole group: 1 after a
 			// move, otherwise the leader's full InturnMoveCount.
-			if(group.Leader.LastSelectedActionType == IngameUnitPieceView.ActionMotionType.Move)
+			if(group.Leader.LastSelectedActionType == UnitFuncConst.ActionType.Move)
 			{
 				foreach (IngameUnitPieceController unit1 in unit.GroupMembers)
 				{
@@ -62,15 +62,15 @@ public partial class IngameSceneController : SceneController
 			// The trader takes priority over the stairs when both flags are set.
 			if (rule.HasWaitFlags(IngameSceneController.EnWaitFlags.Trader))
 			{
-				ToWaitRoutine(this.Routine_PlaySequence((int)IngameSceneController.EnSceneState.CheckTrader));
+				ToWaitRoutine(this.Routine_PlaySequence((int)IngameSceneController.EnState.CheckTrader));
 			}
 			else if (rule.HasWaitFlags(IngameSceneController.EnWaitFlags.Stairs))
 			{
-				ToWaitRoutine(this.Routine_PlaySequence((int)IngameSceneController.EnSceneState.CheckStairs));
+				ToWaitRoutine(this.Routine_PlaySequence((int)IngameSceneController.EnState.CheckStairs));
 			}
 			else
 			{
-				const int stateFlag = (int)IngameSceneController.EnSceneState.WaitInput3;
+				const int stateFlag = (int)IngameSceneController.EnState.WaitInput3;
 
 				// If a member of the own group can still act, the queued sequence plays before
 				// WaitInput3. Otherwise it switches directly, with an update only when the sub
@@ -194,7 +194,7 @@ public partial class IngameSceneController : SceneController
 				continue;
 			}
 
-			if (piece2.PieceTypeId == IngamePieceType.Type6_Trader)
+			if (piece2.PieceTypeId == IngamePieceTypeIds.Trader)
 			{
 				rule.waitFlags |= IngameSceneController.EnWaitFlags.Trader;
 			}
@@ -275,7 +275,7 @@ public partial class IngameSceneController : SceneController
 			unit.IsTargeted = false;
 			unit.LastAttackedDir = new Vector2I(0, 0);
 		}
-		sm.SwitchStateWithUpdate((int)IngameSceneController.EnSceneState.EnemyThink1);
+		sm.SwitchStateWithUpdate((int)IngameSceneController.EnState.EnemyThink1);
 	}
 	
 	private void State_WaitInput3_Exit()
@@ -345,11 +345,11 @@ public partial class IngameSceneController : SceneController
 		// here.
 		if (rule.IsFloorEnd)
 		{
-			sm.SwitchState((int)IngameSceneController.EnSceneState.FloorEnd);
+			sm.SwitchState((int)IngameSceneController.EnState.FloorEnd);
 		}
 		else
 		{
-			sm.SwitchState((int)IngameSceneController.EnSceneState.WaitInput3);
+			sm.SwitchState((int)IngameSceneController.EnState.WaitInput3);
 		}
 	}
 
@@ -536,13 +536,13 @@ public partial class IngameSceneController : SceneController
 					continue;
 				}
 
-				if (piece.PieceTypeId == IngamePieceType.Type6_Trader)
+				if (piece.PieceTypeId == IngamePieceTypeIds.Trader)
 				{
 					((IngameTraderPieceController)piece).KillTrader();
 				}
 			}
 		}
-		sm.SwitchState((int)IngameSceneController.EnSceneState.WaitInput3);
+		sm.SwitchState((int)IngameSceneController.EnState.WaitInput3);
 	}
 	
 	private void State_EnemyThink1_Enter()
@@ -560,7 +560,7 @@ public partial class IngameSceneController : SceneController
 		// With no enemy able to act, thinking is skipped, but penalty turns still advance.
 		if (b)
 		{
-			sm.SwitchStateWithUpdate((int)EnSceneState.EnemyThink2);
+			sm.SwitchStateWithUpdate((int)EnState.EnemyThink2);
 		}
 		else
 		{
@@ -571,7 +571,7 @@ public partial class IngameSceneController : SceneController
 					unit.IncrementPenaltyTurnIndex();
 				}
 			}
-			sm.SwitchStateWithUpdate((int)EnSceneState.EnemyThink3);
+			sm.SwitchStateWithUpdate((int)EnState.EnemyThink3);
 		}
 	}
 
@@ -612,7 +612,7 @@ public partial class IngameSceneController : SceneController
 				}
 			}
 
-			sm.SwitchStateWithUpdate((int)EnSceneState.EnemyThink3);
+			sm.SwitchStateWithUpdate((int)EnState.EnemyThink3);
 		}
 	}
 	
@@ -631,7 +631,7 @@ public partial class IngameSceneController : SceneController
 			{
 				unit.IncrementInturnActIndex();
 			
-				if (unit.Leader.LastSelectedActionType == IngameUnitPieceView.ActionMotionType.Move)
+				if (unit.Leader.LastSelectedActionType == UnitFuncConst.ActionType.Move)
 				{
 					unit.PlusInturnMoveIndex(1);
 				}
@@ -647,17 +647,17 @@ public partial class IngameSceneController : SceneController
 		// the switch happens at once.
 		if (b)
 		{
-			ToWaitRoutine(this.Routine_PlaySequence((int)EnSceneState.EnemyThink2));
+			ToWaitRoutine(this.Routine_PlaySequence((int)EnState.EnemyThink2));
 		}
 		else
 		{
-			sm.SwitchStateWithUpdate((int)EnSceneState.EnemyThink2);
+			sm.SwitchStateWithUpdate((int)EnState.EnemyThink2);
 		}
 	}
 	
 	private void State_EnemyThink3_Enter()
 	{
-		sm.SwitchStateWithUpdate((int)IngameSceneController.EnSceneState.CheckEnd);
+		sm.SwitchStateWithUpdate((int)IngameSceneController.EnState.TurnEnd);
 	}
 	
 	private void State_EnemyThink3_Exit()
@@ -679,16 +679,16 @@ public partial class IngameSceneController : SceneController
 			unit.NextPoisonDamage = 0;
 			foreach (var dress in unit.Dresser.activeDresses)
 			{
-				if (dress.dressType == (int)UnitFunc.DressType.OverTime)
+				if (dress.dressType == (int)UnitFuncConst.FuncSubType.DressPoison)
 				{
 					int gainValue = dress.gainValue;
-					if (dress.gainRelationType == (int)UnitDressFunc.RelationType.HpMax)
+					if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetHp)
 					{
 						// Percent of current Hp, not max Hp, truncated by integer division: Hp 37
 						// with srcGainValue 10 gives 3.
 						gainValue = unit.Hp * dress.srcGainValue / 100;
 					}
-					else if (dress.gainRelationType == (int)UnitDressFunc.RelationType.StrAttackSpeed)
+					else if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetAp)
 					{
 						gainValue = unit.Ap * dress.srcGainValue / 100;
 					}
@@ -713,14 +713,14 @@ public partial class IngameSceneController : SceneController
 			unit.NextRegen = 0;
 			foreach (var dress in unit.Dresser.activeDresses)
 			{
-				if (dress.dressType == (int)UnitFunc.DressType.Regeneration)
+				if (dress.dressType == (int)UnitFuncConst.FuncSubType.DressRegen)
 				{
 					int gainValue = dress.gainValue;
-					if (dress.gainRelationType == (int)UnitDressFunc.RelationType.HpMax)
+					if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetHp)
 					{
 						gainValue = unit.Hp * dress.srcGainValue / 100;
 					}
-					else if (dress.gainRelationType == (int)UnitDressFunc.RelationType.StrAttackSpeed)
+					else if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetAp)
 					{
 						gainValue = unit.Ap * dress.srcGainValue / 100;
 					}
@@ -743,14 +743,14 @@ public partial class IngameSceneController : SceneController
 			unit.NextApDamage = 0;
 			foreach (var dress in unit.Dresser.activeDresses)
 			{
-				if (dress.dressType == (int)UnitFunc.DressType.Corruption)
+				if (dress.dressType == (int)UnitFuncConst.FuncSubType.DressApDamageEveryTurn)
 				{
 					int gainValue = dress.gainValue;
-					if (dress.gainRelationType == (int)UnitDressFunc.RelationType.HpMax)
+					if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetHp)
 					{
 						gainValue = unit.Hp * dress.srcGainValue / 100;
 					}
-					else if (dress.gainRelationType == (int)UnitDressFunc.RelationType.StrAttackSpeed)
+					else if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetAp)
 					{
 						gainValue = unit.Ap * dress.srcGainValue / 100;
 					}
@@ -783,7 +783,7 @@ public partial class IngameSceneController : SceneController
 		{
 			// Counts consecutive idle turns for group leaders only; every other unit is reset to
 			// 0.
-			if(unit.LastSelectedActionType == IngameUnitPieceView.ActionMotionType.None
+			if(unit.LastSelectedActionType == UnitFuncConst.ActionType.None
 			   && unit.IsGroupLeader)
 			{
 				unit.NoneActionTurnValue += 1;
@@ -801,7 +801,7 @@ public partial class IngameSceneController : SceneController
 		
 		// The turn counter moves forward only after all end-of-turn effects are queued.
 		rule.turnIndex += 1;
-		ToWaitRoutine(this.Routine_PlaySequence((int)IngameSceneController.EnSceneState.WaitInput1));
+		ToWaitRoutine(this.Routine_PlaySequence((int)IngameSceneController.EnState.WaitInput1));
 		
 	}
 	
@@ -925,7 +925,7 @@ public partial class IngameSceneController : SceneController
 	public void ToWaitRoutine(IEnumerator _routine)
 	{
 		// The state is switched before the routine starts, and WaitRoutine's update then steps it.
-		sm.SwitchState((int)IngameSceneController.EnSceneState.WaitRoutine);
+		sm.SwitchState((int)IngameSceneController.EnState.WaitRoutine);
 		routineUpdater.StartCoroutine(_routine);
 	}
 	

@@ -277,7 +277,7 @@ public partial class IngameSceneController : SceneController {
 
 			var unit = piece as IngameUnitPieceController;
 			if (unit == null) { continue; }
-			if (unit.SideId != (int)ConceptModel.SideType.Enemy) { continue; }
+			if (!unit.IsEnemySide) { continue; }
 			if (!unit.IsSpawned) { continue; } // spawnしていない
 			if (unit.IsDead) { continue;} // 死んでいる
 			unit.unitAI.Think();
@@ -406,7 +406,7 @@ public partial class IngameSceneController : SceneController {
 						Y == rect.yMax - 1;
 				var isWalkable = isSidePos && stage.tileMap.walkableTileMatcher.IsMatch(ref pos);
 				var simpleTileId = stage.tileMap.GetSimpleTileId(ref pos);
-				if (isWalkable || simpleTileId == (int)TileId.TileId_Void)
+				if (isWalkable || simpleTileId == IngameTileMap.SimpleTileId.CloseTrigger)
 				{
 					var wall = new IngameRoomCloserPieceController();
 					wall.Setup();
@@ -453,7 +453,7 @@ public partial class IngameSceneController : SceneController {
 		{
 			var pos = new Vector2I(X, dstY);
 			var simpleTileId = stage.tileMap.GetSimpleTileId(ref pos);
-			if (simpleTileId == (int)TileId.TileId_Wall)
+			if (simpleTileId == IngameTileMap.SimpleTileId.Wall)
 			{
 				var wall = new IngameRoomCloserPieceController();
 				wall.Setup();
@@ -576,7 +576,7 @@ public partial class IngameSceneController : SceneController {
 							// Non-boss enemies are only promoted when they are hidden and
 							// triggered by entering the room. Bosses and focus units are gathered
 							// for the zoom whatever their spawn state.
-							if (unit.SpawnState != IngameUnitSpawnState.Hide) { continue; }
+							if (unit.SpawnState != IngameUnitSpawnState.Sleep) { continue; }
 
 							// 入室で出現するユニット以外はスキップ
 							if (unit.SpawnTriggerType != UnitSpawnTriggerType.Inroom) { continue; }
@@ -616,7 +616,7 @@ public partial class IngameSceneController : SceneController {
 								PushClipEvent(IngameSequence.BaseClipEvent.CreateBossSpawn(boss));
 							}
 
-							PushClipEvent(IngameSequence.BaseClipEvent.CreateUiEffect((int)ConceptModel.SEID.SEID_BOSSEVOLVED));
+							PushClipEvent(IngameSequence.BaseClipEvent.CreateUiEffect(Defs.EffectId.BossAppear));
 						}
 
 						PushClipEvent(IngameSequence.BaseClipEvent.CreateFunc(() => {
@@ -669,7 +669,7 @@ public partial class IngameSceneController : SceneController {
 								PushClipEvent(IngameSequence.BaseClipEvent.CreateBossSpawn(boss));
 							}
 
-							PushClipEvent(IngameSequence.BaseClipEvent.CreateUiEffect((int)ConceptModel.SEID.SEID_BOSSEVOLVED));
+							PushClipEvent(IngameSequence.BaseClipEvent.CreateUiEffect(Defs.EffectId.BossAppear));
 						}
 
 						PushClipEvent(IngameSequence.BaseClipEvent.CreateFunc(() => {
@@ -867,7 +867,7 @@ public partial class IngameSceneController : SceneController {
 				{
 					var obstacle = unitManager.GetPiece(obstacleId);
 					if (obstacle == null) { continue; }
-					var effect = worldEffectManager.CreateWorldEffect((int)ConceptModel.Cutin.CUTIN_SMOOGE, 64);
+					var effect = worldEffectManager.CreateWorldEffect(Defs.EffectId.Smoke, 64);
 					PutToWorld(effect.transform);
 					effect.transform.position = obstacle.BodyObj.transform.position;
 					obstacle.IsNeedFree = true;
@@ -899,7 +899,7 @@ public partial class IngameSceneController : SceneController {
 			}
 
 			// コイン以外も入れてみてるver
-			if (itemId == (int)ItemId.ItemId_Coin)
+			if (itemId == (int)ItemMasterModel.ID.COIN)
 			{
 				endTransform = hud.gotCoinIconObj.transform;
 			}
@@ -934,7 +934,7 @@ public partial class IngameSceneController : SceneController {
 			effectContainer.transform.position = uiPos;
 			// The coin counter jumps to countDiff.after only when the flying icon arrives.
 			var routine = IngameEffectContainer.Routine_Effect_DropedUnit(effectContainer, getDstPos: GetPositionGetter(endTransform, uiPos.z), onArrived: () => {
-				if (itemId == (int)ItemId.ItemId_Coin)
+				if (itemId == (int)ItemMasterModel.ID.COIN)
 				{
 					hud.GotCoinCount.Value = countDiff.after;
 				}
@@ -957,15 +957,15 @@ public partial class IngameSceneController : SceneController {
 		// 6 or more the large one.
 		if (coinDiff.diff <= 1)
 		{
-			spawnEffectId = (int)ConceptModel.Cutin.Cutin_GetCoinS;
+			spawnEffectId = Defs.EffectId.Coin01;
 		}
 		else if (coinDiff.diff <= 5)
 		{
-			spawnEffectId = (int)ConceptModel.Cutin.Cutin_GetCoinMid;
+			spawnEffectId = Defs.EffectId.Coin02;
 		}
 		else
 		{
-			spawnEffectId = (int)ConceptModel.Cutin.Cutin_GetCoinL;
+			spawnEffectId = Defs.EffectId.Coin03;
 		}
 
 		const float SPLIT_COINS_DELAY_SEC = 0.1f;

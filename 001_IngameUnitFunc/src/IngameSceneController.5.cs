@@ -74,7 +74,7 @@ public partial class IngameSceneController : SceneController
 
 		// Only step-on traps play a story scene here. A scene matches when its triggerPrm1 equals
 		// this trap's TrapId.
-		UnitLogicTheaterStory(COND_TYPE.TRAP, story => { var trapId = story.triggerPrm1; return trap.TrapId == trapId; });
+		UnitLogicTheaterStory(TheaterStoryTriggerType.IngameTrapFire, story => { var trapId = story.triggerPrm1; return trap.TrapId == trapId; });
 
 		// Both counters rise once per firing, before the trap's functions run.
 		trap.FiredCount++;
@@ -197,7 +197,7 @@ public partial class IngameSceneController : SceneController
 		trap.SetRenderFlag(IngamePieceRenderFlags.TrapStealth, true);
 		// Forces the sprite to opaque white before the wakeup animation.
 		trap.TrapView.bodySprite.color = new Color(1, 1, 1, 1);
-		FocusPieceIfFar(trap, viewAreaRatio: 1.5f);		// 罠に寄る
+		FocusPieceIfFar(trap, 1.5f, 0.5f, true);		// 罠に寄る
 		SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(3017);
 		trap.TrapView.TrapWakeup(clip.isFastWakeup);
 
@@ -456,7 +456,7 @@ public partial class IngameSceneController : SceneController
 
 		if (piece.Dresser.HasDress(4014) == false) yield break;
 
-		FireUnitEffect(clip.srcStageUnitId, (int)IngameUnitFunc.Dress.DressTypes.ELEM_CHANGE);
+		FireUnitEffect(clip.srcStageUnitId, Defs.EffectId.ChangeElem);
 
 		var view = piece.AsUnit.UnitBody;
 

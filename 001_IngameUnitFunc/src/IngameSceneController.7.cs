@@ -103,7 +103,7 @@ public partial class IngameSceneController : SceneController
     /// </summary>
 	public void UnitLogicMoveForward(IngameUnitPieceController unit)
 	{
-		unit.LastSelectedActionType = SkillTypes.Move;
+		unit.LastSelectedActionType = UnitFuncConst.ActionType.Move;
 
 		var localDir = unit.GridDir;
 
@@ -150,10 +150,10 @@ public partial class IngameSceneController : SceneController
 			// Moving the assignment above that read would break the exit-story check below.
 			unit.CurStageRoomId = nextRoomId;
 
-			unit.Group.Dresser.StepTime(DressEvent.EnterRoom);
+			unit.Group.Dresser.StepTime(UnitFuncConst.DressDurationType.InRoom);
 			foreach (var groupMember in unit.GroupMembers)
 			{
-				groupMember.Dresser.StepTime(DressEvent.EnterRoom);
+				groupMember.Dresser.StepTime(UnitFuncConst.DressDurationType.InRoom);
 			}
 		}
 				
@@ -229,7 +229,7 @@ public partial class IngameSceneController : SceneController
 		foreach (var enemyUnit in unitManager.GetEnemyUnits())
 		{
 			// 出現済
-			if (enemyUnit.SpawnState != IngameUnitSpawnState.Preparing)
+			if (enemyUnit.SpawnState != IngameUnitSpawnState.Sleep)
 			{
 				continue;
 			}
@@ -278,7 +278,7 @@ public partial class IngameSceneController : SceneController
 		foreach (var enemyUnit in unitManager.GetEnemyUnits())
 		{
 			// 出現済
-			if (enemyUnit.SpawnState != IngameUnitSpawnState.Preparing)
+			if (enemyUnit.SpawnState != IngameUnitSpawnState.Sleep)
 			{
 				continue;
 			}
@@ -350,7 +350,7 @@ public partial class IngameSceneController : SceneController
 		// --------------------------------------------
 		// 動作選択
 
-		attacker.LastSelectedActionType = SkillTypes.SAct;
+		attacker.LastSelectedActionType = UnitFuncConst.ActionType.Skill;
 
 		var firstFunc = attacker.SelectedSAct.FirstFunc;
 		var unitFunc = IngameUnitFunc.UnitFuncFactory.Create(attacker, firstFunc, IngameUnitFunc.FuncOptions.None);
@@ -512,7 +512,7 @@ public partial class IngameSceneController : SceneController
             if (hasAP)
 			{
 				int useApCount = firstFunc.CalcNeedAp(attacker.unitWithLv);
-				if (attacker.Dresser.HasDress(Def.DressType.SActApDown) == true)
+				if (attacker.Dresser.HasDress(UnitFuncConst.FuncSubType.DressNeedApPlus) == true)
 				{
 					useApCount = GetNeedApWithDress(attacker, useApCount);
 				}
@@ -646,7 +646,7 @@ public partial class IngameSceneController : SceneController
 			}
 
 			// 黄金の腕
-			var goldenArmDress = unit.Dresser.GetOrNull(Def.DressType.PDACountUp);
+			var goldenArmDress = unit.Dresser.GetOrNull(UnitFuncConst.FuncSubType.DressCounterFunc);
 
 			// 方向を更新
 			unit.GridDir = turnDir;
@@ -683,7 +683,7 @@ public partial class IngameSceneController : SceneController
 		PushClipEvent(IngameSequence.BaseClipEvent.CreateRotateUnit(member.StagePieceId, member.GridDir));
 
 		AddClipEvent(IngameSequence.BaseClipEvent.CreateFunc(()=>{
-			SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(MasterSoundData.SEName.Ingame_PDA_Counter);
+			SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(Defs.SoundId.SE_COUNTER_ATTACK);
 		}));
 		
 		// "反撃!"を表示
@@ -840,7 +840,7 @@ public partial class IngameSceneController : SceneController
 
 		var firstFunc = member.SelectedNAct.FirstFunc;
 
-		member.LastSelectedActionType = SkillTypes.NAct;
+		member.LastSelectedActionType = UnitFuncConst.ActionType.Normal;
 
 		bool is1stFuncWithoutCond = firstFunc.FirstFindCond1Type == 0 && firstFunc.RepeatFindCond1Type == 0;
 
@@ -967,7 +967,7 @@ public partial class IngameSceneController : SceneController
 			{
 				// With an NActCountUp dress no chain effect is queued, but the score is still
 				// added below.
-				if (QuestType.IsEnableScore(GameRuleManager.Instance.StagePrepare.QuestType) && member.Dresser.HasDress(Def.DressType.NActCountUp) == false)
+				if (QuestType.IsEnableScore(GameRuleManager.Instance.StagePrepare.QuestType) && member.Dresser.HasDress(UnitFuncConst.FuncSubType.DressInturnActCntUp) == false)
 				{
 					int chainCount = 0;
 					foreach(var e in rule.playerAttackedIds)
@@ -995,7 +995,7 @@ public partial class IngameSceneController : SceneController
 				}
 
 				int useApCount = firstFunc.CalcNeedAp(member.unitWithLv);
-				if (member.Dresser.HasDress(Def.DressType.SActApDown) == true)
+				if (member.Dresser.HasDress(UnitFuncConst.FuncSubType.DressNeedApPlus) == true)
 				{
 					useApCount = GetNeedApWithDress(member, useApCount);
 				}

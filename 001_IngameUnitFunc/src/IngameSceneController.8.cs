@@ -764,7 +764,7 @@ public partial class IngameSceneController : SceneController
         }
         return false;
     }
-    private System.Collections.IEnumerator Routine_Delay(float delaySec, IEnumerator routine)
+    private System.Collections.IEnumerator Routine_Delay(float delaySec, IEnumerator routine = null)
     {
         // A zero or negative delay starts the routine without waiting. A null routine turns this
         // into a plain delay.

@@ -184,7 +184,7 @@ public partial class IngameSceneController : SceneController
     }
 
     // カメラがユニットにフォーカス
-    public void FocusPieceForce(IngamePieceController piece, float zoomFactor, float speed, bool isTraceTarget)
+    public void FocusPieceForce(IngamePieceController piece, float zoomFactor, float speed, bool isTraceTarget = true)
     {
         // The previous piece is unfocused only when switching pieces, so refocusing the same piece
         // keeps its raised sorting order.
@@ -292,10 +292,10 @@ public partial class IngameSceneController : SceneController
         // 対象レンジ表示
         UnitFuncMasterModel firstFunc = new UnitFuncMasterModel();
         switch(evt.actType) {
-        case (int)IngameInputEventType.NAct:
+        case UnitFuncConst.ActionType.Normal:
             firstFunc = unit.SelectedNAct.FirstFunc;
             break;
-        case (int)IngameInputEventType.SAct:
+        case UnitFuncConst.ActionType.Skill:
             firstFunc = unit.SelectedSAct.FirstFunc;
             break;
         }
@@ -397,7 +397,7 @@ public partial class IngameSceneController : SceneController
 
             // SE
             // 「ジュワワン」
-            SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot((int)IngameSoundId.Unit_Avoid);
+            SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(Defs.SoundId.SE_ACTION_AVOID);
 
             int frame = IngameHelper.SecToFxFrame(0.1f);
             for (int frameI = 0; frameI < frame; ++frameI) {
@@ -464,8 +464,8 @@ public partial class IngameSceneController : SceneController
         // frameI never reaches frame, so the last frame is just short of full black.
         for (int frameI = 0; frameI < frame; ++frameI) {
             Color32 color = Color32.Lerp(startColor, endColor, (float)frameI / frame);
-            bossUnit.UnitBody.BodyColor.SetEnable(IngamePieceBodyColor.LayerId.Intensity, true);
-            bossUnit.UnitBody.BodyColor.SetColor(IngamePieceBodyColor.LayerId.Intensity, color);
+            bossUnit.UnitBody.BodyColor.SetEnable(IngameUnitViewController.BodyColorLayers.Damage, true);
+            bossUnit.UnitBody.BodyColor.SetColor(IngameUnitViewController.BodyColorLayers.Damage, color);
             yield return null;
         }
 
@@ -623,7 +623,7 @@ public partial class IngameSceneController : SceneController
         hud.logController.IsLogActive = false;
 
         // SE「カットイン」
-        SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot((int)IngameSoundId.SAct_Cutin);
+        SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(Defs.SoundId.SE_CUTIN_SKILL);
 
         // 画面を暗くする
         {

@@ -369,7 +369,7 @@ public partial class IngameSceneController : SceneController
     private Predicate<Vector2I> CreateAddEnemyFilter(Vector2I unitGridSize)
     {
         Predicate<Vector2I> enemyFilter = (Vector2I startGridPos) => {
-            RectI gridRect; gridRect.position = startGridPos; gridRect.size = unitGridSize;
+            RectI gridRect = default(RectI); gridRect.position = startGridPos; gridRect.size = unitGridSize;
             if (false == stage.tileMap.planeTileMatcher.IsMatch(ref gridRect)) return false;
             if (stage.unitSheet.IsUnitExist(ref gridRect)) return false;
             if (stage.pieceSheet.IsObstaclePieceExist(ref gridRect)) return false;
@@ -387,7 +387,7 @@ public partial class IngameSceneController : SceneController
     private Predicate<Vector2I> CreateAddEnemyFilterArrange(IngameRoom room, Vector2I unitGridSize)
     {
         Predicate<Vector2I> enemyFilter = (Vector2I startGridPos) => {
-            RectI gridRect; gridRect.position = startGridPos; gridRect.size = unitGridSize;
+            RectI gridRect = default(RectI); gridRect.position = startGridPos; gridRect.size = unitGridSize;
             if (false == stage.tileMap.planeTileMatcher.IsMatch(ref gridRect)) return false;
             if (stage.unitSheet.IsUnitExist(ref gridRect)) return false;
             if (stage.pieceSheet.IsObstaclePieceExist(ref gridRect)) return false;

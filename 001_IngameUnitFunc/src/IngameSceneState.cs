@@ -328,8 +328,8 @@ public class IngameSceneState
 			var naviUsed = hud.Navigation.IsNoStack; // false if navigation stack is not empty
 
 			var settings = SingletonMonoBehaviour<SettingManager>.Instance.Settings;
-			var touchMoveEnabled = (SingletonMonoBehaviour<SaveManager>.Instance.SaveData.userConfig.GetMoveType() == (int)Consts.EnMoveType.TouchAndSwipe); 
-			var swipeMoveEnabled = (SingletonMonoBehaviour<SaveManager>.Instance.SaveData.userConfig.GetMoveType() == (int)Consts.EnMoveType.Swipe);
+			var touchMoveEnabled = (SingletonMonoBehaviour<SaveManager>.Instance.SaveData.userConfig.GetMoveType() == Defs.IngameMoveControlType.MoveToTapGridType); 
+			var swipeMoveEnabled = (SingletonMonoBehaviour<SaveManager>.Instance.SaveData.userConfig.GetMoveType() == Defs.IngameMoveControlType.MoveToSwipeDirType);
 			ts.IsTouchViewActive = touchMoveEnabled;
 
 			// 操作間隔(設定された秒数)を超えたらクイック移動回数を初期化
@@ -432,7 +432,7 @@ public class IngameSceneState
 			var outside = false;
 
 			var rotateType = SingletonMonoBehaviour<SaveManager>.Instance.SaveData.userConfig.GetRotateType();
-			if (rotateType == (int)Consts.EnRotateType.New)
+			if (rotateType == Defs.IngameRotateControlType.TapRotateType)
 			{
 				// ユニットの近く(48dp)だったら回転モードに移行(デフォルト)
 				if (tap)
@@ -1145,7 +1145,7 @@ public class IngameSceneState
 
 			// 画面グレーアウト状態開始
 			var isScreenGray = !scene.grayScreen.IsGray;
-			var isRotateModeNew = (SingletonMonoBehaviour<SaveManager>.Instance.SaveData.userConfig.GetRotateType() == (int)Consts.EnRotateType.New);
+			var isRotateModeNew = (SingletonMonoBehaviour<SaveManager>.Instance.SaveData.userConfig.GetRotateType() == Defs.IngameRotateControlType.TapRotateType);
 
 			// 方向調整中はキャラのタップを許可しないようにする
 			if (isRotateModeNew)

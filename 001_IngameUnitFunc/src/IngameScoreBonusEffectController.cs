@@ -157,7 +157,7 @@ public class IngameScoreBonusEffectController : MonoBehaviour
 				this.spriteColors[i].Color = color;
 				i++;
 			}
-			Vector3 scale = VectorHelper.Lerp( startSize, endSize, time / endTime, new Func<float, float>( EasingFuncs.Linear ) );
+			Vector3 scale = VectorHelper.Lerp( startSize, endSize, time / endTime, EasingFuncs.Linear );
 			base.gameObject.transform.localScale = scale;
 			// Timing follows fixed steps, not the frame rate.
 			time += Time.fixedDeltaTime;

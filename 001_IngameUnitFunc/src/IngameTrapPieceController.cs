@@ -76,7 +76,7 @@ public class IngameTrapPieceController : IngamePieceController
     /// <summary>
     /// パネルであるか
     /// </summary>
-    public bool IsPanel { get { return Trap.UnitAction.DressDurationType == (int)UnitDressDurationType.PanelForMove; } }
+    public bool IsPanel { get { return Trap.UnitAction.DressDurationType == UnitFuncConst.DressDurationType.InPanel; } }
 
     #region public
     /// <summary>

@@ -292,6 +292,49 @@ public class IngameUnitManager
 		}
 	}
 
+	/// <summary>
+	/// Map objects of the sector (chosen by the own leader's element) and their config, loaded
+	/// when a sector starts.
+	/// </summary>
+	public UnityEngine.GameObject mapObjectPrefab;
+	public UnityEngine.TextAsset mapObjectConfigText;
+
+	public void LoadMapObjectPrefabsAlways(string resourcePath, UnityEngine.TextAsset configText)
+	{
+		this.mapObjectPrefab = GameObjectHelper.GetPrefab(resourcePath);
+		this.mapObjectConfigText = configText;
+	}
+
+	/// <summary>
+	/// Chara sprite collections by unit id, loaded once each.
+	/// </summary>
+	public readonly Dictionary<int, tk2dSpriteCollectionData> unitCharaCollections = new Dictionary<int, tk2dSpriteCollectionData>();
+
+	public void LoadUnits(IEnumerable<int> unitIds)
+	{
+		foreach (var unitId in unitIds) {
+			if (this.unitCharaCollections.ContainsKey(unitId)) {
+				continue;
+			}
+			var master = SingletonMonoBehaviour<UnitManager>.Instance.UnitMasters.GetOrNullWithAssert(unitId);
+			if (master != null) {
+				this.unitCharaCollections[unitId] = IngameUnitViewController.GetCharaPrefab(master.Img.ImageId);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The cameras the units' world and screen parts are seen through.
+	/// </summary>
+	public UnityEngine.Camera unitCamera;
+	public UnityEngine.Camera canvasCamera;
+
+	public void SetUnitCameraRefData(UnityEngine.Camera _unitCamera, UnityEngine.Camera _canvasCamera)
+	{
+		this.unitCamera = _unitCamera;
+		this.canvasCamera = _canvasCamera;
+	}
+
 	public void SetAnimPause(bool isPause)
 	{
 		// This goes through GetUnits, so it overwrites the shared allUnits buffer.

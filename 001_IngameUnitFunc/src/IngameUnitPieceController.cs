@@ -631,6 +631,19 @@ public class IngameUnitPieceController : IngamePieceController
         }
     }
 
+    /// <summary>
+    /// The ids (dress types) of the abilities active on the unit.
+    /// </summary>
+    public List<int> GetActiveAbilityIdList()
+    {
+        var ids = new List<int>();
+        foreach (var dress in Dresser.activeDresses)
+        {
+            if (dress.isAbility && !dress.isEnd) { ids.Add(dress.dressType); }
+        }
+        return ids;
+    }
+
     public IngamePlayerUnitPieceController PlayerUnit
     {
         get { return this as IngamePlayerUnitPieceController; }

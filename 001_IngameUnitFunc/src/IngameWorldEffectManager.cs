@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-public class IngameWorldEffectManager : MonoBehaviour
+public partial class IngameWorldEffectManager : MonoBehaviour
 {
 	const int hpGaugePoolCapacity = 32;
 	const int damageEffectPoolCapacity = 32;

@@ -225,7 +225,7 @@ public class InputManager : SingletonMonoBehaviour<InputManager>
 	}
 	#endregion
 
-	public UniRx.IObservable<Unit> BackKeyUpStream()
+	public IObservable<Unit> BackKeyUpStream()
 	{
 		return onBackKeyUp.Where(_ =>
 		{

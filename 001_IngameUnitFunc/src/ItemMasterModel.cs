@@ -11,6 +11,15 @@ public class ItemMasterModel : ItemMasterBaseModel
 	{
 	}
 
+	/// <summary>
+	/// Item ids the code names. The coin is one of the counted items (1 gem, 2 coin, 3, 10) whose
+	/// name follows its count.
+	/// </summary>
+	public enum ID
+	{
+		COIN = 2,
+	}
+
 	public string Name
 	{
 		get {

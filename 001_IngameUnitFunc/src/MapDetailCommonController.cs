@@ -110,7 +110,7 @@ public class MapDetailCommonController : MonoBehaviour
 			expGauge.transform.SetLocalScaleX(1 - ((float)(expNext - model.map.mapExp) / (expNext - (float)minItem)));
 		}
 
-		iconSprite.AddComponentTo().SwitchForSingleSprite(ResourceHelper.GetQuestIconName(model.map.iconId));
+		BundleSpriteSwitcher.AddComponentTo(iconSprite).SwitchForSingleSprite(ResourceHelper.GetQuestIconName(model.map.iconId));
 
 		if (model.map.originalId != 0)
 		{
@@ -205,7 +205,7 @@ public class MapDetailCommonController : MonoBehaviour
 			expGauge.transform.SetLocalScaleX(1 - ((float)(expNext - before.map.mapExp) / (expNext - (float)expLast)));
 		}
 
-		iconSprite.AddComponentTo().SwitchForSingleSprite(ResourceHelper.GetQuestIconName(before.map.iconId));
+		BundleSpriteSwitcher.AddComponentTo(iconSprite).SwitchForSingleSprite(ResourceHelper.GetQuestIconName(before.map.iconId));
 
 		getExp.gameObject.SetActive(false);
 		mapLevelLabel.gameObject.SetActive(true);
@@ -468,7 +468,7 @@ public class MapDetailCommonController : MonoBehaviour
 
         expGauge.transform.SetLocalScaleX(0);
 
-		iconSprite.AddComponentTo().SwitchForSingleSprite(ResourceHelper.GetQuestIconName(resultMap.map.iconId));
+		BundleSpriteSwitcher.AddComponentTo(iconSprite).SwitchForSingleSprite(ResourceHelper.GetQuestIconName(resultMap.map.iconId));
 		// Icon starts transparent; Routine_MapIcon fades it in.
 		iconSprite.color = new Color(1,1,1,0);
 

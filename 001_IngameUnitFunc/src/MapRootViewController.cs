@@ -63,7 +63,7 @@ public class MapRootViewController : MenuViewController
 
         // シアターを再生する              mission:714
         var routine = SingletonMonoBehaviour<MasterManager>.Instance.CheckAndPlayTheaterStory(
-            new[]{ new TheaterStoryTriggerChecker(TheaterStory.Trigger.TriggerId.ViewChange, (story) => {return true; })}
+            new[]{ new TheaterStoryTriggerChecker(TheaterStoryTriggerType.MapMenuEnter, (story) => {return true; })}
         );
         while (routine.MoveNext())
         {

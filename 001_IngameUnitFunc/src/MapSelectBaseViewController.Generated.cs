@@ -97,7 +97,7 @@ public class MapSelectBaseViewController : MenuViewController
     private IEnumerator Routine_AfterActivated()
     {
         IEnumerator routine = SingletonMonoBehaviour<MasterManager>.Instance.CheckAndPlayTheaterStory(
-            new TheaterStoryTriggerChecker(TheaterStoryMasterModel.Trigger.ReturnMapViewFromDungeonList, story => { return true; })
+            new TheaterStoryTriggerChecker(TheaterStoryTriggerType.MapCreate, story => { return true; })
         );
 
         // Stepping the story routine by hand and yielding each Current lets it run inside this

@@ -56,7 +56,7 @@ public class MapSelectFriendViewController : MenuViewController
     private IEnumerator Routine_AfterActivated()
     {
         IEnumerator routine = SingletonMonoBehaviour<MasterManager>.Instance.CheckAndPlayTheaterStory(
-            new TheaterStoryTriggerChecker(TheaterStoryMasterModel.Trigger.ReturnGuestMapView, story => { return true; })
+            new TheaterStoryTriggerChecker(TheaterStoryTriggerType.MapPlayFriend, story => { return true; })
         );
 
         while (routine.MoveNext())

@@ -368,14 +368,14 @@ public class MapSelectItemViewController : MenuViewController {
 
 		var isNew 			= baseMap != null;
 		var isItemSelected 	= this.mapItemMasters.Length > 0;
-		var isChanging		= mapItemMasters.FindFirst(item => item.itype == (int)ItemType.Period) != null;
+		var isChanging		= mapItemMasters.FindFirst(item => item.itype == Defs.ItemType.MapReincarnate) != null;
 		var isReincarnate 	= baseMap != null && baseMap.reincarnate > 0;
 		float nihonshu 		= 0.0f;
 		foreach (var item in mapItemMasters)
 		{
 			// funcVal is a percentage, so 150 gives 1.5. If several such items are selected, the
 			// last one wins.
-			if(item.funcId == (int)ItemFunction.Nihonshu) nihonshu = item.funcVal / 100.0f; // 追加日本酒効果
+			if(item.funcId == Defs.MapItemFunctionId.mapItem_Expup) nihonshu = item.funcVal / 100.0f; // 追加日本酒効果
 		}
 
 		this.overlayConfirm = MonoBehaviourSubInstanceOf<MenuSceneController, MenuUIManager>.Instance.ShowMapCreateConfirm();
@@ -467,7 +467,7 @@ public class MapSelectItemViewController : MenuViewController {
             }
 
             var master = SingletonMonoBehaviour<MasterManager>.Instance.GetItemMaster(item.itemId);
-            bool isChange		= (master.itype == (int)ItemType.Period);
+            bool isChange		= (master.itype == Defs.ItemType.MapReincarnate);
             // Period items qualify when funcVal matches the map's reincarnateType or Normal.
             bool isReinItem		= (master.funcVal == reincarnateType || master.funcVal == (int)ReincarnateType.Normal);
 
@@ -525,7 +525,7 @@ public class MapSelectItemViewController : MenuViewController {
 			}
 
 			var master = SingletonMonoBehaviour<MasterManager>.Instance.GetItemMaster(item.itemId);
-			if ((ItemType)master.itype == ItemType.Map) {
+			if (master.itype == Defs.ItemType.MapSupport) {
 
 				//	対象がマップタイプならばリストに登録
 				this.dragController.CreateDragItem(

@@ -81,7 +81,7 @@ public class MapSelectSectorViewController : MenuViewController {
 			sector.end = end;
 			sector.stamina = stamina;
 			sector.missions = null;
-			sector.questState = (int)QuestState.En;
+			sector.questState = UserModel.QUESTSTATE_CHALLENGED;
 			sector.recommendForSkip = QuestList.SectorModel.CalcRecommendByEndFloor(sector.end);
 			UIFactory.CreateQuestSector(this.content, sector, offset, this.whenMission, this.whenStart);
 			// Each banner is 100 tall; three sectors give a content length of 300.

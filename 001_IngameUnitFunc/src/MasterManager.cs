@@ -13,6 +13,10 @@ public class MasterManager : SingletonMonoBehaviour<MasterManager>
     public BuildInfoModel BuildInfo { get; private set; }
     public IDictionary<string, HostMasterModel> HostMasters { get; private set; }
     public IDictionary<int, SoundMasterModel> SoundMasters { get; private set; }
+    /// <summary>
+    /// The training quest's waves; none until a training master is loaded.
+    /// </summary>
+    public TrainingMasterModel training = new TrainingMasterModel();
     public IDictionary<int, TheaterScriptMasterModel> TheaterScriptMasters { get; private set; }
     public IDictionary<int, TheaterStoryMasterModel> TheaterStoryMasters { get; private set; }
     public IDictionary<int, IList<TheaterStoryMasterModel>> TheaterStoriesTriggerTypeMap { get; private set; }
@@ -648,7 +652,7 @@ public class MasterManager : SingletonMonoBehaviour<MasterManager>
         this.MapGrowthMasters.AddWithAssertUnique(patternId, list);
     }
 
-    public IList<MapGrowthMasterModel> GetMapGrowthPattern(int patternId, int reincarnateCount)
+    public IList<MapGrowthMasterModel> GetMapGrowthPattern(int patternId, int reincarnateCount = 0)
     {
         var list = new List<MapGrowthMasterModel>();
         // The indexer throws for an unknown pattern. The result keeps the level order set at

@@ -13,10 +13,23 @@ public class MenuSceneController : SceneController, OwnerInstanceOf<MenuManager>
     private MenuManager menuManager;
     // メニューUIマネージャー
     private MenuUIManager menuUIManager;
+
+    /// <summary>
+    /// The menu scene being shown, set in Awake.
+    /// </summary>
+    public static MenuSceneController Instance { get; private set; }
+
+    // 融合画面間で受け渡す選択
+    public long SelectedFusionBaseUid { get; set; }
+    public long SelectedFusionMaterialUid { get; set; }
+    public int SelectedFusionMaterialSlot { get; set; }
+
+    public bool GlobalUIVisible { set { menuUIManager.GlobalUIVisible = value; } }
     
     // 初期化
     private void Awake()
     {
+        Instance = this;
         menuManager = new MenuManager();
         navigation = GameObjectHelper.GetComponent<MenuViewNavigation>(navigationObj);
         menuUIManager = GameObjectHelper.GetComponent<MenuUIManager>(gameObject);

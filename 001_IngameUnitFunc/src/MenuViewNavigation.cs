@@ -58,7 +58,7 @@ public class MenuViewNavigation : MonoBehaviour
         });
     }
 
-    public void PushView(Func<MenuViewController> _viewCreator, Action<MenuViewController> _whenViewActivated)
+    public void PushView(Func<MenuViewController> _viewCreator, Action<MenuViewController> _whenViewActivated = null)
     {
         if (Navigating)
         {
@@ -175,7 +175,7 @@ public class MenuViewNavigation : MonoBehaviour
         });
     }
 
-    public void SwapView(Func<MenuViewController> _viewCreator, Action<MenuViewController> _whenViewActivated)
+    public void SwapView(Func<MenuViewController> _viewCreator, Action<MenuViewController> _whenViewActivated = null)
     {
         if (Navigating)
         {

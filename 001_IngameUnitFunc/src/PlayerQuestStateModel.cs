@@ -5,6 +5,16 @@ using MapOperation;
 public class PlayerQuestStateModel :
     PlayerQuestStateBaseModel
 {
+    /// <summary>
+    /// The deepest absolute floor the quest has reached.
+    /// </summary>
+    public int currentFloor;
+
+    /// <summary>
+    /// The wave of a training quest being played, from 1.
+    /// </summary>
+    public int playingWaveNum = 1;
+
     public PlayerQuestStateModel()
     {
     }

@@ -125,7 +125,7 @@ public class QuestSelectSupportViewController : MenuViewController
 			}
 
 		var routine = MasterManager.Instance.CheckAndPlayTheaterStory(
-			new TheaterStoryTriggerChecker(TheaterTriggerType.BeforeSupporterSelectOpen, story =>
+			new TheaterStoryTriggerChecker(TheaterStoryTriggerType.QuestSectorPre, story =>
 			{
 				// The story plays only when its triggerPrm1 matches the id of the selected sector.
 				int sectorId = story.triggerPrm1;   //外部キー

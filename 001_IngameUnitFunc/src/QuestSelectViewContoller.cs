@@ -51,7 +51,7 @@ public class QuestSelectViewContoller : MenuViewController
 				// The map button stays hidden and untappable until the sector named by
 				// root_QuestMapOpenTrigger is cleared.
 				if (UserManager.Instance.User.GetQuestSectorState(SettingManager.Instance.Settings.root_QuestMapOpenTrigger)
-					!= (int)SectorData.States.STATE_CLEAR)
+					!= UserModel.QUESTSTATE_CLEAR)
 					{
 						GameObjectHelper.GetComponent<MeshRenderer>(MapBtnObj).enabled = false;
 						GameObjectHelper.GetComponent<BoxCollider>(MapBtnObj).enabled = false;
@@ -145,7 +145,7 @@ public class QuestSelectViewContoller : MenuViewController
 
 		// The list is rebuilt on each tap so the pushed view reads it fresh when it is created.
 		model.questList = QuestSelectSceneModel.CreateNormalQuest();
-		model.questType = SectorModel.QuestType.NORMAL;
+		model.questType = QuestType.STORY;
 
 		navigation.PushView(MenuFactory.CreateQuestSelectNormalView);
 	}
@@ -155,7 +155,7 @@ public class QuestSelectViewContoller : MenuViewController
 		var model = GameRuleManager.Instance.QuestSelect;
 
 		model.questList = QuestSelectSceneModel.CreateEventQuest();
-		model.questType = SectorModel.QuestType.EVENT;
+		model.questType = QuestType.BATTLE;
 
 		navigation.PushView(MenuFactory.CreateQuestSelectEventView);
 	}
@@ -168,7 +168,7 @@ public class QuestSelectViewContoller : MenuViewController
 		var model = GameRuleManager.Instance.QuestSelect;
 
 		model.questList = QuestSelectSceneModel.CreateTechQuest();
-		model.questType = SectorModel.QuestType.TECH;
+		model.questType = QuestType.TECH;
 
 		navigation.PushView(MenuFactory.CreateQuestSelectTechView);
 	}
@@ -183,6 +183,6 @@ public class QuestSelectViewContoller : MenuViewController
 		navigation.PushView(MenuFactory.CreateMapRootView); 
 
 		var model = GameRuleManager.Instance.QuestSelect;
-		model.questType = SectorModel.QuestType.FRIEND;
+		model.questType = QuestType.RAID;
 	}
 }

@@ -12,6 +12,18 @@ public class RankingMasterModel : RankingMasterBaseModel
     }
 
     /// <summary>
+    /// dataType under the names the ranking view uses; the values are Defs.RankingDataType's.
+    /// Map rankings list maps, tech quest rankings list the fixed deck of each score.
+    /// </summary>
+    public enum RankingDataType
+    {
+        MapHighScoreQuestCount = Defs.RankingDataType.MAP_PLAY_COUNT,
+        MapHighScore = Defs.RankingDataType.MAP_SCORE,
+        DeckScore = Defs.RankingDataType.TECHQUEST_SCORE,
+        DeckLeaderPowerScore = Defs.RankingDataType.TECHQUEST_FLOOR,
+    }
+
+    /// <summary>
     /// Moves dt by the number of days that periodDiff periods of this periodType span. Negative
     /// diffs are passed on unchanged.
     /// </summary>

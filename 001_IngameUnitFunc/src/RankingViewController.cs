@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using System;
+using UniRx;
 
 public class RankingViewController : MenuViewController
 {

@@ -82,7 +82,7 @@ public class ScenarioModeViewController : MenuViewController
 		{
 			if (record.scenarioCategory != (int)categoryType) continue;
 			// A once-only story is listed only when forced or already played at least once.
-			if(record.IsOnce && record.triggerType != (int)Types.TheaterStoryTriggerType.Force && CanPlayStory(record.id) == false) continue;
+			if(record.IsOnce && record.triggerType != TheaterStoryTriggerType.Force && CanPlayStory(record.id) == false) continue;
 			records.Add(record);
 		}
 		return records;

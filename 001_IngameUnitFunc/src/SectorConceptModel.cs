@@ -107,6 +107,12 @@ public class SectorConceptModel
 
 	public QuestIngameConcepts.StartOperationResult Result { get { return result; } }
 
+	/// <summary>
+	/// Names the floor's drop slot: the sector id and the floor index, e.g. "12-0", so rooms used
+	/// for a drop are counted per floor (IngameRule.roomHistogram).
+	/// </summary>
+	public string SlotLabel { get { return string.Format("{0}-{1}", GetSector().id, FloorIndex); } }
+
 	#region static methods
 	/// <summary>
 	/// Expands each enemy entry into single units. First come drops[i] carriers for each drop slot,
@@ -137,12 +143,12 @@ public class SectorConceptModel
 				{
 					case Types.QuestFormatType.Tech:
 						// Tech quests ignore the slot index.
-						dropMaster.GetTechquestDropItem(out itemId, out itemType);
+						dropMaster.GetTechquestDropItem(ref itemId, ref itemType);
 						break;
 
 					default:
 						// Drop slots in the master are one-based.
-						dropMaster.GetDropItem(i + 1, out itemId, out itemType);
+						dropMaster.GetDropItem(i + 1, ref itemId, ref itemType);
 						break;
 				}
 				for (int j = 0; j < enemy.drops[i]; j++)

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Types;
 
-public class SoundManager : SingletonMonoBehaviour<SoundManager>
+public partial class SoundManager : SingletonMonoBehaviour<SoundManager>
 {
 	public static class ChannelId
 	{

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -158,6 +159,10 @@ public class StagePrepareModel
 		public int playerMag;
 		public int expMag;
 		public int coinMag;
+		/// <summary>
+		/// A training quest's sector: its waves (MasterManager.training) say what may drop.
+		/// </summary>
+		public bool IsTrainingMode { get; set; }
 
 		public SectorWrap(QuestSectorMasterModel sector)
 		{
@@ -217,6 +222,52 @@ public class StagePrepareModel
 			expMag = SingletonMonoBehaviour<SettingManager>.Instance.Settings.ingame_TechquestDropExpPercent;
 			coinMag = 0;
 		}
+	}
+	#endregion
+
+	#region 階層情報
+	/// <summary>
+	/// The rooms of the floor being played and the bonus box each shows.
+	/// </summary>
+	public StageInfo stageInfo = new StageInfo();
+
+	public class StageInfo
+	{
+		public List<RoomInfo> roomsInfo = new List<RoomInfo>();
+	}
+
+	public class RoomInfo
+	{
+		public int roomId;
+		public BattleManager.BonusButton button;
+	}
+
+	/// <summary>
+	/// How dropped units are sold by themselves after the quest; the fail dialog shows it.
+	/// </summary>
+	public object AutoSaleSetting;
+
+	/// <summary>
+	/// An item used by itself during the quest.
+	/// </summary>
+	public struct UseItemModel
+	{
+		public int itemId;
+		public int itemKind;
+		public int itemNum;
+	}
+
+	/// <summary>
+	/// What the score quest's result uses.
+	/// </summary>
+	public ScoreResult scoreResultModel = new ScoreResult();
+
+	public class ScoreResult
+	{
+		/// <summary>
+		/// The recovery item used by itself when the quest failed.
+		/// </summary>
+		public UseItemModel autoUseRecoverItem;
 	}
 	#endregion
 

@@ -42,6 +42,20 @@ public class TheaterStoryMasterModel : TheaterStoryMasterBaseModel
     public bool IsOnce { get { return isOnce != 0 ; } }
 
     /// <summary>
+    /// Stories that the in-game code plays with tutorial streams of their own after them, by id.
+    /// </summary>
+    public enum StoryType
+    {
+        Type_15300 = 15300,
+        Type_15700 = 15700,
+    }
+
+    /// <summary>
+    /// The id that the trigger names (an item id for IngameItemGet), kept in triggerPrm1.
+    /// </summary>
+    public int targetId { get { return triggerPrm1; } }
+
+    /// <summary>
     /// シアタースクリプトマスター
     /// </summary>
     public TheaterScriptMasterModel[] Scripts

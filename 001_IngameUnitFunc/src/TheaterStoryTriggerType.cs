@@ -45,6 +45,16 @@ public static class TheaterStoryTriggerType
     /// ゲートが開いた直後
     /// </summary>
     public const int IngameRoomOpen = 305;
+    /// <summary>
+    /// 踏んだ罠が発動した直後 (triggerPrm1 is the trap id)
+    /// </summary>
+    public const int IngameTrapFire = 306;
+    public const int Step_304 = IngameRoomClose;
+    public const int Step_305 = IngameRoomOpen;
+    /// <summary>
+    /// Played by the code itself, not by a trigger (0, no trigger set).
+    /// </summary>
+    public const int Force = 0;
 
     /// <summary>
     /// クエストセクター退場直前（おそらく表示されない）

@@ -18,6 +18,7 @@ namespace Types
 	public enum ElementType
 	{
 		Undef,
+		INVALID = Undef,
 		Red,
 		Blue,
 		Purple,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
-using Types = Constants.Types;
 using System;
 using System.Linq;
 

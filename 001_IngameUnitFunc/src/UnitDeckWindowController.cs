@@ -54,13 +54,13 @@ public class UnitDeckWindowController : MonoBehaviour
 		// 救助中保留中かどうか
 		switch (this.deckModel.rescue)
 		{
-			case UnitDeckModel.Rescue.Waiting:
+			case (int)Types.RescueType.WaitingForRescue:
 				this.waitingRoot.SetActive(true);
 				this.waitingSprite.SetSprite("unit_organize_icon_06");
 				this.coloredColle.SetBrightness(0.5f);
 				break;
 
-			case UnitDeckModel.Rescue.Reserve:
+			case (int)Types.RescueType.RescueDone:
 				this.waitingRoot.SetActive(true);
 				this.waitingSprite.SetSprite("unit_organize_icon_05");
 				this.coloredColle.SetBrightness(0.5f);

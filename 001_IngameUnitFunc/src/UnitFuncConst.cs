@@ -29,6 +29,16 @@ public class UnitFuncConst
 		public const int SetTrap = 29;
 		public const int RandomRepeatDamage = 30;
 		public const int ReverseKnockBack = 31;
+
+		// The same ids under the names BaseUnitFunc uses.
+		public const int HP_HEAL = Heal;
+		public const int AVOID_UP = Dress;
+		public const int DEATH_SHOT = Death;
+		public const int REVIVE = Revival;
+		public const int DIE_AFTER = Suicide;
+		public const int DIE_AFTER_SELECTABLE = Suicide;
+		public const int AP_GAIN = ApHeal;
+		public const int RAND = RandomRepeatDamage;
 	}
 	#endregion FuncType
 
@@ -127,6 +137,24 @@ public class UnitFuncConst
 		public const int UndressNegariveGroup1	= 9001;
 		public const int UndressPositiveGroup1	= 9002;
 		public const int UndressGroup99	= 9999;
+	}
+
+	/// <summary>
+	/// Heal subtypes under the names BaseUnitFunc uses.
+	/// </summary>
+	public static class HealSubType
+	{
+		public const int HP = FuncSubType.HealNormal;
+		public const int HP_LIMIT_OVER = FuncSubType.HealOver;
+	}
+
+	/// <summary>
+	/// Keys of UnitDressAvoidProvMap: a dress type, or COMMON for avoiding every dress (the
+	/// avoid-up id 10000 maps back to 0).
+	/// </summary>
+	public static class AvoidProvSubType
+	{
+		public const int COMMON = FuncSubType.DressDressAvoidProbUp00 - 10000;
 	}
 
 	/// <summary>

@@ -123,7 +123,7 @@ public static class IUnitFuncModelExt
 	public static Types.ElementType GetElemType(this IUnitFuncModel self, IngameUnitFunc.IActor actor)
 	{
 		var type = (Types.ElementType)self.ElemId;
-		return type == Types.ElementType.INVALID ? actor.ElemType : type;
+		return type == Types.ElementType.Undef ? actor.ElemType : type;
 	}
 
 	/// <summary>
@@ -314,7 +314,7 @@ public class UnitFuncMasterModel : UnitFuncMasterBaseModel, IUnitFuncModel
 		get
 		{
 			var type = (UnitFuncConst.DamageShape)this.damageShape;
-			if (type == UnitFuncConst.DamageShape.NONE)
+			if (type == UnitFuncConst.DamageShape.None)
 			{
 				return UnitFuncConst.DamageShape.Slash;
 			}

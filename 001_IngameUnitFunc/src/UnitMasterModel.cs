@@ -329,6 +329,19 @@ public class UnitMasterModel : UnitMasterBaseModel
 			return img;
 		}
 	}
+
+	/// <summary>
+	/// The config of how the map objects appear when this unit, as leader, searches a room open:
+	/// a text shipped with the app under "Config/SearchOpenAppear/" named by the unit's image
+	/// (e.g. "unit_0012"); null when the unit has none.
+	/// </summary>
+	public UnityEngine.TextAsset GetSearchOpenAppearCfgText()
+	{
+		return ResourceHelper.LoadTextAsset("Config/SearchOpenAppear/" + ResourceHelper.GetUnitStringId(Img.ImageId));
+	}
+
+	public bool IsEnableSearchOpenApper { get { return GetSearchOpenAppearCfgText() != null; } }
+
 	private UnitStarFusionMasterModel starFusion = null;
 	public UnitStarFusionMasterModel StarFusion
 	{

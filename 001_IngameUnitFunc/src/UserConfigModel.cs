@@ -20,10 +20,10 @@ public class UserConfigModel
 	{
 		switch (soundChannel)
 		{
-			case (int)MainSoundComponent.SoundChannel.BGM:
+			case SoundManager.ChannelId.Bgm:
 				this.bgmVolumePercent = (int)(newVolume * 100);
 				break;
-			case (int)MainSoundComponent.SoundChannel.SE:
+			case SoundManager.ChannelId.Se:
 				this.seVolumePercent = (int)(newVolume * 100);
 				break;
 		}
@@ -33,9 +33,9 @@ public class UserConfigModel
 	{
 		switch (soundChannel)
 		{
-			case (int)MainSoundComponent.SoundChannel.BGM:
+			case SoundManager.ChannelId.Bgm:
 				return this.bgmVolumePercent / 100f;
-			case (int)MainSoundComponent.SoundChannel.SE:
+			case SoundManager.ChannelId.Se:
 				return this.seVolumePercent / 100f;
 			// Unknown channels read as silent.
 			default:
@@ -74,12 +74,12 @@ public class UserConfigModel
 	{
 		switch (type)
 		{
-			case MenuPause.MoveControlType.CLICK:
-			case MenuPause.MoveControlType.SLIDE:
+			case Defs.IngameMoveControlType.MoveToTapGridType:
+			case Defs.IngameMoveControlType.MoveToSwipeDirType:
 				this.moveControlType = type;
 				break;
 			default:
-				this.moveControlType = MenuPause.MoveControlType.SLIDE;
+				this.moveControlType = Defs.IngameMoveControlType.MoveToSwipeDirType;
 				break;
 		}
 	}
@@ -88,18 +88,18 @@ public class UserConfigModel
 	{
 		// Any value other than CLICK switches to CLICK, including an invalid stored value.
 		this.moveControlType = (
-			this.moveControlType == MenuPause.MoveControlType.CLICK)
-			? MenuPause.MoveControlType.SLIDE
-			: MenuPause.MoveControlType.CLICK;
+			this.moveControlType == Defs.IngameMoveControlType.MoveToTapGridType)
+			? Defs.IngameMoveControlType.MoveToSwipeDirType
+			: Defs.IngameMoveControlType.MoveToTapGridType;
 	}
 
 	public int GetMoveType()
 	{
 		// An invalid value reads as SLIDE without being stored.
-		if (this.moveControlType != MenuPause.MoveControlType.CLICK &&
-			this.moveControlType != MenuPause.MoveControlType.SLIDE)
+		if (this.moveControlType != Defs.IngameMoveControlType.MoveToTapGridType &&
+			this.moveControlType != Defs.IngameMoveControlType.MoveToSwipeDirType)
 		{
-			return MenuPause.MoveControlType.SLIDE;
+			return Defs.IngameMoveControlType.MoveToSwipeDirType;
 		}
 		return this.moveControlType;
 	}
@@ -107,10 +107,10 @@ public class UserConfigModel
 	public int GetRotateType()
 	{
 		// Unlike GetMoveType, this writes the SLIDE fallback back into the field.
-		if (this.rotateControlType != MenuPause.MoveControlType.CLICK &&
-			this.rotateControlType != MenuPause.MoveControlType.SLIDE)
+		if (this.rotateControlType != Defs.IngameRotateControlType.TapRotateType &&
+			this.rotateControlType != Defs.IngameRotateControlType.SwipeRotateType)
 		{
-			this.SetRotateType(MenuPause.MoveControlType.SLIDE);
+			this.SetRotateType(Defs.IngameRotateControlType.SwipeRotateType);
 		}
 		return this.rotateControlType;
 	}
@@ -119,12 +119,12 @@ public class UserConfigModel
 	{
 		switch (type)
 		{
-			case MenuPause.MoveControlType.CLICK:
-			case MenuPause.MoveControlType.SLIDE:
+			case Defs.IngameRotateControlType.TapRotateType:
+			case Defs.IngameRotateControlType.SwipeRotateType:
 				this.rotateControlType = type;
 				break;
 			default:
-				this.rotateControlType = MenuPause.MoveControlType.SLIDE;
+				this.rotateControlType = Defs.IngameRotateControlType.SwipeRotateType;
 				break;
 		}
 	}

@@ -1,4 +1,4 @@
-using Constants;
+using static Constants;
 
 public class ValidatePurchaseAndroidOperation : WWWOperation
 {

@@ -929,7 +929,7 @@ public static class WWWHelper
     {
         return Observable.FromCoroutine<TResult>(observer =>
         {
-            return CommonRequestWithRetry(setup, r =>
+            return CommonRequestWithRetry<TOpe, TResult>(setup, r =>
             {
                 observer.OnNext(r);
                 observer.OnCompleted();

@@ -42,7 +42,7 @@ namespace FriendList
 			constroller.SetInputLockSecToShort();
 		}
 		
-		public void Set(GameObject content, int offset, FriendOperation.FriendModel _model, Action<FriendOperation.FriendModel> select)
+		public void Set(GameObject content, int offset, FriendOperation.FriendModel _model, Action<FriendOperation.FriendModel> select = null)
 		{
 			this.model = _model;
 			// When select is null, the button is hidden and whenSelect keeps its earlier value.

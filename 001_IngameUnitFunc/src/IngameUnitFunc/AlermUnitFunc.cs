@@ -42,9 +42,9 @@ namespace IngameUnitFunc
             // Silent override dress of type UnitSummonLimitCount with zero gain and zero turn
             // duration.
             addDress.dressType = (int)DressType.UnitSummonLimitCount;
-            addDress.gainRelationType = (int)GainRelationType.Normal;
+            addDress.gainRelationType = UnitFuncConst.GainRelationType.None;
             addDress.gainValue = 0;
-            addDress.durationType = (int)DurationType.Turn;
+            addDress.durationType = UnitFuncConst.DressDurationType.AnyActCnt;
             addDress.durationValue = 0;
             addDress.isSilent = true;
             addDress.isProtect = false;

@@ -16,7 +16,7 @@ namespace IngameUnitFunc
             int gain = GetGain(actor, unitFuncModel, GainType.ApChange, to);
             // The log shows the positive gain, and only the AP change is negated. Example: gain 3
             // as ApDown calls AddAp(-3).
-            bool isDown = unitFuncModel.FuncType == (int)FuncType.ApDown;
+            bool isDown = unitFuncModel.FuncType == UnitFuncConst.FuncType.ApDamage;
             int mul = isDown ? -1 : 1;
 
             if (isDown)

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Types;
-using IngameConst;
+using static IngameConst;
 using IngameSequence;
 using System.Linq;
 
@@ -700,7 +700,7 @@ namespace IngameUnitFunc
                         var units = scene.unitManager.GetRoomUnits(room.stageRoomId);
                         foreach (var unit in units)
                         {
-                            if (spawnSide == TroopSide.ALL)
+                            if (spawnSide == (GlobalVariables.SideFlag.PLAYER | GlobalVariables.SideFlag.ENEMY))
                             {
                                 targets.Add(unit);
                             }

@@ -241,6 +241,16 @@ namespace IngameUnitFunc {
 			return dress;
 		}
 
+		/// <summary>
+		/// A dress made by the game itself rather than by a func: relationMid is its gain, and it
+		/// lasts until it is removed.
+		/// </summary>
+		public static Dress Create(int _dressType, int _gainRelationType, int relationMid)
+		{
+			return Create(_dressType, _gainRelationType, relationMid, relationMid, 0, 0, 0, 0,
+				UnitFuncConst.DressDurationType.Infinity, 0, false);
+		}
+
 		public static Dress Create(int _dressType, int _gainRelationType, int _srcGainValue, int _gainValue, int _prmValue, int _prmValue2, int _prmValue3, int _prmValue4,
 								int _dressDurationType, int _dressDurationValue, bool _isAbility)
 		{
@@ -587,7 +597,7 @@ namespace IngameUnitFunc {
 			}
 		}
 
-		public void RemoveDress (int dressType, bool isNeedNotify)
+		public void RemoveDress (int dressType, bool isNeedNotify = true)
 		{
 			int removeCnt = 0;
 			for (int i = activeDresses.Count - 1; i >= 0; --i) {

@@ -138,7 +138,7 @@ namespace IngameUnitFunc
                 bool isGroupType = (9000 <= unitFuncSubType &&
                     unitFuncSubType <= 9999);
 
-                if (unitFuncSubType == (int)IUnitFuncModelExt.SubType1.ALL)
+                if (unitFuncSubType == UnitFuncConst.FuncSubType.UndressAll)
                 {
                     dressMatcher = dress => true;
                 }
@@ -146,9 +146,9 @@ namespace IngameUnitFunc
                 {
                     switch (unitFuncSubType)
                     {
-                        case (int)IUnitFuncModelExt.SubType1.UndressMatcherPositiveGroup1:
+                        case UnitFuncConst.FuncSubType.UndressPositiveGroup1:
                             dressMatcher = dress => UnitFuncConst.DressMatcherPositiveGroup1(dress.dressType); break;
-                        case (int)IUnitFuncModelExt.SubType1.UndressMatcherNegativeGroup1:
+                        case UnitFuncConst.FuncSubType.UndressNegariveGroup1:
                             dressMatcher = dress => UnitFuncConst.DressMatcherNegativeGroup1(dress.dressType); break;
                         default:
                             dressMatcher = dress => false; break;

@@ -13,7 +13,7 @@ namespace IngameUnitFunc
         protected override void DoActionTo(IngameUnitPieceController to)
         {
             // Only sub type IgnoreHealMin sets the flag passed to Heal.
-            bool isIgnoreHealMin = unitFuncModel.FuncSubType == (int)IUnitFuncModelExt.SubType1.IgnoreHealMin;
+            bool isIgnoreHealMin = unitFuncModel.FuncSubType == UnitFuncConst.FuncSubType.HealOver;
             int gain = GetGain(actor, unitFuncModel, GainType.Heal, to);
             to.Heal(actor, gain, isIgnoreHealMin);
         }

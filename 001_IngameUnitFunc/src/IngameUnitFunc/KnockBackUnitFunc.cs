@@ -69,7 +69,7 @@ namespace IngameUnitFunc
                 if (pieceId != 0)
                 {
                     IngamePieceController piece = scene.unitManager.GetPiece(pieceId);
-                    if (piece.PieceTypeId == (int)UnitPieceType.CritterObstacle)
+                    if (piece.PieceTypeId == IngamePieceTypeIds.CritterObstacle)
                     {
                         isOdd = true;
                     }

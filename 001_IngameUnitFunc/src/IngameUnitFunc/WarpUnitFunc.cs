@@ -89,7 +89,7 @@ namespace IngameUnitFunc
                 }
 
                 // Leaving a visible room runs its room-complete logic.
-                if (nowRoom != null && nowRoom.state == IngameRoomState.Visible)
+                if (nowRoom != null && nowRoom.state == IngameRoom.StateBattle)
                 {
                     scene.UnitLogic_RoomComplete(0f, nowRoom);
                 }

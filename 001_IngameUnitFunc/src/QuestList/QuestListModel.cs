@@ -322,6 +322,11 @@ namespace QuestResult
 
     public class ItemTradeModel
     {
+        /// <summary>tradeType of a trade the player accepted: giveId goes, takeId comes.</summary>
+        public const int TRADE_0 = 1;
+        /// <summary>tradeType of the trader's gift: favorId comes.</summary>
+        public const int TRADE_ELEM = 2;
+
         public int traderId;
 
         public int tradeType;

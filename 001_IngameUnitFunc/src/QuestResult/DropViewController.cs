@@ -263,7 +263,7 @@ namespace QuestResult
             // played.
             var routine = SingletonMonoBehaviour<MasterManager>.Instance.CheckAndPlayTheaterStory(new[]
             {
-                new TheaterStoryTriggerChecker(TheaterStoryMasterModel.TriggerType.TECHNICAL_FACILITY_CLEAR, story =>
+                new TheaterStoryTriggerChecker(TheaterStoryTriggerType.QuestSectorResult, story =>
                 {
                     var triggerId = story.triggerPrm1;
                     return triggerId == SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.sectorId;

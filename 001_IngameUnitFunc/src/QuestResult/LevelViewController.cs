@@ -86,7 +86,7 @@ namespace QuestResult
 					var sector = SingletonMonoBehaviour<GameRuleManager>.Instance.QuestSelect.GetSector(sectorId);
 					if (sector != null)
 					{
-						if (sector.GetBlock().GetArea().questType == (int)QuestAreaModel.QuestType.Story)
+						if (sector.GetBlock().GetArea().questType == (int)QuestList.EnQuestType.Story)
 						{	// クエストがストーリータイプだったらイベント送信
 							FoxSdkHelper.StoryStageClear();
 						}

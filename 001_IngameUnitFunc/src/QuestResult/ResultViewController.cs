@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
-using Constants;
+using static Constants;
 
 namespace QuestResult {
 

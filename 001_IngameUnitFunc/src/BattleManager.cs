@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Parameters of the battle that the scene keeps per sector and per floor: the own leader's
+/// parameters, read when a sector starts, and the bonus slots of the floor's end room.
+/// </summary>
+public static class BattleManager
+{
+	/// <summary>
+	/// The own leader unit: its id and its element (attribute), which chooses the map objects of
+	/// the sector.
+	/// </summary>
+	public class IngameOwnLeaderParam
+	{
+		public readonly int unitId;
+		public readonly Types.ElementType attribute;
+
+		public IngameOwnLeaderParam(int leaderUnitId)
+		{
+			unitId = leaderUnitId;
+			var master = SingletonMonoBehaviour<UnitManager>.Instance.UnitMasters.GetOrNullWithAssert(leaderUnitId);
+			attribute = master != null ? master.Element : Types.ElementType.Undef;
+		}
+	}
+
+	/// <summary>
+	/// The bonus box shown at the floor's end: what it holds and how it looks.
+	/// </summary>
+	public class BonusButton
+	{
+		public int itemKind;
+		public int itemId;
+		public int itemNum;
+		public MapBonusKind bonusKind;
+		public int visual;
+		public List<int> handleList = new List<int>();
+	}
+
+	/// <summary>
+	/// One slot the end room's bonus may come from: a bonus box shown with the given visual.
+	/// </summary>
+	public class IngameSliceParam
+	{
+		public readonly BonusButton button;
+
+		public IngameSliceParam(BonusButton _button, int visual)
+		{
+			button = _button;
+			button.visual = visual;
+		}
+
+		public MapBonusKind bonusKind { get { return button.bonusKind; } }
+
+		public int bonusNum { get { return button.itemNum; } }
+	}
+}

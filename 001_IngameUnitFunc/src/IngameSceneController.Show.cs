@@ -1,0 +1,151 @@
+using UnityEngine;
+
+public partial class IngameSceneController : SceneController
+{
+	/// <summary>
+	/// The scene is shown: what it runs on is made (the objects of its prefab, found or created,
+	/// the state machine with its states, the stage, the unit manager, the sequence, the camera),
+	/// the party is set up and the floor start runs; FixedUpdate steps the state machine from then
+	/// on.
+	/// </summary>
+	public override void OnShow()
+	{
+		base.OnShow();
+
+		FindOrCreateSceneObjects();
+
+		sm = new IngameStateMachine();
+		AddStates();
+		routineUpdater = new SingleCoroutineUpdater();
+		playerCameraMoveUpdater = new SingleCoroutineUpdater();
+		sequenceMaker = new IngameSequence.SequecneMaker();
+		sequencePlayer = new IngameSequence.SequencePlayer();
+		playerCamera = new PlayerCamera();
+		waitInputSubState = new IngameSceneState.WaitInputSubState(this);
+		stage = new IngameStage();
+		// The stage's tile map is the scene's, also when the quest resumes past its first floor.
+		stage.LoadTileMapAlways(GameObjectHelper.GetComponent<IngameTileMap>(tileMapObj), new int[0]);
+		unitManager = IngameUnitManager.Create(this);
+
+		SetupComponents();
+		worldEffectManager.Setup();
+		attackRangeMarker.Setup();
+
+		SetupStage();
+		ToWaitRoutine(Routine_FloorStart());
+	}
+
+	void AddStates()
+	{
+		sm.AddState(EnState.None, "None");
+		sm.AddState(EnState.TurnStart, "TurnStart", State_TurnStart_Enter);
+		sm.AddState(EnState.WaitInput1, "WaitInput1", State_WaitInput1_Enter);
+		sm.AddState(EnState.WaitInput2, "WaitInput2", null, null, State_WaitInput2_Update);
+		sm.AddState(EnState.WaitInput3, "WaitInput3", State_WaitInput3_Enter, State_WaitInput3_Exit, State_WaitInput3_Update);
+		sm.AddState(EnState.EnemyThink1, "EnemyThink1", State_EnemyThink1_Enter, State_EnemyThink1_Exit, State_EnemyThink1_Update);
+		sm.AddState(EnState.EnemyThink2, "EnemyThink2", State_EnemyThink2_Enter, State_EnemyThink2_Exit, State_EnemyThink2_Update);
+		sm.AddState(EnState.EnemyThink3, "EnemyThink3", State_EnemyThink3_Enter, State_EnemyThink3_Exit, State_EnemyThink3_Update);
+		sm.AddState(EnState.WaitRoutine, "WaitRoutine", State_WaitRoutine_Enter, State_WaitRoutine_Exit, State_WaitRoutine_Update);
+		sm.AddState(EnState.Fail, "Fail", () => routineUpdater.StartCoroutine(Routine_Fail()), null, routineUpdater_Update);
+		sm.AddState(EnState.Result, "Result", () => routineUpdater.StartCoroutine(Routine_StageClear()), null, routineUpdater_Update);
+		sm.AddState(EnState.TurnEnd, "TurnEnd", State_TurnEnd_Enter, State_TurnEnd_Exit, State_TurnEnd_Update);
+		sm.AddState(EnState.FloorEnd, "FloorEnd", State_FloorEnd_Enter, State_FloorEnd_Exit, State_FloorEnd_Update);
+		sm.AddState(EnState.CheckStairs, "CheckStairs", State_CheckStairs_Enter, State_CheckStairs_Exit, State_CheckStairs_Update);
+		sm.AddState(EnState.CheckTrader, "CheckTrader", State_CheckTrader_Enter, State_CheckTrader_Exit, State_CheckTrader_Update);
+		// Debug: the unit func test panel runs funcs by hand while the turn waits here.
+		sm.AddState(EnState.TestUnitFunc, "TestUnitFunc");
+	}
+
+	void routineUpdater_Update()
+	{
+		routineUpdater.UpdateCoroutine();
+	}
+
+	/// <summary>
+	/// A turn starts: enemies waiting out their turn lag in the party's room get ready, the
+	/// spawns play, then the party's input.
+	/// </summary>
+	void State_TurnStart_Enter()
+	{
+		CheckSpawnByTimeLag();
+		ToWaitRoutine(Routine_PlaySequence(EnState.WaitInput1));
+	}
+
+	/// <summary>
+	/// The party's input begins: members who have spent their acts get them back (as enemies do in
+	/// EnemyThink2), the input sub state starts and WaitInput2 waits for the input.
+	/// </summary>
+	void State_WaitInput1_Enter()
+	{
+		foreach (var unit in unitManager.ownUnit.GroupMembers)
+		{
+			if (!unit.HasInturnAct)
+			{
+				unit.ResetPenaltyTurnIndex();
+				unit.ResetInturnActIndex();
+				if (!unit.HasInturnMove)
+				{
+					unit.ResetInturnMoveIndex();
+				}
+			}
+		}
+		waitInputSubState.Enter();
+		sm.SwitchStateWithUpdate(EnState.WaitInput2);
+	}
+
+	/// <summary>
+	/// The scene's prefab holds these objects; those it does not have are made here, so the scene
+	/// also runs without it.
+	/// </summary>
+	void FindOrCreateSceneObjects()
+	{
+		world = FindOrCreate(world, "world", transform);
+		pieceAnchor = FindOrCreate(pieceAnchor, "pieceAnchor", world);
+		cameraTarget = FindOrCreate(GameObjectHelper.GetComponent<Transform>(cameraTarget), "cameraTarget", world).gameObject;
+		cameraFiexedTarget = FindOrCreate(cameraFiexedTarget, "cameraFixedTarget", world);
+		tileMapObj = FindOrCreate(GameObjectHelper.GetComponent<IngameTileMap>(tileMapObj), "tileMap", world).gameObject;
+		screenEffectAnchorObj = FindOrCreate(GameObjectHelper.GetComponent<Transform>(screenEffectAnchorObj), "screenEffectAnchor", transform).gameObject;
+		brakeAnchorObj = FindOrCreate(GameObjectHelper.GetComponent<Transform>(brakeAnchorObj), "brakeAnchor", transform).gameObject;
+		UIRoot = FindOrCreate(GameObjectHelper.GetComponent<Transform>(UIRoot), "UIRoot", transform).gameObject;
+		uiCamera = FindOrCreate(uiCamera, "uiCamera", UIRoot.transform);
+		hudObj = FindOrCreate(GameObjectHelper.GetComponent<IngameHudController>(hudObj), "hud", UIRoot.transform).gameObject;
+		if (touchScreenPrefab == null)
+		{
+			touchScreenPrefab = FindOrCreate(touchScreenPrefab, "touchScreen", UIRoot.transform);
+			FindOrCreate(default(IngameTouchScreenWrapper), "touchScreenWrapper", touchScreenPrefab.transform);
+		}
+
+		var worldCameraCtrl = FindOrCreate(GameObjectHelper.GetComponent<IngameWorldCameraController>(worldCameraObj), "worldCamera", world);
+		worldCameraObj = worldCameraCtrl.gameObject;
+		if (worldCameraCtrl.camera == null) { worldCameraCtrl.camera = worldCameraObj.GetOrAddComponent<Camera>(); }
+		if (worldCameraCtrl.tk2dCamera == null) { worldCameraCtrl.tk2dCamera = worldCameraObj.GetOrAddComponent<tk2dCamera>(); }
+		if (worldCameraCtrl.positionNode == null) { worldCameraCtrl.positionNode = worldCameraObj.transform; }
+
+		worldEffectManager = FindOrCreate(worldEffectManager, "worldEffectManager", world);
+		attackRangeMarker = FindOrCreate(attackRangeMarker, "attackRangeMarker", world);
+		grayScreen = FindOrCreate(grayScreen, "grayScreen", world);
+		if (spotlightPrefab == null)
+		{
+			// A template for SetupComponents to copy; it stays inactive itself.
+			spotlightPrefab = new GameObject("spotlight").AddComponent<IngameSpotlightController>();
+			spotlightPrefab.gameObject.SetActive(false);
+			spotlightPrefab.transform.parent = transform;
+		}
+	}
+
+	/// <summary>
+	/// The given component, else the first T under the scene (for the scene's own kinds), else a
+	/// new child object named name holding a new T.
+	/// </summary>
+	T FindOrCreate<T>(T current, string name, Transform parent) where T : Component
+	{
+		if (current != null) { return current; }
+		// Plain objects (transforms, cameras, prefab holders) are not looked for: any would match.
+		var isFindable = typeof(T) != typeof(Transform) && typeof(T) != typeof(Camera) && typeof(T) != typeof(PrefabInPrefab);
+		var found = isFindable ? GetComponentInChildren<T>(true) : null;
+		if (found != null) { return found; }
+		var obj = new GameObject(name);
+		obj.transform.parent = parent;
+		return obj.GetOrAddComponent<T>();
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// What the bonus box at a floor's end holds.
+/// </summary>
+public enum MapBonusKind
+{
+	None,
+	Item,
+	Coin,
+}

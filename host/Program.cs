@@ -1,0 +1,60 @@
+// The start: does Unity's part and no more. It builds the objects that the init scene holds, sets
+// Bootstrap.initialScene and runs the frame loop of the UnityEngine stand-in.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+public static class Program
+{
+	/// <summary>Builds the init scene's objects: SceneManager with its roots, then Bootstrap.</summary>
+	public static Bootstrap BuildInitScene(Constants.Scene initialScene)
+	{
+		var sceneManager = new GameObject("SceneManager").AddComponent<SceneManager>();
+		sceneManager.sceneRoot = new GameObject("SceneRoot");
+		sceneManager.uiRoot = new GameObject("UIRoot");
+		sceneManager.systemViewObj = new GameObject("SystemView");
+
+		// The debug menu with the roots its inspector fields name; the blocker takes touches while it shows.
+		var debugObject = new GameObject("DebugManager");
+		debugObject.SetActive(false);
+		var debugManager = debugObject.AddComponent<DebugManager>();
+		var inputBlocker = new GameObject("InputBlocker");
+		inputBlocker.AddComponent<BoxCollider>();
+		inputBlocker.transform.parent = debugObject.transform;
+		SetField(debugManager, "debugRoot", new GameObject("DebugRoot"));
+		SetField(debugManager, "viewRoot", new GameObject("ViewRoot"));
+		SetField(debugManager, "inputBlockerObj", inputBlocker);
+		debugObject.SetActive(true);
+
+		// The first scene's prefab holds only its controller.
+		Resources.AddPrefab(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.DebugStart)), typeof(DebugStartSceneController));
+
+		var bootObject = new GameObject("Bootstrap");
+		bootObject.SetActive(false);
+		var bootstrap = bootObject.AddComponent<Bootstrap>();
+		SetField(bootstrap, "initialScene", initialScene);
+		bootObject.SetActive(true);
+		return bootstrap;
+	}
+
+	static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	public static int Main(string[] args)
+	{
+		var scene = args.Length > 0 ? (Constants.Scene)Enum.Parse(typeof(Constants.Scene), args[0]) : Constants.Scene.DebugStart;
+		var frames = args.Length > 1 ? int.Parse(args[1]) : 300;
+		Debug.Log("host: init scene, initial scene " + scene);
+		BuildInitScene(scene);
+		for (var i = 0; i < frames; i++) {
+			EngineLoop.Step();
+		}
+		Debug.Log("host: ran " + Time.frameCount + " frames; current scene " + SceneManager.Instance.CurrentScene);
+		foreach (var line in GUIRecorder.LastFrame) {
+			Debug.Log("host: drawn " + line);
+		}
+		return 0;
+	}
+}
