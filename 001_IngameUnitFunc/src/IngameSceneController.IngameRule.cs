@@ -103,8 +103,9 @@ public partial class IngameSceneController : SceneController
 		}
 
 		/// <summary>
-		/// The floor starts: its end room is the room the concept ranks highest as exit, and while the floor drops the map's limited item that item's
-		/// slot is offered (with the floor's coin as the backup slot) through onGotSlot.
+		/// The floor starts: the stage info lists its rooms, its end room is the room the concept
+		/// ranks highest as exit, and while the floor drops the map's limited item, that item's slot
+		/// is offered (with an empty box as the backup slot) through onGotSlot.
 		/// </summary>
 		public void FloorStart(IngameStage stage, IngameUnitManager unitManager, Action<int, IngameSliceParam, IngameSliceParam> onGotSlot)
 		{
@@ -117,11 +118,18 @@ public partial class IngameSceneController : SceneController
 			}
 			endRoom.uref.roomId = exit != null ? exit.stageRoomId : 0;
 
+			var roomsInfo = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.stageInfo.roomsInfo;
+			roomsInfo.Clear();
+			foreach (var room in stage.rooms)
+			{
+				roomsInfo.Add(new StagePrepareModel.RoomInfo { roomId = room.stageRoomId });
+			}
+
 			var item = ConceptModel.Result.rItem;
 			if (!isMapLimitedDrop || item == null || item.itemId == 0) { return; }
 
 			var limited = new BattleManager.BonusButton { itemId = item.itemId, itemNum = 1, bonusKind = MapBonusKind.Item };
-			var backup = new BattleManager.BonusButton { itemNum = dropCoin, bonusKind = MapBonusKind.Coin };
+			var backup = new BattleManager.BonusButton { bonusKind = MapBonusKind.None };
 			endRoom.backupVisual = 0;
 			onGotSlot(item.itemId, new IngameSliceParam(limited, Defs.BonusBoxVisual.PLUSV), new IngameSliceParam(backup, endRoom.backupVisual));
 		}

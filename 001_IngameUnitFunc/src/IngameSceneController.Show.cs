@@ -27,9 +27,9 @@ public partial class IngameSceneController : SceneController
 		stage.LoadTileMapAlways(GameObjectHelper.GetComponent<IngameTileMap>(tileMapObj), new int[0]);
 		unitManager = IngameUnitManager.Create(this);
 
+		attackRangeMarker.Setup();
 		SetupComponents();
 		worldEffectManager.Setup();
-		attackRangeMarker.Setup();
 
 		SetupStage();
 		ToWaitRoutine(Routine_FloorStart());
@@ -62,21 +62,23 @@ public partial class IngameSceneController : SceneController
 	}
 
 	/// <summary>
-	/// A turn starts: enemies waiting out their turn lag in the party's room get ready, the
-	/// spawns play, then the party's input.
+	/// The floor's play starts (or goes on after a continue or rescue): what was queued meanwhile
+	/// (spawns, logs) plays, then the party's input.
 	/// </summary>
 	void State_TurnStart_Enter()
 	{
-		CheckSpawnByTimeLag();
 		ToWaitRoutine(Routine_PlaySequence(EnState.WaitInput1));
 	}
 
 	/// <summary>
-	/// The party's input begins: members who have spent their acts get them back (as enemies do in
-	/// EnemyThink2), the input sub state starts and WaitInput2 waits for the input.
+	/// The party's input of a turn begins: enemies waiting out their turn lag in the party's room
+	/// get ready (they appear with the next sequence), members who have spent their acts get them
+	/// back (as enemies do in EnemyThink2), the input sub state starts and WaitInput2 waits for the
+	/// input.
 	/// </summary>
 	void State_WaitInput1_Enter()
 	{
+		CheckSpawnByTimeLag();
 		foreach (var unit in unitManager.ownUnit.GroupMembers)
 		{
 			if (!unit.HasInturnAct)

@@ -1,66 +1,7 @@
-using System;
-using System.Text.RegularExpressions;
-using UnityEngine;
-
 /// <summary>
-/// Entry of a friend's invite code. The code keeps ASCII letters and digits only; submit is enabled only
-/// while it is not empty.
+/// Entry of a friend's invite code: the same entry as the serial code's (InputDialogController), on the
+/// invite dialog's own prefab.
 /// </summary>
-public class InviteDialogController : DialogController
+public class InviteDialogController : InputDialogController
 {
-	[SerializeField]
-	private GameObject codeInputObj;
-	[SerializeField]
-	private GameObject submitButtonObj;
-
-	private tk2dUITextInput codeInput;
-	private ColoredObjectCollection submitButtonColor;
-
-	private Action<string> onSubmit;
-	private Action onCanceled;
-
-	protected override void Awake()
-	{
-		base.Awake();
-		this.codeInput = GameObjectHelper.GetComponent<tk2dUITextInput>(this.codeInputObj);
-		this.codeInput.OnTextChange = this.OnTextChange;
-		this.codeInput.KeyboardType = TouchScreenKeyboardType.ASCIICapable;
-		this.submitButtonColor = GameObjectHelper.GetOrAddComponent<ColoredObjectCollection>(this.submitButtonObj);
-	}
-
-	public void Setup(Action<string> _onSubmit, Action _onCanceled)
-	{
-		this.onSubmit = _onSubmit;
-		this.onCanceled = _onCanceled;
-		this.codeInput.Text = string.Empty;
-		this.SetButtonEnable(false);
-	}
-
-	private void OnTextChange(tk2dUITextInput ti)
-	{
-		var filtered = string.IsNullOrEmpty(ti.Text) ? string.Empty : Regex.Replace(ti.Text, @"[^0-9a-zA-Z]", string.Empty);
-		if (ti.Text != null && string.Compare(ti.Text, filtered) != 0)
-		{
-			this.codeInput.Text = filtered;
-		}
-		this.SetButtonEnable(!string.IsNullOrEmpty(filtered));
-	}
-
-	private void TriggerCancel()
-	{
-		SingletonMonoBehaviour<DialogManager>.Instance.Hide(this.onCanceled);
-	}
-
-	private void TriggerSubmit()
-	{
-		SingletonMonoBehaviour<DialogManager>.Instance.Hide(delegate () {
-			Util.Invoke(this.onSubmit, this.codeInput.Text);
-		});
-	}
-
-	private void SetButtonEnable(bool enable)
-	{
-		this.submitButtonColor.SetColor(enable ? Constants.Colors.ActiveColor : Constants.Colors.DeactiveColor);
-		this.submitButtonObj.GetComponent<Collider>().enabled = enable;
-	}
 }
