@@ -6,9 +6,22 @@ using UnityEngine;
 
 public static class Program
 {
+	static bool isSceneLoadJoined;
+
 	/// <summary>Builds the init scene's objects: SceneManager with its roots, then Bootstrap.</summary>
 	public static Bootstrap BuildInitScene(Constants.Scene initialScene)
 	{
+		if (!isSceneLoadJoined) {
+			// A level load (the reboot) gives the loaded Unity scene its objects again.
+			isSceneLoadJoined = true;
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (loaded, mode) => {
+				if (loaded.name == Defs.UnitySceneName.Reboot) {
+					new GameObject("Reboot").AddComponent<RebootSceneController>();
+				} else if (loaded.name == Defs.UnitySceneName.Init) {
+					BuildInitScene(initialScene);
+				}
+			};
+		}
 		var sceneManager = new GameObject("SceneManager").AddComponent<SceneManager>();
 		sceneManager.sceneRoot = new GameObject("SceneRoot");
 		sceneManager.uiRoot = new GameObject("UIRoot");

@@ -10,6 +10,8 @@ public class BootTests
 	internal static void StartFresh()
 	{
 		EngineLoop.Reset();
+		// A static of the game's that outlives a reboot, as in the player.
+		DebugManager.RebootHostKey = null;
 		var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
 		PlayerPrefs.DeleteAll();
@@ -33,5 +35,22 @@ public class BootTests
 		var scene = SingletonMonoBehaviour<SceneManager>.Instance.GetCurrentScene<DebugStartSceneController>();
 		Assert.Same(SingletonMonoBehaviour<SceneManager>.Instance.sceneRoot.transform, scene.transform.parent);
 		Assert.Contains(GUIRecorder.LastFrame, l => l.StartsWith("Label:") && l.Contains("Host Key: stable"));
+	}
+
+	[Fact]
+	public void RebootComesBackToTheFirstSceneWithTheChosenHost()
+	{
+		BootToDebugStart();
+		SingletonMonoBehaviour<DebugManager>.Instance.HostKey = "custom";
+		SingletonMonoBehaviour<GameRuleManager>.Instance.OnDebugStart();
+		var firstScene = SingletonMonoBehaviour<SceneManager>.Instance.GetCurrentScene<DebugStartSceneController>();
+
+		SingletonMonoBehaviour<GameRuleManager>.Instance.Reboot();
+
+		Assert.True(EngineLoop.RunUntil(() => firstScene == null && UnityEngine.Object.FindObjectOfType<DebugStartSceneController>() != null, 300));
+		EngineLoop.Step();
+		Assert.Equal("custom", SingletonMonoBehaviour<DebugManager>.Instance.HostKey);
+		Assert.NotNull(SingletonMonoBehaviour<SceneManager>.Instance.GetCurrentScene<DebugStartSceneController>());
+		Assert.Contains("Button:GAME START", GUIRecorder.LastFrame);
 	}
 }

@@ -96,11 +96,11 @@ public static class Constants
 	/// <summary>Parameter ids of m_unit_grows (UnitGrowMasterManager.CalcParam).</summary>
 	public static class UnitParameterId
 	{
-		public const int HP = 1;
-		public const int AP = 2;
-		public const int ATK = 3;
-		public const int DFS = 4;
-		public const int AVOID = 5;
+		public const int HP = Defs.UnitGrowParamId.Hp;
+		public const int AP = Defs.UnitGrowParamId.Ap;
+		public const int ATK = Defs.UnitGrowParamId.Atk;
+		public const int DFS = Defs.UnitGrowParamId.Dfs;
+		public const int AVOID = Defs.UnitGrowParamId.AvoidProb;
 	}
 
 	/// <summary>Star fusion slots, numbered from 1.</summary>

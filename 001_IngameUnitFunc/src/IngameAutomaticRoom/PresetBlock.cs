@@ -124,7 +124,7 @@ namespace IngameAutomaticRoom {
             }
             
             // The bottom road leaves from the image's center column. It then runs along the last
-            // row to linkPoints.bottomX, so it meets the neighbour's link at the cell edge.
+            // row to linkPoints.targetTopX, so it meets the neighbour's link at the cell edge.
             if (linkPoints.bottomX != null) {
                 var sourceX = this.image.width / 2 + this.xOffset;
                 for (var y = outSize - 1; y >= 0; y--) {
@@ -135,11 +135,11 @@ namespace IngameAutomaticRoom {
                 }
 
                 var startX = sourceX;
-                var endX   = linkPoints.bottomX.GetValueOrDefault();
+                var endX   = linkPoints.targetTopX;
 
                 // swap
                 if (startX > endX) {
-                    startX = linkPoints.bottomX.GetValueOrDefault();
+                    startX = linkPoints.targetTopX;
                     endX   = sourceX;
                 }
 
@@ -149,7 +149,7 @@ namespace IngameAutomaticRoom {
             }
 
             // The same on the right: from the image's center row, then along the last column to
-            // linkPoints.rightY.
+            // linkPoints.targetLeftY.
             if (linkPoints.rightY != null) {
                 var sourceY = this.image.height / 2 + this.yOffset;
 
@@ -161,11 +161,11 @@ namespace IngameAutomaticRoom {
                 }
 
                 var startY = sourceY;
-                var endY   = linkPoints.rightY.GetValueOrDefault();
+                var endY   = linkPoints.targetLeftY;
 
                 // swap
                 if (startY > endY) {
-                    startY = linkPoints.rightY.GetValueOrDefault();
+                    startY = linkPoints.targetLeftY;
                     endY   = sourceY;
                 }
 
