@@ -32,13 +32,6 @@ public class IngameAtkRangeMarker : MonoBehaviour
 
     public void Setup()
     {
-        // Without its prefab the marker makes its own (inactive) template cell.
-        if (baseItem == null)
-        {
-            baseItem = new GameObject("atk_range_item").AddComponent<tk2dSprite>();
-            baseItem.transform.parent = transform;
-            baseItem.gameObject.SetActive(false);
-        }
         // Update blinks between this template color and the same color with zero alpha.
         baseColor = baseItem.color;
 

@@ -3,16 +3,14 @@ using UnityEngine;
 public partial class IngameSceneController : SceneController
 {
 	/// <summary>
-	/// The scene is shown: what it runs on is made (the objects of its prefab, found or created,
-	/// the state machine with its states, the stage, the unit manager, the sequence, the camera),
+	/// The scene is shown: what it runs on is made (the state machine with its states, the stage,
+	/// the unit manager, the sequence, the camera) on the objects its prefab holds,
 	/// the party is set up and the floor start runs; FixedUpdate steps the state machine from then
 	/// on.
 	/// </summary>
 	public override void OnShow()
 	{
 		base.OnShow();
-
-		FindOrCreateSceneObjects();
 
 		sm = new IngameStateMachine();
 		AddStates();
@@ -93,61 +91,5 @@ public partial class IngameSceneController : SceneController
 		}
 		waitInputSubState.Enter();
 		sm.SwitchStateWithUpdate(EnState.WaitInput2);
-	}
-
-	/// <summary>
-	/// The scene's prefab holds these objects; those it does not have are made here, so the scene
-	/// also runs without it.
-	/// </summary>
-	void FindOrCreateSceneObjects()
-	{
-		world = FindOrCreate(world, "world", transform);
-		pieceAnchor = FindOrCreate(pieceAnchor, "pieceAnchor", world);
-		cameraTarget = FindOrCreate(GameObjectHelper.GetComponent<Transform>(cameraTarget), "cameraTarget", world).gameObject;
-		cameraFiexedTarget = FindOrCreate(cameraFiexedTarget, "cameraFixedTarget", world);
-		tileMapObj = FindOrCreate(GameObjectHelper.GetComponent<IngameTileMap>(tileMapObj), "tileMap", world).gameObject;
-		screenEffectAnchorObj = FindOrCreate(GameObjectHelper.GetComponent<Transform>(screenEffectAnchorObj), "screenEffectAnchor", transform).gameObject;
-		brakeAnchorObj = FindOrCreate(GameObjectHelper.GetComponent<Transform>(brakeAnchorObj), "brakeAnchor", transform).gameObject;
-		UIRoot = FindOrCreate(GameObjectHelper.GetComponent<Transform>(UIRoot), "UIRoot", transform).gameObject;
-		uiCamera = FindOrCreate(uiCamera, "uiCamera", UIRoot.transform);
-		hudObj = FindOrCreate(GameObjectHelper.GetComponent<IngameHudController>(hudObj), "hud", UIRoot.transform).gameObject;
-		if (touchScreenPrefab == null)
-		{
-			touchScreenPrefab = FindOrCreate(touchScreenPrefab, "touchScreen", UIRoot.transform);
-			FindOrCreate(default(IngameTouchScreenWrapper), "touchScreenWrapper", touchScreenPrefab.transform);
-		}
-
-		var worldCameraCtrl = FindOrCreate(GameObjectHelper.GetComponent<IngameWorldCameraController>(worldCameraObj), "worldCamera", world);
-		worldCameraObj = worldCameraCtrl.gameObject;
-		if (worldCameraCtrl.camera == null) { worldCameraCtrl.camera = worldCameraObj.GetOrAddComponent<Camera>(); }
-		if (worldCameraCtrl.tk2dCamera == null) { worldCameraCtrl.tk2dCamera = worldCameraObj.GetOrAddComponent<tk2dCamera>(); }
-		if (worldCameraCtrl.positionNode == null) { worldCameraCtrl.positionNode = worldCameraObj.transform; }
-
-		worldEffectManager = FindOrCreate(worldEffectManager, "worldEffectManager", world);
-		attackRangeMarker = FindOrCreate(attackRangeMarker, "attackRangeMarker", world);
-		grayScreen = FindOrCreate(grayScreen, "grayScreen", world);
-		if (spotlightPrefab == null)
-		{
-			// A template for SetupComponents to copy; it stays inactive itself.
-			spotlightPrefab = new GameObject("spotlight").AddComponent<IngameSpotlightController>();
-			spotlightPrefab.gameObject.SetActive(false);
-			spotlightPrefab.transform.parent = transform;
-		}
-	}
-
-	/// <summary>
-	/// The given component, else the first T under the scene (for the scene's own kinds), else a
-	/// new child object named name holding a new T.
-	/// </summary>
-	T FindOrCreate<T>(T current, string name, Transform parent) where T : Component
-	{
-		if (current != null) { return current; }
-		// Plain objects (transforms, cameras, prefab holders) are not looked for: any would match.
-		var isFindable = typeof(T) != typeof(Transform) && typeof(T) != typeof(Camera) && typeof(T) != typeof(PrefabInPrefab);
-		var found = isFindable ? GetComponentInChildren<T>(true) : null;
-		if (found != null) { return found; }
-		var obj = new GameObject(name);
-		obj.transform.parent = parent;
-		return obj.GetOrAddComponent<T>();
 	}
 }
