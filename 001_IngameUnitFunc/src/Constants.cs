@@ -29,7 +29,6 @@ public static class Constants
 		{
 			public const global::Types.RetryDialogType None = global::Types.RetryDialogType.None;
 			public const global::Types.RetryDialogType OkOrTitle = global::Types.RetryDialogType.OkOrTitle;
-			public const global::Types.RetryDialogType YesNoOrAny = global::Types.RetryDialogType.YesNoOrAny;
 			public const global::Types.RetryDialogType YesNoOrTitle = global::Types.RetryDialogType.YesNoOrTitle;
 			public const global::Types.RetryDialogType YesNoOrTitleOrAny = global::Types.RetryDialogType.YesNoOrTitleOrAny;
 		}

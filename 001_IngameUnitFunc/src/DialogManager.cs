@@ -17,8 +17,6 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 	class Entry
 	{
 		public DialogController dialog;
-		public Action onCanceled;
-		public bool isMask;
 	}
 
 	[SerializeField]
@@ -49,7 +47,8 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 
 	/// <summary>
 	/// Makes the dialog from the prefab of that name and puts it on top. onCreate sets it up before
-	/// it appears. onCanceled is kept with it as the way out without a choice.
+	/// it appears. onCanceled and isMask are taken for the callers and not used: a dialog closes only
+	/// through its own buttons.
 	/// </summary>
 	public void ShowDialogWithName<T>(string name, Action<T> onCreate, Action onCanceled = null, bool isMask = true) where T : DialogController
 	{
@@ -68,7 +67,7 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 			Destroy(obj);
 			return;
 		}
-		stack.Add(new Entry { dialog = dialog, onCanceled = onCanceled, isMask = isMask });
+		stack.Add(new Entry { dialog = dialog });
 		Util.Invoke(onCreate, dialog);
 		dialog.OnPreAppear();
 		dialog.OnAppear();

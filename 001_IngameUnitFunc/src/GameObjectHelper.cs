@@ -19,15 +19,6 @@ public static class GameObjectHelper
 		return obj.GetComponent<T>();
 	}
 
-	public static T GetComponent<T>(Component component)
-	{
-		if (component == null)
-		{
-			return default(T);
-		}
-		return component.GetComponent<T>();
-	}
-
 	public static void GetComponent<T>(this GameObject obj, out T component)
 	{
 		component = GetComponent<T>(obj);
@@ -44,11 +35,6 @@ public static class GameObjectHelper
 		return component;
 	}
 
-	public static T GetComponentWithAssert<T>(this Component component)
-	{
-		return GetComponentWithAssert<T>(component == null ? null : component.gameObject);
-	}
-
 	public static T GetComponentInChildren<T>(GameObject obj)
 	{
 		if (obj == null)
@@ -56,11 +42,6 @@ public static class GameObjectHelper
 			return default(T);
 		}
 		return obj.GetComponentInChildren<T>();
-	}
-
-	public static T GetComponentInChildren<T>(Component component)
-	{
-		return GetComponentInChildren<T>(component == null ? null : component.gameObject);
 	}
 
 	/// <summary>The component of the object, added first when it has none.</summary>
@@ -72,11 +53,6 @@ public static class GameObjectHelper
 			component = obj.AddComponent<T>();
 		}
 		return component;
-	}
-
-	public static T GetOrAddComponent<T>(this Component component) where T : Component
-	{
-		return GetOrAddComponent<T>(component.gameObject);
 	}
 
 	/// <summary>A prefab from the resources, e.g. "Effects/magic_circle" (null and an error when missing).</summary>

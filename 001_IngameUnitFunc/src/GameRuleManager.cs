@@ -28,7 +28,7 @@ public class GameRuleManager : SingletonMonoBehaviour<GameRuleManager>,
 	/// <summary>The player id given at login.</summary>
 	public int Uid { get; private set; }
 
-	/// <summary>Bytes kept free on top of what a download needs (100 MB).</summary>
+	/// <summary>Free bytes the drive must have before bundles are downloaded (100 MB).</summary>
 	public long storagePaddingSize = 104857600L;
 
 	public bool IsNeedEmblemNotice { get; set; }

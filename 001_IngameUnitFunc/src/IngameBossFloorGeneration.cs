@@ -58,7 +58,7 @@ public class IngameBossFloorGeneration
         Block.ObstacleLevel = rule.FloorModel.floorLevel;
 
         // Lands, by grid position.
-        var grid = ParseMapping(floorMaster.mapping);
+        var grid = PresetBlock.toValues(floorMaster.mapping);
         var lands = new Dictionary<Vector2I, Land>();
         int cols = 0;
         int maxLand = 1;
@@ -76,7 +76,7 @@ public class IngameBossFloorGeneration
                 land.landId = landId;
                 land.col = col;
                 land.row = row;
-                land.values = ParseMapping(masters.GetBossFloorLandMaster(landId).landMapping);
+                land.values = PresetBlock.toValues(masters.GetBossFloorLandMaster(landId).landMapping);
                 land.height = land.values.Length;
                 foreach (var line in land.values)
                 {
@@ -304,40 +304,6 @@ public class IngameBossFloorGeneration
             }
         }
         return best;
-    }
-
-    /// <summary>
-    /// Rows split by '\n' and values by ','; an empty field ends its row, and rows are reversed so
-    /// the last text line is row 0. A null or empty text gives no rows.
-    /// </summary>
-    static int[][] ParseMapping(string str)
-    {
-        var rows = new List<int[]>();
-        if (string.IsNullOrEmpty(str))
-        {
-            return rows.ToArray();
-        }
-        foreach (var line in str.Replace("\r", "").Split('\n'))
-        {
-            var values = new List<int>();
-            foreach (var field in line.Split(','))
-            {
-                var s = field.Trim();
-                if (s.Length <= 0)
-                {
-                    break;
-                }
-                values.Add(int.Parse(s));
-            }
-            rows.Add(values.ToArray());
-        }
-        // A trailing newline leaves an empty last line, which is not a row.
-        while (rows.Count > 0 && rows[rows.Count - 1].Length == 0)
-        {
-            rows.RemoveAt(rows.Count - 1);
-        }
-        rows.Reverse();
-        return rows.ToArray();
     }
 
     /// <summary>

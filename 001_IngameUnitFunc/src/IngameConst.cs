@@ -1,13 +1,13 @@
 /// <summary>
-/// In-game constants the battle names under IngameConst. The values are those of UnitFuncConst and
-/// IngameLayerSortOrder; this class only gives them the names its callers use.
+/// In-game constants the battle names under IngameConst. The values are those of UnitFuncConst,
+/// GlobalVariables and IngameLayerSortOrder; this class only gives them the names its callers use.
 /// </summary>
 public static class IngameConst
 {
 	/// <summary>
 	/// The player's side; IngamePieceController.IsPlayerSide tests SideId against 1.
 	/// </summary>
-	public const int SIDE_ID_ALLY = 1;
+	public const int SIDE_ID_ALLY = GlobalVariables.SideId.PLAYER;
 
 	/// <summary>
 	/// UnitFuncConst and its nested kinds, reached as IngameConst.UnitFuncConst.

@@ -30,8 +30,6 @@ public class IngameCountDownEffectController : MonoBehaviour
 	[SerializeField]
 	Transform anchor;
 
-	public int Value { get; private set; }
-
 	Animation Anim
 	{
 		get
@@ -57,7 +55,6 @@ public class IngameCountDownEffectController : MonoBehaviour
 
 	public void SetValue(int value)
 	{
-		this.Value = value;
 		if (this.valueText != null)
 		{
 			this.valueText.text = value.ToString();

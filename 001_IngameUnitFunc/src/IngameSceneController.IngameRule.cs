@@ -31,7 +31,8 @@ public partial class IngameSceneController : SceneController
 		public int treasureDropRoomId;
 
 		/// <summary>
-		/// Rooms already used, by slot label (see SectorConceptModel.SlotLabel).
+		/// Rooms already used, by slot label (see SectorConceptModel.SlotLabel). Nothing fills it
+		/// yet, so every room counts as unused.
 		/// </summary>
 		public readonly RoomHistogram roomHistogram = new RoomHistogram();
 
@@ -43,7 +44,7 @@ public partial class IngameSceneController : SceneController
 		public readonly PersonalItemManager personalItemManager = new PersonalItemManager();
 
 		/// <summary>
-		/// Items the player took into the quest: item kind to count.
+		/// Items the player took into the quest: item kind to count. Nothing fills it yet.
 		/// </summary>
 		public readonly Dictionary<int, int> selectedItemMap = new Dictionary<int, int>();
 
@@ -135,18 +136,11 @@ public partial class IngameSceneController : SceneController
 		}
 
 		/// <summary>
-		/// Room ids used under each label.
+		/// Room ids used under each label (read only: see roomHistogram).
 		/// </summary>
 		public class RoomHistogram
 		{
 			public readonly Dictionary<string, List<int>> result = new Dictionary<string, List<int>>();
-
-			public void Add(string label, int roomId)
-			{
-				List<int> ids;
-				if (!result.TryGetValue(label, out ids)) { result[label] = ids = new List<int>(); }
-				ids.Add(roomId);
-			}
 		}
 
 		public class FloorRooms : List<IngameRoom>
@@ -185,7 +179,7 @@ public partial class IngameSceneController : SceneController
 		public class PersonalItemManager
 		{
 			/// <summary>
-			/// Item kind to count set to be used automatically.
+			/// Item kind to count set to be used automatically. Nothing fills it yet.
 			/// </summary>
 			public readonly Dictionary<int, int> useItems = new Dictionary<int, int>();
 

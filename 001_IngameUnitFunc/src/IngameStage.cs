@@ -241,9 +241,6 @@ public class IngameStage
 		get { return unitManager ?? IngameSceneController.Instance.unitManager; }
 	}
 
-	public int width { get { return roomSheet.width; } }
-	public int height { get { return roomSheet.height; } }
-
 	/// <summary>
 	/// Starts a new floor of w by h cells: every grid is emptied and the room list cleared.
 	/// </summary>

@@ -81,14 +81,4 @@ public class IngameTreasurePieceController : IngamePieceController
 		baseModel.summonUnitId = SummonUnitStageId;
 		baseModel.isShowMimic = IsShowMimic;
 	}
-
-	public void Read(IngameProgress.TreasurePiece baseModel)
-	{
-		base.Read(baseModel);
-		isInbox = baseModel.isInBox;
-		itemId = baseModel.itemId;
-		itemNum = baseModel.itemCount;
-		SummonUnitStageId = baseModel.summonUnitId;
-		IsShowMimic = baseModel.isShowMimic;
-	}
 }

@@ -45,7 +45,6 @@ public class IngameUIRequest
 	/// </summary>
 	public class ShowNActRange : IngameUIRequest
 	{
-		public ShowNActRange(int _stagePieceId) : base(_stagePieceId) { }
 	}
 
 	/// <summary>
@@ -53,8 +52,6 @@ public class IngameUIRequest
 	/// </summary>
 	public class DoNAct : IngameUIRequest
 	{
-		public DoNAct() { }
-		public DoNAct(int _stagePieceId) : base(_stagePieceId) { }
 	}
 
 	public class ShowMenu : IngameUIRequest

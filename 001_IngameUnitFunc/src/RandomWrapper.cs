@@ -33,11 +33,6 @@ public class RandomWrapper
 		return new RandomWrapper((uint)seed);
 	}
 
-	public static RandomWrapper CreateXorshift(long seed)
-	{
-		return new RandomWrapper((uint)(seed ^ (seed >> 32)));
-	}
-
 	uint x, y, z, w;
 
 	RandomWrapper(uint seed)
@@ -104,11 +99,6 @@ public class RandomWrapper
 	public bool Bool_100(int percent)
 	{
 		return Int_0ToUnder(100) < percent;
-	}
-
-	public bool Bool_100(float percent)
-	{
-		return RangeFloat(0f, 100f) < percent;
 	}
 
 	/// <summary>A random index of the list, -1 when it is empty.</summary>

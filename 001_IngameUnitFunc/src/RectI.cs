@@ -20,8 +20,6 @@ public struct RectI : IEquatable<RectI>
 		this.height = height;
 	}
 
-	public RectI(Vector2I position, Vector2I size) : this(position.x, position.y, size.x, size.y) { }
-
 	public int xMin { get { return x; } }
 	public int yMin { get { return y; } }
 	public int xMax { get { return x + width; } }
@@ -46,14 +44,6 @@ public struct RectI : IEquatable<RectI>
 	{
 		return pos.x >= x && pos.x < xMax && pos.y >= y && pos.y < yMax;
 	}
-
-	public bool Contains(int px, int py)
-	{
-		return Contains(new Vector2I(px, py));
-	}
-
-	public static bool operator ==(RectI a, RectI b) { return a.Equals(b); }
-	public static bool operator !=(RectI a, RectI b) { return !a.Equals(b); }
 
 	public bool Equals(RectI o) { return x == o.x && y == o.y && width == o.width && height == o.height; }
 	public override bool Equals(object obj) { return obj is RectI && Equals((RectI)obj); }

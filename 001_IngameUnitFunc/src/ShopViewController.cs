@@ -11,7 +11,7 @@ public class ShopViewController : MenuListBaseController
 	/// <summary>
 	/// The stamina recovery item.
 	/// </summary>
-	private const int StaminaItemId = 14;
+	private const int StaminaItemId = MasterDataId.ItemStaminaHeal;
 
 	protected override List<UniRx.Tuple<string, Action>> GetListItems()
 	{

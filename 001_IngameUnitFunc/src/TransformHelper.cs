@@ -52,11 +52,6 @@ public static class TransformHelper
 		t.localScale = new Vector3(scale, scale, scale);
 	}
 
-	public static void SetLocalScale(this Transform t, Vector3 scale)
-	{
-		t.localScale = scale;
-	}
-
 	/// <summary>Sets the world position's z.</summary>
 	public static void SetPositionZ(this Transform t, float z)
 	{

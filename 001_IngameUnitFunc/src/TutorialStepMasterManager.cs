@@ -9,7 +9,7 @@ public class TutorialStepMasterManager
 	public static TutorialStepMasterManager Instance { get { return SingletonMonoBehaviour<MasterManager>.Instance.TutorialStepMasterManager; } }
 
 	/// <summary>tutorialId of a player who has finished the tutorial.</summary>
-	public const int Completed = 9999;
+	public const int Completed = Defs.TutorialStepId.Finish;
 
 	IDictionary<int, TutorialStepMasterModel> steps = new SortedDictionary<int, TutorialStepMasterModel>();
 

@@ -10,7 +10,7 @@ public class UIActmissionItemController : MonoBehaviour
 	/// <summary>
 	/// The state from which a mission counts as cleared.
 	/// </summary>
-	private const int ClearedState = 4;
+	private const int ClearedState = Defs.PlayerActmissionStateId.COMPLETE;
 
 	[SerializeField]
 	private GameObject nameObj;

@@ -20,8 +20,6 @@ public class UIDragController : MonoBehaviour
 	/// </summary>
 	public Vector2 TouchPosition { get; private set; }
 
-	public bool IsDragging { get { return dragging; } }
-
 	public void Setup(tk2dUIItem _uiItem)
 	{
 		uiItem = _uiItem;

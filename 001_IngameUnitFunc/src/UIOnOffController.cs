@@ -17,8 +17,6 @@ public class UIOnOffController : MonoBehaviour
 	private float value;
 	private bool moving;
 
-	public bool IsOn { get { return isOn; } }
-
 	/// <summary>
 	/// Puts the switch in a state at once, without events.
 	/// </summary>

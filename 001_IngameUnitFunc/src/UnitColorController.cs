@@ -6,12 +6,10 @@ public static class UnitColorController
 {
 	public enum LayerType
 	{
-		BASE = IngameUnitViewController.BodyColorLayers.Base,
 		/// <summary>
 		/// A passing colour, such as the fade into a changed element's colour.
 		/// </summary>
 		TMP = IngameUnitViewController.BodyColorLayers.ElemChange,
-		EFF_1 = IngameUnitViewController.BodyColorLayers.CameraFocus,
 		/// <summary>
 		/// An effect's colour over everything but damage, such as a summoned unit fading in.
 		/// </summary>

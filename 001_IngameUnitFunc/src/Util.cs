@@ -53,19 +53,6 @@ public static class Util
 		}
 	}
 
-	public static void Invoke<T1, T2, T3>(System.Action<T1, T2, T3> action, T1 arg1, T2 arg2, T3 arg3)
-	{
-		if (action != null)
-		{
-			action(arg1, arg2, arg3);
-		}
-	}
-
-	/// <summary>An empty callback.</summary>
-	public static void DoNothing()
-	{
-	}
-
 	public static void DoNothing<T>(T _)
 	{
 	}

@@ -19,12 +19,9 @@ public struct Vector2I : IEquatable<Vector2I>
 	public static Vector2I zero { get { return new Vector2I(0, 0); } }
 	public static Vector2I one { get { return new Vector2I(1, 1); } }
 	public static Vector2I up { get { return new Vector2I(0, 1); } }
-	public static Vector2I down { get { return new Vector2I(0, -1); } }
-	public static Vector2I left { get { return new Vector2I(-1, 0); } }
 	public static Vector2I right { get { return new Vector2I(1, 0); } }
 
 	public int sqrMagnitude { get { return x * x + y * y; } }
-	public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
 	public Vector2 normalized { get { return ((Vector2)this).normalized; } }
 
 	public static int SqrDistance(Vector2I a, Vector2I b)
@@ -34,19 +31,13 @@ public struct Vector2I : IEquatable<Vector2I>
 
 	public static Vector2I operator +(Vector2I a, Vector2I b) { return new Vector2I(a.x + b.x, a.y + b.y); }
 	public static Vector2I operator -(Vector2I a, Vector2I b) { return new Vector2I(a.x - b.x, a.y - b.y); }
-	public static Vector2I operator -(Vector2I a) { return new Vector2I(-a.x, -a.y); }
-	public static Vector2I operator *(Vector2I a, Vector2I b) { return new Vector2I(a.x * b.x, a.y * b.y); }
 	public static Vector2I operator *(Vector2I a, int d) { return new Vector2I(a.x * d, a.y * d); }
-	public static Vector2I operator *(int d, Vector2I a) { return new Vector2I(a.x * d, a.y * d); }
-	public static Vector2I operator /(Vector2I a, int d) { return new Vector2I(a.x / d, a.y / d); }
 	public static bool operator ==(Vector2I a, Vector2I b) { return a.x == b.x && a.y == b.y; }
 	public static bool operator !=(Vector2I a, Vector2I b) { return !(a == b); }
 
 	public static implicit operator Vector2(Vector2I v) { return new Vector2(v.x, v.y); }
 	/// <summary>Rounds each component to the nearest integer.</summary>
 	public static explicit operator Vector2I(Vector2 v) { return new Vector2I(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y)); }
-	/// <summary>Rounds x and y to the nearest integer; z is dropped.</summary>
-	public static explicit operator Vector2I(Vector3 v) { return new Vector2I(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y)); }
 
 	public bool Equals(Vector2I other) { return x == other.x && y == other.y; }
 	public override bool Equals(object obj) { return obj is Vector2I && Equals((Vector2I)obj); }

@@ -38,11 +38,6 @@ public static class VectorHelper
 		return Mathf.Abs(v.y) > Mathf.Abs(v.x) ? v.y : v.x;
 	}
 
-	public static float GetStrong(Vector2 v)
-	{
-		return Mathf.Abs(v.y) > Mathf.Abs(v.x) ? v.y : v.x;
-	}
-
 	/// <summary>Turned a quarter clockwise (y up): up becomes right.</summary>
 	public static Vector2I RotateRight90(this Vector2I v)
 	{

@@ -100,11 +100,6 @@ namespace UniRx
 			return Do(source, onNext, null, null);
 		}
 
-		public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError)
-		{
-			return Do(source, onNext, onError, null);
-		}
-
 		public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted)
 		{
 			return Do(source, onNext, null, onCompleted);

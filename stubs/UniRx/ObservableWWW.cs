@@ -52,14 +52,11 @@ namespace UniRx
 		}
 	}
 
-	/// <summary>The error of an ObservableWWW request: the WWW's error text, and the WWW itself.</summary>
+	/// <summary>The error of an ObservableWWW request: the WWW's error text.</summary>
 	public class WWWErrorException : Exception
 	{
 		public WWWErrorException(WWW www) : base(www.error)
 		{
-			WWW = www;
 		}
-
-		public WWW WWW { get; private set; }
 	}
 }

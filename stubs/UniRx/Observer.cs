@@ -10,8 +10,6 @@ namespace UniRx
 		/// <summary>The default onError of Subscribe: the error is thrown again where it was raised.</summary>
 		public static readonly Action<Exception> Rethrow = ex => ExceptionDispatchInfo.Capture(ex).Throw();
 
-		public static readonly Action Nop = () => { };
-
 		public static IObserver<T> Create<T>(Action<T> onNext, Action<Exception> onError, Action onCompleted)
 		{
 			return new AnonymousObserver<T>(onNext, onError, onCompleted);

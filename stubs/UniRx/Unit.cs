@@ -10,9 +10,6 @@ namespace UniRx
 
 		public static Unit Default { get { return defaultValue; } }
 
-		public static bool operator ==(Unit first, Unit second) { return true; }
-		public static bool operator !=(Unit first, Unit second) { return false; }
-
 		public bool Equals(Unit other) { return true; }
 		public override bool Equals(object obj) { return obj is Unit; }
 		public override int GetHashCode() { return 0; }

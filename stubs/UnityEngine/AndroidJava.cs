@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine: AndroidJavaObject / AndroidJavaClass. There is no Java VM here: objects
-// keep their class name, each call is logged and returns the default value.
+// keep their class name, each call is logged and returns the default value (a static Java object field
+// gives such an object).
 using System;
 
 namespace UnityEngine
@@ -20,12 +21,12 @@ namespace UnityEngine
 		}
 		public void Call(string methodName, params object[] args) { LogCall("call", methodName, args); }
 		public T Call<T>(string methodName, params object[] args) { LogCall("call", methodName, args); return default(T); }
-		public void CallStatic(string methodName, params object[] args) { LogCall("static call", methodName, args); }
-		public T CallStatic<T>(string methodName, params object[] args) { LogCall("static call", methodName, args); return default(T); }
-		public T Get<T>(string fieldName) { LogCall("get", fieldName, null); return default(T); }
-		public void Set<T>(string fieldName, T val) { LogCall("set", fieldName, new object[] { val }); }
-		public T GetStatic<T>(string fieldName) { LogCall("static get", fieldName, null); return default(T); }
-		public void SetStatic<T>(string fieldName, T val) { LogCall("static set", fieldName, new object[] { val }); }
+		public T GetStatic<T>(string fieldName)
+		{
+			LogCall("static get", fieldName, null);
+			// A Java object field (e.g. UnityPlayer.currentActivity) gives an object whose calls are logged too.
+			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + fieldName) : default(T);
+		}
 		public void Dispose() { }
 	}
 

@@ -1,13 +1,13 @@
 // Stand-in for Unity's engine: legacy Animation (AnimationState/AnimationClip), AudioSource/AudioListener
-// and ParticleSystem. They keep their state and advance their clocks each frame (so isPlaying ends when a
-// clip has run out); nothing is posed, heard or drawn. A clip without curves lasts one frame.
+// and ParticleSystem. They keep their state; Animation and AudioSource advance their clocks each frame (so
+// isPlaying ends when a clip has run out); nothing is posed, heard or drawn. A clip without curves lasts one frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public enum WrapMode { Once = 1, Default = 0 }
 
 	internal interface IFrameTicker
 	{
@@ -80,7 +80,6 @@ namespace UnityEngine
 		}
 		string StateNameOf(AnimationClip c) { foreach (var s in states) if (s.clip == c) return s.name; return c.name; }
 		public void Stop() { foreach (var s in states) { s.enabled = false; s.t = 0f; } }
-		public void Stop(string name) { var s = GetState(name); if (s != null) { s.enabled = false; s.t = 0f; } }
 		public bool IsPlaying(string name) { var s = GetState(name); return s != null && s.enabled; }
 		public void Sample() { }
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
@@ -119,8 +118,6 @@ namespace UnityEngine
 
 		public void Play() { playing = true; paused = false; played = 0f; }
 		public void Stop() { playing = false; paused = false; played = 0f; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
 		bool IFrameTicker.TickAlive { get { return !destroyed; } }
 		void IFrameTicker.Tick(float dt)
@@ -136,47 +133,12 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Plays for duration (or forever when looping); IsAlive while playing.</summary>
-	public sealed class ParticleSystem : Component, IFrameTicker
+	/// <summary>Keeps its settings; nothing is emitted.</summary>
+	public sealed class ParticleSystem : Component
 	{
-		bool playing = true;
 		bool emitting = true;
-		float t;
-
-		public ParticleSystem() { EngineLoop.AddTicker(this); }
 
 		[Obsolete] public bool enableEmission { get { return emitting; } set { emitting = value; } }
 		public Color startColor { get; set; } = Color.white;
-		public float duration { get; set; } = 5f;
-		public bool loop { get; set; } = true;
-		public bool isPlaying { get { return playing; } }
-
-		public void Play() { Play(true); }
-		public void Play(bool withChildren) { ForTree(withChildren, p => { if (!p.playing) p.t = 0f; p.playing = true; }); }
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { ForTree(withChildren, p => p.playing = false); }
-		public void Clear() { Clear(true); }
-		public void Clear(bool withChildren) { }
-		public bool IsAlive() { return IsAlive(true); }
-		public bool IsAlive(bool withChildren)
-		{
-			bool alive = false;
-			ForTree(withChildren, p => { if (p.playing) alive = true; });
-			return alive;
-		}
-
-		void ForTree(bool withChildren, Action<ParticleSystem> f)
-		{
-			if (!withChildren || gameObject == null) { f(this); return; }
-			foreach (var p in gameObject.GetComponentsInChildren<ParticleSystem>(true)) f(p);
-		}
-
-		bool IFrameTicker.TickAlive { get { return !destroyed; } }
-		void IFrameTicker.Tick(float dt)
-		{
-			if (!playing || gameObject == null || !gameObject.activeInHierarchy) return;
-			t += dt;
-			if (!loop && t >= duration) playing = false;
-		}
 	}
 }

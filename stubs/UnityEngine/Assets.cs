@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine: asset types (ScriptableObject, TextAsset, Texture/Texture2D, Sprite,
-// AudioClip, Font). They hold their data; nothing is drawn or played.
+// AudioClip). They hold their data; nothing is drawn or played.
 using System;
 using System.Text;
 
@@ -25,7 +25,7 @@ namespace UnityEngine
 		public override string ToString() { return text; }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, ETC_RGB4 = 34, ETC2_RGBA8 = 47 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
@@ -36,33 +36,27 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		byte[] encoded;
-		public TextureFormat format { get; private set; }
-		public bool mipmap { get; private set; }
-
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			w = width; h = height; this.format = format; this.mipmap = mipmap;
+			w = width; h = height;
 		}
 
-		/// <summary>Reads the size from PNG or JPEG data; keeps the bytes.</summary>
+		/// <summary>Reads the size from PNG or JPEG data.</summary>
 		public bool LoadImage(byte[] data) { return LoadImage(data, false); }
 		public bool LoadImage(byte[] data, bool markNonReadable)
 		{
 			if (data == null) return false;
 			if (TryPng(data, out int pw, out int ph) || TryJpeg(data, out pw, out ph))
 			{
-				w = pw; h = ph; encoded = (byte[])data.Clone();
+				w = pw; h = ph;
 				return true;
 			}
 			// Unity shows a red-on-white question mark texture (8x8) for data it cannot read
-			w = 8; h = 8; encoded = null;
+			w = 8; h = 8;
 			return false;
 		}
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		static bool TryPng(byte[] d, out int pw, out int ph)
 		{
@@ -97,25 +91,10 @@ namespace UnityEngine
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Rect textureRect { get { return rect; } }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; } = 100f;
-		public Bounds bounds
-		{
-			get
-			{
-				var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f);
-				var center = new Vector3((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit, 0f);
-				return new Bounds(center, size);
-			}
-		}
 
-		/// <summary>pivot is normalized (0..1) as in Unity; it is kept in pixels.</summary>
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+			return new Sprite { texture = texture };
 		}
 	}
 
@@ -123,6 +102,4 @@ namespace UnityEngine
 	{
 		public float length { get; internal set; }
 	}
-
-	public sealed class Font : Object { }
 }

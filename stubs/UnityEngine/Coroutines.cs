@@ -28,26 +28,12 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		bool done;
-		float progressValue;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : progressValue; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed
-		{
-			add { if (done) value(this); else completedHandlers += value; }
-			remove { completedHandlers -= value; }
-		}
-		Action<AsyncOperation> completedHandlers;
+		public float progress { get { return done ? 1f : 0f; } }
 
-		internal void SetProgress(float p) { progressValue = p; }
 		internal void Complete()
 		{
-			if (done) return;
 			done = true;
-			progressValue = 1f;
-			var h = completedHandlers; completedHandlers = null;
-			h?.Invoke(this);
 		}
 	}
 
@@ -56,7 +42,6 @@ namespace UnityEngine
 		internal enum Wait { None, NextFrame, Seconds, EndOfFrame, Coroutine, Async }
 
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator root;
 		internal readonly string methodName;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool finished;
@@ -68,7 +53,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			this.owner = owner;
-			root = routine;
 			this.methodName = methodName;
 			stack.Push(routine);
 		}

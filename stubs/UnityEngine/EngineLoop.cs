@@ -18,7 +18,6 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<DestroyEntry> destroyQueue = new List<DestroyEntry>();
 		static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
-		static readonly HashSet<string> noReceiver = new HashSet<string>();
 		static readonly List<Action> sceneLoads = new List<Action>();
 		static readonly List<IFrameTicker> tickers = new List<IFrameTicker>();
 		internal static Action beforeFrame;
@@ -131,12 +130,6 @@ namespace UnityEngine
 		{
 			foreach (var go in objects.ToArray())
 				if (!go.destroyed && go.transform != null && go.transform.parentRef == null) yield return go;
-		}
-		internal static int RootIndex(Transform t)
-		{
-			int i = 0;
-			foreach (var go in RootObjects()) { if (go.transform == t) return i; i++; }
-			return -1;
 		}
 		internal static IEnumerable<Object> FindAll(Type type)
 		{

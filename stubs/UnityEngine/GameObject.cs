@@ -88,12 +88,6 @@ namespace UnityEngine
 				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (var c in components)
-				if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
 		public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
 		public void GetComponents<T>(List<T> results)
 		{
@@ -101,17 +95,9 @@ namespace UnityEngine
 			foreach (var c in components)
 				if (!c.destroyed && c is T t) results.Add(t);
 		}
-		public Component[] GetComponents(Type type)
-		{
-			var l = new List<Component>();
-			foreach (var c in components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) l.Add(c);
-			return l.ToArray();
-		}
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy) return null;
@@ -131,7 +117,6 @@ namespace UnityEngine
 			GetComponentsInChildren(includeInactive, l);
 			return l.ToArray();
 		}
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
 		{
 			results.Clear();
@@ -145,27 +130,8 @@ namespace UnityEngine
 			foreach (var child in transformRef.children)
 				child.gameObject.CollectInChildren(includeInactive, results);
 		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			var l = new List<Component>();
-			CollectInChildren(includeInactive, l);
-			return l.FindAll(c => type.IsInstanceOfType(c)).ToArray();
-		}
-
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component GetComponentInParent(Type type)
-		{
-			for (var t = transformRef; t != null; t = t.parentRef)
-			{
-				if (!t.gameObject.activeInHierarchy) continue;
-				var c = t.gameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
 
 		// ---- messages ----
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)

@@ -62,8 +62,8 @@ namespace UnityEngine
 		}
 	}
 
-	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
-	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+	public enum FontStyle { Normal = 0, Bold = 1 }
+	public enum TextAnchor { UpperLeft = 0 }
 
 	public class GUIStyle
 	{
@@ -121,10 +121,8 @@ namespace UnityEngine
 		public static bool enabled { get; set; } = true;
 		public static bool changed { get; set; }
 
-		public static void Label(Rect position, string text) { GUIRecorder.Record("Label", text); }
 		public static void Label(Rect position, string text, GUIStyle style) { GUIRecorder.Record("Label", text); }
 		public static bool Button(Rect position, string text) { return GUIRecorder.Button(text); }
-		public static bool Button(Rect position, string text, GUIStyle style) { return GUIRecorder.Button(text); }
 	}
 
 	public static class GUILayout
@@ -135,7 +133,6 @@ namespace UnityEngine
 		public static void Label(string text, params GUILayoutOption[] options) { GUIRecorder.Record("Label", text); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUIRecorder.Record("Label", text); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUIRecorder.Button(text); }
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUIRecorder.Button(text); }
 		public static string TextField(string text, params GUILayoutOption[] options) { GUIRecorder.Record("TextField", text); return text; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { GUIRecorder.Record("TextArea", text); return text; }
 

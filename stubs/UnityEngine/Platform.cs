@@ -8,8 +8,8 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7, NintendoNetworkAccount = 8, Social = 9, Search = 10 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
+	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumberPad = 4 }
 
 	public static class Application
 	{
@@ -61,20 +61,16 @@ namespace UnityEngine
 
 		[Obsolete("Use SceneManager.LoadScene")]
 		public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
-		[Obsolete("Use SceneManager.LoadScene")]
-		public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
 
 		/// <summary>Raised by Quit after OnApplicationQuit has been sent; the host ends the program.</summary>
 		public static event Action quitting;
-		public static bool isQuitRequested { get; private set; }
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
 			EngineLoop.Broadcast("OnApplicationQuit", null);
-			isQuitRequested = true;
 			quitting?.Invoke();
 		}
-		internal static void ResetState() { isQuitRequested = false; persistentPath = null; PlayerPrefs.Reload(); }
+		internal static void ResetState() { persistentPath = null; PlayerPrefs.Reload(); }
 	}
 
 	public static class Screen
@@ -106,7 +102,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Input: nothing is pressed unless the host or a test sets it (SetKey, SetMouseButton, mousePosition).</summary>
+	/// <summary>Input: nothing is pressed unless the host or a test sets it (SetKey, with KeyCode.Mouse0 + n for mouse button n; mousePosition).</summary>
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
@@ -115,10 +111,6 @@ namespace UnityEngine
 		static int changedFrame = -1;
 
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static int touchCount { get { return 0; } }
-		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return Current() && down.Count > 0; } }
 
 		static bool Current() { return changedFrame == Time.frameCount; }
 
@@ -130,14 +122,12 @@ namespace UnityEngine
 			if (pressed) { if (held.Add(key)) down.Add(key); }
 			else if (held.Remove(key)) up.Add(key);
 		}
-		public static void SetMouseButton(int button, bool pressed) { SetKey(KeyCode.Mouse0 + button, pressed); }
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return Current() && down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return Current() && up.Contains(key); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
 		internal static void Reset()
 		{
@@ -149,14 +139,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-		A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
-		N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-		F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287, F7 = 288, F8 = 289, F9 = 290, F10 = 291, F11 = 292, F12 = 293,
-		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329, Menu = 319
+		None = 0, Escape = 27, D = 100, Mouse0 = 323
 	}
 
 	/// <summary>The asset bundle cache: bundles are not downloaded here, so it is empty.</summary>

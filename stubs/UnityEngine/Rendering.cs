@@ -1,11 +1,10 @@
 // Stand-in for Unity's engine: Camera (with real screen/world conversions), renderers, TextMesh,
 // and colliders. They keep their state; nothing is drawn.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
+	public enum TextAlignment { Left = 0 }
 
 	public class Camera : Behaviour
 	{
@@ -74,10 +73,8 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -86,23 +83,12 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public override Bounds bounds
-		{
-			get
-			{
-				if (sprite == null) return base.bounds;
-				var b = sprite.bounds;
-				var s = transform.lossyScale;
-				return new Bounds(transform.TransformPoint(b.center), new Vector3(Math.Abs(b.size.x * s.x), Math.Abs(b.size.y * s.y), Math.Abs(b.size.z * s.z)));
-			}
-		}
 	}
 
 	public sealed class TextMesh : Component
 	{
 		public string text { get; set; } = "";
 		public Color color { get; set; } = Color.white;
-		public Font font { get; set; }
 		public int fontSize { get; set; }
 		public FontStyle fontStyle { get; set; }
 		public float characterSize { get; set; } = 1f;
@@ -142,6 +128,7 @@ namespace UnityEngine
 	}
 }
 
+// The game imports UnityEngine.Rendering but uses none of its types: this one keeps the import valid.
 namespace UnityEngine.Rendering
 {
 	public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }

@@ -60,7 +60,6 @@ namespace UnityEngine
 			return prefab;
 		}
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
@@ -141,20 +140,8 @@ namespace UnityEngine
 		}
 
 		public static void SetString(string key, string value) { Put(key, value ?? ""); }
-		public static void SetInt(string key, int value) { Put(key, new Dictionary<string, int> { { "i", value } }); }
-		public static void SetFloat(string key, float value) { Put(key, new Dictionary<string, float> { { "f", value } }); }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return TryGet(key, JsonValueKind.String, out var e) ? e.GetString() : defaultValue; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue)
-		{
-			return TryGet(key, JsonValueKind.Object, out var e) && e.TryGetProperty("i", out var v) ? v.GetInt32() : defaultValue;
-		}
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			return TryGet(key, JsonValueKind.Object, out var e) && e.TryGetProperty("f", out var v) ? v.GetSingle() : defaultValue;
-		}
 		public static bool HasKey(string key) { lock (gate) return key != null && Values.ContainsKey(key); }
 		public static void DeleteKey(string key)
 		{
@@ -272,13 +259,10 @@ namespace UnityEngine
 	/// <summary>Memory figures of this process (GC heap), in bytes.</summary>
 	public static class Profiler
 	{
-		public static bool enabled { get; set; }
 		public static uint usedHeapSize { get { return (uint)Math.Min(uint.MaxValue, GC.GetTotalMemory(false)); } }
 		public static uint GetMonoHeapSize() { return (uint)Math.Min(uint.MaxValue, GC.GetGCMemoryInfo().HeapSizeBytes); }
 		public static uint GetMonoUsedSize() { return (uint)Math.Min(uint.MaxValue, GC.GetTotalMemory(false)); }
 		public static uint GetTotalAllocatedMemory() { return (uint)Math.Min(uint.MaxValue, GC.GetTotalAllocatedBytes()); }
 		public static uint GetTotalReservedMemory() { return (uint)Math.Min(uint.MaxValue, Environment.WorkingSet); }
-		public static void BeginSample(string name) { }
-		public static void EndSample() { }
 	}
 }

@@ -65,7 +65,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null, false) { }
 		public WWW(string url, WWWForm form) : this(url, form?.data ?? new byte[0], form?.headers, true) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null, postData != null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, postData != null) { }
 
 		WWW(string url, byte[] postData, Dictionary<string, string> headers, bool post)

@@ -16,7 +16,7 @@ public class tk2dCamera : MonoBehaviour
 
 	public float ZoomFactor = 1.0f;
 
-	/// A resolution to use instead of the screen's (in the editor only when forceResolutionInEditor).
+	/// A resolution the game asks for instead of the screen's; kept only, as nothing is rendered.
 	public Vector2 forceResolution = Vector2.zero;
 	public bool forceResolutionInEditor;
 }

@@ -14,7 +14,7 @@ public class tk2dSpriteAnimationFrame
 [System.Serializable]
 public class tk2dSpriteAnimationClip
 {
-	public enum WrapMode { Loop, LoopSection, Once, PingPong, RandomFrame, RandomLoop, Single }
+	public enum WrapMode { Loop, Once, Single }
 
 	public string name = "";
 	public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
@@ -44,7 +44,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	float clipTime;
 	bool playing;
 
-	public tk2dSpriteAnimationClip CurrentClip { get { return currentClip; } }
 	public bool Playing { get { return playing; } }
 	public int CurrentFrame { get; private set; }
 

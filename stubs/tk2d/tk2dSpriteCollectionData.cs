@@ -1,5 +1,5 @@
 // Stand-in for 2D Toolkit's tk2dSpriteCollectionData and tk2dSpriteDefinition: a named list of sprite
-// definitions looked up by name or id. Holds no textures; UnloadTextures only records the call.
+// definitions looked up by name or id. Holds no textures, so UnloadTextures has nothing to do.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,8 +12,6 @@ public class tk2dSpriteDefinition
 public class tk2dSpriteCollectionData : MonoBehaviour
 {
 	public tk2dSpriteDefinition[] spriteDefinitions = new tk2dSpriteDefinition[0];
-
-	public bool TexturesUnloaded { get; private set; }
 
 	/// The collection in use for this platform: this one.
 	public tk2dSpriteCollectionData inst { get { return this; } }
@@ -40,6 +38,5 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 
 	public void UnloadTextures()
 	{
-		TexturesUnloaded = true;
 	}
 }

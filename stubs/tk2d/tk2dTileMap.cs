@@ -1,6 +1,6 @@
 // Stand-in for 2D Toolkit's tk2dTileMap and its runtime types (namespace tk2dRuntime.TileMap: Layer,
 // SpriteChannel, SpriteChunk): a grid of tile ids per layer, kept in memory. SetTile marks the layer
-// dirty, Build clears the dirty flags and counts the builds. Nothing is drawn.
+// dirty, Build clears the dirty flags. Nothing is drawn.
 using UnityEngine;
 using tk2dRuntime.TileMap;
 
@@ -69,8 +69,6 @@ public class tk2dTileMap : MonoBehaviour
 	/// The sprite collection the tiles are drawn from.
 	public tk2dSpriteCollectionData Editor__SpriteCollection;
 
-	public int BuildCount { get; private set; }
-
 	Layer GetLayer(int layer, bool create)
 	{
 		if (layer < 0) return null;
@@ -109,6 +107,5 @@ public class tk2dTileMap : MonoBehaviour
 	{
 		foreach (var l in Layers)
 			foreach (var chunk in l.spriteChannel.chunks) chunk.Dirty = false;
-		BuildCount++;
 	}
 }

@@ -13,8 +13,6 @@ public class tk2dUIDragItem : tk2dUIBaseItemControl
 	bool isDragging;
 	Vector3 offset;
 
-	public bool IsDragging { get { return isDragging; } }
-
 	void OnEnable()
 	{
 		if (uiItem)

@@ -1,7 +1,7 @@
 // Stand-in for 2D Toolkit's tk2dUIItem (and tk2dUITouch): a touchable UI item. Nothing is hit-tested;
-// the host or a test presses it with SimulateDown / SimulateRelease / SimulateClick, which raise the
-// item's events (OnDown, OnUp, OnClick, OnRelease and their ...UIItem forms) and send the message
-// names set on sendMessageTarget, as the real item does for a touch.
+// the host or a test presses it with SimulateDown / SimulateMove / SimulateRelease / SimulateClick, which
+// raise the item's events (OnDown, OnUp, OnClick, OnRelease and the ...UIItem forms of the last three)
+// and send the message names set on sendMessageTarget, as the real item does for a touch.
 using System;
 using UnityEngine;
 
@@ -21,7 +21,6 @@ public class tk2dUIItem : MonoBehaviour
 	public event Action OnUp;
 	public event Action OnClick;
 	public event Action OnRelease;
-	public event Action<tk2dUIItem> OnDownUIItem;
 	public event Action<tk2dUIItem> OnUpUIItem;
 	public event Action<tk2dUIItem> OnClickUIItem;
 	public event Action<tk2dUIItem> OnReleaseUIItem;
@@ -37,7 +36,6 @@ public class tk2dUIItem : MonoBehaviour
 	bool isPressed;
 
 	public tk2dUIItem ParentUIItem { get { return parentUIItem; } }
-	public bool IsPressed { get { return isPressed; } }
 
 	/// The touch that is pressing this item (its last position).
 	public tk2dUITouch Touch { get; private set; }
@@ -84,7 +82,7 @@ public class tk2dUIItem : MonoBehaviour
 		if (!CanTakeInput || isPressed) return false;
 		Touch = new tk2dUITouch(position);
 		isPressed = true;
-		Raise(OnDown, OnDownUIItem, SendMessageOnDownMethodName);
+		Raise(OnDown, null, SendMessageOnDownMethodName);
 		return true;
 	}
 

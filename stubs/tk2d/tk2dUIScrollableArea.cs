@@ -1,5 +1,5 @@
 // Stand-in for 2D Toolkit's tk2dUIScrollableArea and tk2dUIScrollbar: they keep their lengths and
-// scroll value (0..1). Setting Value raises OnScroll (and the scrollbar's message);
+// scroll value (0..1). Setting the scrollbar's Value raises its OnScroll and message;
 // SetScrollPercentWithoutEvent does not. Nothing moves on screen.
 using System;
 using UnityEngine;
@@ -13,20 +13,6 @@ public class tk2dUIScrollableArea : MonoBehaviour
 	public GameObject contentContainer;
 
 	float value;
-
-	public event Action<tk2dUIScrollableArea> OnScroll;
-
-	public float Value
-	{
-		get { return value; }
-		set
-		{
-			float v = Mathf.Clamp01(value);
-			if (v == this.value) return;
-			this.value = v;
-			if (OnScroll != null) OnScroll(this);
-		}
-	}
 
 	public void SetScrollPercentWithoutEvent(float percent)
 	{

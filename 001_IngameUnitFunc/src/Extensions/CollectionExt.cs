@@ -35,7 +35,7 @@ namespace Extensions
 
 		public static bool IsNullOrEmpty<T>(this ICollection<T> source)
 		{
-			return source == null || source.Count == 0;
+			return ListHelper.IsNullOrEmpty(source);
 		}
 
 		public static bool IsEmpty<T>(this ICollection<T> source)
@@ -129,7 +129,7 @@ namespace Extensions
 		/// <summary>The item at index, default when the index is out of range.</summary>
 		public static T safeGet<T>(this IList<T> list, int index)
 		{
-			return (list != null && 0 <= index && index < list.Count) ? list[index] : default(T);
+			return getOr(list, index);
 		}
 
 		/// <summary>Makes the list hold the items of src, in order.</summary>

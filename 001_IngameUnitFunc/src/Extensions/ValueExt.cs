@@ -50,37 +50,24 @@ namespace Extensions
 			return 0 <= value && value < n;
 		}
 
-		/// <summary>The value as an int (a number, or a text of one); defaultValue otherwise.</summary>
 		public static int getInt(this object value, int defaultValue)
 		{
-			if (value is int) return (int)value;
-			if (value is long || value is short || value is byte || value is double || value is float) return Convert.ToInt32(value);
-			var s = value as string;
-			return s != null ? StringHelper.GetIntOr(s, defaultValue) : defaultValue;
+			return ObjectHelper.getInt(value, defaultValue);
 		}
 
-		/// <summary>The value as a float (a number, or a text of one); defaultValue otherwise.</summary>
 		public static float getFloat(this object value, float defaultValue)
 		{
-			if (value is float) return (float)value;
-			if (value is double || value is int || value is long || value is short || value is byte) return Convert.ToSingle(value);
-			var s = value as string;
-			return s != null ? StringHelper.GetFloatOr(s, defaultValue) : defaultValue;
+			return ObjectHelper.getFloat(value, defaultValue);
 		}
 
-		/// <summary>The value as a text (null stays defaultValue).</summary>
 		public static string getString(this object value, string defaultValue)
 		{
-			return value == null ? defaultValue : value.ToString();
+			return ObjectHelper.getString(value, defaultValue);
 		}
 
-		/// <summary>The value as a flag (a bool, a number not 0, or "true"/"1"); defaultValue otherwise.</summary>
 		public static bool getBool(this object value, bool defaultValue)
 		{
-			if (value is bool) return (bool)value;
-			if (value is int || value is long || value is short || value is byte) return Convert.ToInt64(value) != 0;
-			var s = value as string;
-			return s != null ? StringHelper.GetBoolOr(s, defaultValue) : defaultValue;
+			return ObjectHelper.getBool(value, defaultValue);
 		}
 
 		public static bool isNullOrEmpty(this string s)
@@ -89,11 +76,6 @@ namespace Extensions
 		}
 
 		public static string Commalize(this int value)
-		{
-			return StringHelper.Commalize(value);
-		}
-
-		public static string Commalize(this long value)
 		{
 			return StringHelper.Commalize(value);
 		}

@@ -24,7 +24,7 @@ namespace IngameAutomaticRoom {
                 MasterManager.Instance.RoomMasters
                              .getOrNull(presetId);
             
-            mapping = this.toValues(roomPreset.mapping);
+            mapping = toValues(roomPreset.mapping);
             // Each tile reported by the callback becomes a trap piece with the reported id at that
             // position.
             image = IngameTileImage.Create(mapping, (_x, _y, _id) => {
@@ -49,7 +49,7 @@ namespace IngameAutomaticRoom {
         /// comma is allowed. Rows are reversed, so the last text line becomes row 0. int.Parse
         /// throws on any non-numeric field.
         /// </summary>
-        private int[][] toValues(string str) {
+        internal static int[][] toValues(string str) {
             var splits   = str.Split('\n');
             var valuesList = new List<int[]>();
 
