@@ -21,7 +21,8 @@ public class DamageTests
 	{
 		BootTests.StartFresh();
 		SingletonMonoBehaviour<SettingManager>.Instance.ImportSettings(JsonMapper.ToObject<SettingMasterBaseModel[]>(
-			"[{\"keyStr\":\"ingameIsEnableElemRev\",\"prmStr\":\"" + (elemRev ? 1 : 0) + "\"},{\"keyStr\":\"ingameIsEnableDamageShapeRev\",\"prmStr\":\"1\"}]"));
+			"[{\"keyStr\":\"ingameIsEnableElemRev\",\"prmStr\":\"" + (elemRev ? 1 : 0) + "\"},{\"keyStr\":\"ingameIsEnableDamageShapeRev\",\"prmStr\":\"1\"},"
+			+ "{\"keyStr\":\"ingame_ElemLvToPercent\",\"prmStr\":\"5,10,15\"}]"));
 		SingletonMonoBehaviour<MasterManager>.Instance.UnitGrowMasterManager.Import(JsonMapper.ToObject<UnitGrowMasterBaseModel[]>("[]"));
 		SingletonMonoBehaviour<UnitManager>.Instance.ImportUnit(JsonMapper.ToObject<UnitMasterBaseModel[]>(Units));
 		SingletonMonoBehaviour<UnitManager>.Instance.ImportUnitFunc(JsonMapper.ToObject<UnitFuncMasterBaseModel[]>(
@@ -39,8 +40,9 @@ public class DamageTests
 	[Fact]
 	public void AnElementAdvantageAndTheTargetsResistanceAddTheirPercentsToTheDamage()
 	{
-		// Red attacker +25% against green, green target -10% against red: 200 * (100 + 25 - 10) / 100.
-		Assert.Equal(200 * (100 + 25 - 10) / 100, Deal(true, 0, 0, 101, 102, 200));
+		// Red attacker +25% against green, +5% for its element attack level (0), green target -10%
+		// against red: 200 * (100 + 25 + 5 - 10) / 100.
+		Assert.Equal(200 * (100 + 25 + 5 - 10) / 100, Deal(true, 0, 0, 101, 102, 200));
 	}
 
 	[Fact]
@@ -52,14 +54,14 @@ public class DamageTests
 	[Fact]
 	public void AnIgnoreDefenceFunctionKeepsTheAttackBonusButSkipsTheResistance()
 	{
-		Assert.Equal(200 * (100 + 25) / 100, Deal(true, 0, 1, 101, 102, 200));
+		Assert.Equal(200 * (100 + 25 + 5) / 100, Deal(true, 0, 1, 101, 102, 200));
 	}
 
 	[Fact]
 	public void AFunctionOfAnotherElementTakesTheBonusOfThatElementsMasterAndTheResistanceToIt()
 	{
 		// A blue (2) function from a red unit: the blue master (unit 2) gives +40 against green; the target resists only red.
-		Assert.Equal(200 * (100 + 40) / 100, Deal(true, 2, 0, 101, 102, 200));
+		Assert.Equal(200 * (100 + 40 + 5) / 100, Deal(true, 2, 0, 101, 102, 200));
 	}
 
 	[Fact]

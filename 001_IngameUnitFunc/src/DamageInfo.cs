@@ -54,7 +54,8 @@ public class DamageInfo
 	/// <summary>
 	/// Final damage dealt by di to target, never below 0. The attack side adds the actor's element
 	/// bonus against the target's element (taken from the unit master of the function element when
-	/// the function changes the actor's element); the defence side adds the target's resistance to
+	/// the function changes the actor's element) and the percent the settings give its element
+	/// attack level; the defence side adds the target's resistance to
 	/// the function element and to the damage shape. All revisions are percentages summed before
 	/// they are applied, so +20 and -20 cancel. Base 100 with +25 gives 125.
 	/// </summary>
@@ -67,6 +68,10 @@ public class DamageInfo
 		if (settings.ingameIsEnableElemRev)
 		{
 			rev += GetAtkElemRev(actor, target, di.actorFuncElem);
+			if (IsElem(di.actorFuncElem))
+			{
+				rev += ElemMasterModel.GetPercentByElemLv(di.actorAtkElemLv);
+			}
 			if (!isWithOutDfs && IsElem(di.actorFuncElem))
 			{
 				rev += target.ElemDfsDamageRevMap.GetPercent(di.actorFuncElem);
