@@ -392,10 +392,13 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 		}, () => onSubmit(defName, defCode));
 	}
 
-	/// <summary>Asks whether the name and invite code entered are right.</summary>
-	public void ShowNameAndCodeCheckDialog(string name, string code, Action whenYes, Action whenNo)
+	/// <summary>
+	/// Asks whether the name and invite code entered are right: No runs whenRetry (enter them again),
+	/// Yes runs whenOk.
+	/// </summary>
+	public void ShowNameAndCodeCheckDialog(string name, string code, Action whenRetry, Action whenOk)
 	{
-		ShowSimpleDialog(string.IsNullOrEmpty(code) ? name : name + "\n" + code, whenYes, whenNo, false);
+		ShowSimpleDialog(string.IsNullOrEmpty(code) ? name : name + "\n" + code, whenOk, whenRetry, false);
 	}
 
 	/// <summary>
@@ -405,7 +408,7 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 	{
 		ShowDialogWithName<InputDialogController>("NameChangeDialog", dialog =>
 		{
-			dialog.Setup(onSubmit, onCanceled);
+			dialog.Setup(onSubmit, onCanceled, name);
 		}, onCanceled, true);
 	}
 

@@ -172,13 +172,17 @@ public class GameRuleManager : SingletonMonoBehaviour<GameRuleManager>,
 	}
 
 	/// <summary>
-	/// Removes the local general save data; loading again writes the defaults.
+	/// Removes the local general save data; loading again writes the defaults. The uuid (the login
+	/// id) is kept: after a transfer the server has tied the transferred account to it.
 	/// </summary>
 	public void ClearSaveData()
 	{
 		var saveManager = SingletonMonoBehaviour<SaveManager>.Instance;
+		var uuid = saveManager.GetUuid();
 		saveManager.RemoveSaveData();
 		saveManager.Load();
+		saveManager.SaveData.uuid = uuid;
+		saveManager.Save();
 	}
 
 	public void GotoHomeWithReloadPlayer()

@@ -974,7 +974,8 @@ public partial class IngameSceneController : SceneController
 			bool isEnd = false;
 
 			//フェールダイアログのコルーチン
-			yield return Routine_FailFlow(enabledFailDialogLayoutFlags, (resultType)=>{
+			// The routine updater steps no nested routine, so the dialog runs on its own.
+			StartCoroutine(Routine_FailFlow(enabledFailDialogLayoutFlags, (resultType)=>{
 				switch(resultType)
 				{
 					default:
@@ -1011,6 +1012,8 @@ public partial class IngameSceneController : SceneController
 												IngameHelper.AppLog("CanContinueCheck After isOk");
 											}
 
+											// The party comes back to life, as in RecoverByContinue.
+											RecoverOwnUnits();
 											RefleshIngameProgress();
 											SaveResumeModel();
 											rule.endFlags &= ~IngameSceneController.EnEndFlags.IsGameOvering;
@@ -1080,7 +1083,7 @@ public partial class IngameSceneController : SceneController
 						}
 						break;
 				}
-			});
+			}));
 
 			//終了まで待機
 			while(!isEnd)

@@ -20,7 +20,7 @@ public partial class IngameSceneController : SceneController {
 		PlayerDead  = 1 << 1, // プレイヤーユニットが死亡して終了
 		BossDead    = 1 << 2, // ボスユニットが死亡して終了
 		PlayerRetire = 1 << 3, // プレイヤーが戦いを諦めてリタイアしたフラグ
-		IsGameOvering = 1 << 4, // ゲームオーバー処理中 (コンティニュー・救助で解除)
+		IsGameOvering = PlayerDead | PlayerRetire, // ゲームオーバーの理由 (コンティニュー・救助で解除)
 	}
 	
 	public enum EnWaitFlags {

@@ -28,12 +28,14 @@ public class InputDialogController : DialogController
 		this.submitButtonColor = GameObjectHelper.GetOrAddComponent<ColoredObjectCollection>(this.submitButtonObj);
 	}
 
-	public void Setup(Action<string> _onSubmit, Action _onCanceled)
+	public void Setup(Action<string> _onSubmit, Action _onCanceled, string text = null)
 	{
 		this.onSubmit = _onSubmit;
 		this.onCanceled = _onCanceled;
 		this.codeInput.Text = string.Empty;
 		this.SetButtonEnable(false);
+		// A given text (the name entered before) is shown again and can be submitted as it is.
+		this.codeInput.Text = text ?? string.Empty;
 	}
 
 	private void OnTextChange(tk2dUITextInput ti)

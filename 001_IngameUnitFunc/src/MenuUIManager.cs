@@ -241,7 +241,8 @@ public class MenuUIManager : MonoBehaviourSubInstanceOf<MenuSceneController, Men
 		var ui = ShowMenuUI<PurchaseLogUIController>("PurchaseLogUI");
 		if (ui != null)
 		{
-			ui.Setup(onCompleted);
+			// The log's back button only calls this back, so the log is closed here.
+			ui.Setup(() => ui.Hide(onCompleted));
 		}
 		return ui;
 	}

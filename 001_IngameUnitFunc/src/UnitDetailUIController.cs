@@ -51,7 +51,8 @@ public class UnitDetailUIController : MenuUIController {
 		Types.UnitInformation.Flavor
 	};
 
-	private bool IsSetFavEnabled { get; set; }
+	// On for the player's own units; master views and FavStateCustom turn it off.
+	private bool IsSetFavEnabled { get; set; } = true;
 
 	void Awake() {
 		favButtonSprite = GameObjectHelper.GetComponent<tk2dSprite>(favButtonObj);
