@@ -37,7 +37,8 @@ public static class BattleManager
 	}
 
 	/// <summary>
-	/// One slot the end room's bonus may come from: a bonus box shown with the given visual.
+	/// One slot the end room's bonus may come from: its own copy of a bonus box, shown with the
+	/// given visual, so two slots made from one box keep their own looks.
 	/// </summary>
 	public class IngameSliceParam
 	{
@@ -45,8 +46,8 @@ public static class BattleManager
 
 		public IngameSliceParam(BonusButton _button, int visual)
 		{
-			button = _button;
-			button.visual = visual;
+			button = new BonusButton { itemKind = _button.itemKind, itemId = _button.itemId, itemNum = _button.itemNum,
+				bonusKind = _button.bonusKind, visual = visual, handleList = _button.handleList };
 		}
 
 		public MapBonusKind bonusKind { get { return button.bonusKind; } }

@@ -143,6 +143,12 @@ public class IngameProgressModel
 	}
 
 	/// <summary>
+	/// The end room of the floor being played and its bonus box (IngameState.FloorArguments), kept
+	/// so a resumed floor gives the same box.
+	/// </summary>
+	public IngameState.EndRoom endRoom = new IngameState.EndRoom();
+
+	/// <summary>
 	/// Floor index on which the quest's treasure was got; -1 while it has not been.
 	/// </summary>
 	public int treasureGotFloorIndex = -1;

@@ -434,6 +434,7 @@ public partial class IngameSceneController : SceneController
 
     // Dropping the floor progress and setting the state to None makes the next floor start fresh.
     SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.floor = null;
+    SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.endRoom = new IngameState.EndRoom();
     SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.SetState(IngameProgressStates.None);
 
     nextFloorRoot = true;

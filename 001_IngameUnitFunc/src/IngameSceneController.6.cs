@@ -338,6 +338,10 @@ public partial class IngameSceneController : SceneController
 
 					var itemId = clip.itemId;
 					var itemNum = clip.itemNum;
+					// The floor's bonus box (a handle of the end room's box) is the quest's treasure of this floor.
+					if( IngameState.FloorArguments.endRoom.handleList.Contains( pieceId ) ) {
+						SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.treasureGotFloorIndex = rule.floorIndex;
+					}
 					var isUnit = MasterDataId.IsAnyUnit( itemId );
 					var isSummonUnit = ( clip.SummonUnitStageId > 0 );
 

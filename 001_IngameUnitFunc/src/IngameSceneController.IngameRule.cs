@@ -26,13 +26,18 @@ public partial class IngameSceneController : SceneController
 		public bool dropSlotDecided;
 
 		/// <summary>
-		/// Stage room id of the room the floor's treasure drops in; 0 for none.
+		/// Stage room id of the room the floor's treasure drops in; 0 for none. The room chosen is
+		/// marked used under the floor's slot label.
 		/// </summary>
-		public int treasureDropRoomId;
+		public int treasureDropRoomId
+		{
+			get { return dropRoomId; }
+			set { dropRoomId = value; roomHistogram.Add(ConceptModel.SlotLabel, value); }
+		}
+		int dropRoomId;
 
 		/// <summary>
-		/// Rooms already used, by slot label (see SectorConceptModel.SlotLabel). Nothing fills it
-		/// yet, so every room counts as unused.
+		/// Rooms already used, by slot label (see SectorConceptModel.SlotLabel).
 		/// </summary>
 		public readonly RoomHistogram roomHistogram = new RoomHistogram();
 
@@ -133,14 +138,29 @@ public partial class IngameSceneController : SceneController
 			var backup = new BattleManager.BonusButton { bonusKind = MapBonusKind.None };
 			endRoom.backupVisual = 0;
 			onGotSlot(item.itemId, new IngameSliceParam(limited, Defs.BonusBoxVisual.PLUSV), new IngameSliceParam(backup, endRoom.backupVisual));
+
+			// The box the slot gave is put in the end room as a treasure; its piece is the box's handle.
+			var boxRoom = stage.GetRoomOrNullById(endRoom.uref.roomId);
+			if (boxRoom == null || endRoom.bonusItemId == 0) { return; }
+			var scene = IngameSceneController.Instance;
+			int lastId = lastStagePieceId;
+			scene.AddTreasure(endRoom.bonusItemId, endRoom.bonusItemNum, IngameHelper.GetGridPoses(boxRoom.insideGridRect, scene.IsPiecePutableTile));
+			if (lastStagePieceId != lastId) { endRoom.handleList.Add(lastStagePieceId); }
 		}
 
 		/// <summary>
-		/// Room ids used under each label (read only: see roomHistogram).
+		/// Room ids used under each label.
 		/// </summary>
 		public class RoomHistogram
 		{
 			public readonly Dictionary<string, List<int>> result = new Dictionary<string, List<int>>();
+
+			public void Add(string label, int roomId)
+			{
+				List<int> ids;
+				if (!result.TryGetValue(label, out ids)) { result[label] = ids = new List<int>(); }
+				if (!ids.Contains(roomId)) { ids.Add(roomId); }
+			}
 		}
 
 		public class FloorRooms : List<IngameRoom>

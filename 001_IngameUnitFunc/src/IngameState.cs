@@ -46,6 +46,18 @@ public static class IngameState
 
 	public static class FloorArguments
 	{
-		public static EndRoom endRoom = new EndRoom();
+		/// <summary>
+		/// The running quest's (its saved progress holds it; a new quest or floor starts a new one).
+		/// </summary>
+		public static EndRoom endRoom
+		{
+			get
+			{
+				var progress = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress;
+				// Saves made before the end room was kept load without it.
+				if (progress.endRoom == null) { progress.endRoom = new EndRoom(); }
+				return progress.endRoom;
+			}
+		}
 	}
 }

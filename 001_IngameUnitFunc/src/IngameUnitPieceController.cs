@@ -632,14 +632,14 @@ public class IngameUnitPieceController : IngamePieceController
     }
 
     /// <summary>
-    /// The ids (dress types) of the abilities active on the unit.
+    /// The ability ids (UnitAbilityMasterModel.id) of the unit's abilities.
     /// </summary>
     public List<int> GetActiveAbilityIdList()
     {
         var ids = new List<int>();
-        foreach (var dress in Dresser.activeDresses)
+        foreach (var ability in unitWithLv.Abilities)
         {
-            if (dress.isAbility && !dress.isEnd) { ids.Add(dress.dressType); }
+            ids.Add(ability.id);
         }
         return ids;
     }

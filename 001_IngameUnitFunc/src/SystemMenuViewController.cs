@@ -24,7 +24,7 @@ public class SystemMenuViewController : MenuListBaseController
 
 	private void TriggerNameChange()
 	{
-		DialogHelper.ShowNameSet(SingletonMonoBehaviour<UserManager>.Instance.UserName, _ => { }, null);
+		DialogHelper.ShowNameChange(SingletonMonoBehaviour<UserManager>.Instance.UserName, null, null);
 	}
 
 	private void TriggerIdCheck()
