@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using UniRx;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The start as the host runs it, against the game server stand-in: GAME START, then the title's first run.</summary>
+public class GameServerTitleTests
+{
+	/// <summary>Boots to the debug start menu with the stand-in running at the ini file's address.</summary>
+	internal static GameServer.Server BootWithServer()
+	{
+		BootTests.BootToDebugStart();
+		var server = new GameServer.Server(Constants.IniFileUrl);
+		server.Start();
+		return server;
+	}
+
+	/// <summary>Runs the game's stream to its end; the error it ends with, if any.</summary>
+	internal static Exception Run<T>(IObservable<T> stream, Action<T> onNext = null)
+	{
+		bool done = false;
+		Exception error = null;
+		stream.Subscribe(r => onNext?.Invoke(r), ex => { error = ex; done = true; }, () => done = true);
+		Assert.True(EngineLoop.RunUntil(() => done, 1200));
+		return error;
+	}
+
+	/// <summary>Boots with the stand-in, loads the title's data and the player as the title does.</summary>
+	internal static GameServer.Server BootToHome()
+	{
+		var server = BootWithServer();
+		Assert.Null(Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForTitleIfNeed()));
+		Assert.Null(Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+		return server;
+	}
+
+	[Fact]
+	public void GameStartLoadsTheTitleDataAndTheFirstRunRegistersThePlayer()
+	{
+		using (var server = BootWithServer()) {
+			var titlePrefab = ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Title));
+			var log = RebootPathTests.CaptureLog(() => {
+				GUIRecorder.Press("GAME START");
+				Assert.True(EngineLoop.RunUntil(() => server.Answered.Count == 3, 1200));
+				EngineLoop.RunUntil(() => false, 30);
+			});
+			Assert.Equal(new[] { "/ini", "login 0", "master 0" }, server.Answered);
+			Assert.Contains(titlePrefab, log);
+			Assert.Equal((int)server.Player["id"], WWWHelper.GetUid());
+			Assert.Equal((string)server.Player["name"], SingletonMonoBehaviour<UserManager>.Instance.UserName);
+			var unitMaster = server.Data("master/units").AsArray().First();
+			Assert.Equal((string)unitMaster["name"], SingletonMonoBehaviour<UnitManager>.Instance.UnitMasters[(int)unitMaster["id"]].name);
+			var text = server.Data("master/texts").AsArray().First();
+			Assert.Equal((string)text["text"], TextHelper.Get((int)text["id"]));
+
+			// The title's first run: the player, a name, the first tutorial step; an invite code that nobody has.
+			Assert.Null(Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+			var user = SingletonMonoBehaviour<UserManager>.Instance.User;
+			Assert.Equal((int)server.Player["coin"], user.coin);
+			Assert.True(user.tutorialId <= 1);
+			Assert.Null(Run(WWWHelper.CommonRequestWithRetryAndCancelStream<PlayerNameSetOperation, PlayerNameResultModel>(ope => ope.Setup("Hiro"))
+				.Do(res => SingletonMonoBehaviour<UserManager>.Instance.UserName = res.name)));
+			Assert.Equal("Hiro", SingletonMonoBehaviour<UserManager>.Instance.UserName);
+			Assert.Equal("Hiro", (string)server.Player["name"]);
+			Assert.Null(Run(WWWHelper.RequestTutorial(2)));
+			Assert.Equal(2, (int)server.Player["tutorialId"]);
+			// The error path ends at the error dialog, a prefab this build lacks.
+			log = RebootPathTests.CaptureLog(() => {
+				WWWHelper.CommonRequestWithRetryAndCancelStream<InviteCodeOperation, WWWModel>(ope => ope.Setup("NOBODY", Types.RetryDialogType.YesNoOrAny))
+					.Subscribe(_ => Assert.Fail("accepted"));
+				Assert.True(EngineLoop.RunUntil(() => server.Answered.Count == 7, 1200));
+				EngineLoop.RunUntil(() => false, 30);
+			});
+			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
+			Assert.Null(server.Player["invitedBy"]);
+			Assert.Equal(new[] { "player 0", "playerName 0", "tutorial 0", "invite_code 10001" }, server.Answered.Skip(3));
+		}
+	}
+}
