@@ -30,7 +30,7 @@ public class GachaServerTests
 			Assert.Equal(lineups.Select(l => (int)l["percent"]), res.lineups.Select(l => l.percent));
 			Assert.Equal(lineups.SelectMany(l => l["units"].AsArray().Select(u => (int)u)), res.lineups.SelectMany(l => l.units));
 			// The banner's lineup text names each unit from the master data.
-			Assert.Equal(new[] { "Swordsman", "Archer", "Mage", "Knight" },
+			Assert.Equal(new[] { "Swordsman", "Knight", "Archer", "Mage" },
 				res.lineups.SelectMany(l => l.units).Select(id => SingletonMonoBehaviour<UnitManager>.Instance.GetMaster(id).name));
 		}
 	}

@@ -3,7 +3,7 @@ using System.Linq;
 using LitJson;
 using Xunit;
 
-/// <summary>The unit lists of the unit screens on local data: their sort orders and the sell list.</summary>
+/// <summary>The unit screens' rules on local data: the box's sort orders and the compound preview's levels (the sell list is read against the stand-in in UnitServerTests).</summary>
 public class UnitBoxTests
 {
 	/// <summary>The player as the login's user load gives it: the units and decks given, every other list empty.</summary>
@@ -47,17 +47,6 @@ public class UnitBoxTests
 		Assert.Equal(new long[] { 3, 4, 1, 2 }, Sorted(user, Types.SortType.Seq));
 		// Deck members first in deck order, then the rest.
 		Assert.Equal(new long[] { 3, 1, 4, 2 }, Sorted(user, Types.SortType.Deck));
-	}
-
-	[Fact]
-	public void TheSellListLeavesOutFavouritesDeckMembersAndStock()
-	{
-		var user = BootWithUnits();
-
-		var sellable = user.GetUnitList().FindAll(unit => unit.IsUnrelated);
-
-		Assert.Equal(new long[] { 2 }, sellable.Select(u => u.id).ToArray());
-		Assert.Equal(new long[] { 5 }, user.GetStockUnitList().Select(u => u.id).ToArray());
 	}
 
 	[Fact]
