@@ -10,7 +10,8 @@ using UniRx;
 using UnityEngine;
 using Xunit;
 
-/// <summary>From a local server: the title's data (ini file, login, master data), the asset bundles, a tutorial step, a transfer.</summary>
+/// <summary>The title and the account: the title data, a tutorial step, the transfer, deletion and the name against the
+/// game server stand-in; the asset bundles from a local server.</summary>
 public class TitleHomeTests
 {
 	/// <summary>Answers each request with the body the path gives (null: 404) until disposed.</summary>
@@ -46,63 +47,37 @@ public class TitleHomeTests
 
 	static byte[] Utf8(string s) { return Encoding.UTF8.GetBytes(s); }
 
-	static string Ini(string root)
+	static UserModel User { get { return SingletonMonoBehaviour<UserManager>.Instance.User; } }
+
+	static string Setting(GameServer.Server server, string key)
 	{
-		return "{\"publicVer\":1,\"servers\":[{\"hostType\":\"stable\",\"url\":\"" + root + "/api/\",\"abUrl\":\"" + root + "/ab/\"}]}";
+		return (string)server.Data("master/settings").AsArray().First(s => (string)s["keyStr"] == key)["prmStr"];
 	}
 
-	/// <summary>Every master table of the reply, empty unless given.</summary>
-	static string Masters(Dictionary<string, string> tables)
-	{
-		var fields = typeof(MasterAllResult).GetFields().Where(f => f.FieldType.IsArray).Select(f => f.Name);
-		return "{\"code\":0," + string.Join(",", fields.Select(n => "\"" + n + "\":" + (tables.ContainsKey(n) ? tables[n] : "[]"))) + "}";
-	}
-
-	static void Wait(IObservable<Unit> stream)
+	/// <summary>Runs a request coroutine of the game (as a screen starts it) to its end.</summary>
+	static void RunRoutine(System.Collections.IEnumerator routine)
 	{
 		bool done = false;
-		Exception error = null;
-		stream.Subscribe(_ => { }, ex => { error = ex; done = true; }, () => done = true);
-		Assert.True(EngineLoop.RunUntil(() => done, 600));
-		Assert.Null(error);
+		Observable.FromCoroutine(() => routine).Subscribe(_ => { }, () => done = true);
+		Assert.True(EngineLoop.RunUntil(() => done, 1200));
 	}
 
 	[Fact]
-	public void TitleDataLogsInAndGivesTheMasterDataToEachManager()
+	public void TheTitleDataReachesTheSettingsTheTutorialStepsAndTheStoriesOncePerBoot()
 	{
-		BootTests.BootToDebugStart();
-		var masters = Masters(new Dictionary<string, string> {
-			{ "settings", "[{\"keyStr\":\"root_ConnectTimeoutSec\",\"prmStr\":\"45\"},{\"keyStr\":\"root_Inherit_Help\",\"prmStr\":\"help.html\"}]" },
-			{ "texts", "[{\"id\":10013,\"text\":\"Clear the cache?\"}]" },
-			{ "tutorialSteps", "[{\"id\":2000},{\"id\":2100},{\"id\":3000}]" },
-			{ "theaterStories", "[{\"id\":101,\"triggerType\":101},{\"id\":102,\"triggerType\":101}]" },
-			{ "units", "[{\"id\":1001,\"name\":\"Liena\"}]" },
-		});
-		using (var server = new LocalServer(path => {
-			switch (path) {
-			case "/ini": return Utf8(Ini(new Uri(Constants.IniFileUrl).GetLeftPart(UriPartial.Authority)));
-			case "/api/login": return Utf8("{\"code\":0,\"player\":{\"id\":7,\"name\":\"Taro\",\"inviteCode\":\"INV7\",\"displayId\":\"1234567\"},\"abVersion\":\"3\"}");
-			case "/api/master": return Utf8(masters);
-			default: return null;
-			}
-		})) {
-			Wait(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForTitleIfNeed());
-			Assert.Equal(new[] { "/ini", "/api/login", "/api/master" }, server.Paths.ToArray());
+		using (var server = GameServerTitleTests.BootToHome()) {
+			Assert.Equal((string)server.Player["inviteCode"], SingletonMonoBehaviour<UserManager>.Instance.InviteCode);
+			Assert.Equal((string)server.Player["abVersion"], SingletonMonoBehaviour<SettingManager>.Instance.abVersion);
+			Assert.Equal(Setting(server, "root_Inherit_Help"), SingletonMonoBehaviour<SettingManager>.Instance.Settings.root_Inherit_Help);
+			Assert.Equal(int.Parse(Setting(server, "root_ConnectRetryCnt")), SingletonMonoBehaviour<WWWManager>.Instance.ConnectRetryCnt);
+			Assert.Equal(3000, TutorialStepMasterManager.Instance.GetNextStep(2000));
+			Assert.Equal(TutorialStepMasterManager.Completed, TutorialStepMasterManager.Instance.GetNextStep(9999));
+			Assert.Equal(new[] { 2 }, SingletonMonoBehaviour<MasterManager>.Instance.GetTheaterStoriesByTriggerType(TheaterStoryTriggerType.HomeOpenSector).Select(s => s.id));
+			// Loaded once a boot: a second call asks nothing.
+			var asked = server.Answered.Count;
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForTitleIfNeed()));
+			Assert.Equal(asked, server.Answered.Count);
 		}
-
-		Assert.Equal(7, WWWHelper.GetUid());
-		Assert.Equal("Taro", SingletonMonoBehaviour<UserManager>.Instance.UserName);
-		Assert.Equal("INV7", SingletonMonoBehaviour<UserManager>.Instance.InviteCode);
-		Assert.Equal("3", SingletonMonoBehaviour<SettingManager>.Instance.abVersion);
-		Assert.Equal("help.html", SingletonMonoBehaviour<SettingManager>.Instance.Settings.root_Inherit_Help);
-		Assert.Equal(45, SingletonMonoBehaviour<WWWManager>.Instance.ConnectTimeoutSec);
-		Assert.Equal("Clear the cache?", TextHelper.Get(10013));
-		Assert.Equal(3000, TutorialStepMasterManager.Instance.GetNextStep(2100));
-		Assert.Equal(TutorialStepMasterManager.Completed, TutorialStepMasterManager.Instance.GetNextStep(3000));
-		Assert.Equal(new[] { 101, 102 }, SingletonMonoBehaviour<MasterManager>.Instance.GetTheaterStoriesByTriggerType(101).Select(s => s.id).ToArray());
-		Assert.Equal("Liena", SingletonMonoBehaviour<UnitManager>.Instance.UnitMasters[1001].name);
-		// Loaded once a boot: a second call asks nothing.
-		Wait(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForTitleIfNeed());
 	}
 
 	[Fact]
@@ -151,50 +126,89 @@ public class TitleHomeTests
 	[Fact]
 	public void ATutorialStepMovesThePlayerToTheNextStepAndTellsTheServerTheStepEntered()
 	{
-		BootTests.BootToDebugStart();
-		var root = new Uri(Constants.IniFileUrl).GetLeftPart(UriPartial.Authority);
-		SingletonMonoBehaviour<WWWManager>.Instance.Host = new HostModel { url = root + "/api/" };
-		TutorialStepMasterManager.Instance.Import(LitJson.JsonMapper.ToObject<TutorialStepMasterBaseModel[]>("[{\"id\":2000},{\"id\":2100},{\"id\":3000}]"));
-		var user = UnitBoxTests.SetUser("[]", "[]");
-		using (var server = new LocalServer(path => path == "/api/tutorial" ? Utf8("{\"code\":0}") : null)) {
-			var step = new Tutorial.TutorialStepEmpty(2100);
-			Assert.Equal(3000, user.tutorialId);
+		using (var server = GameServerTitleTests.BootToHome()) {
+			var step = new Tutorial.TutorialStepEmpty(2000);
+			Assert.Equal(3000, User.tutorialId);
 			bool done = false;
 			Observable.FromCoroutine(step.Enter).Subscribe(_ => { }, () => done = true);
-			Assert.True(EngineLoop.RunUntil(() => done && server.Bodies.Count == 1, 600));
-			Assert.Equal("/api/tutorial", server.Paths.Single());
-			Assert.Contains("id=2100", server.Bodies.Single());
+			Assert.True(EngineLoop.RunUntil(() => done && server.Answered.Last() == "tutorial 0", 1200));
+			Assert.Equal(2000, (int)server.Player["tutorialId"]);
+			new Tutorial.TutorialStepEmpty(9999);
+			Assert.Equal(Defs.TutorialStepId.Finish, User.tutorialId);
 		}
-		new Tutorial.TutorialStepEmpty(3000);
-		Assert.Equal(Defs.TutorialStepId.Finish, user.tutorialId);
 	}
 
 	[Fact]
-	public void AfterATransferTheLocalDataIsClearedAndTheNextLoginUsesTheSameUuid()
+	public void TheSystemMenusTransferCodeMovesThePlayerAtTheTitleWhichClearsTheLocalDataAndKeepsTheUuid()
 	{
-		BootTests.BootToDebugStart();
-		var root = new Uri(Constants.IniFileUrl).GetLeftPart(UriPartial.Authority);
-		SingletonMonoBehaviour<WWWManager>.Instance.Host = new HostModel { url = root + "/api/" };
-		var saves = SingletonMonoBehaviour<SaveManager>.Instance;
-		var uuid = saves.GetUuid();
-		saves.SaveData.userLv = 12;
-		saves.Save();
-		using (var server = new LocalServer(path => path == "/api/inherit/inherit" ? Utf8("{\"code\":0}")
-			: path == "/api/login" ? Utf8("{\"code\":0,\"player\":{\"id\":5}}") : null)) {
-			bool done = false;
-			Observable.FromCoroutine(() => WWWHelper.RequestPlayerInherit(123, "code9", _ => done = true)).Subscribe();
-			Assert.True(EngineLoop.RunUntil(() => done, 600));
-			Assert.Contains("code9", server.Bodies[0]);
+		using (var server = GameServerTitleTests.BootToHome()) {
+			var saves = SingletonMonoBehaviour<SaveManager>.Instance;
+			var uuid = saves.GetUuid();
+			saves.SaveData.userLv = 12;
+			saves.Save();
+			// The system menu asks for a code; the transfer dialog would show it.
+			PlayerDataInheritBaseModel inherit = null;
+			RunRoutine(WWWHelper.RequestPlayerInheritIssue(res => inherit = res.inherit));
+			Assert.Equal((int)server.Player["id"], inherit.inheritId);
+			Assert.False(string.IsNullOrEmpty(inherit.inheritCode));
 
+			// The other device's title sends them, then clears its data and reboots.
+			bool moved = false;
+			RunRoutine(WWWHelper.RequestPlayerInherit(inherit.inheritId, inherit.inheritCode, _ => moved = true));
+			Assert.True(moved);
 			SingletonMonoBehaviour<GameRuleManager>.Instance.ClearSaveData();
 			Assert.Equal(0, saves.SaveData.userLv);
 			saves.Load();
 			Assert.Equal(uuid, saves.GetUuid());
+			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestLogin(saves.GetUuid())));
 
-			done = false;
-			WWWHelper.RequestLogin(saves.GetUuid()).Subscribe(_ => done = true);
-			Assert.True(EngineLoop.RunUntil(() => done, 600));
-			Assert.Contains(uuid, server.Bodies[1]);
+			// The code is used up: a second transfer is refused with the game's error dialog.
+			var log = RebootPathTests.CaptureLog(() => {
+				Observable.FromCoroutine(() => WWWHelper.RequestPlayerInherit(inherit.inheritId, inherit.inheritCode, _ => Assert.Fail("moved twice"))).Subscribe();
+				Assert.True(EngineLoop.RunUntil(() => server.Answered.Last() == "inherit/inherit 10002", 1200));
+				EngineLoop.RunUntil(() => false, 30);
+			});
+			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
+		}
+	}
+
+	[Fact]
+	public void TheTitlesDeleteRemovesThePlayerAndClearsTheLocalData()
+	{
+		using (var server = GameServerTitleTests.BootToHome()) {
+			var saves = SingletonMonoBehaviour<SaveManager>.Instance;
+			saves.SaveData.userLv = 12;
+			saves.Save();
+			bool deleted = false;
+			RunRoutine(WWWHelper.RequestPlayerDataDelete(_ => {
+				SingletonMonoBehaviour<GameRuleManager>.Instance.ClearSaveData();
+				deleted = true;
+			}));
+			Assert.True(deleted);
+			Assert.True((bool)server.Player["deleted"]);
+			Assert.Equal(0, saves.SaveData.userLv);
+		}
+	}
+
+	[Fact]
+	public void TheSystemMenusNameChangeTakesTheServersNameAndABlankNameEndsAtTheErrorDialog()
+	{
+		using (var server = GameServerTitleTests.BootToHome()) {
+			// The name dialog's submit, as DialogHelper.ShowNameChange sends it.
+			Action<string> submit = name => WWWHelper.RequestWithRetry<PlayerNameChangeOperation, PlayerNameResultModel>(
+				ope => ope.Setup(name), res => SingletonMonoBehaviour<UserManager>.Instance.UserName = res.name,
+				_ => DialogHelper.ShowNameChange(name, null, null));
+			submit("Mika");
+			Assert.True(EngineLoop.RunUntil(() => SingletonMonoBehaviour<UserManager>.Instance.UserName == "Mika", 1200));
+			Assert.Equal("Mika", (string)server.Player["name"]);
+
+			var log = RebootPathTests.CaptureLog(() => {
+				submit("  ");
+				Assert.True(EngineLoop.RunUntil(() => server.Answered.Last() == "playerName 10001", 1200));
+				EngineLoop.RunUntil(() => false, 30);
+			});
+			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
+			Assert.Equal("Mika", SingletonMonoBehaviour<UserManager>.Instance.UserName);
 		}
 	}
 }
