@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The shop's purchase stream against the billing stand-in, which takes no payment.</summary>
+/// <summary>The shop: the purchase stream against the billing stand-in, which takes no payment unless a test approves
+/// it, the product list, the log and stamina recovery against the game server stand-in.</summary>
 public class PurchaseTests
 {
 	[Fact]
@@ -29,5 +32,57 @@ public class PurchaseTests
 		Assert.Equal(Types.ResponseCode.ClPurchaseSystemFailed, appError.code);
 		Assert.Contains("GoogleIAB.purchaseProduct(gem_100", log);
 		Assert.DoesNotContain("consumeProduct", log);
+	}
+
+	static UserModel User { get { return SingletonMonoBehaviour<UserManager>.Instance.User; } }
+
+	[Fact]
+	public void TheShopListsTheStoresProductsAndAnApprovedPurchaseIsValidatedConsumedAndLogged()
+	{
+		using (var server = GameServerTitleTests.BootToHome()) {
+			User.tutorialId = 9999;
+			var purchases = SingletonMonoBehaviour<PurchaseManager>.Instance;
+			// The store sells one of the server's two products.
+			GoogleIAB.TestSkus.Add(new GoogleSkuInfo(new Dictionary<string, object> { { "productId", "gem_500" }, { "price", "¥1,200" } }));
+			try {
+				Assert.Null(GameServerTitleTests.Run(purchases.RequestInitInventory()));
+				var product = Assert.Single(purchases.GetProducts());
+				Assert.Equal(550, product.Count);
+				Assert.Equal(1200, product.PriceInt);
+				Assert.False(purchases.HasIncompletePurchase);
+
+				// This test approves the purchase: the stand-in validates the receipt, the store consumes it.
+				GoogleIAB.TestApprovePurchases = true;
+				var gem = (int)server.Player["gem"];
+				ValidatePurchaseResultModel paid = null;
+				var log = RebootPathTests.CaptureLog(() => Assert.Null(GameServerTitleTests.Run(purchases.PurchaseStream("gem_500"), res => paid = res)));
+				Assert.Equal(550, paid.increaseGem);
+				Assert.Equal(gem + 550, User.gem);
+				Assert.Contains("GoogleIAB.consumeProduct(gem_500)", log);
+			} finally {
+				GoogleIAB.TestApprovePurchases = false;
+				GoogleIAB.TestSkus.Clear();
+			}
+
+			PurchaseLogResultModel logs = null;
+			WWWHelper.RequestWithRetry<PurchaseLogOperation, PurchaseLogResultModel>(ope => ope.Setup(), res => logs = res);
+			Assert.True(EngineLoop.RunUntil(() => logs != null, 1200));
+			Assert.Equal(new[] { 100, 550 }, logs.logs.Select(l => l.gem));
+		}
+	}
+
+	[Fact]
+	public void AStaminaItemRecoversTheLevelsFullStamina()
+	{
+		using (var server = GameServerTitleTests.BootToHome()) {
+			var potions = User.GetItemCount(MasterDataId.ItemStaminaHeal);
+			User.stamina = 3;
+			bool done = false;
+			WWWHelper.RequestRecoverStamina(false, () => done = true);
+			Assert.True(EngineLoop.RunUntil(() => done, 1200));
+			Assert.Equal(User.staminaMax, User.curStamina);
+			Assert.Equal((int)server.Player["stamina"], User.staminaMax);
+			Assert.Equal(potions - 1, User.GetItemCount(MasterDataId.ItemStaminaHeal));
+		}
 	}
 }
