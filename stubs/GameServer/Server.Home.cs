@@ -52,7 +52,7 @@ namespace GameServer
 			var friends = Data("friends").AsArray().OfType<JsonObject>();
 			var reply = new JsonObject {
 				["message"] = Messages.Count,
-				["frequest"] = friends.Count(f => (bool?)f["request"] == true),
+				["frequest"] = friends.Count(f => (string)f["request"] == "received"),
 				["frescue"] = friends.Count(f => f["rescue"] != null),
 				["rescuedDecks"] = new JsonArray(Rows(player["decks"], "rescue", 2).Select(d => (JsonNode)(int)d["deckId"]).ToArray()),
 				["bonus"] = bonus,
