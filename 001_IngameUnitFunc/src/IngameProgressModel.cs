@@ -158,7 +158,7 @@ public class IngameProgressModel
 	/// <summary>
 	/// The absolute floor number of the quest's first floor (its sector's floorStart).
 	/// </summary>
-	public int FloorBase
+	internal int FloorBase
 	{
 		get { return SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.sector.floorStart; }
 	}
