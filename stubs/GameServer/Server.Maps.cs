@@ -59,7 +59,8 @@ namespace GameServer
 			return (int)owner["mapCountRemain"];
 		}
 
-		/// <summary>Makes a map from the items put into it (they become its treasures), paid with gems or coins;
+		/// <summary>Makes a map from the items put into it (they become its treasures; its enemies are the master
+		/// units), paid with gems or coins;
 		/// with a base map of the player's (mid) the new map takes its place, one rebirth further when an item is a
 		/// rebirth item.</summary>
 		[Api("map/create")]
