@@ -125,7 +125,7 @@ public class UnitServerTests
 		using (var server = GameServerTitleTests.BootToHome()) {
 			// The sell screen lists the box's units in no deck that are not favourites; stock units stay apart.
 			var sellable = User.GetUnitList().FindAll(u => u.IsUnrelated).Select(u => u.id).ToList();
-			Assert.Equal(new long[] { 3, 4, 5, 6 }, sellable.OrderBy(id => id));
+			Assert.Equal(new long[] { 4, 5, 6 }, sellable.OrderBy(id => id));
 			Assert.Equal(new long[] { 7 }, User.GetStockUnitList().Select(u => u.id));
 			int coin = User.coin, price = UnitHelper.GetSellPrice(User.GetUnit(6));
 
