@@ -156,11 +156,12 @@ public class IngameProgressModel
 	public int TreasureGotFloorIndex { get { return treasureGotFloorIndex; } }
 
 	/// <summary>
-	/// The absolute floor number of the quest's first floor (its sector's floorStart).
+	/// The absolute floor number of the quest's first floor (its sector's floorStart). A method, not
+	/// a property: the save data (LitJson) writes every property, and before the start there is no sector.
 	/// </summary>
-	public int FloorBase
+	public int FloorBase()
 	{
-		get { return SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.sector.floorStart; }
+		return SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.sector.floorStart;
 	}
 
 	/// <summary>
@@ -170,7 +171,7 @@ public class IngameProgressModel
 	public void ApplyClearedFloor(int clearedFloorCount)
 	{
 		var questState = PlayerQuestState;
-		questState.currentFloor = Mathf.Max(questState.currentFloor, FloorBase + clearedFloorCount);
+		questState.currentFloor = Mathf.Max(questState.currentFloor, FloorBase() + clearedFloorCount);
 	}
 
 	/// <summary>
