@@ -253,4 +253,198 @@ public class QuestServerTests
 			Assert.Equal(stamina - cost, (int)server.Player["stamina"]);
 		}
 	}
+
+	// ---- the end ----
+
+	/// <summary>A story quest of the sector started with deck 1 and the supporter (the start screen's flow after its confirm).</summary>
+	static QuestIngameConcepts.StartOperationResult StartStory(int friendId)
+	{
+		ChooseStory(Sector);
+		ChooseSupporter(friendId);
+		return StartAfterConfirm(StartView(), out _);
+	}
+
+	/// <summary>The result scene (ResultSceneController.InitStream) on the in-game scene's StageResult: its request and what it applies, up to
+	/// the first result view, which the scene's absent prefab would hold: the stream ends at the view swap, on the missing navigation.</summary>
+	static void ResultScene()
+	{
+		var obj = new GameObject("ResultScene");
+		obj.SetActive(false);
+		var error = Run((IObservable<Unit>)Call(obj.AddComponent<ResultSceneController>(), "InitStream"));
+		Assert.IsType<NullReferenceException>(error);
+		Assert.Contains("InitStream", error.StackTrace);
+	}
+
+	static IObservable<SequenceResultType> RunState(IngameRequestStateBase state)
+	{
+		return Observable.Create<SequenceResultType>(observer => {
+			state.StateResCallback = result => { observer.OnNext(result); observer.OnCompleted(); };
+			return Observable.FromCoroutine(() => state.Routine_Run()).Subscribe(_ => { }, observer.OnError);
+		});
+	}
+
+	[Fact]
+	public void AClearedQuestsResultGivesTheCoinsDropsUnitsExpAndMissionsTheResultScreensRead()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			var coin = User.coin;
+			var exp = User.exp;
+			var herbs = User.GetItemCount(101);
+			var tickets = User.GetItemCount(12);
+			var unit1Exp = User.GetUnit(1).exp;
+			StartStory(3001);
+
+			// What the in-game scene kept of the run: coins, a herb and a unit dropped, the third floor reached, exp earned.
+			var quest = Rules.StagePrepare.progress.quest = new IngameProgress.Quest { dropCoin = 120, floorIndex = 2, score = 500, playerExp = 40 };
+			quest.dropedItems.Add(new IngameProgress.DropedItem(101, 2, 0));
+			quest.dropedItems.Add(new IngameProgress.DropedItem(10201, 1, 2));
+			quest.playerUnits.Add(new IngameProgress.PlayerUnitPiece { playerUnitId = 1, earnedExp = 30 });
+			// IngameSceneController.Routine_ToResult's result, then the result scene.
+			Rules.StageResult = IngameSceneController.CreateResultForStartView(true);
+			Assert.Equal(new[] { 1, 2 }, Rules.StageResult.sector.playerMissions.Select(m => m.missionId));
+			ResultScene();
+
+			Assert.Equal("quest/result 0", server.Answered.Last());
+			var result = Rules.StageResult;
+			Assert.True(result.isCleared);
+			Assert.False(result.isSkiped);
+			Assert.Equal(TextHelper.Get(23003), result.GetResultText());
+			var clear = result.apiResult.clearResult;
+			var common = result.apiResult.commonResult;
+			// The drop view: coins and gems after, the units and items got, the supporter's tickets; the level view: exp after, the units' exp.
+			Assert.Equal(coin + 120, clear.afterCoin);
+			Assert.Equal(User.gem, clear.afterGem);
+			Assert.Equal(new[] { (101, 2) }, clear.items.Select(i => (i.itemId, i.getTotal)));
+			var got = Assert.Single(clear.units);
+			Assert.Equal((10201, 2), (got.unitId, got.level));
+			Assert.Equal(11, clear.sItem.itemId);
+			Assert.True(clear.canRequest);
+			Assert.Equal(exp + 40, common.afterExp);
+			Assert.Equal(unit1Exp + 30, common.earnedUnits.Single(u => u.id == 1).exp);
+			Assert.Equal(500, result.scoreResult.clearScore);
+			// Applied by the result scene: the items after (the floor mission's reward, a gacha ticket, the herbs), the run's progress gone.
+			Assert.Equal(herbs + 2, User.GetItemCount(101));
+			Assert.Equal(tickets + 1, User.GetItemCount(12));
+			Assert.Null(Progresses.GetByDeckId(1));
+
+			// Home loads the player again: the deck is free, the new unit in the box, the sector marked cleared in the list.
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			Assert.False(User.GetDeck(1).IsPlaying);
+			Assert.Contains(User.GetUnitList(), u => u.unitId == 10201);
+			Assert.Equal(coin + 120, User.coin);
+			Select.NormalBlocks = null;
+			Assert.Equal(QuestList.BlockModel.BLOCK_IS_CLEAR, ChooseStory(Sector).type);
+			Assert.Equal(2, User.GetMission(1).state);
+
+			// A friend's rescue: a start with the friend's waiting deck gives the rescue to the floors; the result with them rescued, their item.
+			MenuManager.Instance.RescueFriendId = 2001;
+			MenuManager.Instance.RescueDeck = 1;
+			var res = StartStory(3001);
+			Assert.Equal(("Friend", 1), (res.rescue.playerName, (int)res.rescue.deckId));
+			Assert.Equal(res.floors.Length - 1, res.rescueFloor);
+			Rules.StagePrepare.progress.quest = new IngameProgress.Quest { rescuePlayerId = 2001, rescueDeckId = 1 };
+			Rules.StagePrepare.progress.quest.rescued.Add(res.rescue);
+			Rules.StageResult = IngameSceneController.CreateResultForStartView(true);
+			ResultScene();
+			Assert.Equal((101, 2), (Rules.StageResult.apiResult.clearResult.rItem.itemId, Rules.StageResult.apiResult.clearResult.rItem.getTotal));
+			Assert.Equal(herbs + 4, User.GetItemCount(101));
+			Assert.Empty(server.Data("quests")["rescues"].AsArray());
+		}
+	}
+
+	[Fact]
+	public void AFailedQuestContinuesForGemsAsksForRescueAndEndsInTheFailResult()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			var gem = User.gem;
+			StartStory(2001);
+
+			// The fail flow's continue: the price in gems, the continue counted.
+			Assert.Equal(SequenceResultType.Ok, Result(RunState(new IngameContinueStateRescue(true))));
+			Assert.Equal(gem - SingletonMonoBehaviour<SettingManager>.Instance.Settings.ingame_ContinueGem, User.gem);
+			Assert.Equal(1, User.GetQuestState(1).continuedCnt);
+			Assert.True(Rules.StagePrepare.progress.IsInContinue);
+			// Its rescue: the deck waits for a friend's rescue.
+			Assert.Equal(SequenceResultType.Ok, Result(RunState(new IngameRescueStateRescue())));
+			Assert.Equal(1, (int)server.Player["decks"][0]["rescue"]);
+			var rescue = Result(WWWHelper.RequestQuestRescue(1));
+			Assert.Equal(new[] { "Friend" }, rescue.names);
+
+			// IngameSceneController.Routine_ToFailResult's result, then the result scene.
+			Rules.StagePrepare.progress.quest = new IngameProgress.Quest { floorIndex = 1, playerExp = 15 };
+			Rules.StageResult = IngameSceneController.CreateResultForStartView(false);
+			Rules.StageResult.deckId = Rules.StagePrepare.progress.preStartInfo.deckId;
+			var exp = User.exp;
+			ResultScene();
+			Assert.Equal("quest/fail 0", server.Answered.Last());
+			Assert.False(Rules.StageResult.isCleared);
+			Assert.Equal(TextHelper.Get(23001), Rules.StageResult.GetResultText());
+			Assert.Equal(exp + 15, Rules.StageResult.apiResult.commonResult.afterExp);
+			Assert.Empty(server.Player["questStates"].AsArray());
+			Assert.Equal(0, (int)server.Player["decks"][0]["rescue"]);
+
+			// A continue once the quest has ended: the stand-in's error code, the game's error dialog.
+			ExpectError(server, RunState(new IngameContinueStateRescue(true)), "quest/continue 10001");
+			Assert.Equal(gem - SingletonMonoBehaviour<SettingManager>.Instance.Settings.ingame_ContinueGem, (int)server.Player["gem"]);
+		}
+	}
+
+	[Fact]
+	public void ASkipClearsAtOnceARestartGetsTheRunBackAndAResetEndsIt()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			// The skip (QuestStartViewController.SkipStream after its skip dialog): its request, the stamina, the result scene with no request.
+			ChooseStory(Sector);
+			ChooseSupporter(2001);
+			var view = StartView();
+			var stamina = User.curStamina;
+			Call(view, "SavePreStartInfo", Types.QuestFormatType.StoryOrEvent, true, 0);
+			var info = Rules.StagePrepare.progress.preStartInfo;
+			User.SetQuestSectorState(info.sectorId, 1);
+			var skipped = Result(WWWHelper.RequestQuestSkip(info.sectorId, info.activeFriend.id, info.deckId, 0, 0, info.activeFriend, 0, 0));
+			SingletonMonoBehaviour<UserManager>.Instance.ConsumeStamina(Select.selectSector.stamina);
+			Rules.StageResult = new StageResultModel { isCleared = true, isSkiped = true, apiResult = skipped };
+			var answered = server.Answered.Count;
+			ResultScene();
+			Assert.Equal(answered, server.Answered.Count);
+			Assert.True(Rules.StageResult.isSkiped);
+			Assert.Equal(TextHelper.Get(23004), Rules.StageResult.GetResultText());
+			Assert.Equal(stamina - Select.selectSector.stamina, (int)server.Player["stamina"]);
+			Assert.Equal(2, (int)server.Player["sectors"][0]["state"]);
+
+			// A start whose reply was lost (the app stopped): the deck plays on the stand-in and the saved run waits at its pre-start.
+			ChooseStory(Sector);
+			ChooseSupporter(2001);
+			Call(view, "SavePreStartInfo", Types.QuestFormatType.StoryOrEvent, false, 0);
+			info = Rules.StagePrepare.progress.preStartInfo;
+			var lost = Result(WWWHelper.RequestQuestStart(info.sectorId, info.activeFriend.id, info.deckId, 0, 0, 0));
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			Assert.True(User.GetDeck(1).IsPlaying);
+			// QuestRestartStream after its confirm: the run's data asked for again, saved with the block, the in-game scene asked for.
+			var progress = Progresses.GetByDeckId(1);
+			var isNeedData = progress.state == 2;
+			Assert.True(isNeedData);
+			Assert.True(User.GetDeck(1).QuestState.IsNormalQuest);
+			var restarted = Result(WWWHelper.RequestQuestRestart(progress.preStartInfo.deckId, isNeedData));
+			Call(view, "SaveStartBlock", progress, restarted);
+			Rules.StagePrepare.Clear();
+			Rules.StagePrepare.progress = progress;
+			var log = RebootPathTests.CaptureLog(() => { Rules.GotoIngame(); EngineLoop.RunUntil(() => false, 30); });
+			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
+			Assert.Equal(lost.floors.Select(f => f.fseed), Rules.StagePrepare.progress.playSector.floors.Select(f => f.fseed));
+			Assert.Equal(IngameProgressStates.StartBlock, progress.State);
+
+			// The reset (the restart whose saved run is gone): the stand-in ends the deck's quest, the game drops the run.
+			Assert.Null(Run(WWWHelper.RequestQuestReset(1)));
+			Progresses.RemoveByDeckId(1);
+			Assert.Empty(server.Player["questStates"].AsArray());
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			Assert.False(User.GetDeck(1).IsPlaying);
+			// A restart with no quest on the deck: the stand-in's error code, the game's error dialog.
+			ExpectError(server, WWWHelper.RequestQuestRestart(1, true), "quest/restart 10001");
+		}
+	}
 }

@@ -281,7 +281,7 @@ namespace GameServer
 				own["exp"] = N(Math.Max((long)own["exp"], (long)unit["exp"]));
 				earned.Add(Copy(own));
 			}
-			var exp = (long)Player["exp"] + (sector == null ? 0 : Int(sector, "playerExp"));
+			var exp = (long)Player["exp"] + (sector?["playerExp"] == null ? 0 : Int(sector, "playerExp"));
 			Player["exp"] = N(exp);
 			Player["level"] = N(MasterRows("playerLevels").OfType<JsonObject>().Where(r => (long)r["exp"] <= exp).Select(r => (int)r["level"]).DefaultIfEmpty((int)Player["level"]).Max());
 			var missions = Player["missions"].AsArray();
@@ -391,7 +391,7 @@ namespace GameServer
 					["afterCoin"] = Copy(Player["coin"]), ["units"] = units, ["items"] = items, ["afterGem"] = Copy(Player["gem"]), ["sItem"] = supportItem,
 					["rItem"] = rescueItem ?? Copy(run?["rItem"]), ["hasMapGrowth"] = false, ["growth"] = new JsonArray(), ["mapCopied"] = 0, ["canRequest"] = canRequest,
 				},
-				["scoreResult"] = ScoreResult(sector == null ? 0 : Int(sector, "score")),
+				["scoreResult"] = ScoreResult(sector?["score"] == null ? 0 : Int(sector, "score")),
 			};
 		}
 
@@ -409,7 +409,7 @@ namespace GameServer
 					["afterCoin"] = Copy(Player["coin"]), ["units"] = new JsonArray(), ["items"] = new JsonArray(), ["afterGem"] = Copy(Player["gem"]),
 					["hasMapGrowth"] = false, ["growth"] = new JsonArray(), ["mapCopied"] = 0, ["canRequest"] = false,
 				},
-				["scoreResult"] = ScoreResult(sector == null ? 0 : Int(sector, "score")),
+				["scoreResult"] = ScoreResult(sector?["score"] == null ? 0 : Int(sector, "score")),
 			};
 		}
 
@@ -428,7 +428,7 @@ namespace GameServer
 			TakeBlockPlay(block);
 			RaiseSectorState(Int(fields, "qid"), 2);
 			var deck = PlayerDeck(Int(fields, "did"));
-			var sector = new JsonObject { ["earnedUnits"] = new JsonArray(), ["playerExp"] = 0, ["score"] = 0 };
+			var sector = Plain(new JsonObject { ["earnedUnits"] = new JsonArray(), ["playerExp"] = 0, ["score"] = 0 });
 			foreach (var key in new[] { "unit0", "unit1", "unit2", "unit3" }) {
 				var unit = Rows(Player["units"], "id", (long)deck[key]).FirstOrDefault();
 				if (unit != null) sector["earnedUnits"].AsArray().Add(Copy(unit));
