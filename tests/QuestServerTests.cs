@@ -447,4 +447,86 @@ public class QuestServerTests
 			ExpectError(server, WWWHelper.RequestQuestRestart(1, true), "quest/restart 10001");
 		}
 	}
+
+	// ---- the tech quests ----
+
+	/// <summary>QuestSelectViewContoller.TriggerTech, QuestSelectTechViewController.whenSelect, QuestDetailTechViewController.whenStart, then the start screen.</summary>
+	static QuestStartViewController ChooseTech()
+	{
+		Select.Clear();
+		Select.questList = QuestSelectSceneModel.CreateTechQuest();
+		Select.questType = QuestType.TECH;
+		Select.selectQuest = Assert.Single(Select.questList).id;
+		Select.selectSector = Select.activeQuest.sectors[0];
+		Select.supportNpcId = SingletonMonoBehaviour<MasterManager>.Instance.TechquestScheduleMasters[Select.selectQuest].supportId;
+		return StartView();
+	}
+
+	/// <summary>A tech run that ended on the floor with the score, as the in-game scene leaves it, then the result scene.</summary>
+	static TechQuestOperation.TechQuestClearResult TechResult(int floor, int score)
+	{
+		Rules.StagePrepare.progress.quest = new IngameProgress.Quest { floorIndex = floor - 1, score = score };
+		Rules.StageResult = IngameSceneController.CreateResultForStartView(false);
+		ResultScene();
+		return Rules.StageResult.techResult.commonResult;
+	}
+
+	[Fact]
+	public void ATechQuestStartsFromTheTechListAndItsResultKeepsTheScoreTheFloorAndTheHighScore()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			Assert.True(SingletonMonoBehaviour<SettingManager>.Instance.Settings.techquest_IsEnable);
+			var view = ChooseTech();
+			var techquest = server.Data("master/techquests").AsArray().Single();
+			Assert.Equal((string)techquest["questName"], Select.activeQuest.name);
+			Assert.Equal((int)techquest["questLevel"], Select.selectSector.end);
+			var stamina = User.curStamina;
+			var cost = Select.selectSector.stamina;
+			Assert.True(cost > 0);
+
+			// The start: the stand-in's sectors made one run by QuestDataHelper.Convert, the in-game scene asked for with it.
+			var res = StartAfterConfirm(view, out var log);
+			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
+			var progress = Rules.StagePrepare.progress;
+			Assert.Same(res, progress.playSector);
+			Assert.Equal(Types.QuestFormatType.Tech, progress.preStartInfo.questFormatType);
+			Assert.Equal((int)techquest["id"], progress.preStartInfo.techQuestId);
+			Assert.Equal((int)techquest["questLevel"], res.floors.Length);
+			Assert.Equal((string)techquest["questName"], res.mapName);
+			Assert.All(res.floors, f => Assert.NotEmpty(f.rooms));
+			Assert.Equal(stamina - cost, User.curStamina);
+			Assert.Equal(stamina - cost, (int)server.Player["stamina"]);
+			Assert.True(User.GetDeck(1).QuestState.IsTechQuest);
+			GenerateFloors(res);
+			// The restart gets the same floors back.
+			var restarted = Result(WWWHelper.RequestTechquestRestart(1, true));
+			Assert.Equal(res.floors.Select(f => (f.fseed, f.pseed)), restarted.floors.Select(f => (f.fseed, f.pseed)));
+
+			// The second floor reached with 700: the floor's first-reach reward, the score kept as the high score.
+			var herbs = User.GetItemCount(101);
+			var first = TechResult(2, 700);
+			Assert.Equal("techquest/result 0", server.Answered.Last());
+			Assert.Equal(2, first.floor);
+			Assert.Equal(700, Rules.StageResult.scoreResult.clearScore);
+			Assert.Equal(700, Rules.StageResult.scoreResult.highScore);
+			Assert.Equal((101, 1), (first.floorFirstRewardItem.itemId, first.floorFirstRewardItem.cnt));
+			Assert.Equal(herbs + 1, User.GetItemCount(101));
+			Assert.Equal((700, 2, 1), (User.GetTechquestState(1).highScore, User.GetTechquestState(1).highFloor, User.GetTechquestState(1).playCount));
+			Assert.Null(Progresses.GetByDeckId(1));
+
+			// Again, the first floor with 300: no reward, the high score stays.
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			StartAfterConfirm(ChooseTech(), out _);
+			var second = TechResult(1, 300);
+			Assert.Null(second.floorFirstRewardItem);
+			Assert.Equal(700, Rules.StageResult.scoreResult.highScore);
+			Assert.Equal((300, 700, 2, 2), (User.GetTechquestState(1).lastScore, User.GetTechquestState(1).highScore, User.GetTechquestState(1).highFloor, User.GetTechquestState(1).playCount));
+
+			// A tech quest that does not exist: the stand-in's error code, the game's error dialog.
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			ExpectError(server, WWWHelper.RequestTechQuestStart(1, 99), "techquest/start 10001");
+			Assert.Empty(server.Player["questStates"].AsArray());
+		}
+	}
 }
