@@ -156,12 +156,11 @@ public class IngameProgressModel
 	public int TreasureGotFloorIndex { get { return treasureGotFloorIndex; } }
 
 	/// <summary>
-	/// The absolute floor number of the quest's first floor (its sector's floorStart). A method, not
-	/// a property: the save data (LitJson) writes every property, and before the start there is no sector.
+	/// The absolute floor number of the quest's first floor (its sector's floorStart).
 	/// </summary>
-	public int FloorBase()
+	internal int FloorBase
 	{
-		return SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.sector.floorStart;
+		get { return SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.sector.floorStart; }
 	}
 
 	/// <summary>
@@ -171,7 +170,7 @@ public class IngameProgressModel
 	public void ApplyClearedFloor(int clearedFloorCount)
 	{
 		var questState = PlayerQuestState;
-		questState.currentFloor = Mathf.Max(questState.currentFloor, FloorBase() + clearedFloorCount);
+		questState.currentFloor = Mathf.Max(questState.currentFloor, FloorBase + clearedFloorCount);
 	}
 
 	/// <summary>

@@ -545,7 +545,7 @@ public partial class IngameSceneController : SceneController
 
 			// The drop slot is decided once, once the absolute floor is reached: FloorBase 10 and
 			// floorIndex 2 qualify when currentFloor is 12 or more.
-			if (!rule.dropSlotDecided && pm.FloorBase() + rule.floorIndex <= pm.PlayerQuestState.currentFloor)
+			if (!rule.dropSlotDecided && pm.FloorBase + rule.floorIndex <= pm.PlayerQuestState.currentFloor)
 			{				
 				rule.dropSlotDecided = true;
 

@@ -376,7 +376,7 @@ namespace GameServer
 			}
 			JsonObject supportItem = null;
 			var canRequest = false;
-			if ((int)state["fid"] != 0) {
+			if (((int?)state["fid"] ?? 0) != 0) {
 				var supporter = Supporter((int)state["fid"]);
 				supportItem = new JsonObject { ["itemId"] = 11, ["getTotal"] = Setting("ticket_SupportUser") };
 				AddItem(11, Setting("ticket_SupportUser"));
