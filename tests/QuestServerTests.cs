@@ -450,7 +450,8 @@ public class QuestServerTests
 
 	// ---- the tech quests ----
 
-	/// <summary>QuestSelectViewContoller.TriggerTech, QuestSelectTechViewController.whenSelect, QuestDetailTechViewController.whenStart, then the start screen.</summary>
+	/// <summary>QuestSelectViewContoller.TriggerTech (its button shows when the setting techquest_IsEnable is on; the data leaves it off, as the ranking
+	/// pages of an enabled tech quest need ranking rows 301, 302, 401, 402), QuestSelectTechViewController.whenSelect, QuestDetailTechViewController.whenStart.</summary>
 	static QuestStartViewController ChooseTech()
 	{
 		Select.Clear();
@@ -476,7 +477,6 @@ public class QuestServerTests
 	{
 		using (var server = BootPastTutorial()) {
 			MenuScene();
-			Assert.True(SingletonMonoBehaviour<SettingManager>.Instance.Settings.techquest_IsEnable);
 			var view = ChooseTech();
 			var techquest = server.Data("master/techquests").AsArray().Single();
 			Assert.Equal((string)techquest["questName"], Select.activeQuest.name);

@@ -25,7 +25,7 @@ namespace GameServer
 			return row != null && int.TryParse((string)row["prmStr"], out var value) ? value : 0;
 		}
 
-		static DateTime Jst { get { return DateTime.UtcNow.AddHours(9); } }
+		static DateTime JstNow { get { return DateTime.UtcNow.AddHours(9); } }
 
 		static DateTime Date(JsonNode node)
 		{
@@ -62,7 +62,7 @@ namespace GameServer
 		{
 			var level = (int)Player["level"];
 			var max = MasterRows("playerLevels").OfType<JsonObject>().Where(r => (int)r["level"] <= level).Select(r => (int)r["stamina"]).LastOrDefault();
-			var minutes = (int)(Jst - Date(Player["staminaUpdateAt"])).TotalMinutes;
+			var minutes = (int)(JstNow - Date(Player["staminaUpdateAt"])).TotalMinutes;
 			return Math.Min((int)Player["stamina"] + minutes / Math.Max(1, Setting("stamina_RecoverTime")), max);
 		}
 
@@ -71,7 +71,7 @@ namespace GameServer
 			var current = CurrentStamina();
 			if (current < cost) throw new ServerError(BadParameter);
 			Player["stamina"] = N(current - cost);
-			Player["staminaUpdateAt"] = DateText(Jst);
+			Player["staminaUpdateAt"] = DateText(JstNow);
 		}
 
 		/// <summary>The supporter the start names: a player of data/friends.json, a support NPC, or the tutorial's guide (id 1).</summary>
@@ -88,7 +88,7 @@ namespace GameServer
 			var states = Player["questStates"].AsArray();
 			var state = Plain(new JsonObject {
 				["id"] = states.OfType<JsonObject>().Select(s => (int)s["id"]).DefaultIfEmpty(0).Max() + 1, ["deckId"] = deckId, ["mapId"] = 0,
-				["techquestId"] = techquestId, ["sectorId"] = sectorId, ["startTime"] = DateText(Jst), ["continuedCnt"] = 0,
+				["techquestId"] = techquestId, ["sectorId"] = sectorId, ["startTime"] = DateText(JstNow), ["continuedCnt"] = 0,
 				["currentFloor"] = 0, ["playingWaveNum"] = 1, ["fid"] = 0,
 			});
 			states.Add(state);
@@ -174,7 +174,7 @@ namespace GameServer
 				}
 			}
 			var bonus = MasterRows("bonusEvents").OfType<JsonObject>().FirstOrDefault(b => (int)b["target"] == 2 && (int)b["subTarget"] == blockId
-				&& (b["startAt"] == null || Date(b["startAt"]) <= Jst) && (b["endAt"] == null || Jst <= Date(b["endAt"])));
+				&& (b["startAt"] == null || Date(b["startAt"]) <= JstNow) && (b["endAt"] == null || JstNow <= Date(b["endAt"])));
 			return new JsonObject {
 				["blockId"] = blockId, ["startSector"] = sectorId, ["tilesetId"] = Copy(sectorRows[0]["tilesetId"]), ["mapName"] = Copy(block["name"]),
 				["rescue"] = rescue, ["rescueFloor"] = rescue == null ? 0 : floors.Count - 1, ["floors"] = floors, ["bossFloors"] = new JsonArray(),
@@ -196,7 +196,7 @@ namespace GameServer
 			}
 			if ((int)row["playCountRemain"] <= 0) throw new ServerError(BadParameter);
 			row["playCountRemain"] = N((int)row["playCountRemain"] - 1);
-			row["playedAt"] = DateText(Jst);
+			row["playedAt"] = DateText(JstNow);
 		}
 
 		[Api("quest/list")]
@@ -484,7 +484,7 @@ namespace GameServer
 			if ((long)deck["unit0"] == 0 || Rows(Player["questStates"], "deckId", deckId).Any()) throw new ServerError(BadParameter);
 			var techquest = Rows(MasterRows("techquests"), "id", tqid).FirstOrDefault() ?? throw new ServerError(BadParameter);
 			var schedule = Rows(MasterRows("techquestSchedules"), "id", tqid).FirstOrDefault() ?? throw new ServerError(BadParameter);
-			if ((schedule["startAt"] != null && Jst < Date(schedule["startAt"])) || (schedule["endAt"] != null && Date(schedule["endAt"]) < Jst)) throw new ServerError(BadParameter);
+			if ((schedule["startAt"] != null && JstNow < Date(schedule["startAt"])) || (schedule["endAt"] != null && Date(schedule["endAt"]) < JstNow)) throw new ServerError(BadParameter);
 			var first = Rows(MasterRows("techquestFloors"), "floor", 1).FirstOrDefault();
 			var state = NewQuestState(deckId, 1, tqid);
 			JsonObject sector;
@@ -521,7 +521,7 @@ namespace GameServer
 			if (tqid == 0 || !(fields["req"] is JsonObject req)) throw new ServerError(BadParameter);
 			var score = Int(req, "score");
 			var floor = Int(req, "floor");
-			var now = DateText(Jst);
+			var now = DateText(JstNow);
 			var states = Player["techquestStates"].AsArray();
 			var state = Rows(states, "techquestId", tqid).FirstOrDefault();
 			if (state == null) {
