@@ -370,7 +370,8 @@ public class QuestServerTests
 			Assert.Equal(SequenceResultType.Ok, Result(RunState(new IngameRescueStateRescue())));
 			Assert.Equal(1, (int)server.Player["decks"][0]["rescue"]);
 			var rescue = Result(WWWHelper.RequestQuestRescue(1));
-			Assert.Equal(new[] { "Friend" }, rescue.names);
+			Assert.Equal(server.Data("friends").AsArray().Where(f => (bool)f["friend"]).Select(f => (string)f["playerName"]), rescue.names);
+			Assert.Contains("Friend", rescue.names);
 
 			// IngameSceneController.Routine_ToFailResult's result, then the result scene.
 			Rules.StagePrepare.progress.quest = new IngameProgress.Quest { floorIndex = 1, playerExp = 15 };
