@@ -1,0 +1,533 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UniRx;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Quests and tech quests against the game server stand-in, grouped by screen: the quest choice (QuestSelect*), the start
+/// (QuestStartViewController), the end (the in-game scene's fail flow, ResultSceneController) and the tech quests. Each
+/// job runs the game's code as its screen joins it, up to where the next screen or a dialog would open (no prefab exists).
+/// </summary>
+public class QuestServerTests
+{
+	static GameRuleManager Rules { get { return SingletonMonoBehaviour<GameRuleManager>.Instance; } }
+	static UserModel User { get { return SingletonMonoBehaviour<UserManager>.Instance.User; } }
+	static QuestSelectSceneModel Select { get { return Rules.QuestSelect; } }
+	static IngameProgressManager Progresses { get { return SubInstanceOf<GameRuleManager, IngameProgressManager>.Instance; } }
+
+	const int Sector = 1001;
+
+	static Exception Run<T>(IObservable<T> stream, Action<T> onNext = null) { return GameServerTitleTests.Run(stream, onNext); }
+
+	static T Result<T>(IObservable<T> stream)
+	{
+		T result = default(T);
+		Assert.Null(Run(stream, r => result = r));
+		return result;
+	}
+
+	/// <summary>Boots with the stand-in, past the tutorial (its last step, as the tutorial sends it), the player loaded as home loads it.</summary>
+	static GameServer.Server BootPastTutorial()
+	{
+		var server = GameServerTitleTests.BootToHome();
+		Assert.Null(Run(WWWHelper.RequestTutorial(9999)));
+		Assert.Null(Run(Rules.LoadDataForHome()));
+		Assert.False(User.IsInTutorial);
+		return server;
+	}
+
+	/// <summary>The stream ends at the game's error dialog (a prefab this build lacks) after the stand-in answers the API with the code.</summary>
+	static void ExpectError<T>(GameServer.Server server, IObservable<T> stream, string answered)
+	{
+		var count = server.Answered.Count;
+		var emitted = false;
+		var log = RebootPathTests.CaptureLog(() => {
+			stream.Subscribe(_ => emitted = true, _ => { });
+			EngineLoop.RunUntil(() => server.Answered.Count > count, 1200);
+			EngineLoop.RunUntil(() => false, 30);
+		});
+		Assert.True(server.Answered.Count > count, log);
+		Assert.Equal(answered, server.Answered.Last());
+		Assert.False(emitted);
+		Assert.Contains("Prefabs/Dialog/CommonDialog", log);
+	}
+
+	static object Call(object target, string method, params object[] args)
+	{
+		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+	}
+
+	// ---- the quest choice ----
+
+	/// <summary>QuestSelectViewContoller.TriggerNormal, then QuestSelectNormalViewController.whenSelect and QuestDetailNormalViewController.whenStart.</summary>
+	static QuestList.BlockModel ChooseStory(int sectorId)
+	{
+		Select.Clear();
+		Select.questList = QuestSelectSceneModel.CreateNormalQuest();
+		Select.questType = QuestType.STORY;
+		var block = Select.questList.Single(b => b.sectors.Any(s => s.id == sectorId));
+		Select.selectQuest = block.id;
+		Select.selectSector = Select.activeQuest.sectors.Single(s => s.id == sectorId);
+		return block;
+	}
+
+	/// <summary>QuestSelectSupportViewController.OnActivated's request, then its whenSelect.</summary>
+	static void ChooseSupporter(int friendId)
+	{
+		Select.friendList = Result(WWWHelper.RequestQuestList()).friends;
+		Select.selectFriend = friendId;
+	}
+
+	[Fact]
+	public void TheQuestListShowsTheSectorsWithThePlayersStateAndTheStandInsSupporters()
+	{
+		using (var server = BootPastTutorial()) {
+			var block = ChooseStory(Sector);
+			var master = server.Data("master/questBlocks").AsArray().Single(b => (int)b["sectorId"] == Sector);
+			Assert.Equal((string)master["name"], block.name);
+			Assert.Equal(QuestList.BlockModel.BLOCK_IS_NEW, block.type);
+			var sector = Select.selectSector;
+			var sectorMaster = server.Data("master/questSectors").AsArray().Single(s => (int)s["id"] == Sector);
+			Assert.Equal((int)sectorMaster["stamina"], sector.stamina);
+			Assert.Equal((int)sectorMaster["floorCount"], sector.end);
+			Assert.Equal(UserModel.QUESTSTATE_NEW, sector.questState);
+
+			ChooseSupporter(2001);
+			var friends = server.Data("friends").AsArray();
+			Assert.Equal(friends.Select(f => (int)f["playerId"]), Select.friendList.Select(f => f.id));
+			var chosen = Select.SelectedFriend;
+			Assert.Equal("Friend", chosen.name);
+			Assert.True(chosen.friend);
+			Assert.True(chosen.supportPoint > 0);
+			Assert.True(chosen.GetLoginTimeSpan() > TimeSpan.Zero);
+
+			// The player's state marks the list: a sector tried once reads as begun after the player is loaded again.
+			server.Player["sectors"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("{\"id\":1,\"mapId\":0,\"sectorId\":" + Sector + ",\"state\":1}"));
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			Select.NormalBlocks = null;
+			Assert.Equal(QuestList.BlockModel.BLOCK_IS_NORMAL, ChooseStory(Sector).type);
+
+			// Asked for by a player the stand-in does not know (no login yet: uid 0): its error code, the game's error dialog.
+			typeof(GameRuleManager).GetProperty("Uid").SetValue(Rules, 0);
+			ExpectError(server, WWWHelper.RequestQuestList(), "quest/list 10002");
+		}
+	}
+
+	// ---- the start ----
+
+	/// <summary>The menu scene's object (the quest screens live in it: MenuManager keeps the rescue target), holding only its controller.</summary>
+	static void MenuScene()
+	{
+		new GameObject("MenuScene").AddComponent<MenuSceneController>();
+		Assert.NotNull(SubInstanceOf<MenuSceneController, MenuManager>.Instance);
+	}
+
+	/// <summary>The start screen as QuestStartViewController.OnActivated leaves it: the chosen supporter as its friend unit (its prefab's objects absent, so not activated).</summary>
+	static QuestStartViewController StartView()
+	{
+		var obj = new GameObject("QuestStartView");
+		obj.SetActive(false);
+		var view = obj.AddComponent<QuestStartViewController>();
+		var friend = Select.SelectedFriend;
+		typeof(QuestStartViewController).GetField("selectedFriendUnit", BindingFlags.Instance | BindingFlags.NonPublic)
+			.SetValue(view, friend == null ? null : PlayerUnitModel.CreateFromFriend(friend));
+		return view;
+	}
+
+	/// <summary>The start button (QuestStartViewController.TriggerStart's QuestStartStream) up to its checks' dialogs; the log of what it showed.</summary>
+	static string PressStart(GameServer.Server server, QuestStartViewController view)
+	{
+		var count = server.Answered.Count;
+		var log = RebootPathTests.CaptureLog(() => {
+			((IObservable<Unit>)Call(view, "QuestStartStream")).Subscribe(_ => Assert.Fail("started"), _ => { });
+			EngineLoop.RunUntil(() => false, 30);
+		});
+		Assert.Equal(count, server.Answered.Count);
+		return log;
+	}
+
+	/// <summary>QuestStartStream after its confirm dialog's Yes: the start info saved, the start request, the reply applied (the stamina and
+	/// the block's play taken, the block of the run saved, the quest state added), then the in-game scene asked for; the log of that ask.</summary>
+	static QuestIngameConcepts.StartOperationResult StartAfterConfirm(QuestStartViewController view, out string log)
+	{
+		var stamina = Select.selectSector.stamina;
+		var format = Select.QuestFormatType;
+		Call(view, "SavePreStartInfo", format, false, 0);
+		var info = Rules.StagePrepare.progress.preStartInfo;
+		IObservable<QuestIngameConcepts.StartOperationResult> request;
+		if (format == Types.QuestFormatType.StoryOrEvent) {
+			User.SetQuestSectorState(info.sectorId, 1);
+			request = WWWHelper.RequestQuestStart(info.sectorId, info.activeFriend.id, info.deckId, info.rescueTargetPlayerId, info.rescueTargetDeckId, 0);
+		} else {
+			request = WWWHelper.RequestTechQuestStart(info.deckId, info.techQuestId);
+		}
+		var res = Result(request);
+		Assert.True(string.IsNullOrEmpty(res.textViewMessage));
+		if (format == Types.QuestFormatType.StoryOrEvent) {
+			User.ReduceQuestBlockState_PlayCount(Select.selectQuest);
+		}
+		SingletonMonoBehaviour<UserManager>.Instance.ConsumeStamina(stamina);
+		Call(view, "SaveStartBlock", Rules.StagePrepare.progress, res);
+		User.QuestState_AddWithAssert(res.playerQuestState);
+		log = RebootPathTests.CaptureLog(() => {
+			Rules.GotoIngame();
+			EngineLoop.RunUntil(() => false, 30);
+		});
+		return res;
+	}
+
+	/// <summary>Each floor of the reply as the in-game scene's floor start takes it: the rooms joined into one floor, the rooms' enemies made units.</summary>
+	static void GenerateFloors(QuestIngameConcepts.StartOperationResult res)
+	{
+		for (var i = 0; i < res.floors.Length; i++) {
+			var rule = new IngameSceneController.IngameRule();
+			rule.ConceptModel = new SectorConceptModel(res, rule);
+			rule.floorIndex = i;
+			rule.rnd = RandomWrapper.CreateXorshift(rule.FloorModel.pseed);
+			rule.rndFloor = RandomWrapper.CreateXorshift(rule.FloorModel.fseed);
+			var rooms = new List<IngameRoom>();
+			IngameTileImage image = null;
+			new IngameAutomaticGeneration().ConceptGenerate(rule, (w, h) => image = IngameTileImage.CreateEmpty(w, h),
+				(x, y, size, room) => { rooms.Add(room); image.DrawImage(x * size, y * size, room.image); }, (pieces, x, y, room) => { });
+			Assert.Equal(res.floors[i].rooms.Length, rooms.Count);
+			Assert.Single(rooms, r => r.isStart);
+			foreach (var room in rooms) {
+				var enemies = SectorConceptModel.toEnemyList(room.ConceptRoom.normals.enemies, rule.FloorModel.floorLevelWidth);
+				Assert.All(enemies, e => Assert.NotNull(SingletonMonoBehaviour<UnitManager>.Instance.BunitMasters[e.unitId]));
+			}
+		}
+	}
+
+	[Fact]
+	public void TheStartTakesTheStaminaAndTheRepliesFloorsBecomeTheInGameScenesParameter()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			ChooseStory(Sector);
+			ChooseSupporter(3001);
+			var view = StartView();
+
+			// Too little stamina: the start button's own check offers the recovery dialog and sends nothing.
+			var staminaBefore = (int)server.Player["stamina"];
+			server.Player["stamina"] = 2;
+			server.Player["staminaUpdateAt"] = GameServer.Server.Now();
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			Assert.Contains("Prefabs/Dialog/StaminaRecoverConfirmDialog", PressStart(server, view));
+			server.Player["stamina"] = staminaBefore;
+			server.Player["staminaUpdateAt"] = "2026-01-01 00:00:00";
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			// Enough: the button asks to confirm.
+			Assert.Contains("Prefabs/Dialog/CommonDialog", PressStart(server, view));
+
+			var cost = Select.selectSector.stamina;
+			var stamina = User.curStamina;
+			var res = StartAfterConfirm(view, out var log);
+
+			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
+			var progress = Rules.StagePrepare.progress;
+			Assert.Same(res, progress.playSector);
+			Assert.Equal(IngameProgressStates.StartBlock, progress.State);
+			Assert.Same(progress, Progresses.GetByDeckId(1));
+			Assert.Equal(3001, progress.preStartInfo.activeFriend.id);
+			Assert.Equal(Sector, res.startSector);
+			Assert.Equal(3, res.floors.Length);
+			Assert.Equal(3, res.floors.Select(f => f.fseed).Distinct().Count());
+			Assert.All(res.floors, f => Assert.NotEmpty(f.rooms));
+			Assert.True(res.isRescue);
+			Assert.True(res.isContinue);
+			Assert.Null(res.rescue);
+			Assert.Equal(res.floors.Sum(f => f.rooms.Sum(r => r.normals.enemies.Length)), res.totalEnemyCount);
+			GenerateFloors(res);
+			// The stamina as the game takes it, and as the stand-in took it.
+			Assert.Equal(stamina - cost, User.curStamina);
+			Assert.Equal(stamina - cost, (int)server.Player["stamina"]);
+			Assert.True(User.GetDeck(1).IsPlaying);
+			Assert.Equal(Sector, User.GetQuestState(1).sectorId);
+			Assert.Equal(UserModel.QUESTSTATE_CHALLENGED, User.GetQuestSectorState(Sector));
+
+			// A sector that does not exist: the stand-in's error code, the game's error dialog; nothing is taken.
+			ExpectError(server, WWWHelper.RequestQuestStart(9999, 3001, 1, 0, 0, 0), "quest/start 10001");
+			Assert.Equal(stamina - cost, (int)server.Player["stamina"]);
+		}
+	}
+
+	// ---- the end ----
+
+	/// <summary>A story quest of the sector started with deck 1 and the supporter (the start screen's flow after its confirm).</summary>
+	static QuestIngameConcepts.StartOperationResult StartStory(int friendId)
+	{
+		ChooseStory(Sector);
+		ChooseSupporter(friendId);
+		return StartAfterConfirm(StartView(), out _);
+	}
+
+	/// <summary>The result scene (ResultSceneController.InitStream) on the in-game scene's StageResult: its request and what it applies, up to
+	/// the first result view, which the scene's absent prefab would hold: the stream ends at the view swap, on the missing navigation.</summary>
+	static void ResultScene()
+	{
+		var obj = new GameObject("ResultScene");
+		obj.SetActive(false);
+		var error = Run((IObservable<Unit>)Call(obj.AddComponent<ResultSceneController>(), "InitStream"));
+		Assert.IsType<NullReferenceException>(error);
+		Assert.Contains("InitStream", error.StackTrace);
+	}
+
+	static IObservable<SequenceResultType> RunState(IngameRequestStateBase state)
+	{
+		return Observable.Create<SequenceResultType>(observer => {
+			state.StateResCallback = result => { observer.OnNext(result); observer.OnCompleted(); };
+			return Observable.FromCoroutine(() => state.Routine_Run()).Subscribe(_ => { }, observer.OnError);
+		});
+	}
+
+	[Fact]
+	public void AClearedQuestsResultGivesTheCoinsDropsUnitsExpAndMissionsTheResultScreensRead()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			var coin = User.coin;
+			var exp = User.exp;
+			var herbs = User.GetItemCount(101);
+			var tickets = User.GetItemCount(12);
+			var unit1Exp = User.GetUnit(1).exp;
+			StartStory(3001);
+
+			// What the in-game scene kept of the run: coins, a herb and a unit dropped, the third floor reached, exp earned.
+			var quest = Rules.StagePrepare.progress.quest = new IngameProgress.Quest { dropCoin = 120, floorIndex = 2, score = 500, playerExp = 40 };
+			quest.dropedItems.Add(new IngameProgress.DropedItem(101, 2, 0));
+			quest.dropedItems.Add(new IngameProgress.DropedItem(10201, 1, 2));
+			quest.playerUnits.Add(new IngameProgress.PlayerUnitPiece { playerUnitId = 1, earnedExp = 30 });
+			// IngameSceneController.Routine_ToResult's result, then the result scene.
+			Rules.StageResult = IngameSceneController.CreateResultForStartView(true);
+			Assert.Equal(new[] { 1, 2 }, Rules.StageResult.sector.playerMissions.Select(m => m.missionId));
+			ResultScene();
+
+			Assert.Equal("quest/result 0", server.Answered.Last());
+			var result = Rules.StageResult;
+			Assert.True(result.isCleared);
+			Assert.False(result.isSkiped);
+			Assert.Equal(TextHelper.Get(23003), result.GetResultText());
+			var clear = result.apiResult.clearResult;
+			var common = result.apiResult.commonResult;
+			// The drop view: coins and gems after, the units and items got, the supporter's tickets; the level view: exp after, the units' exp.
+			Assert.Equal(coin + 120, clear.afterCoin);
+			Assert.Equal(User.gem, clear.afterGem);
+			Assert.Equal(new[] { (101, 2) }, clear.items.Select(i => (i.itemId, i.getTotal)));
+			var got = Assert.Single(clear.units);
+			Assert.Equal((10201, 2), (got.unitId, got.level));
+			Assert.Equal(11, clear.sItem.itemId);
+			Assert.True(clear.canRequest);
+			Assert.Equal(exp + 40, common.afterExp);
+			Assert.Equal(unit1Exp + 30, common.earnedUnits.Single(u => u.id == 1).exp);
+			Assert.Equal(500, result.scoreResult.clearScore);
+			// Applied by the result scene: the items after (the floor mission's reward, a gacha ticket, the herbs), the run's progress gone.
+			Assert.Equal(herbs + 2, User.GetItemCount(101));
+			Assert.Equal(tickets + 1, User.GetItemCount(12));
+			Assert.Null(Progresses.GetByDeckId(1));
+
+			// Home loads the player again: the deck is free, the new unit in the box, the sector marked cleared in the list.
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			Assert.False(User.GetDeck(1).IsPlaying);
+			Assert.Contains(User.GetUnitList(), u => u.unitId == 10201);
+			Assert.Equal(coin + 120, User.coin);
+			Select.NormalBlocks = null;
+			Assert.Equal(QuestList.BlockModel.BLOCK_IS_CLEAR, ChooseStory(Sector).type);
+			Assert.Equal(2, User.GetMission(1).state);
+
+			// A friend's rescue: a start with the friend's waiting deck gives the rescue to the floors; the result with them rescued, their item.
+			MenuManager.Instance.RescueFriendId = 2001;
+			MenuManager.Instance.RescueDeck = 1;
+			var res = StartStory(3001);
+			Assert.Equal(("Friend", 1), (res.rescue.playerName, (int)res.rescue.deckId));
+			Assert.Equal(res.floors.Length - 1, res.rescueFloor);
+			Rules.StagePrepare.progress.quest = new IngameProgress.Quest { rescuePlayerId = 2001, rescueDeckId = 1 };
+			Rules.StagePrepare.progress.quest.rescued.Add(res.rescue);
+			Rules.StageResult = IngameSceneController.CreateResultForStartView(true);
+			ResultScene();
+			Assert.Equal((101, 2), (Rules.StageResult.apiResult.clearResult.rItem.itemId, Rules.StageResult.apiResult.clearResult.rItem.getTotal));
+			Assert.Equal(herbs + 4, User.GetItemCount(101));
+			Assert.Empty(server.Data("quests")["rescues"].AsArray());
+		}
+	}
+
+	[Fact]
+	public void AFailedQuestContinuesForGemsAsksForRescueAndEndsInTheFailResult()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			var gem = User.gem;
+			StartStory(2001);
+
+			// The fail flow's continue: the price in gems, the continue counted.
+			Assert.Equal(SequenceResultType.Ok, Result(RunState(new IngameContinueStateRescue(true))));
+			Assert.Equal(gem - SingletonMonoBehaviour<SettingManager>.Instance.Settings.ingame_ContinueGem, User.gem);
+			Assert.Equal(1, User.GetQuestState(1).continuedCnt);
+			Assert.True(Rules.StagePrepare.progress.IsInContinue);
+			// Its rescue: the deck waits for a friend's rescue.
+			Assert.Equal(SequenceResultType.Ok, Result(RunState(new IngameRescueStateRescue())));
+			Assert.Equal(1, (int)server.Player["decks"][0]["rescue"]);
+			var rescue = Result(WWWHelper.RequestQuestRescue(1));
+			Assert.Equal(server.Data("friends").AsArray().Where(f => (bool)f["friend"]).Select(f => (string)f["playerName"]), rescue.names);
+			Assert.Contains("Friend", rescue.names);
+
+			// IngameSceneController.Routine_ToFailResult's result, then the result scene.
+			Rules.StagePrepare.progress.quest = new IngameProgress.Quest { floorIndex = 1, playerExp = 15 };
+			Rules.StageResult = IngameSceneController.CreateResultForStartView(false);
+			Rules.StageResult.deckId = Rules.StagePrepare.progress.preStartInfo.deckId;
+			var exp = User.exp;
+			ResultScene();
+			Assert.Equal("quest/fail 0", server.Answered.Last());
+			Assert.False(Rules.StageResult.isCleared);
+			Assert.Equal(TextHelper.Get(23001), Rules.StageResult.GetResultText());
+			Assert.Equal(exp + 15, Rules.StageResult.apiResult.commonResult.afterExp);
+			Assert.Empty(server.Player["questStates"].AsArray());
+			Assert.Equal(0, (int)server.Player["decks"][0]["rescue"]);
+
+			// A continue once the quest has ended: the stand-in's error code, the game's error dialog.
+			ExpectError(server, RunState(new IngameContinueStateRescue(true)), "quest/continue 10001");
+			Assert.Equal(gem - SingletonMonoBehaviour<SettingManager>.Instance.Settings.ingame_ContinueGem, (int)server.Player["gem"]);
+		}
+	}
+
+	[Fact]
+	public void ASkipClearsAtOnceARestartGetsTheRunBackAndAResetEndsIt()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			// The skip (QuestStartViewController.SkipStream after its skip dialog): its request, the stamina, the result scene with no request.
+			ChooseStory(Sector);
+			ChooseSupporter(2001);
+			var view = StartView();
+			var stamina = User.curStamina;
+			Call(view, "SavePreStartInfo", Types.QuestFormatType.StoryOrEvent, true, 0);
+			var info = Rules.StagePrepare.progress.preStartInfo;
+			User.SetQuestSectorState(info.sectorId, 1);
+			var skipped = Result(WWWHelper.RequestQuestSkip(info.sectorId, info.activeFriend.id, info.deckId, 0, 0, info.activeFriend, 0, 0));
+			SingletonMonoBehaviour<UserManager>.Instance.ConsumeStamina(Select.selectSector.stamina);
+			Rules.StageResult = new StageResultModel { isCleared = true, isSkiped = true, apiResult = skipped };
+			var answered = server.Answered.Count;
+			ResultScene();
+			Assert.Equal(answered, server.Answered.Count);
+			Assert.True(Rules.StageResult.isSkiped);
+			Assert.Equal(TextHelper.Get(23004), Rules.StageResult.GetResultText());
+			Assert.Equal(stamina - Select.selectSector.stamina, (int)server.Player["stamina"]);
+			Assert.Equal(2, (int)server.Player["sectors"][0]["state"]);
+
+			// A start whose reply was lost (the app stopped): the deck plays on the stand-in and the saved run waits at its pre-start.
+			ChooseStory(Sector);
+			ChooseSupporter(2001);
+			Call(view, "SavePreStartInfo", Types.QuestFormatType.StoryOrEvent, false, 0);
+			info = Rules.StagePrepare.progress.preStartInfo;
+			var lost = Result(WWWHelper.RequestQuestStart(info.sectorId, info.activeFriend.id, info.deckId, 0, 0, 0));
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			Assert.True(User.GetDeck(1).IsPlaying);
+			// QuestRestartStream after its confirm: the run's data asked for again, saved with the block, the in-game scene asked for.
+			var progress = Progresses.GetByDeckId(1);
+			var isNeedData = progress.state == 2;
+			Assert.True(isNeedData);
+			Assert.True(User.GetDeck(1).QuestState.IsNormalQuest);
+			var restarted = Result(WWWHelper.RequestQuestRestart(progress.preStartInfo.deckId, isNeedData));
+			Call(view, "SaveStartBlock", progress, restarted);
+			Rules.StagePrepare.Clear();
+			Rules.StagePrepare.progress = progress;
+			var log = RebootPathTests.CaptureLog(() => { Rules.GotoIngame(); EngineLoop.RunUntil(() => false, 30); });
+			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
+			Assert.Equal(lost.floors.Select(f => f.fseed), Rules.StagePrepare.progress.playSector.floors.Select(f => f.fseed));
+			Assert.Equal(IngameProgressStates.StartBlock, progress.State);
+
+			// The reset (the restart whose saved run is gone): the stand-in ends the deck's quest, the game drops the run.
+			Assert.Null(Run(WWWHelper.RequestQuestReset(1)));
+			Progresses.RemoveByDeckId(1);
+			Assert.Empty(server.Player["questStates"].AsArray());
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			Assert.False(User.GetDeck(1).IsPlaying);
+			// A restart with no quest on the deck: the stand-in's error code, the game's error dialog.
+			ExpectError(server, WWWHelper.RequestQuestRestart(1, true), "quest/restart 10001");
+		}
+	}
+
+	// ---- the tech quests ----
+
+	/// <summary>QuestSelectViewContoller.TriggerTech (its button shows when the setting techquest_IsEnable is on; the data leaves it off, as the ranking
+	/// pages of an enabled tech quest need ranking rows 301, 302, 401, 402), QuestSelectTechViewController.whenSelect, QuestDetailTechViewController.whenStart.</summary>
+	static QuestStartViewController ChooseTech()
+	{
+		Select.Clear();
+		Select.questList = QuestSelectSceneModel.CreateTechQuest();
+		Select.questType = QuestType.TECH;
+		Select.selectQuest = Assert.Single(Select.questList).id;
+		Select.selectSector = Select.activeQuest.sectors[0];
+		Select.supportNpcId = SingletonMonoBehaviour<MasterManager>.Instance.TechquestScheduleMasters[Select.selectQuest].supportId;
+		return StartView();
+	}
+
+	/// <summary>A tech run that ended on the floor with the score, as the in-game scene leaves it, then the result scene.</summary>
+	static TechQuestOperation.TechQuestClearResult TechResult(int floor, int score)
+	{
+		Rules.StagePrepare.progress.quest = new IngameProgress.Quest { floorIndex = floor - 1, score = score };
+		Rules.StageResult = IngameSceneController.CreateResultForStartView(false);
+		ResultScene();
+		return Rules.StageResult.techResult.commonResult;
+	}
+
+	[Fact]
+	public void ATechQuestStartsFromTheTechListAndItsResultKeepsTheScoreTheFloorAndTheHighScore()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			var view = ChooseTech();
+			var techquest = server.Data("master/techquests").AsArray().Single();
+			Assert.Equal((string)techquest["questName"], Select.activeQuest.name);
+			Assert.Equal((int)techquest["questLevel"], Select.selectSector.end);
+			var stamina = User.curStamina;
+			var cost = Select.selectSector.stamina;
+			Assert.True(cost > 0);
+
+			// The start: the stand-in's sectors made one run by QuestDataHelper.Convert, the in-game scene asked for with it.
+			var res = StartAfterConfirm(view, out var log);
+			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
+			var progress = Rules.StagePrepare.progress;
+			Assert.Same(res, progress.playSector);
+			Assert.Equal(Types.QuestFormatType.Tech, progress.preStartInfo.questFormatType);
+			Assert.Equal((int)techquest["id"], progress.preStartInfo.techQuestId);
+			Assert.Equal((int)techquest["questLevel"], res.floors.Length);
+			Assert.Equal((string)techquest["questName"], res.mapName);
+			Assert.All(res.floors, f => Assert.NotEmpty(f.rooms));
+			Assert.Equal(stamina - cost, User.curStamina);
+			Assert.Equal(stamina - cost, (int)server.Player["stamina"]);
+			Assert.True(User.GetDeck(1).QuestState.IsTechQuest);
+			GenerateFloors(res);
+			// The restart gets the same floors back.
+			var restarted = Result(WWWHelper.RequestTechquestRestart(1, true));
+			Assert.Equal(res.floors.Select(f => (f.fseed, f.pseed)), restarted.floors.Select(f => (f.fseed, f.pseed)));
+
+			// The second floor reached with 700: the floor's first-reach reward, the score kept as the high score.
+			var herbs = User.GetItemCount(101);
+			var first = TechResult(2, 700);
+			Assert.Equal("techquest/result 0", server.Answered.Last());
+			Assert.Equal(2, first.floor);
+			Assert.Equal(700, Rules.StageResult.scoreResult.clearScore);
+			Assert.Equal(700, Rules.StageResult.scoreResult.highScore);
+			Assert.Equal((101, 1), (first.floorFirstRewardItem.itemId, first.floorFirstRewardItem.cnt));
+			Assert.Equal(herbs + 1, User.GetItemCount(101));
+			Assert.Equal((700, 2, 1), (User.GetTechquestState(1).highScore, User.GetTechquestState(1).highFloor, User.GetTechquestState(1).playCount));
+			Assert.Null(Progresses.GetByDeckId(1));
+
+			// Again, the first floor with 300: no reward, the high score stays.
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			StartAfterConfirm(ChooseTech(), out _);
+			var second = TechResult(1, 300);
+			Assert.Null(second.floorFirstRewardItem);
+			Assert.Equal(700, Rules.StageResult.scoreResult.highScore);
+			Assert.Equal((300, 700, 2, 2), (User.GetTechquestState(1).lastScore, User.GetTechquestState(1).highScore, User.GetTechquestState(1).highFloor, User.GetTechquestState(1).playCount));
+
+			// A tech quest that does not exist: the stand-in's error code, the game's error dialog.
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			ExpectError(server, WWWHelper.RequestTechQuestStart(1, 99), "techquest/start 10001");
+			Assert.Empty(server.Player["questStates"].AsArray());
+		}
+	}
+}
