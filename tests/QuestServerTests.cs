@@ -349,7 +349,7 @@ public class QuestServerTests
 			ResultScene();
 			Assert.Equal((101, 2), (Rules.StageResult.apiResult.clearResult.rItem.itemId, Rules.StageResult.apiResult.clearResult.rItem.getTotal));
 			Assert.Equal(herbs + 4, User.GetItemCount(101));
-			Assert.Empty(server.Data("quests")["rescues"].AsArray());
+			Assert.Null(server.Data("friends").AsArray().Single(f => (int)f["playerId"] == 2001)["rescue"]);
 		}
 	}
 

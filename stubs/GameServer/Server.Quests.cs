@@ -2,8 +2,8 @@
 // deck, the supporter and the stamina, records the deck's quest state and answers with floors made
 // plainly from the master rows (random seeds, rooms, enemies from the boss units, treasures from the
 // items); a result adds what the request says was earned; the fail, continue, rescue, reset, skip
-// and restart calls change the deck's quest state as they name. The friends' rescue requests are in
-// data/quests.json.
+// and restart calls change the deck's quest state as they name. A friend's call for rescue is the
+// `rescue` of their row in data/friends.json; data/quests.json holds the quests' high scores.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -157,8 +157,8 @@ namespace GameServer
 			if (fields["rid"] != null && Int(fields, "rid") != 0) {
 				var rid = Int(fields, "rid");
 				var friend = Data("friends").AsArray().OfType<JsonObject>().FirstOrDefault(f => (int)f["playerId"] == rid) ?? throw new ServerError(PlayerNotFound);
-				var request = Data("quests")["rescues"].AsArray().OfType<JsonObject>()
-					.FirstOrDefault(r => (int)r["playerId"] == rid && (int)r["deckId"] == Int(fields, "rdid")) ?? throw new ServerError(BadParameter);
+				var request = friend["rescue"] as JsonObject;
+				if (request == null || (int)request["deckId"] != Int(fields, "rdid")) throw new ServerError(BadParameter);
 				rescue = new JsonObject {
 					["playerId"] = rid, ["deckId"] = Copy(request["deckId"]), ["leaderId"] = Copy(friend["leaderId"]), ["playerName"] = Copy(friend["playerName"]),
 					["itemId"] = Copy(request["itemId"]), ["itemNum"] = Copy(request["itemNum"]), ["playerLevel"] = Copy(friend["playerLevel"]),
@@ -367,10 +367,11 @@ namespace GameServer
 				}
 			}
 			JsonObject rescueItem = null;
-			var rescues = Data("quests")["rescues"].AsArray();
 			foreach (var rescuedId in (block["rescueIds"]?.AsArray() ?? new JsonArray()).Select(id => (int)id)) {
-				var request = rescues.OfType<JsonObject>().FirstOrDefault(r => (int)r["playerId"] == rescuedId) ?? throw new ServerError(PlayerNotFound);
-				rescues.Remove(request);
+				var friend = Data("friends").AsArray().OfType<JsonObject>().FirstOrDefault(f => (int)f["playerId"] == rescuedId && f["rescue"] is JsonObject)
+					?? throw new ServerError(PlayerNotFound);
+				var request = (JsonObject)friend["rescue"];
+				friend.Remove("rescue");
 				AddItem((int)request["itemId"], (int)request["itemNum"]);
 				rescueItem = new JsonObject { ["itemId"] = Copy(request["itemId"]), ["getTotal"] = Copy(request["itemNum"]) };
 			}
