@@ -18,7 +18,7 @@ namespace GameServer
 
 		JsonArray Messages { get { return Data("messages").AsArray(); } }
 
-		/// <summary>A gift into the gift box: an item id as the game counts them (10000 + a unit id for a unit).</summary>
+		/// <summary>A gift into the gift box: an item id as the game counts them (a unit's id for a unit).</summary>
 		void SendGift(string text, int itemId, int itemNum)
 		{
 			var id = Messages.Select(m => (int)m["id"]).DefaultIfEmpty(0).Max() + 1;
@@ -91,13 +91,13 @@ namespace GameServer
 				var units = player["units"].AsArray();
 				var unit = (JsonObject)units.OfType<JsonObject>().First().DeepClone();
 				unit["id"] = units.Select(u => (long)u["id"]).Max() + 1;
-				unit["unitId"] = itemId - 10000;
+				unit["unitId"] = itemId;
 				unit["level"] = 1;
 				unit["exp"] = 0;
 				unit["isFavorite"] = 0;
 				units.Add(unit);
 				var owned = player["stats"][1].AsArray();
-				if (!owned.Any(u => (int)u == itemId - 10000)) owned.Add(itemId - 10000);
+				if (!owned.Any(u => (int)u == itemId)) owned.Add(itemId);
 				return new JsonObject { ["unit"] = Copy(unit) };
 			}
 			if (itemId == 1 || itemId == 10) {

@@ -60,7 +60,7 @@ namespace GameServer
 		}
 
 		/// <summary>Makes a map from the items put into it (they become its treasures; its enemies are the master
-		/// units), paid with gems or coins;
+		/// boss units), paid with gems or coins;
 		/// with a base map of the player's (mid) the new map takes its place, one rebirth further when an item is a
 		/// rebirth item.</summary>
 		[Api("map/create")]
@@ -95,7 +95,7 @@ namespace GameServer
 				["mapLevel"] = 1, ["mapLevelMax"] = 5, ["mapExp"] = 0, ["enemyLevel"] = 1, ["treasureLevel"] = 1, ["trapLevel"] = 1,
 				["highScore"] = 0, ["highScoreUpdatedAt"] = Now(),
 			};
-			var units = Data("master/units").AsArray().Select(u => (int)u["id"]);
+			var units = Data("master/bunits").AsArray().Select(u => (int)u["id"]);
 			var param = new JsonObject {
 				["creator"] = Copy(Player["name"]),
 				["treasures"] = new JsonArray(items.Where(i => !itemRows.Any(r => (int)r["id"] == i && (int)r["itype"] == 6)).Select(i => (JsonNode)i).ToArray()),
