@@ -50,7 +50,7 @@ namespace GameServer
 				rescues.Add(rescue);
 			}
 			return new JsonObject {
-				["friendCount"] = PlayerFriendCount, ["friendMax"] = MasterSetting("root_FriendLimit"),
+				["friendCount"] = PlayerFriendCount, ["friendMax"] = Setting("root_FriendLimit"),
 				["friends"] = new JsonArray(others.Where(IsFriend).Select(o => (JsonNode)FriendRow(o)).ToArray()),
 				["requests"] = new JsonArray(others.Where(o => RequestState(o) == "received").Select(o => (JsonNode)FriendRow(o)).ToArray()),
 				["rescues"] = rescues,
@@ -65,7 +65,7 @@ namespace GameServer
 			var typed = Long(fields, "target").ToString();
 			var other = OtherPlayers.OfType<JsonObject>().FirstOrDefault(o => (string)o["displayId"] == typed);
 			if (other == null) return new JsonObject { ["result"] = 2 };
-			bool canRequest = !IsFriend(other) && RequestState(other) == null && PlayerFriendCount < MasterSetting("root_FriendLimit");
+			bool canRequest = !IsFriend(other) && RequestState(other) == null && PlayerFriendCount < Setting("root_FriendLimit");
 			return new JsonObject { ["result"] = 1, ["target"] = FriendRow(other), ["canRequest"] = canRequest ? 1 : 0 };
 		}
 
@@ -74,7 +74,7 @@ namespace GameServer
 		{
 			var other = OtherPlayer(fields, "target");
 			int result = IsFriend(other) ? RequestFriend : RequestState(other) == "received" ? RequestConsent : RequestState(other) == "sent" ? RequestOverlap
-				: PlayerFriendCount >= MasterSetting("root_FriendLimit") ? RequestOver : RequestOk;
+				: PlayerFriendCount >= Setting("root_FriendLimit") ? RequestOver : RequestOk;
 			if (result == RequestOk) other["request"] = "sent";
 			return new JsonObject { ["result"] = result };
 		}
@@ -85,7 +85,7 @@ namespace GameServer
 		{
 			var other = OtherPlayer(fields, "target");
 			if (RequestState(other) != "received") throw new ServerError(BadParameter);
-			if (PlayerFriendCount >= MasterSetting("root_FriendLimit")) return new JsonObject { ["result"] = 2 };
+			if (PlayerFriendCount >= Setting("root_FriendLimit")) return new JsonObject { ["result"] = 2 };
 			other.Remove("request");
 			other["friend"] = true;
 			return new JsonObject { ["result"] = 1 };

@@ -55,15 +55,7 @@ namespace GameServer
 				int unitId = (int)ids[Random.Shared.Next(ids.Count)];
 				bool stock = units.Count(u => (int)u["isInstock"] == 0) >= (int)Player["unitBox"];
 				inStock += stock ? 1 : 0;
-				var unit = new JsonObject {
-					["id"] = Num(units.Select(u => (long)u["id"]).DefaultIfEmpty(0).Max() + 1), ["playerId"] = Copy(Player["id"]), ["unitId"] = Num(unitId),
-					["level"] = Num(1), ["exp"] = Num(0), ["isInstock"] = Num(stock ? 1 : 0),
-				};
-				for (int slot = 1; slot <= 8; slot++) unit["fusionSlot" + slot] = Num(0);
-				unit["isFavorite"] = Num(0);
-				units.Add(unit);
-				drawn.Add(Copy(unit));
-				SetOwned(unitId);
+				drawn.Add(Copy(NewUnit(unitId, 1, stock)));
 			}
 			return new JsonObject { ["units"] = drawn, ["inStock"] = inStock, ["afterGem"] = Copy(Player["gem"]) };
 		}

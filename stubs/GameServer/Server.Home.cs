@@ -12,10 +12,6 @@ namespace GameServer
 {
 	public sealed partial class Server
 	{
-		static string Jst(DateTime time) { return time.ToString("yyyy-MM-dd HH:mm:ss"); }
-
-		static DateTime NowJst { get { return DateTime.UtcNow.AddHours(9); } }
-
 		JsonArray Messages { get { return Data("messages").AsArray(); } }
 
 		/// <summary>A gift into the gift box: an item id as the game counts them (a unit's id for a unit).</summary>
@@ -87,28 +83,12 @@ namespace GameServer
 			var player = Player;
 			int itemId = (int)message["itemId"], num = (int)message["itemNum"];
 			Messages.Remove(message);
-			if (itemId / 10000 == 1) {
-				var units = player["units"].AsArray();
-				var unit = (JsonObject)units.OfType<JsonObject>().First().DeepClone();
-				unit["id"] = units.Select(u => (long)u["id"]).Max() + 1;
-				unit["unitId"] = itemId;
-				unit["level"] = 1;
-				unit["exp"] = 0;
-				unit["isFavorite"] = 0;
-				units.Add(unit);
-				var owned = player["stats"][1].AsArray();
-				if (!owned.Any(u => (int)u == itemId)) owned.Add(itemId);
-				return new JsonObject { ["unit"] = Copy(unit) };
-			}
+			if (itemId / 10000 == 1) return new JsonObject { ["unit"] = Copy(NewUnit(itemId, 1)) };
+			AddItem(itemId, num);
 			if (itemId == 1 || itemId == 10) {
 				var key = itemId == 1 ? "gem" : "coin";
-				player[key] = (int)player[key] + num;
 				return new JsonObject { [key] = Copy(player[key]) };
 			}
-			var items = player["items"].AsArray();
-			var item = Rows(items, "itemId", itemId).FirstOrDefault();
-			if (item == null) items.Add(new JsonObject { ["itemId"] = itemId, ["count"] = num });
-			else item["count"] = (int)item["count"] + num;
 			return new JsonObject { ["item"] = new JsonObject { ["itemId"] = itemId, ["getTotal"] = num } };
 		}
 
@@ -169,11 +149,6 @@ namespace GameServer
 				? time : throw new ServerError(BadParameter);
 		}
 
-		static int Setting(JsonNode settings, string key)
-		{
-			return int.Parse((string)settings.AsArray().First(s => (string)s["keyStr"] == key)["prmStr"]);
-		}
-
 		/// <summary>Full stamina for the level, for stamina_RecoverGem gems or one stamina item (14).</summary>
 		[Api("recoverStamina")]
 		JsonObject RecoverStamina(JsonObject fields)
@@ -182,7 +157,7 @@ namespace GameServer
 			var isGem = fields["isGem"]?.GetValue<bool>() ?? throw new ServerError(BadParameter);
 			JsonObject counted;
 			if (isGem) {
-				var cost = Setting(Data("master/settings"), "stamina_RecoverGem");
+				var cost = Setting("stamina_RecoverGem");
 				if ((int)player["gem"] < cost) throw new ServerError(BadParameter);
 				player["gem"] = (int)player["gem"] - cost;
 				counted = new JsonObject { ["id"] = 1, ["count"] = Copy(player["gem"]) };

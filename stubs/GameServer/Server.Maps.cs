@@ -9,19 +9,7 @@ namespace GameServer
 {
 	public sealed partial class Server
 	{
-		/// <summary>A setting of the master data (settings' prmStr) as a number.</summary>
-		int MapSetting(string key)
-		{
-			var row = Data("master/settings").AsArray().OfType<JsonObject>().FirstOrDefault(r => (string)r["keyStr"] == key);
-			return row == null ? 0 : int.Parse((string)row["prmStr"]);
-		}
-
 		JsonArray PlayerMaps { get { return Player["maps"].AsArray(); } }
-
-		// State is written as parsed JSON, so that every reader may take its numbers as int or long.
-		static JsonNode MapNum(long value) { return JsonNode.Parse(value.ToString()); }
-
-		static JsonObject MapParsed(JsonObject row) { return (JsonObject)JsonNode.Parse(row.ToJsonString()); }
 
 		/// <summary>The other player of friends.json, or PlayerNotFound.</summary>
 		JsonObject MapOwner(long playerId)
@@ -49,13 +37,13 @@ namespace GameServer
 		void MapPay(string field, int cost)
 		{
 			if ((int)Player[field] < cost) throw new ServerError(BadParameter);
-			Player[field] = MapNum((int)Player[field] - cost);
+			Player[field] = Num((int)Player[field] - cost);
 		}
 
 		/// <summary>The friend's plays of lent maps left today (0 to map_FriendMapPlayLimit), kept on its row.</summary>
 		int MapCountRemain(JsonObject owner)
 		{
-			if (owner["mapCountRemain"] == null) owner["mapCountRemain"] = MapNum(MapSetting("map_FriendMapPlayLimit"));
+			if (owner["mapCountRemain"] == null) owner["mapCountRemain"] = Num(Setting("map_FriendMapPlayLimit"));
 			return (int)owner["mapCountRemain"];
 		}
 
@@ -69,17 +57,17 @@ namespace GameServer
 			var req = fields["req"] as JsonObject ?? throw new ServerError(BadParameter);
 			var baseId = Long(req, "mid");
 			var baseMap = baseId == 0 ? null : FindMap(baseId, false);
-			if (baseMap == null && PlayerMaps.Count >= MapSetting("map_CreateLimit")) throw new ServerError(BadParameter);
+			if (baseMap == null && PlayerMaps.Count >= Setting("map_CreateLimit")) throw new ServerError(BadParameter);
 			var items = (req["items"] as JsonArray ?? new JsonArray()).Select(i => (int)i).ToArray();
 			foreach (var group in items.GroupBy(i => i)) {
 				var owned = Rows(Player["items"], "itemId", group.Key).FirstOrDefault();
 				if (owned == null || (int)owned["count"] < group.Count()) throw new ServerError(BadParameter);
 			}
-			if (Long(req, "isCoin") == 1) MapPay("coin", MapSetting("map_CreateCoinBase"));
-			else MapPay("gem", MapSetting("map_CreateCost"));
+			if (Long(req, "isCoin") == 1) MapPay("coin", Setting("map_CreateCoinBase"));
+			else MapPay("gem", Setting("map_CreateCost"));
 			foreach (var itemId in items) {
 				var owned = Rows(Player["items"], "itemId", itemId).First();
-				owned["count"] = MapNum((int)owned["count"] - 1);
+				owned["count"] = Num((int)owned["count"] - 1);
 			}
 
 			var itemRows = items.Select(id => Rows(Data("master/items"), "id", id).FirstOrDefault()).Where(r => r != null).ToArray();
@@ -102,7 +90,7 @@ namespace GameServer
 				["enemies"] = new JsonArray(units.Select(u => (JsonNode)u).ToArray()),
 				["traders"] = new JsonArray(), ["rankers"] = new JsonArray(),
 			};
-			var created = MapParsed(new JsonObject { ["map"] = map, ["param"] = param });
+			var created = Plain(new JsonObject { ["map"] = map, ["param"] = param });
 			if (baseMap != null) {
 				PlayerMaps.Remove(baseMap);
 				foreach (var state in Rows(Player["questStates"], "mapId", baseId).ToArray()) Player["questStates"].AsArray().Remove(state);
@@ -138,13 +126,13 @@ namespace GameServer
 		{
 			var source = FindMap(Long(fields, "mid"), true);
 			if ((long)source["map"]["playerId"] == (long)Player["id"] || (long)source["map"]["originalId"] != 0) throw new ServerError(BadParameter);
-			if (PlayerMaps.Count >= MapSetting("map_CreateLimit")) throw new ServerError(BadParameter);
-			MapPay("gem", MapSetting("map_CopyCost"));
+			if (PlayerMaps.Count >= Setting("map_CreateLimit")) throw new ServerError(BadParameter);
+			MapPay("gem", Setting("map_CopyCost"));
 			var copy = (JsonObject)Copy(source);
 			copy["map"]["originalId"] = Copy(source["map"]["id"]);
-			copy["map"]["id"] = MapNum(NextMapId());
+			copy["map"]["id"] = Num(NextMapId());
 			copy["map"]["playerId"] = Copy(Player["id"]);
-			copy["map"]["playCount"] = MapNum(MapSetting("map_SupplyPlayCount"));
+			copy["map"]["playCount"] = Num(Setting("map_SupplyPlayCount"));
 			PlayerMaps.Add(copy);
 			return new JsonObject { ["result"] = Copy(copy) };
 		}
@@ -154,8 +142,8 @@ namespace GameServer
 		JsonObject MapSupply(JsonObject fields)
 		{
 			var map = FindMap(Long(fields, "mid"), false);
-			MapPay("gem", MapSetting("map_SupplyCost"));
-			map["map"]["playCount"] = MapNum((int)map["map"]["playCount"] + MapSetting("map_SupplyPlayCount"));
+			MapPay("gem", Setting("map_SupplyCost"));
+			map["map"]["playCount"] = Num((int)map["map"]["playCount"] + Setting("map_SupplyPlayCount"));
 			return new JsonObject();
 		}
 
@@ -200,13 +188,13 @@ namespace GameServer
 			var mine = (long)map["playerId"] == (long)Player["id"];
 			var owner = mine ? null : MapOwner((long)map["playerId"]);
 			if (owner != null && MapCountRemain(owner) <= 0) throw new ServerError(BadParameter);
-			if (Long(fields, "grow") == 1) MapPay("gem", MapSetting("map_GrowCost"));
-			if (owner != null) owner["mapCountRemain"] = MapNum(MapCountRemain(owner) - 1);
+			if (Long(fields, "grow") == 1) MapPay("gem", Setting("map_GrowCost"));
+			if (owner != null) owner["mapCountRemain"] = Num(MapCountRemain(owner) - 1);
 			if (mine && (long)map["originalId"] != 0) {
-				map["playCount"] = MapNum((int)map["playCount"] - 1);
+				map["playCount"] = Num((int)map["playCount"] - 1);
 				if ((int)map["playCount"] <= 0) PlayerMaps.Remove(entry);
 			}
-			var state = MapParsed(new JsonObject {
+			var state = Plain(new JsonObject {
 				["id"] = Player["questStates"].AsArray().OfType<JsonObject>().Select(s => (int)s["id"]).DefaultIfEmpty(0).Max() + 1,
 				["deckId"] = deckId, ["mapId"] = Copy(map["id"]), ["techquestId"] = 0, ["sectorId"] = sector,
 				["startTime"] = Now(), ["continuedCnt"] = 0,
@@ -237,7 +225,7 @@ namespace GameServer
 			MapStart(fields);
 			var states = Player["questStates"].AsArray();
 			states.Remove(states.OfType<JsonObject>().Last());
-			if (skipItem != null) skipItem["count"] = MapNum((int)skipItem["count"] - 1);
+			if (skipItem != null) skipItem["count"] = Num((int)skipItem["count"] - 1);
 			var after = PlayerMaps.OfType<JsonObject>().FirstOrDefault(m => (long)m["map"]["id"] == mapId) ?? FindMap(mapId, true);
 			return new JsonObject {
 				["commonResult"] = new JsonObject {

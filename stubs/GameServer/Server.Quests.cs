@@ -19,25 +19,10 @@ namespace GameServer
 
 		JsonArray MasterRows(string table) { return Data("master/" + table).AsArray(); }
 
-		int Setting(string key)
-		{
-			var row = MasterRows("settings").OfType<JsonObject>().FirstOrDefault(r => (string)r["keyStr"] == key);
-			return row != null && int.TryParse((string)row["prmStr"], out var value) ? value : 0;
-		}
-
-		static DateTime JstNow { get { return DateTime.UtcNow.AddHours(9); } }
-
 		static DateTime Date(JsonNode node)
 		{
 			return node != null && DateTime.TryParse(node.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : DateTime.MinValue;
 		}
-
-		static string DateText(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss"); }
-
-		// Numbers and rows as the data files give them (parsed JSON), so that every reader may take them as int or long.
-		static JsonNode N(long value) { return JsonNode.Parse(value.ToString(CultureInfo.InvariantCulture)); }
-
-		static JsonObject Plain(JsonObject row) { return (JsonObject)JsonNode.Parse(row.ToJsonString()); }
 
 		JsonObject PlayerDeck(int deckId)
 		{
@@ -53,7 +38,7 @@ namespace GameServer
 		{
 			var states = Player["questStates"].AsArray();
 			foreach (var state in Rows(states, "deckId", deckId).ToList()) states.Remove(state);
-			PlayerDeck(deckId)["rescue"] = N(0);
+			PlayerDeck(deckId)["rescue"] = Num(0);
 			questRuns.Remove(deckId);
 		}
 
@@ -62,7 +47,7 @@ namespace GameServer
 		{
 			var level = (int)Player["level"];
 			var max = MasterRows("playerLevels").OfType<JsonObject>().Where(r => (int)r["level"] <= level).Select(r => (int)r["stamina"]).LastOrDefault();
-			var minutes = (int)(JstNow - Date(Player["staminaUpdateAt"])).TotalMinutes;
+			var minutes = (int)(NowJst - Date(Player["staminaUpdateAt"])).TotalMinutes;
 			return Math.Min((int)Player["stamina"] + minutes / Math.Max(1, Setting("stamina_RecoverTime")), max);
 		}
 
@@ -70,8 +55,8 @@ namespace GameServer
 		{
 			var current = CurrentStamina();
 			if (current < cost) throw new ServerError(BadParameter);
-			Player["stamina"] = N(current - cost);
-			Player["staminaUpdateAt"] = DateText(JstNow);
+			Player["stamina"] = Num(current - cost);
+			Player["staminaUpdateAt"] = Jst(NowJst);
 		}
 
 		/// <summary>The supporter the start names: a player of data/friends.json, a support NPC, or the tutorial's guide (id 1).</summary>
@@ -88,7 +73,7 @@ namespace GameServer
 			var states = Player["questStates"].AsArray();
 			var state = Plain(new JsonObject {
 				["id"] = states.OfType<JsonObject>().Select(s => (int)s["id"]).DefaultIfEmpty(0).Max() + 1, ["deckId"] = deckId, ["mapId"] = 0,
-				["techquestId"] = techquestId, ["sectorId"] = sectorId, ["startTime"] = DateText(JstNow), ["continuedCnt"] = 0,
+				["techquestId"] = techquestId, ["sectorId"] = sectorId, ["startTime"] = Jst(NowJst), ["continuedCnt"] = 0,
 				["currentFloor"] = 0, ["playingWaveNum"] = 1, ["fid"] = 0,
 			});
 			states.Add(state);
@@ -102,7 +87,7 @@ namespace GameServer
 			if (row == null) {
 				sectors.Add(Plain(new JsonObject { ["id"] = sectors.Count + 1, ["mapId"] = 0, ["sectorId"] = sectorId, ["state"] = state }));
 			} else if ((int)row["state"] < state) {
-				row["state"] = N(state);
+				row["state"] = Num(state);
 			}
 		}
 
@@ -174,7 +159,7 @@ namespace GameServer
 				}
 			}
 			var bonus = MasterRows("bonusEvents").OfType<JsonObject>().FirstOrDefault(b => (int)b["target"] == 2 && (int)b["subTarget"] == blockId
-				&& (b["startAt"] == null || Date(b["startAt"]) <= JstNow) && (b["endAt"] == null || JstNow <= Date(b["endAt"])));
+				&& (b["startAt"] == null || Date(b["startAt"]) <= NowJst) && (b["endAt"] == null || NowJst <= Date(b["endAt"])));
 			return new JsonObject {
 				["blockId"] = blockId, ["startSector"] = sectorId, ["tilesetId"] = Copy(sectorRows[0]["tilesetId"]), ["mapName"] = Copy(block["name"]),
 				["rescue"] = rescue, ["rescueFloor"] = rescue == null ? 0 : floors.Count - 1, ["floors"] = floors, ["bossFloors"] = new JsonArray(),
@@ -195,8 +180,8 @@ namespace GameServer
 				blocks.Add(row);
 			}
 			if ((int)row["playCountRemain"] <= 0) throw new ServerError(BadParameter);
-			row["playCountRemain"] = N((int)row["playCountRemain"] - 1);
-			row["playedAt"] = DateText(JstNow);
+			row["playCountRemain"] = Num((int)row["playCountRemain"] - 1);
+			row["playedAt"] = Jst(NowJst);
 		}
 
 		[Api("quest/list")]
@@ -223,7 +208,7 @@ namespace GameServer
 			TakeBlockPlay(block);
 			RaiseSectorState(Int(fields, "qid"), 1);
 			var state = NewQuestState(Int(fields, "did"), Int(fields, "qid"), 0);
-			state["fid"] = N(Int(fields, "fid"));
+			state["fid"] = Num(Int(fields, "fid"));
 			reply["playerQuestState"] = Copy(state);
 			questRuns[Int(fields, "did")] = reply;
 			return reply;
@@ -254,8 +239,8 @@ namespace GameServer
 			var state = DeckQuestState(Int(fields, "did"));
 			var price = Setting("ingame_ContinueGem");
 			if (Int(fields, "gem") != (int)Player["gem"] || (int)Player["gem"] < price) throw new ServerError(BadParameter);
-			Player["gem"] = N((int)Player["gem"] - price);
-			state["continuedCnt"] = N((int)state["continuedCnt"] + 1);
+			Player["gem"] = Num((int)Player["gem"] - price);
+			state["continuedCnt"] = Num((int)state["continuedCnt"] + 1);
 			return new JsonObject { ["gem"] = Copy(Player["gem"]), ["playerQuestState"] = Copy(state) };
 		}
 
@@ -265,7 +250,7 @@ namespace GameServer
 		{
 			var deckId = Int(fields, "did");
 			var state = DeckQuestState(deckId);
-			PlayerDeck(deckId)["rescue"] = N(1);
+			PlayerDeck(deckId)["rescue"] = Num(1);
 			var names = new JsonArray(Data("friends").AsArray().OfType<JsonObject>().Where(f => (bool)f["friend"]).Select(f => Copy(f["playerName"])).ToArray());
 			return new JsonObject { ["state"] = Copy(state), ["names"] = names };
 		}
@@ -278,12 +263,12 @@ namespace GameServer
 			foreach (var unit in (sector?["earnedUnits"]?.AsArray() ?? new JsonArray()).OfType<JsonObject>()) {
 				if ((long)unit["playerId"] != (int)Player["id"]) continue;
 				var own = Rows(units, "id", (long)unit["id"]).FirstOrDefault() ?? throw new ServerError(BadParameter);
-				own["exp"] = N(Math.Max((long)own["exp"], (long)unit["exp"]));
+				own["exp"] = Num(Math.Max((long)own["exp"], (long)unit["exp"]));
 				earned.Add(Copy(own));
 			}
 			var exp = (long)Player["exp"] + (sector?["playerExp"] == null ? 0 : Int(sector, "playerExp"));
-			Player["exp"] = N(exp);
-			Player["level"] = N(MasterRows("playerLevels").OfType<JsonObject>().Where(r => (long)r["exp"] <= exp).Select(r => (int)r["level"]).DefaultIfEmpty((int)Player["level"]).Max());
+			Player["exp"] = Num(exp);
+			Player["level"] = Num(MasterRows("playerLevels").OfType<JsonObject>().Where(r => (long)r["exp"] <= exp).Select(r => (int)r["level"]).DefaultIfEmpty((int)Player["level"]).Max());
 			var missions = Player["missions"].AsArray();
 			foreach (var reported in (sector?["playerMissions"]?.AsArray() ?? new JsonArray()).OfType<JsonObject>()) {
 				var id = (int)reported["missionId"];
@@ -294,10 +279,10 @@ namespace GameServer
 					row = Plain(new JsonObject { ["playerId"] = Copy(Player["id"]), ["missionId"] = id });
 					missions.Add(row);
 				}
-				row["startAt"] = DateText(Date(reported["startAt"]));
-				row["state"] = N(Math.Min((int)reported["state"], 1));
+				row["startAt"] = Jst(Date(reported["startAt"]));
+				row["state"] = Num(Math.Min((int)reported["state"], 1));
 				if ((int)reported["state"] >= 1) {
-					row["state"] = N(2);
+					row["state"] = Num(2);
 					AddItem((int)master["rewardItemId"], (int)master["rewardItemNum"]);
 				}
 			}
@@ -307,38 +292,12 @@ namespace GameServer
 			};
 		}
 
-		void AddItem(int itemId, int count)
-		{
-			if (itemId == 1) { Player["gem"] = N((int)Player["gem"] + count); return; }
-			if (itemId == 2 || itemId == 10) { Player["coin"] = N((int)Player["coin"] + count); return; }
-			var items = Player["items"].AsArray();
-			var row = Rows(items, "itemId", itemId).FirstOrDefault();
-			if (row == null) items.Add(Plain(new JsonObject { ["itemId"] = itemId, ["count"] = count }));
-			else row["count"] = N((int)row["count"] + count);
-		}
-
-		/// <summary>A new unit in the box, as a drop gives it.</summary>
-		JsonObject NewUnit(int unitId, int level)
-		{
-			var units = Player["units"].AsArray();
-			var unit = Plain(new JsonObject {
-				["id"] = units.OfType<JsonObject>().Select(u => (long)u["id"]).DefaultIfEmpty(0).Max() + 1, ["playerId"] = Copy(Player["id"]), ["unitId"] = unitId,
-				["level"] = Math.Max(1, level), ["exp"] = 0, ["isInstock"] = 0, ["fusionSlot1"] = 0, ["fusionSlot2"] = 0, ["fusionSlot3"] = 0, ["fusionSlot4"] = 0,
-				["fusionSlot5"] = 0, ["fusionSlot6"] = 0, ["fusionSlot7"] = 0, ["fusionSlot8"] = 0, ["isFavorite"] = 0,
-			});
-			units.Add(unit);
-			var stats = Player["stats"].AsArray();
-			while (stats.Count < 2) stats.Add(new JsonArray());
-			if (!stats[1].AsArray().Any(id => (int)id == unitId)) stats[1].AsArray().Add(N(unitId));
-			return unit;
-		}
-
 		JsonObject ScoreResult(int score)
 		{
 			var scores = Data("quests")["highScores"].AsObject();
 			var key = "quest";
 			var high = Math.Max(score, (int?)scores[key] ?? 0);
-			scores[key] = N(high);
+			scores[key] = Num(high);
 			return new JsonObject { ["clearScore"] = score, ["highScore"] = high, ["highScorePlayerName"] = Copy(Player["name"]) };
 		}
 
@@ -351,7 +310,7 @@ namespace GameServer
 			if ((int)state["techquestId"] != 0 || !(fields["block"] is JsonObject block)) throw new ServerError(BadParameter);
 			var sector = fields["sector"] as JsonObject;
 			var run = questRuns.GetValueOrDefault(deckId);
-			Player["coin"] = N((int)Player["coin"] + Math.Max(0, Int(block, "coin")));
+			Player["coin"] = Num((int)Player["coin"] + Math.Max(0, Int(block, "coin")));
 			var units = new JsonArray();
 			var items = new JsonArray();
 			foreach (var drop in (block["drops"]?.AsArray() ?? new JsonArray()).OfType<JsonObject>()) {
@@ -485,7 +444,7 @@ namespace GameServer
 			if ((long)deck["unit0"] == 0 || Rows(Player["questStates"], "deckId", deckId).Any()) throw new ServerError(BadParameter);
 			var techquest = Rows(MasterRows("techquests"), "id", tqid).FirstOrDefault() ?? throw new ServerError(BadParameter);
 			var schedule = Rows(MasterRows("techquestSchedules"), "id", tqid).FirstOrDefault() ?? throw new ServerError(BadParameter);
-			if ((schedule["startAt"] != null && JstNow < Date(schedule["startAt"])) || (schedule["endAt"] != null && Date(schedule["endAt"]) < JstNow)) throw new ServerError(BadParameter);
+			if ((schedule["startAt"] != null && NowJst < Date(schedule["startAt"])) || (schedule["endAt"] != null && Date(schedule["endAt"]) < NowJst)) throw new ServerError(BadParameter);
 			var first = Rows(MasterRows("techquestFloors"), "floor", 1).FirstOrDefault();
 			var state = NewQuestState(deckId, 1, tqid);
 			JsonObject sector;
@@ -522,7 +481,7 @@ namespace GameServer
 			if (tqid == 0 || !(fields["req"] is JsonObject req)) throw new ServerError(BadParameter);
 			var score = Int(req, "score");
 			var floor = Int(req, "floor");
-			var now = DateText(JstNow);
+			var now = Jst(NowJst);
 			var states = Player["techquestStates"].AsArray();
 			var state = Rows(states, "techquestId", tqid).FirstOrDefault();
 			if (state == null) {
@@ -533,12 +492,12 @@ namespace GameServer
 				states.Add(state);
 			}
 			var beforeHighFloor = (int)state["highFloor"];
-			state["playCount"] = N((int)state["playCount"] + 1);
-			state["lastScore"] = N(score);
-			state["lastFloor"] = N(floor);
+			state["playCount"] = Num((int)state["playCount"] + 1);
+			state["lastScore"] = Num(score);
+			state["lastFloor"] = Num(floor);
 			state["lastResultUpdatedAt"] = now;
-			if (score > (int)state["highScore"]) { state["highScore"] = N(score); state["highScoreUpdatedAt"] = now; }
-			if (floor > beforeHighFloor) { state["highFloor"] = N(floor); state["highFloorUpdatedAt"] = now; }
+			if (score > (int)state["highScore"]) { state["highScore"] = Num(score); state["highScoreUpdatedAt"] = now; }
+			if (floor > beforeHighFloor) { state["highFloor"] = Num(floor); state["highFloorUpdatedAt"] = now; }
 			JsonObject firstReward = null;
 			foreach (var reward in MasterRows("techquestFirstRewards").OfType<JsonObject>().Where(r => (int)r["floor"] > beforeHighFloor && (int)r["floor"] <= floor)) {
 				AddItem((int)reward["itemId"], (int)reward["itemCnt"]);

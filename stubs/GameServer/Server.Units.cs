@@ -13,25 +13,10 @@ namespace GameServer
 	{
 		static readonly string[] RankNames = { "E", "D", "C", "B", "A", "S", "SS" };
 
-		/// <summary>A number as the data files hold it, readable both as int and as long (Rows reads long).</summary>
-		static JsonNode Num(long value)
-		{
-			return JsonNode.Parse(value.ToString(CultureInfo.InvariantCulture));
-		}
-
-		/// <summary>A number of the settings table (settings.json: keyStr, prmStr); 0 when it is missing.</summary>
-		double MasterSettingNumber(string key)
-		{
-			var row = Data("master/settings").AsArray().OfType<JsonObject>().FirstOrDefault(r => (string)r["keyStr"] == key);
-			return row == null ? 0 : double.Parse((string)row["prmStr"], CultureInfo.InvariantCulture);
-		}
-
-		int MasterSetting(string key) { return (int)MasterSettingNumber(key); }
-
 		/// <summary>The setting of a rarity, 1 (E) to 7 (SS), e.g. "sell_Rank" and 3 give sell_RankC; 0 for another rarity.</summary>
 		int RankMasterSetting(string prefix, int rarity)
 		{
-			return rarity >= 1 && rarity <= RankNames.Length ? MasterSetting(prefix + RankNames[rarity - 1]) : 0;
+			return rarity >= 1 && rarity <= RankNames.Length ? Setting(prefix + RankNames[rarity - 1]) : 0;
 		}
 
 		JsonObject UnitMaster(int unitId)
@@ -68,14 +53,6 @@ namespace GameServer
 		{
 			if ((int)Player["coin"] < cost) throw new ServerError(BadParameter);
 			Player["coin"] = Num((int)Player["coin"] - cost);
-		}
-
-		/// <summary>The unit id becomes owned in the player's stats (stats[0] viewed, stats[1] owned).</summary>
-		void SetOwned(int unitId)
-		{
-			var stats = Player["stats"].AsArray();
-			foreach (var viewed in stats[0].AsArray().Where(id => (int)id == unitId).ToList()) stats[0].AsArray().Remove(viewed);
-			if (!stats[1].AsArray().Any(id => (int)id == unitId)) stats[1].AsArray().Add(Num(unitId));
 		}
 
 		/// <summary>The highest level up to the unit's maximum whose total experience (unitLevels, column growN of its expType) is reached.</summary>
@@ -123,8 +100,8 @@ namespace GameServer
 				var unit = SpareUnit(uid);
 				var master = UnitMaster((int)unit["unitId"]);
 				double exp = (int)master["baseExp"] + RankMasterSetting("compound_Rank", (int)master["rarity"]) * Math.Max(0, (int)unit["level"] - 1);
-				if ((int)master["elemId"] == (int)baseMaster["elemId"] && (MasterSetting("compound_ElementMatchYellow") == 1 || (int)baseMaster["elemId"] != 5)) {
-					exp = Math.Round(exp * MasterSettingNumber("compound_ElementMatchBonus"));
+				if ((int)master["elemId"] == (int)baseMaster["elemId"] && (Setting("compound_ElementMatchYellow") == 1 || (int)baseMaster["elemId"] != 5)) {
+					exp = Math.Round(exp * SettingNumber("compound_ElementMatchBonus"));
 				}
 				gain += (int)exp;
 				cost += (int)unit["level"] * RankMasterSetting("compound_CoinBase", (int)baseMaster["rarity"]);
@@ -230,8 +207,8 @@ namespace GameServer
 		JsonObject BoxExpand(JsonObject fields)
 		{
 			var newUnitBox = Int(fields, "newUnitBox");
-			int gem = (int)Player["gem"], price = MasterSetting("box_ExpandGem");
-			if (newUnitBox != (int)Player["unitBox"] + MasterSetting("box_ExpandCount") || newUnitBox > MasterSetting("root_UnitBoxMax") || gem < price) {
+			int gem = (int)Player["gem"], price = Setting("box_ExpandGem");
+			if (newUnitBox != (int)Player["unitBox"] + Setting("box_ExpandCount") || newUnitBox > Setting("root_UnitBoxMax") || gem < price) {
 				throw new ServerError(BadParameter);
 			}
 			Player["gem"] = Num(gem - price);
