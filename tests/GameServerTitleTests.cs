@@ -47,6 +47,11 @@ public class GameServerTitleTests
 			});
 			Assert.Equal(new[] { "/ini", "login 0", "master 0" }, server.Answered);
 			Assert.Contains(titlePrefab, log);
+			// The ini names the product and the debug servers: the debug menu's host key picks its own, kept over reboots.
+			Assert.Equal("stable", SingletonMonoBehaviour<WWWManager>.Instance.Host.hostType);
+			Assert.Equal(server.Root, SingletonMonoBehaviour<WWWManager>.Instance.Host.url);
+			Assert.Equal("stable", DebugManager.RebootHostKey);
+			Assert.False(SingletonMonoBehaviour<DebugManager>.Instance.IsRender);
 			Assert.Equal((int)server.Player["id"], WWWHelper.GetUid());
 			Assert.Equal((string)server.Player["name"], SingletonMonoBehaviour<UserManager>.Instance.UserName);
 			var unitMaster = server.Data("master/units").AsArray().First();
