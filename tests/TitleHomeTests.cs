@@ -1,52 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Text;
-using System.Threading.Tasks;
 using UniRx;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The title and the account: the title data, a tutorial step, the transfer, deletion and the name against the
-/// game server stand-in; the asset bundles from a local server.</summary>
+/// game server stand-in; the asset bundles of the stand-in's folder.</summary>
 public class TitleHomeTests
 {
-	/// <summary>Answers each request with the body the path gives (null: 404) until disposed.</summary>
-	sealed class LocalServer : IDisposable
-	{
-		readonly HttpListener listener = new HttpListener();
-		public readonly List<string> Paths = new List<string>();
-		public readonly List<string> Bodies = new List<string>();
-		public readonly string Root;
-
-		public LocalServer(Func<string, byte[]> answer)
-		{
-			Root = new Uri(Constants.IniFileUrl).GetLeftPart(UriPartial.Authority);
-			listener.Prefixes.Add(Root + "/");
-			listener.Start();
-			Task.Run(() => {
-				while (listener.IsListening) {
-					HttpListenerContext context;
-					try { context = listener.GetContext(); } catch (Exception) { return; }
-					var path = context.Request.Url.AbsolutePath;
-					lock (Paths) Paths.Add(path);
-					using (var reader = new StreamReader(context.Request.InputStream)) lock (Bodies) Bodies.Add(reader.ReadToEnd());
-					var body = answer(path);
-					if (body == null) context.Response.StatusCode = 404;
-					else context.Response.OutputStream.Write(body, 0, body.Length);
-					context.Response.Close();
-				}
-			});
-		}
-
-		public void Dispose() { listener.Close(); }
-	}
-
-	static byte[] Utf8(string s) { return Encoding.UTF8.GetBytes(s); }
-
 	static UserModel User { get { return SingletonMonoBehaviour<UserManager>.Instance.User; } }
 
 	static string Setting(GameServer.Server server, string key)
@@ -83,34 +46,23 @@ public class TitleHomeTests
 	[Fact]
 	public void TheBundlesOfTheLoginsVersionAreDownloadedOnceAndTheirAssetsLoad()
 	{
-		BootTests.BootToDebugStart();
 		Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
-		var root = new Uri(Constants.IniFileUrl).GetLeftPart(UriPartial.Authority);
-		SingletonMonoBehaviour<WWWManager>.Instance.Host = new HostModel { abUrl = root + "/ab/" };
-		SingletonMonoBehaviour<SettingManager>.Instance.abVersion = "3";
-		var folder = "/ab/" + PlatformHelper.PlatformRuntimeShortName + "/3/";
-		var bundle = new MemoryStream();
-		using (var zip = new ZipArchive(bundle, ZipArchiveMode.Create, true))
-		using (var writer = new StreamWriter(zip.CreateEntry("assets/story/s101.txt").Open()))
-			writer.Write("once upon a time");
 		var progress = new List<string>();
-		using (var server = new LocalServer(path => {
-			if (path == folder + "asset_bundle.json") return Utf8("{\"assetBundles\":[{\"name\":\"story\",\"crc\":11,\"files\":[\"Assets/Story/s101.txt\"]}]}");
-			if (path == folder + "story") return bundle.ToArray();
-			return null;
-		})) {
+		using (var server = GameServerTitleTests.BootToHome()) {
+			var folder = "/ab/" + PlatformHelper.PlatformRuntimeShortName + "/" + (string)server.Player["abVersion"] + "/";
+			var answered = server.Answered.Count;
 			var manager = SingletonMonoBehaviour<AssetBundleManager>.Instance;
 			bool done = false;
 			manager.PreLoadAssetBundle(() => done = true, (count, max) => progress.Add(count + "/" + max));
 			Assert.True(EngineLoop.RunUntil(() => done, 600));
-			Assert.Equal(new[] { folder + "asset_bundle.json", folder + "story" }, server.Paths.ToArray());
+			Assert.Equal(new[] { folder + "asset_bundle.json", folder + "story" }, server.Answered.Skip(answered));
 			Assert.Equal(new[] { "0/1", "1/1" }, progress.ToArray());
 
 			// Known and unchanged: the next boot downloads only the index.
 			done = false;
 			manager.PreLoadAssetBundle(() => done = true, null);
 			Assert.True(EngineLoop.RunUntil(() => done, 600));
-			Assert.Equal(3, server.Paths.Count);
+			Assert.Equal(answered + 3, server.Answered.Count);
 		}
 
 		var assets = SingletonMonoBehaviour<AssetBundleManager>.Instance;
