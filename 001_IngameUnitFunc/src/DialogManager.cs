@@ -406,7 +406,7 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 	/// </summary>
 	public void ShowNameChangeDialog(string name, Action<string> onSubmit, Action onCanceled)
 	{
-		ShowDialogWithName<InputDialogController>("NameChangeDialog", dialog =>
+		ShowDialogWithName<NameChangeDialogController>("NameChangeDialog", dialog =>
 		{
 			dialog.Setup(onSubmit, onCanceled, name);
 		}, onCanceled, true);

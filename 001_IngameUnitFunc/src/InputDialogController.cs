@@ -3,8 +3,8 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
-/// Entry of a serial code. The code keeps ASCII letters and digits only; submit is enabled only
-/// while it is not empty.
+/// Entry of a serial code. The code keeps ASCII letters and digits only (Filter); submit is enabled
+/// only while it is not blank.
 /// </summary>
 public class InputDialogController : DialogController
 {
@@ -13,7 +13,7 @@ public class InputDialogController : DialogController
 	[SerializeField]
 	private GameObject submitButtonObj;
 
-	private tk2dUITextInput codeInput;
+	protected tk2dUITextInput codeInput;
 	private ColoredObjectCollection submitButtonColor;
 
 	private Action<string> onSubmit;
@@ -40,12 +40,18 @@ public class InputDialogController : DialogController
 
 	private void OnTextChange(tk2dUITextInput ti)
 	{
-		var filtered = string.IsNullOrEmpty(ti.Text) ? string.Empty : Regex.Replace(ti.Text, @"[^0-9a-zA-Z]", string.Empty);
+		var filtered = string.IsNullOrEmpty(ti.Text) ? string.Empty : this.Filter(ti.Text);
 		if (ti.Text != null && string.Compare(ti.Text, filtered) != 0)
 		{
 			this.codeInput.Text = filtered;
 		}
-		this.SetButtonEnable(!string.IsNullOrEmpty(filtered));
+		this.SetButtonEnable(!string.IsNullOrWhiteSpace(filtered));
+	}
+
+	/// <summary>The text as the entry keeps it.</summary>
+	protected virtual string Filter(string text)
+	{
+		return Regex.Replace(text, @"[^0-9a-zA-Z]", string.Empty);
 	}
 
 	private void TriggerCancel()

@@ -19,7 +19,7 @@ namespace GameServer
 		{
 			var id = Messages.Select(m => (int)m["id"]).DefaultIfEmpty(0).Max() + 1;
 			Messages.Add(new JsonObject {
-				["id"] = id, ["message"] = text, ["messageAt"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["itemId"] = itemId, ["itemNum"] = itemNum,
+				["id"] = id, ["message"] = text, ["messageAt"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), ["itemId"] = itemId, ["itemNum"] = itemNum,
 			});
 		}
 
@@ -61,7 +61,7 @@ namespace GameServer
 				["playerEmblem"] = Copy(Rows(player["emblems"], "emblemId", (int)player["emblemId"]).FirstOrDefault()),
 				["isNeedEmblemNotice"] = unread > 0 ? 1 : 0,
 				["homeInfoVer"] = Copy(home["homeInfoVer"]),
-				["unreadActmissionCount"] = Rows(player["actmissions"], "state", 4).Count(),
+				["unreadActmissionCount"] = player["actmissions"].AsArray().Count(m => (int)m["state"] < 5),
 			};
 			// A request the game did not see answered: the player as it stands now.
 			if (fields["incompletedRequestId"] != null) {
@@ -196,10 +196,11 @@ namespace GameServer
 			return new JsonObject();
 		}
 
+		/// <summary>The player's state is dropped: the next login is the data files' new player, at its first run.</summary>
 		[Api("playerDelete")]
 		JsonObject PlayerDelete(JsonObject fields)
 		{
-			Player["deleted"] = true;
+			lock (data) data.Clear();
 			return new JsonObject();
 		}
 

@@ -1,6 +1,10 @@
 // Stands in for the game server: the gem shop. data/shop.json holds the products and the player's
-// purchases (the log); a store receipt (its original JSON) is validated once against the products.
+// purchases (the log); a store receipt (its original JSON) is validated once against the products,
+// and only with the store's signature, checked with the store's public key (publicKey).
+using System;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -26,10 +30,11 @@ namespace GameServer
 			return new JsonObject { ["logs"] = new JsonArray(logs.ToArray()) };
 		}
 
-		/// <summary>The receipt names an order and a product: each order counts once, its gems (and bonus) go to the player.</summary>
+		/// <summary>The signed receipt names an order and a product: each order counts once, its gems (and bonus) go to the player.</summary>
 		[Api("purchase/purchaseAndroid")]
 		JsonObject PurchaseAndroid(JsonObject fields)
 		{
+			if (!Signed(Text(fields, "receipt"), Text(fields, "signature"))) throw new ServerError(PurchaseInvalidReceipt);
 			JsonObject receipt;
 			try { receipt = JsonNode.Parse(Text(fields, "receipt")) as JsonObject; } catch (JsonException) { receipt = null; }
 			var orderId = (string)receipt?["orderId"];
@@ -44,6 +49,19 @@ namespace GameServer
 			Player["hasPayment"] = true;
 			purchases.Add(new JsonObject { ["orderId"] = orderId, ["productId"] = Copy(product["id"]), ["date"] = Now(), ["gem"] = gems });
 			return new JsonObject { ["gem"] = Copy(Player["gem"]), ["increaseGem"] = gems };
+		}
+
+		/// <summary>Whether the store signed the receipt (SHA1 with RSA, as the store signs).</summary>
+		bool Signed(string receipt, string signature)
+		{
+			using (var rsa = RSA.Create()) {
+				rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String((string)Data("shop")["publicKey"]), out _);
+				try {
+					return rsa.VerifyData(Encoding.UTF8.GetBytes(receipt), Convert.FromBase64String(signature), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
+				} catch (FormatException) {
+					return false;
+				}
+			}
 		}
 	}
 }
