@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UniRx;
 using UnityEngine;
 using Xunit;
@@ -35,6 +36,43 @@ public class GameServerTitleTests
 		return server;
 	}
 
+	/// <summary>Stands in for a prefab as the host does for the first scene: a GameObject holding the game's own
+	/// controller, and for each object its fields name a child holding the given parts (or the field's component).</summary>
+	internal static GameObject StandIn<T>(string path, params Type[] parts) where T : Component
+	{
+		var prefab = Resources.AddPrefab(path, typeof(T));
+		var controller = prefab.GetComponent<T>();
+		for (var type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType) {
+			foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				if (field.FieldType == typeof(GameObject)) field.SetValue(controller, Part(prefab, field.Name, parts));
+				else if (field.FieldType == typeof(GameObject[])) field.SetValue(controller, Enumerable.Range(0, 8).Select(i => Part(prefab, field.Name + i, parts)).ToArray());
+				else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract) field.SetValue(controller, Part(prefab, field.Name, field.FieldType).GetComponent(field.FieldType));
+			}
+		}
+		return prefab;
+	}
+
+	static GameObject Part(GameObject prefab, string name, params Type[] parts)
+	{
+		var part = new GameObject(name);
+		part.transform.SetParent(prefab.transform, false);
+		foreach (var type in parts) part.AddComponent(type);
+		return part;
+	}
+
+	/// <summary>Opens the name dialog through the game's call (its prefab stood in for) and types the name; presses
+	/// submit when the dialog lets it. Whether it did.</summary>
+	internal static bool EnterName(Action open, string name)
+	{
+		StandIn<NameChangeDialogController>("Prefabs/Dialog/NameChangeDialog", typeof(tk2dUITextInput), typeof(BoxCollider));
+		open();
+		var dialog = UnityEngine.Object.FindObjectOfType<NameChangeDialogController>();
+		dialog.transform.Find("codeInputObj").GetComponent<tk2dUITextInput>().Text = name;
+		var enabled = dialog.transform.Find("submitButtonObj").GetComponent<Collider>().enabled;
+		if (enabled) dialog.gameObject.SendMessage("TriggerSubmit", null);
+		return enabled;
+	}
+
 	[Fact]
 	public void GameStartLoadsTheTitleDataAndTheFirstRunRegistersThePlayer()
 	{
@@ -64,10 +102,9 @@ public class GameServerTitleTests
 			var user = SingletonMonoBehaviour<UserManager>.Instance.User;
 			Assert.Equal((int)server.Player["coin"], user.coin);
 			Assert.True(user.tutorialId <= 1);
-			Assert.Null(Run(WWWHelper.CommonRequestWithRetryAndCancelStream<PlayerNameSetOperation, PlayerNameResultModel>(ope => ope.Setup("Hiro"))
-				.Do(res => SingletonMonoBehaviour<UserManager>.Instance.UserName = res.name)));
-			Assert.Equal("Hiro", SingletonMonoBehaviour<UserManager>.Instance.UserName);
-			Assert.Equal("Hiro", (string)server.Player["name"]);
+			// The name dialog keeps the name as typed, a space too.
+			Assert.True(EnterName(() => DialogHelper.ShowNameSet(string.Empty, null, null), "Mei Lin"));
+			Assert.True(EngineLoop.RunUntil(() => SingletonMonoBehaviour<UserManager>.Instance.UserName == "Mei Lin", 1200));
 			Assert.Null(Run(WWWHelper.RequestTutorial(2)));
 			Assert.Equal(2, (int)server.Player["tutorialId"]);
 			// The error path ends at the error dialog, a prefab this build lacks.

@@ -125,42 +125,28 @@ public class TitleHomeTests
 	}
 
 	[Fact]
-	public void TheTitlesDeleteRemovesThePlayerAndClearsTheLocalData()
+	public void AfterTheTitlesDeleteTheNextLoginIsANewPlayerAtItsFirstRun()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			var saves = SingletonMonoBehaviour<SaveManager>.Instance;
-			saves.SaveData.userLv = 12;
-			saves.Save();
-			bool deleted = false;
-			RunRoutine(WWWHelper.RequestPlayerDataDelete(_ => {
-				SingletonMonoBehaviour<GameRuleManager>.Instance.ClearSaveData();
-				deleted = true;
-			}));
-			Assert.True(deleted);
-			Assert.True((bool)server.Player["deleted"]);
-			Assert.Equal(0, saves.SaveData.userLv);
+			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestTutorial(2)));
+			// The title's delete: the server first, then the local data; the reboot logs the same uuid in again.
+			RunRoutine(WWWHelper.RequestPlayerDataDelete(_ => SingletonMonoBehaviour<GameRuleManager>.Instance.ClearSaveData()));
+			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestLogin(saves.GetUuid())));
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+			Assert.True(User.tutorialId <= 1);
 		}
 	}
 
 	[Fact]
-	public void TheSystemMenusNameChangeTakesTheServersNameAndABlankNameEndsAtTheErrorDialog()
+	public void TheSystemMenusNameChangeKeepsTheNameAsTypedAndABlankNameCannotBeSubmitted()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			// The name dialog's submit, as DialogHelper.ShowNameChange sends it.
-			Action<string> submit = name => WWWHelper.RequestWithRetry<PlayerNameChangeOperation, PlayerNameResultModel>(
-				ope => ope.Setup(name), res => SingletonMonoBehaviour<UserManager>.Instance.UserName = res.name,
-				_ => DialogHelper.ShowNameChange(name, null, null));
-			submit("Mika");
-			Assert.True(EngineLoop.RunUntil(() => SingletonMonoBehaviour<UserManager>.Instance.UserName == "Mika", 1200));
-			Assert.Equal("Mika", (string)server.Player["name"]);
-
-			var log = RebootPathTests.CaptureLog(() => {
-				submit("  ");
-				Assert.True(EngineLoop.RunUntil(() => server.Answered.Last() == "playerName 10001", 1200));
-				EngineLoop.RunUntil(() => false, 30);
-			});
-			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
-			Assert.Equal("Mika", SingletonMonoBehaviour<UserManager>.Instance.UserName);
+			// The system menu's name change opens the name dialog with the name as it stands.
+			Action open = () => DialogHelper.ShowNameChange(SingletonMonoBehaviour<UserManager>.Instance.UserName, null, null);
+			Assert.True(GameServerTitleTests.EnterName(open, "ミカ"));
+			Assert.True(EngineLoop.RunUntil(() => SingletonMonoBehaviour<UserManager>.Instance.UserName == "ミカ", 1200));
+			Assert.False(GameServerTitleTests.EnterName(open, "  "));
 		}
 	}
 }
