@@ -42,21 +42,29 @@ public class GameServerTitleTests
 	{
 		var prefab = Resources.AddPrefab(path, typeof(T));
 		var controller = prefab.GetComponent<T>();
-		for (var type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType) {
-			foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-				if (field.FieldType == typeof(GameObject)) field.SetValue(controller, Part(prefab, field.Name, parts));
-				else if (field.FieldType == typeof(GameObject[])) field.SetValue(controller, Enumerable.Range(0, 8).Select(i => Part(prefab, field.Name + i, parts)).ToArray());
-				else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract) field.SetValue(controller, Part(prefab, field.Name, field.FieldType).GetComponent(field.FieldType));
-			}
+		foreach (var field in Fields(typeof(T))) {
+			if (field.FieldType == typeof(GameObject)) field.SetValue(controller, Part(prefab, field.Name, parts));
+			else if (field.FieldType == typeof(GameObject[])) field.SetValue(controller, Enumerable.Range(0, 8).Select(i => Part(prefab, field.Name + i, parts)).ToArray());
+			else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract) field.SetValue(controller, Part(prefab, field.Name, field.FieldType).GetComponent(field.FieldType));
 		}
 		return prefab;
 	}
 
+	static System.Collections.Generic.IEnumerable<FieldInfo> Fields(Type type)
+	{
+		for (; type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+			foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return field;
+	}
+
+	/// <summary>A child holding the parts; each part's own component fields name the part's components beside it.</summary>
 	static GameObject Part(GameObject prefab, string name, params Type[] parts)
 	{
 		var part = new GameObject(name);
 		part.transform.SetParent(prefab.transform, false);
 		foreach (var type in parts) part.AddComponent(type);
+		foreach (var component in part.GetComponents<Component>())
+			foreach (var field in Fields(component.GetType()).Where(f => typeof(Component).IsAssignableFrom(f.FieldType) && f.IsDefined(typeof(SerializeField))))
+				field.SetValue(component, part.GetComponent(field.FieldType));
 		return part;
 	}
 

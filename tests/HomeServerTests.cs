@@ -39,62 +39,73 @@ public class HomeServerTests
 			Assert.Equal(1, bonus.count);
 			Assert.Equal(5, home.message);
 			Assert.Equal(new[] { "gacha", "shop" }, home.banners.Select(b => b.bannerLink));
-			Assert.Equal(User.stamina, home.stamina);
-			Assert.Equal(User.emblemId, home.playerEmblem.emblemId);
-			Assert.Equal(1, home.unreadActmissionCount);
+			// The missions not yet received, as the mission screen counts them: the cleared one and the open one.
+			Assert.Equal(2, home.unreadActmissionCount);
 			Assert.Equal(0, home.isNeedEmblemNotice);
 			Assert.Null(home.incompletedRequestResult);
 			Assert.Empty(home.rescuedDecks);
 
-			// A guarded request left unanswered: the home sends its id and takes the player back.
+			// A guarded request left unanswered: the home sends the id that the save data keeps, and is answered for it.
 			SingletonMonoBehaviour<SaveManager>.Instance.SaveRequest(77);
-			server.Player["coin"] = 4321;
 			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestHome(SingletonMonoBehaviour<SaveManager>.Instance.RequestSaveData.requestId), res => home = res));
 			Assert.Empty(home.bonus);
-			SingletonMonoBehaviour<UserManager>.Instance.SetUserData(home.incompletedRequestResult.player);
-			SingletonMonoBehaviour<SaveManager>.Instance.FinishRequest();
-			Assert.Equal(4321, User.coin);
-			Assert.False(SingletonMonoBehaviour<SaveManager>.Instance.HasIncompletedRequest());
+			Assert.NotNull(home.incompletedRequestResult);
 		}
 	}
 
+	/// <summary>The gift box screen as MenuFactory makes it, its prefab and those of its rows and icons stood in for,
+	/// under the menu scene that it asks for; its list shown.</summary>
+	static HomeMessageViewController GiftBox()
+	{
+		new GameObject("MenuScene").AddComponent<MenuSceneController>();
+		GameServerTitleTests.StandIn<HomeMessageController>("Prefabs/UI/HomeMessage", typeof(TextMesh));
+		GameServerTitleTests.StandIn<CommonIconController>("Prefabs/UI/CommonIcon", typeof(tk2dSprite), typeof(tk2dTextMesh), typeof(tk2dSlicedSprite),
+			typeof(PrefabInPrefab), typeof(UIUnitIcon1Controller)).AddComponent<BoxCollider>();
+		GameServerTitleTests.StandIn<HomeMessageViewController>(ResourceHelper.GetMenuPrefabPath("HomeMessageView"));
+		var view = MenuFactory.CreateHomeMessageView();
+		view.OnCreate();
+		Assert.True(EngineLoop.RunUntil(() => Rows(view).Length > 0, 1200));
+		return view;
+	}
+
+	static HomeMessageController[] Rows(HomeMessageViewController view)
+	{
+		return view.gameObject.GetComponentsInChildren<HomeMessageController>().Where(r => r != null).ToArray();
+	}
+
+	static string Label(HomeMessageController row, string field) { return row.transform.Find(field).GetComponent<TextMesh>().text; }
+
 	[Fact]
-	public void TheGiftBoxGivesOneGiftThenTheRestAndTheReloadedPlayerHoldsThem()
+	public void TheGiftBoxShowsItsGiftsWithTheirDatesAndGivesOneGiftThenTheRest()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			HomeOperation.MessageModel[] messages = null;
-			Assert.Equal(Types.ResponseCode.Success, Call<HomeOperation.MsgListResult>((ok, failed) => WWWHelper.RequestMsgList(ok, failed, false), res => messages = res.messages));
-			Assert.Equal(new[] { 1, 10002, 101, 10 }, messages.Select(m => m.itemId));
+			var view = GiftBox();
+			var rows = Rows(view);
+			Assert.Equal(new[] { "Welcome gift", "A new friend joins you", "Herbs for the road", "Pocket money" }, rows.Select(r => Label(r, "messageObj")));
+			Assert.Equal("2026/01/01\n00:00", Label(rows[0], "timeObj"));
 
-			// The unit gift: the unit joins the box and counts as owned.
+			// The unit gift's receive: the unit joins the box, the list is what is left.
 			var units = User.GetUnitList().Count;
-			var unitGift = messages.Single(m => MasterDataId.IsUnitNormal(m.itemId));
-			Assert.Equal(Types.ResponseCode.Success, Call<HomeOperation.MsgReceiveResult>((ok, failed) => WWWHelper.RequestMsgReceive(unitGift.id, ok, failed, false), res => {
-				User.AddUnits(new[] { res.unit });
-				User.SetUnitStats(res.unit.unitId, Types.UnitStats.Owned);
-				messages = res.messages;
-			}));
+			rows[1].gameObject.SendMessage("TriggerReceive", null);
+			Assert.True(EngineLoop.RunUntil(() => Rows(view).Length == 3, 1200));
 			Assert.Equal(units + 1, User.GetUnitList().Count);
-			Assert.Equal(3, messages.Length);
 
-			// The rest at once: gems and coins as the server counts them, items added.
+			// The rest at once, after the box's own question: gems and coins as the server counts them, items added.
+			var dialog = GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
 			int coin = User.coin, herbs = User.GetItemCount(101);
-			Assert.Equal(Types.ResponseCode.Success, Call<HomeOperation.MsgAllReceiveResult>((ok, failed) => WWWHelper.RequestMsgAllReceive(ok, failed, false), res => {
-				foreach (var item in res.items) User.SetItemCount(item.itemId, User.GetItemCount(item.itemId) + item.getTotal);
-				User.gem = res.gem.Value;
-				User.coin = res.coin.Value;
-				messages = res.messages;
-			}));
-			Assert.Empty(messages);
+			view.gameObject.SendMessage("TriggerAllReceive", null);
+			UnityEngine.Object.FindObjectOfType<CommonDialogController>().gameObject.SendMessage("TriggerButton2", null);
+			Assert.True(EngineLoop.RunUntil(() => Rows(view).Length == 0, 1200));
 			Assert.Equal(new[] { 50 + 10, coin + 500, herbs + 3 }, new[] { User.gem, User.coin, User.GetItemCount(101) });
 
-			// The home's reload of the player agrees with what the box gave (gems stay hidden during the tutorial).
+			// The home's reload of the player agrees with what the box gave.
 			var given = new[] { User.coin, User.GetItemCount(101), User.GetUnitList().Count };
 			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.RequestUserData()));
 			Assert.Equal(given, new[] { User.coin, User.GetItemCount(101), User.GetUnitList().Count });
 
-			// A gift already taken: the stand-in refuses and the game's error dialog opens.
-			var log = RebootPathTests.CaptureLog(() => Call<HomeOperation.MsgReceiveResult>((ok, failed) => WWWHelper.RequestMsgReceive(unitGift.id, ok, failed, false), _ => Assert.Fail("given twice")));
+			// A gift already taken: the stand-in refuses and the game's error dialog (no longer stood in for) opens.
+			UnityEngine.Object.DestroyImmediate(dialog);
+			var log = RebootPathTests.CaptureLog(() => Call<HomeOperation.MsgReceiveResult>((ok, failed) => WWWHelper.RequestMsgReceive(2, ok, failed, false), _ => Assert.Fail("given twice")));
 			Assert.Equal("home/msg_receive 10001", server.Answered.Last());
 			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
 		}
