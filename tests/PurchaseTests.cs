@@ -59,6 +59,11 @@ public class PurchaseTests
 				Assert.Equal(550, paid.increaseGem);
 				Assert.Equal(gem + 550, User.gem);
 				Assert.Contains("GoogleIAB.consumeProduct(gem_500)", log);
+
+				// A receipt that the store did not sign is refused: no gems.
+				var refused = GameServerTitleTests.Run(WWWHelper.RequestValidatePurchaseAndroid("gem_500", "", "{\"orderId\":\"GPA.0002\",\"productId\":\"gem_500\"}"));
+				Assert.Equal(Types.ResponseCode.PurchaseInvalidReceipt, Assert.IsType<Exceptions.AppException>(refused).code);
+				Assert.Equal(gem + 550, User.gem);
 			} finally {
 				GoogleIAB.TestApprovePurchases = false;
 				GoogleIAB.TestSkus.Clear();
