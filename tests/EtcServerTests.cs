@@ -7,30 +7,42 @@ using Xunit;
 /// <summary>The other menu (serial code, review) against the game server stand-in.</summary>
 public class EtcServerTests
 {
+	/// <summary>Enters a code in the code dialog (its prefab stood in for) that the menu's button opens, and submits it.</summary>
+	static void EnterCode(EtcRootViewController menu, string code)
+	{
+		menu.gameObject.SendMessage("TriggerCode", null);
+		var dialog = UnityEngine.Object.FindObjectOfType<InputDialogController>();
+		dialog.transform.Find("codeInputObj").GetComponent<tk2dUITextInput>().Text = code;
+		dialog.gameObject.SendMessage("TriggerSubmit", null);
+	}
+
 	[Fact]
-	public void ASerialCodeSendsItsGiftOnceTheReviewIsRecordedAndAnUnknownCodeEndsAtTheErrorDialog()
+	public void ASerialCodeAsTypedSendsItsGiftOnceAndTheReviewIsSentOnceAccepted()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			// The code dialog's submit: the gift waits in the gift box.
-			WWWModel accepted = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.CommonRequestWithRetryAndCancelStream<SerialCodeOperation, WWWModel>(ope => ope.Setup("WELCOME2026")), res => accepted = res));
-			Assert.NotNull(accepted);
+			GameServerTitleTests.StandIn<InputDialogController>("Prefabs/Dialog/InputDialog", typeof(tk2dUITextInput), typeof(BoxCollider));
+			var menu = GameObjectHelper.Instantiate(GameServerTitleTests.StandIn<EtcRootViewController>(ResourceHelper.GetMenuPrefabPath("EtcRootView"))).GetComponent<EtcRootViewController>();
+			// The code as typed, its dash dropped by the entry: the gift waits in the gift box.
+			EnterCode(menu, "WELCOME-2026");
+			Assert.True(EngineLoop.RunUntil(() => server.Answered.Last() == "serial_code 0", 1200));
 			HomeOperation.MessageModel[] messages = null;
 			WWWHelper.RequestMsgList(res => messages = res.messages, null, false);
 			Assert.True(EngineLoop.RunUntil(() => messages != null, 1200));
 			Assert.Equal(MasterDataId.ItemGachaTicket, messages.Last().itemId);
 
-			// The review, sent once while the player has not reviewed.
+			// The review, once the player says yes to its question.
+			var dialog = GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
 			var user = SingletonMonoBehaviour<UserManager>.Instance.User;
 			Assert.Equal(0, user.reviewed);
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.CommonRequestWithRetryAndCancelStream<ReviewOperation, WWWModel>(ope => ope.Setup(Types.RetryDialogType.YesNoOrTitle)), _ => user.reviewed = 1));
-			Assert.Equal(1, (int)server.Player["reviewed"]);
+			menu.gameObject.SendMessage("TriggerReview", null);
+			UnityEngine.Object.FindObjectOfType<CommonDialogController>().gameObject.SendMessage("TriggerButton2", null);
+			Assert.True(EngineLoop.RunUntil(() => user.reviewed == 1, 1200));
+			Assert.Equal("registerReview 0", server.Answered.Last());
 
-			// A used code: refused; the screen swallows the error after the game's error dialog.
+			// A used code: refused; the menu swallows the error after the game's error dialog (no longer stood in for).
+			UnityEngine.Object.DestroyImmediate(dialog);
 			var log = RebootPathTests.CaptureLog(() => {
-				WWWHelper.CommonRequestWithRetryAndCancelStream<SerialCodeOperation, WWWModel>(ope => ope.Setup("WELCOME2026"))
-					.Catch((Exceptions.AppException ex) => Observable.Empty<WWWModel>())
-					.Subscribe(_ => Assert.Fail("accepted twice"));
+				EnterCode(menu, "WELCOME2026");
 				Assert.True(EngineLoop.RunUntil(() => server.Answered.Last() == "serial_code 10001", 1200));
 				EngineLoop.RunUntil(() => false, 30);
 			});
