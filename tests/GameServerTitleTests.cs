@@ -44,6 +44,7 @@ public class GameServerTitleTests
 		var controller = prefab.GetComponent<T>();
 		foreach (var field in Fields(typeof(T))) {
 			if (field.FieldType == typeof(GameObject)) field.SetValue(controller, Part(prefab, field.Name, parts));
+			else if (field.FieldType == typeof(Transform)) field.SetValue(controller, Part(prefab, field.Name, parts).transform);
 			else if (field.FieldType == typeof(GameObject[])) field.SetValue(controller, Enumerable.Range(0, 8).Select(i => Part(prefab, field.Name + i, parts)).ToArray());
 			else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract) field.SetValue(controller, Part(prefab, field.Name, field.FieldType).GetComponent(field.FieldType));
 		}

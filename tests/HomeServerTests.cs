@@ -39,9 +39,7 @@ public class HomeServerTests
 			Assert.Equal(1, bonus.count);
 			Assert.Equal(5, home.message);
 			Assert.Equal(new[] { "gacha", "shop" }, home.banners.Select(b => b.bannerLink));
-			// The missions not yet received, as the mission screen counts them: the cleared one and the open one.
-			Assert.Equal(2, home.unreadActmissionCount);
-			Assert.Equal(0, home.isNeedEmblemNotice);
+			Assert.Equal(1, home.isNeedEmblemNotice);
 			Assert.Null(home.incompletedRequestResult);
 			Assert.Empty(home.rescuedDecks);
 

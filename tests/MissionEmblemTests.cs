@@ -44,6 +44,19 @@ public class MissionEmblemTests
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			Assert.False(WWWHelper.IsEnableDummyActmissionApi);
+			// The mission screen (its prefab stood in for, under the menu scene) counts what is not yet received, as the home does.
+			new GameObject("MenuScene").AddComponent<MenuSceneController>();
+			var prefab = GameServerTitleTests.StandIn<ActmissionListViewController>(ResourceHelper.GetMenuPrefabPath("ActmissionListView"), typeof(UITouchController), typeof(tk2dUIScrollbar), typeof(tk2dSprite));
+			new GameObject("label", typeof(tk2dSprite)).transform.SetParent(prefab.transform.Find("actmissionCategoryNameTr"), false);
+			var view = MenuFactory.CreateActmissionListView();
+			view.OnCreate();
+			bool shown = false;
+			view.OnActivated(() => shown = true);
+			Assert.True(EngineLoop.RunUntil(() => shown, 1200));
+			HomeOperation.HomeResult home = null;
+			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestHome(), res => home = res));
+			Assert.Equal(User.unreadActmissionCount, home.unreadActmissionCount);
+
 			ActmissionWihtPlayerModel[] missions = null;
 			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestActmissionList(), res => missions = res.playerActmissions));
 			Assert.Equal(new[] { 4, 1 }, missions.Select(m => m.playerActmission.state));
@@ -70,25 +83,34 @@ public class MissionEmblemTests
 	}
 
 	[Fact]
-	public void TheEmblemListLoadsThePlayersEmblemsAndLeavingItSendsTheNewChoice()
+	public void TheEmblemScreenMarksTheNewEmblemReadsThemAllAndLeavingItSendsTheNewLock()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestEmblemList(), res => {
-				User.LoadEmblems(res.playerEmblems);
-				User.emblemId = res.emblemId;
-			}));
-			Assert.Equal(new[] { 1 }, User.emblems.Keys);
-			Assert.Equal(1, User.emblemId);
-			Assert.Equal(0, User.CountUnreadEmblems());
+			// The screen as MenuFactory makes it, its prefab and its rows' stood in for, under the menu scene.
+			new GameObject("MenuScene").AddComponent<MenuSceneController>();
+			GameServerTitleTests.StandIn<EmblemItemController>("Prefabs/UI/EmblemItem", typeof(UITouchController));
+			GameServerTitleTests.StandIn<EmblemListViewController>(ResourceHelper.GetMenuPrefabPath("EmblemListView"),
+				typeof(UITouchController), typeof(UIBrightnessController), typeof(BoxCollider), typeof(tk2dUIScrollbar));
+			var view = MenuFactory.CreateEmblemListView();
+			view.OnCreate();
+			bool shown = false;
+			view.OnActivated(() => shown = true);
+			Assert.True(EngineLoop.RunUntil(() => shown, 1200));
+			// The new emblem's row is marked new; then every emblem counts as read.
+			var rows = view.gameObject.GetComponentsInChildren<EmblemItemController>();
+			Assert.Equal(new[] { true, false }, rows.OrderByDescending(r => r.EmblemId).Select(r => r.transform.Find("newMarkObj").gameObject.activeSelf));
+			Assert.Equal(0, SubInstanceOf<MenuSceneController, MenuManager>.Instance.UnreadEmblemCount);
 
 			// The lock switched on the screen is sent when it closes.
-			User.isLockEmblem = 1;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestEmblemUpdate(User.emblemId, User.isLockEmblem)));
+			view.gameObject.SendMessage("TriggerLockSwitch", null);
+			bool closed = false;
+			view.OnDeactivated(() => closed = true);
+			Assert.True(EngineLoop.RunUntil(() => closed, 1200));
 			Assert.Equal(1, (int)server.Player["isLockEmblem"]);
 
 			// An emblem the player lacks: the stand-in refuses it and the game's error dialog opens.
 			var log = RebootPathTests.CaptureLog(() => {
-				WWWHelper.RequestEmblemUpdate(2, 0).Subscribe(_ => Assert.Fail("worn"));
+				WWWHelper.RequestEmblemUpdate(3, 0).Subscribe(_ => Assert.Fail("worn"));
 				Assert.True(EngineLoop.RunUntil(() => server.Answered.Last() == "player/emblem/update 10001", 1200));
 				EngineLoop.RunUntil(() => false, 30);
 			});
