@@ -4,7 +4,10 @@ using UnityEngine;
 /// <summary>
 /// The confirmation overlay before a map is made: what the making will do (from a base map or new,
 /// with items, a pattern change, a reincarnation, the sake bonus) and its two prices. Coins can pay
-/// while the map-making gauge is below its limit; gems always can.
+/// while the map-making gauge is below its limit; gems always can. A map that comes out reincarnated
+/// (from a base map that is, or with a rebirth item) has the reincarnation's prices, and coins pay for
+/// it only when map_ReincarnateCoinEnable is on (and the gauge is below its limit when
+/// map_ReincarnateCoinGaugeLink counts it there).
 /// </summary>
 public class MapCreateConfirmUIController : MonoBehaviour
 {
@@ -49,16 +52,18 @@ public class MapCreateConfirmUIController : MonoBehaviour
 		}
 
 		var settings = SingletonMonoBehaviour<SettingManager>.Instance.Settings;
+		bool reincarnation = hasBaseMap && (isChanging || isReincarnate);
 		if (coinCostTextObj != null)
 		{
-			AnyTextMeshController.GetOrAddComponent(coinCostTextObj).Text = settings.map_CreateCoinBase.ToString();
+			AnyTextMeshController.GetOrAddComponent(coinCostTextObj).Text = (reincarnation ? settings.map_ReincarnateCoinBase : settings.map_CreateCoinBase).ToString();
 		}
 		if (gemCostTextObj != null)
 		{
-			AnyTextMeshController.GetOrAddComponent(gemCostTextObj).Text = settings.map_CreateCost.ToString();
+			AnyTextMeshController.GetOrAddComponent(gemCostTextObj).Text = (reincarnation ? settings.map_ReincarnateCost : settings.map_CreateCost).ToString();
 		}
 
-		bool canPayCoin = SingletonMonoBehaviour<UserManager>.Instance.GetMapCreateCount() < settings.map_CreateGaugeLimit;
+		bool belowGauge = SingletonMonoBehaviour<UserManager>.Instance.GetMapCreateCount() < settings.map_CreateGaugeLimit;
+		bool canPayCoin = reincarnation ? settings.map_ReincarnateCoinEnable && (belowGauge || !settings.map_ReincarnateCoinGaugeLink) : belowGauge;
 		SetButton(coinButtonObj, whenCoin);
 		if (coinButtonObj != null)
 		{

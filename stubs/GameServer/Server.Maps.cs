@@ -48,9 +48,10 @@ namespace GameServer
 		}
 
 		/// <summary>Makes a map from the items put into it (they become its treasures; its enemies are the master
-		/// boss units), paid with gems or coins;
+		/// boss units), paid with gems or coins (a reincarnated map at the reincarnation's prices);
 		/// with a base map of the player's (mid) the new map takes its place, one rebirth further when an item is a
-		/// rebirth item.</summary>
+		/// rebirth item. A map paid with coins counts on the map-making gauge (achievement 4) as the game counts it:
+		/// a reincarnated one only when map_ReincarnateCoinGaugeLink is on.</summary>
 		[Api("map/create")]
 		JsonObject MapCreate(JsonObject fields)
 		{
@@ -63,21 +64,24 @@ namespace GameServer
 				var owned = Rows(Player["items"], "itemId", group.Key).FirstOrDefault();
 				if (owned == null || (int)owned["count"] < group.Count()) throw new ServerError(BadParameter);
 			}
-			if (Long(req, "isCoin") == 1) MapPay("coin", Setting("map_CreateCoinBase"));
-			else MapPay("gem", Setting("map_CreateCost"));
+			var itemRows = items.Select(id => Rows(Data("master/items"), "id", id).FirstOrDefault()).Where(r => r != null).ToArray();
+			var reborn = itemRows.Any(r => (int)r["itype"] == 6);
+			var reincarnate = baseMap == null ? 0 : (int)baseMap["map"]["reincarnate"] + (reborn ? 1 : 0);
+			var coin = Long(req, "isCoin") == 1;
+			if (coin) MapPay("coin", Setting(reincarnate > 0 ? "map_ReincarnateCoinBase" : "map_CreateCoinBase"));
+			else MapPay("gem", Setting(reincarnate > 0 ? "map_ReincarnateCost" : "map_CreateCost"));
+			if (coin && (reincarnate == 0 || Setting("map_ReincarnateCoinGaugeLink") == 1)) CountMapCreate();
 			foreach (var itemId in items) {
 				var owned = Rows(Player["items"], "itemId", itemId).First();
 				owned["count"] = Num((int)owned["count"] - 1);
 			}
 
-			var itemRows = items.Select(id => Rows(Data("master/items"), "id", id).FirstOrDefault()).Where(r => r != null).ToArray();
-			var reborn = itemRows.Any(r => (int)r["itype"] == 6);
 			var id = NextMapId();
 			var map = new JsonObject {
 				["id"] = id, ["playerId"] = Copy(Player["id"]), ["playCount"] = 0, ["originalId"] = 0,
 				["mapName"] = (string)Player["name"] + " " + id, ["mapRank"] = 1,
 				["mapPattern"] = baseMap == null ? 1 : (int)baseMap["map"]["mapPattern"],
-				["reincarnate"] = baseMap == null ? 0 : (int)baseMap["map"]["reincarnate"] + (reborn ? 1 : 0),
+				["reincarnate"] = reincarnate,
 				["tilesetId"] = 1, ["iconId"] = 1, ["mapSeed"] = (int)id, ["creator"] = Copy(Player["id"]), ["patternGrowth"] = 0,
 				["patternTreasures"] = "", ["patternAddTreasures"] = "", ["patternRareTreasures"] = "",
 				["mapLevel"] = 1, ["mapLevelMax"] = 5, ["mapExp"] = 0, ["enemyLevel"] = 1, ["treasureLevel"] = 1, ["trapLevel"] = 1,
@@ -100,6 +104,16 @@ namespace GameServer
 				["result"] = new JsonObject { ["create"] = Copy(created), ["ranks"] = new JsonArray(Copy(map["mapRank"])), ["growths"] = new JsonArray() },
 				["gem"] = Copy(Player["gem"]), ["coin"] = Copy(Player["coin"]),
 			};
+		}
+
+		/// <summary>One more map made on the gauge (up to map_CreateGaugeLimit), at this time.</summary>
+		void CountMapCreate()
+		{
+			var achievements = Player["achievements"].AsArray();
+			var row = Rows(achievements, "achievementId", 4).FirstOrDefault();
+			if (row == null) achievements.Add(row = Plain(new JsonObject { ["playerId"] = Copy(Player["id"]), ["achievementId"] = 4, ["achievementCount"] = 0 }));
+			row["achievementCount"] = Num(Math.Min((int)row["achievementCount"] + 1, Setting("map_CreateGaugeLimit")));
+			row["achievementAt"] = Now();
 		}
 
 		/// <summary>A map of anyone, by id.</summary>
@@ -173,8 +187,9 @@ namespace GameServer
 			return new JsonObject { ["maps"] = maps, ["countRemain"] = MapCountRemain(owner) };
 		}
 
-		/// <summary>Starts a map's sector with a deck: the quest state is kept on the player; a grown play costs
-		/// map_GrowCost gems, a copy loses a play (and goes at none), another player's map one of its plays today.</summary>
+		/// <summary>Starts a map's sector with a deck: the quest state is kept on the player; it takes the stamina of
+		/// the sector's costliest floor, a grown play costs map_GrowCost gems, a copy loses a play (and goes at none),
+		/// another player's map one of its plays today.</summary>
 		[Api("map/start")]
 		JsonObject MapStart(JsonObject fields)
 		{
@@ -188,6 +203,8 @@ namespace GameServer
 			var mine = (long)map["playerId"] == (long)Player["id"];
 			var owner = mine ? null : MapOwner((long)map["playerId"]);
 			if (owner != null && MapCountRemain(owner) <= 0) throw new ServerError(BadParameter);
+			if (Long(fields, "grow") == 1 && (int)Player["gem"] < Setting("map_GrowCost")) throw new ServerError(BadParameter);
+			TakeStamina(floors.Max(f => (int)f["stamina"]));
 			if (Long(fields, "grow") == 1) MapPay("gem", Setting("map_GrowCost"));
 			if (owner != null) owner["mapCountRemain"] = Num(MapCountRemain(owner) - 1);
 			if (mine && (long)map["originalId"] != 0) {
@@ -252,7 +269,8 @@ namespace GameServer
 
 		/// <summary>The MapStartResult of a map's sector, built plainly from the map: each floor of the sector has
 		/// rooms of the map pattern's concepts (as many as the floor's roomSize), the map's enemies sharing the
-		/// floor's enemyCount, the map's treasures on treasure floors, and seeds from the map's seed.</summary>
+		/// floor's enemyCount (the first kinds one more each while some are left over), the map's treasures on
+		/// treasure floors, and seeds from the map's seed.</summary>
 		JsonObject MapStartReply(JsonObject entry, JsonObject state, JsonObject[] floors)
 		{
 			var map = entry["map"];
@@ -265,9 +283,9 @@ namespace GameServer
 				var f = (int)floor["floor"];
 				var rooms = Enumerable.Range(0, (int)floor["roomSize"])
 					.Select(i => (JsonNode)new JsonObject { ["cid"] = concepts[i % concepts.Length], ["es"] = new JsonArray() }).ToArray();
-				var es = enemies.Select(u => (JsonNode)new JsonObject {
-					["uid"] = u, ["ds"] = new JsonArray(), ["pop"] = Math.Max(1, (int)floor["enemyCount"] / enemies.Length), ["fc"] = 0, ["lb"] = 0,
-				}).ToArray();
+				int count = (int)floor["enemyCount"];
+				var es = enemies.Select((u, i) => (u, pop: count / enemies.Length + (i < count % enemies.Length ? 1 : 0))).Where(e => e.pop > 0)
+					.Select(e => (JsonNode)new JsonObject { ["uid"] = e.u, ["ds"] = new JsonArray(), ["pop"] = e.pop, ["fc"] = 0, ["lb"] = 0 }).ToArray();
 				var its = (int)floor["isTreasure"] == 1
 					? param["treasures"].AsArray().Select(t => (JsonNode)new JsonObject { ["iid"] = (int)t, ["c"] = 1 }).ToArray()
 					: new JsonNode[0];

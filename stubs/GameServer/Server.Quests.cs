@@ -3,7 +3,7 @@
 // plainly from the master rows (random seeds, rooms, enemies from the boss units, treasures from the
 // items); a result adds what the request says was earned; the fail, continue, rescue, reset, skip
 // and restart calls change the deck's quest state as they name. A friend's call for rescue is the
-// `rescue` of their row in data/friends.json; data/quests.json holds the quests' high scores.
+// `rescue` of their row in data/friends.json; data/quests.json holds each sector's high score.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -158,11 +158,10 @@ namespace GameServer
 						Between((int)row["enemyMin"], (int)row["enemyMax"]), Between((int)row["treasureMin"], (int)row["treasureMax"])));
 				}
 			}
-			var bonus = MasterRows("bonusEvents").OfType<JsonObject>().FirstOrDefault(b => (int)b["target"] == 2 && (int)b["subTarget"] == blockId
-				&& (b["startAt"] == null || Date(b["startAt"]) <= NowJst) && (b["endAt"] == null || NowJst <= Date(b["endAt"])));
+			var bonus = BonusEvent(2, b => (int)b["subTarget"] == blockId);
 			return new JsonObject {
 				["blockId"] = blockId, ["startSector"] = sectorId, ["tilesetId"] = Copy(sectorRows[0]["tilesetId"]), ["mapName"] = Copy(block["name"]),
-				["rescue"] = rescue, ["rescueFloor"] = rescue == null ? 0 : floors.Count - 1, ["floors"] = floors, ["bossFloors"] = new JsonArray(),
+				["rescue"] = rescue, ["rescueFloor"] = rescue == null ? 0 : (int)sectorRows[0]["floorStart"] + floors.Count - 1, ["floors"] = floors, ["bossFloors"] = new JsonArray(),
 				["bonus"] = Copy(bonus), ["isRescue"] = (int)sectorRows[0]["isRescue"] == 1 && (int)block["isRescue"] == 1,
 				["isContinue"] = (int)block["isContinue"] == 1, ["rItem"] = rescueItem, ["traderId"] = 0,
 				["totalEnemyCount"] = floors.Sum(f => f["rooms"].AsArray().Sum(r => r["normals"]["enemies"].AsArray().Count)), ["textViewMessage"] = "",
@@ -264,6 +263,7 @@ namespace GameServer
 				if ((long)unit["playerId"] != (int)Player["id"]) continue;
 				var own = Rows(units, "id", (long)unit["id"]).FirstOrDefault() ?? throw new ServerError(BadParameter);
 				own["exp"] = Num(Math.Max((long)own["exp"], (long)unit["exp"]));
+				own["level"] = Num(LevelByExp(UnitMaster((int)own["unitId"]), (int)own["exp"]));
 				earned.Add(Copy(own));
 			}
 			var exp = (long)Player["exp"] + (sector?["playerExp"] == null ? 0 : Int(sector, "playerExp"));
@@ -292,10 +292,11 @@ namespace GameServer
 			};
 		}
 
-		JsonObject ScoreResult(int score)
+		/// <summary>The score and the sector's high score (data/quests.json, by sector id).</summary>
+		JsonObject ScoreResult(int sectorId, int score)
 		{
 			var scores = Data("quests")["highScores"].AsObject();
-			var key = "quest";
+			var key = sectorId.ToString(CultureInfo.InvariantCulture);
 			var high = Math.Max(score, (int?)scores[key] ?? 0);
 			scores[key] = Num(high);
 			return new JsonObject { ["clearScore"] = score, ["highScore"] = high, ["highScorePlayerName"] = Copy(Player["name"]) };
@@ -351,7 +352,7 @@ namespace GameServer
 					["afterCoin"] = Copy(Player["coin"]), ["units"] = units, ["items"] = items, ["afterGem"] = Copy(Player["gem"]), ["sItem"] = supportItem,
 					["rItem"] = rescueItem ?? Copy(run?["rItem"]), ["hasMapGrowth"] = false, ["growth"] = new JsonArray(), ["mapCopied"] = 0, ["canRequest"] = canRequest,
 				},
-				["scoreResult"] = ScoreResult(sector?["score"] == null ? 0 : Int(sector, "score")),
+				["scoreResult"] = ScoreResult((int)state["sectorId"], sector?["score"] == null ? 0 : Int(sector, "score")),
 			};
 		}
 
@@ -369,7 +370,7 @@ namespace GameServer
 					["afterCoin"] = Copy(Player["coin"]), ["units"] = new JsonArray(), ["items"] = new JsonArray(), ["afterGem"] = Copy(Player["gem"]),
 					["hasMapGrowth"] = false, ["growth"] = new JsonArray(), ["mapCopied"] = 0, ["canRequest"] = false,
 				},
-				["scoreResult"] = ScoreResult(sector?["score"] == null ? 0 : Int(sector, "score")),
+				["scoreResult"] = ScoreResult((int)state["sectorId"], sector?["score"] == null ? 0 : Int(sector, "score")),
 			};
 		}
 
@@ -399,7 +400,7 @@ namespace GameServer
 					["afterCoin"] = Copy(Player["coin"]), ["units"] = new JsonArray(), ["items"] = new JsonArray(), ["afterGem"] = Copy(Player["gem"]),
 					["hasMapGrowth"] = false, ["growth"] = new JsonArray(), ["mapCopied"] = 0, ["canRequest"] = false,
 				},
-				["scoreResult"] = ScoreResult(0),
+				["scoreResult"] = ScoreResult(Int(fields, "qid"), 0),
 			};
 		}
 

@@ -66,6 +66,31 @@ namespace GameServer
 			return level;
 		}
 
+		/// <summary>The total experience of the level (unitLevels, column growN of the master's expType); 0 for level 1.</summary>
+		int ExpByLevel(JsonObject master, int level)
+		{
+			var row = Rows(Data("master/unitLevels"), "level", level).FirstOrDefault();
+			return row == null ? 0 : (int)row["grow" + (int)master["expType"]];
+		}
+
+		/// <summary>The first bonus event of the target that matches and is on now (its startAt to endAt, on its week day 1-7
+		/// counted from root_BorderHour, or every day for week 0); null when none is.</summary>
+		JsonObject BonusEvent(int target, Func<JsonObject, bool> match)
+		{
+			var day = (int)NowJst.AddHours(-Setting("root_BorderHour")).DayOfWeek;
+			if (day == 0) day = 7;
+			return Rows(Data("master/bonusEvents"), "target", target).FirstOrDefault(b => match(b)
+				&& (b["startAt"] == null || Date(b["startAt"]) <= NowJst) && (b["endAt"] == null || NowJst < Date(b["endAt"]))
+				&& ((int?)b["week"] ?? 0) is int week && (week == 0 || week == day));
+		}
+
+		/// <summary>The cost as a unit bonus event of the type (target 1: 2 compound, 3 fusion, 4 evolve) lowers it: bonusMag percent of it, truncated.</summary>
+		int UnitBonusCost(int bonusType, int cost)
+		{
+			var bonus = BonusEvent(1, b => (int)b["bonusType"] == bonusType);
+			return bonus == null ? cost : (int)(cost * ((int)bonus["bonusMag"] / 100f));
+		}
+
 		[Api("deckSave")]
 		JsonObject DeckSave(JsonObject fields)
 		{
@@ -106,7 +131,7 @@ namespace GameServer
 				gain += (int)exp;
 				cost += (int)unit["level"] * RankMasterSetting("compound_CoinBase", (int)baseMaster["rarity"]);
 			}
-			PayCoin(cost);
+			PayCoin(UnitBonusCost(2, cost));
 			RemoveUnits(uids);
 			baseUnit["exp"] = Num((int)baseUnit["exp"] + gain);
 			baseUnit["level"] = Num(LevelByExp(baseMaster, (int)baseUnit["exp"]));
@@ -126,13 +151,13 @@ namespace GameServer
 			if (baseUid == materialUid || slot < 1 || slot > 8 || recipe == null || (int)recipe["fusionUnit" + slot] != (int)material["unitId"]
 				|| (int)baseUnit["fusionSlot" + slot] != 0) throw new ServerError(BadParameter);
 			int stars = Enumerable.Range(1, 8).Sum(i => (int)baseUnit["fusionSlot" + i]);
-			PayCoin(RankMasterSetting("fusion_CoinBase", (int)UnitMaster((int)baseUnit["unitId"])["rarity"]) * (stars + 1));
+			PayCoin(UnitBonusCost(3, RankMasterSetting("fusion_CoinBase", (int)UnitMaster((int)baseUnit["unitId"])["rarity"]) * (stars + 1)));
 			RemoveUnits(new[] { materialUid });
 			baseUnit["fusionSlot" + slot] = Num(1);
 			return new JsonObject { ["coin"] = Copy(Player["coin"]) };
 		}
 
-		/// <summary>The unitEvos recipe (rid) whose ancestor is the unit turns it into the recipe's unit at level 1, for its items and evolve_Coin of the new rarity.</summary>
+		/// <summary>The unitEvos recipe (rid) whose ancestor is the unit turns it into the recipe's unit with half its exp, for its items and evolve_Coin of the new rarity.</summary>
 		[Api("evolve")]
 		JsonObject Evolve(JsonObject fields)
 		{
@@ -148,7 +173,7 @@ namespace GameServer
 				var held = Rows(items, "itemId", itemId).FirstOrDefault();
 				if (held == null || (int)held["count"] < count) throw new ServerError(BadParameter);
 			}
-			PayCoin(RankMasterSetting("evolve_Coin", (int)UnitMaster((int)recipe["unitId"])["rarity"]));
+			PayCoin(UnitBonusCost(4, RankMasterSetting("evolve_Coin", (int)UnitMaster((int)recipe["unitId"])["rarity"])));
 			for (int i = 1; i <= 4; i++) {
 				int itemId = (int)recipe["evoMaterial" + i], count = (int)recipe["evoMaterialCount" + i];
 				if (itemId == 0 || count <= 0) continue;
@@ -157,8 +182,8 @@ namespace GameServer
 				used.Add(Copy(held));
 			}
 			unit["unitId"] = Copy(recipe["unitId"]);
-			unit["level"] = Num(1);
-			unit["exp"] = Num(0);
+			unit["exp"] = Num((int)unit["exp"] / 2);
+			unit["level"] = Num(LevelByExp(UnitMaster((int)recipe["unitId"]), (int)unit["exp"]));
 			SetOwned((int)recipe["unitId"]);
 			return new JsonObject { ["coin"] = Copy(Player["coin"]), ["items"] = used, ["unit"] = Copy(unit) };
 		}
