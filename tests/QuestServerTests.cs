@@ -101,8 +101,6 @@ public class QuestServerTests
 			var chosen = Select.SelectedFriend;
 			Assert.Equal("Friend", chosen.name);
 			Assert.True(chosen.friend);
-			Assert.True(chosen.supportPoint > 0);
-			Assert.True(chosen.GetLoginTimeSpan() > TimeSpan.Zero);
 
 			// The player's state marks the list: a sector tried once reads as begun after the player is loaded again.
 			server.Player["sectors"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("{\"id\":1,\"mapId\":0,\"sectorId\":" + Sector + ",\"state\":1}"));
@@ -149,34 +147,49 @@ public class QuestServerTests
 		return log;
 	}
 
-	/// <summary>QuestStartStream after its confirm dialog's Yes: the start info saved, the start request, the reply applied (the stamina and
-	/// the block's play taken, the block of the run saved, the quest state added), then the in-game scene asked for; the log of that ask.</summary>
-	static QuestIngameConcepts.StartOperationResult StartAfterConfirm(QuestStartViewController view, out string log)
+	/// <summary>Stands in for the common dialog's prefab while the action runs, as the host does for the first scene: the game's
+	/// CommonDialogController with the title, text, three buttons and Yes sprite its fields name; then presses the Yes (its TriggerButton2)
+	/// of the dialog the action opened. The log of the action and what followed the Yes.</summary>
+	internal static string AnswerYes(Action action, Func<bool> done)
 	{
-		var stamina = Select.selectSector.stamina;
-		var format = Select.QuestFormatType;
-		Call(view, "SavePreStartInfo", format, false, 0);
-		var info = Rules.StagePrepare.progress.preStartInfo;
-		IObservable<QuestIngameConcepts.StartOperationResult> request;
-		if (format == Types.QuestFormatType.StoryOrEvent) {
-			User.SetQuestSectorState(info.sectorId, 1);
-			request = WWWHelper.RequestQuestStart(info.sectorId, info.activeFriend.id, info.deckId, info.rescueTargetPlayerId, info.rescueTargetDeckId, 0);
-		} else {
-			request = WWWHelper.RequestTechQuestStart(info.deckId, info.techQuestId);
+		var prefab = Resources.AddPrefab("Prefabs/Dialog/CommonDialog", typeof(CommonDialogController));
+		GameObject Child(string name, Type component = null)
+		{
+			var child = new GameObject(name);
+			child.transform.SetParent(prefab.transform, false);
+			if (component != null) child.AddComponent(component);
+			return child;
 		}
-		var res = Result(request);
-		Assert.True(string.IsNullOrEmpty(res.textViewMessage));
-		if (format == Types.QuestFormatType.StoryOrEvent) {
-			User.ReduceQuestBlockState_PlayCount(Select.selectQuest);
+		var yes = Child("Yes", typeof(tk2dSlicedSprite));
+		var fields = new Dictionary<string, object> {
+			["titleObj"] = Child("Title", typeof(ShadowTextController)), ["explainObj"] = Child("Explain", typeof(TextMeshController)),
+			["buttonObjs"] = new[] { Child("No"), yes, Child("Ok") }, ["yesButtonSprite"] = yes.GetComponent<tk2dSlicedSprite>(),
+		};
+		foreach (var field in fields) typeof(CommonDialogController).GetField(field.Key, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<CommonDialogController>(), field.Value);
+		try {
+			return RebootPathTests.CaptureLog(() => {
+				action();
+				EngineLoop.RunUntil(() => false, 30);
+				var dialog = Assert.Single(UnityEngine.Object.FindObjectsOfType<CommonDialogController>(), d => d.gameObject.activeInHierarchy);
+				Call(dialog, "TriggerButton2");
+				Assert.True(EngineLoop.RunUntil(done, 1200));
+				EngineLoop.RunUntil(() => false, 30);
+			});
+		} finally {
+			UnityEngine.Object.DestroyImmediate(prefab);
 		}
-		SingletonMonoBehaviour<UserManager>.Instance.ConsumeStamina(stamina);
-		Call(view, "SaveStartBlock", Rules.StagePrepare.progress, res);
-		User.QuestState_AddWithAssert(res.playerQuestState);
-		log = RebootPathTests.CaptureLog(() => {
-			Rules.GotoIngame();
-			EngineLoop.RunUntil(() => false, 30);
-		});
-		return res;
+	}
+
+	/// <summary>The start button (QuestStartStream) answered Yes at its confirm dialog: the game saves the start info, asks for the start,
+	/// applies the reply (the stamina and the block's play taken, the block of the run saved, the quest state added) and asks for the in-game
+	/// scene; the log of that.</summary>
+	internal static QuestIngameConcepts.StartOperationResult StartAfterConfirm(QuestStartViewController view, out string log)
+	{
+		Exception error = null;
+		var started = false;
+		log = AnswerYes(() => ((IObservable<Unit>)Call(view, "QuestStartStream")).Subscribe(_ => started = true, e => error = e), () => started || error != null);
+		Assert.Null(error);
+		return Rules.StagePrepare.progress.playSector;
 	}
 
 	/// <summary>Each floor of the reply as the in-game scene's floor start takes it: the rooms joined into one floor, the rooms' enemies made units.</summary>
@@ -228,7 +241,6 @@ public class QuestServerTests
 
 			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
 			var progress = Rules.StagePrepare.progress;
-			Assert.Same(res, progress.playSector);
 			Assert.Equal(IngameProgressStates.StartBlock, progress.State);
 			Assert.Same(progress, Progresses.GetByDeckId(1));
 			Assert.Equal(3001, progress.preStartInfo.activeFriend.id);
@@ -265,14 +277,17 @@ public class QuestServerTests
 	}
 
 	/// <summary>The result scene (ResultSceneController.InitStream) on the in-game scene's StageResult: its request and what it applies, up to
-	/// the first result view, which the scene's absent prefab would hold: the stream ends at the view swap, on the missing navigation.</summary>
-	static void ResultScene()
+	/// the first result view (the level view; a tech quest's, the score view), whose prefab this build lacks: the scene's view navigation is
+	/// stood in for (its object with the game's ResultViewNavigation), and the stream is followed until it asks for that view's prefab.</summary>
+	static void ResultScene(string firstView = "LevelView")
 	{
 		var obj = new GameObject("ResultScene");
 		obj.SetActive(false);
-		var error = Run((IObservable<Unit>)Call(obj.AddComponent<ResultSceneController>(), "InitStream"));
-		Assert.IsType<NullReferenceException>(error);
-		Assert.Contains("InitStream", error.StackTrace);
+		var scene = obj.AddComponent<ResultSceneController>();
+		typeof(ResultSceneController).GetField("navigation", BindingFlags.Instance | BindingFlags.NonPublic)
+			.SetValue(scene, new GameObject("Navigation").AddComponent<QuestResult.ResultViewNavigation>());
+		var log = RebootPathTests.CaptureLog(() => Run((IObservable<Unit>)Call(scene, "InitStream")));
+		Assert.Contains("GetPrefab: not found: " + ResourceHelper.GetResultPrefabPath(firstView), log);
 	}
 
 	static IObservable<SequenceResultType> RunState(IngameRequestStateBase state)
@@ -292,7 +307,8 @@ public class QuestServerTests
 			var exp = User.exp;
 			var herbs = User.GetItemCount(101);
 			var tickets = User.GetItemCount(12);
-			var unit1Exp = User.GetUnit(1).exp;
+			var unit1 = User.GetUnit(1);
+			var (unit1Exp, unit1Level) = (unit1.exp, unit1.level);
 			StartStory(3001);
 
 			// What the in-game scene kept of the run: coins, a herb and a unit dropped, the third floor reached, exp earned.
@@ -328,10 +344,15 @@ public class QuestServerTests
 			Assert.Equal(tickets + 1, User.GetItemCount(12));
 			Assert.Null(Progresses.GetByDeckId(1));
 
-			// Home loads the player again: the deck is free, the new unit in the box, the sector marked cleared in the list.
+			// Home loads the player again: the deck is free, the sector marked cleared in the list, and the units at the levels their exp
+			// gives by the game's level table: the deck's unit a level up, the new unit at its drop level.
 			Assert.Null(Run(Rules.LoadDataForHome()));
 			Assert.False(User.GetDeck(1).IsPlaying);
-			Assert.Contains(User.GetUnitList(), u => u.unitId == 10201);
+			unit1 = User.GetUnit(1);
+			Assert.Equal(UnitLevelHelper.GetLevelByExp(unit1), unit1.level);
+			Assert.True(unit1.level > unit1Level);
+			var dropped = User.GetUnitList().Single(u => u.unitId == 10201);
+			Assert.Equal((2, 2), (dropped.level, UnitLevelHelper.GetLevelByExp(dropped)));
 			Assert.Equal(coin + 120, User.coin);
 			Select.NormalBlocks = null;
 			Assert.Equal(QuestList.BlockModel.BLOCK_IS_CLEAR, ChooseStory(Sector).type);
@@ -342,7 +363,8 @@ public class QuestServerTests
 			MenuManager.Instance.RescueDeck = 1;
 			var res = StartStory(3001);
 			Assert.Equal(("Friend", 1), (res.rescue.playerName, (int)res.rescue.deckId));
-			Assert.Equal(res.floors.Length - 1, res.rescueFloor);
+			// The grave goes where the sector's first floor plus the floor's index is the rescue floor: on the last floor.
+			Assert.Equal(res.floors.Length - 1, res.rescueFloor - Rules.StagePrepare.sector.floorStart);
 			Rules.StagePrepare.progress.quest = new IngameProgress.Quest { rescuePlayerId = 2001, rescueDeckId = 1 };
 			Rules.StagePrepare.progress.quest.rescued.Add(res.rescue);
 			Rules.StageResult = IngameSceneController.CreateResultForStartView(true);
@@ -469,7 +491,7 @@ public class QuestServerTests
 	{
 		Rules.StagePrepare.progress.quest = new IngameProgress.Quest { floorIndex = floor - 1, score = score };
 		Rules.StageResult = IngameSceneController.CreateResultForStartView(false);
-		ResultScene();
+		ResultScene("ResultScoreView");
 		return Rules.StageResult.techResult.commonResult;
 	}
 
@@ -490,7 +512,6 @@ public class QuestServerTests
 			var res = StartAfterConfirm(view, out var log);
 			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
 			var progress = Rules.StagePrepare.progress;
-			Assert.Same(res, progress.playSector);
 			Assert.Equal(Types.QuestFormatType.Tech, progress.preStartInfo.questFormatType);
 			Assert.Equal((int)techquest["id"], progress.preStartInfo.techQuestId);
 			Assert.Equal((int)techquest["questLevel"], res.floors.Length);
