@@ -57,60 +57,86 @@ public class MapServerTests
 		return server.Player["maps"].AsArray().OfType<JsonObject>().FirstOrDefault(m => (long)m["map"]["id"] == id);
 	}
 
+	/// <summary>The map-making confirm's prefab stood in for (the game's MapCreateConfirmUIController with the price texts and the three
+	/// buttons its fields name) while the item screen (MapSelectItemViewController, its prefab absent: the base map, the items its drag area
+	/// reported and a view navigation set on it) opens the confirm as its gauge's OK does; the button named is then pressed, and the screen's
+	/// CreateMap runs until it asks for its next view. The confirm's prices as shown, whether coins could pay, and the log.</summary>
+	static (string coin, string gem, bool coinEnabled, string log) MakeMap(GameServer.Server server, PlayerMapModel baseMap, int[] items, string button)
+	{
+		var prefab = Resources.AddPrefab(ResourceHelper.GetMenuPrefabPath("MapCreateConfirmUI"), typeof(MapCreateConfirmUIController));
+		foreach (var name in new[] { "coinCostTextObj", "gemCostTextObj", "coinButtonObj", "gemButtonObj", "cancelButtonObj" }) {
+			var child = new GameObject(name, name.EndsWith("TextObj") ? new[] { typeof(TextMeshController) } : new[] { typeof(BoxCollider), typeof(tk2dUIItem), typeof(UITouchController) });
+			child.transform.SetParent(prefab.transform, false);
+			typeof(MapCreateConfirmUIController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<MapCreateConfirmUIController>(), child);
+		}
+		var screen = new GameObject("MapSelectItemView").AddComponent<MapSelectItemViewController>();
+		var fields = new (string, object)[] {
+			("playerMap", baseMap), ("baseMap", baseMap?.map), ("navigation", new GameObject("Navigation").AddComponent<MenuViewNavigation>()),
+			("mapItemMasters", items.Select(id => SingletonMonoBehaviour<MasterManager>.Instance.ItemMasters[id]).ToArray()),
+		};
+		foreach (var (name, value) in fields) {
+			(typeof(MapSelectItemViewController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)
+				?? typeof(MenuViewController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)).SetValue(screen, value);
+		}
+		try {
+			typeof(MapSelectItemViewController).GetMethod("ShowMapCreateConfirm", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, null);
+			var confirm = Assert.Single(UnityEngine.Object.FindObjectsOfType<MapCreateConfirmUIController>(), c => c.gameObject.activeInHierarchy);
+			GameObject Child(string name) { return confirm.transform.Find(name).gameObject; }
+			var shown = (Child("coinCostTextObj").GetComponent<TextMeshController>().Text, Child("gemCostTextObj").GetComponent<TextMeshController>().Text,
+				Child("coinButtonObj").GetComponent<Collider>().enabled);
+			var count = server.Answered.Count;
+			var log = RebootPathTests.CaptureLog(() => {
+				Assert.True(Child(button).GetComponent<tk2dUIItem>().SimulateClick());
+				Assert.True(EngineLoop.RunUntil(() => server.Answered.Count > count, 1200));
+				EngineLoop.RunUntil(() => false, 30);
+			});
+			return (shown.Item1, shown.Item2, shown.Item3, log);
+		} finally {
+			UnityEngine.Object.DestroyImmediate(prefab);
+		}
+	}
+
 	[Fact]
 	public void TheItemScreenMakesAndRemakesMapsAndTheDetailGetsAndDeletesThem()
 	{
 		using (var server = BootToMaps()) {
+			QuestServerTests.MenuScene();
 			var userManager = SingletonMonoBehaviour<UserManager>.Instance;
-			// MapSelectItemViewController.CreateMap: a new map (no base) with a map item, paid with coins.
-			var coin = User.coin;
-			var made = Request<MapOperation.MapCreateResult>(then => WWWHelper.RequestMapCreate(
-				new MapOperation.MapCreateRequest { mid = 0, items = new[] { 301 }, isCoin = 1 }, then));
-			Assert.NotEqual(coin, made.coin);
-			Assert.Equal(0, made.result.create.map.reincarnate);
-			userManager.AddMapCreateCount();
-			User.gem = made.gem;
-			User.coin = made.coin;
-			User.SetPlayerMap(made.result.create);
-			User.AddItemCount(301, -1);
-			var newId = made.result.create.map.id;
-			Assert.Equal(coin - Settings.map_CreateCoinBase, User.coin);
-			Assert.Equal(1, userManager.GetMapCreateCount());
-			Assert.Equal(new[] { 101L, newId }, User.maps.Select(m => m.map.id).ToArray());
-			Assert.Equal(new[] { 301 }, User.GetPlayerMap(newId).param.treasures);
-			Assert.Equal(1, User.GetItemCount(301));
-			Assert.Equal(1, (int)server.Player["items"].AsArray().First(i => (int)i["itemId"] == 301)["count"]);
+			// A new map (no base) with a map item, paid with coins at the price the confirm shows: the game takes the coins and the item
+			// and counts the map on its gauge, and a home reload finds the same (the stand-in keeps the count where the game reads it).
+			var (coin, items, maps) = (User.coin, User.GetItemCount(301), User.maps.Count);
+			var made = MakeMap(server, null, new[] { 301 }, "coinButtonObj");
+			Assert.Contains("GetPrefab: not found: " + ResourceHelper.GetMenuPrefabPath("MapCreateView"), made.log);
+			Assert.True(made.coinEnabled);
+			Assert.Equal(coin - int.Parse(made.coin), User.coin);
+			var newMap = User.maps.Last();
+			Assert.Equal(new[] { 301 }, newMap.param.treasures);
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+			Assert.Equal((coin - int.Parse(made.coin), items - 1, maps + 1, 1), (User.coin, User.GetItemCount(301), User.maps.Count, userManager.GetMapCreateCount()));
 
-			// The remake of map 101 with a rebirth item, paid with gems: the base and its quest states go,
-			// the new map is one rebirth further (the regenerate view's case).
+			// The remake of map 101 with a rebirth item: the confirm shows the reincarnation's prices and offers no coins (the settings
+			// leave them off); paid with gems, the base goes and the new map, one rebirth further, is the regenerate view's.
 			var gem = User.gem;
-			var baseMap = User.GetPlayerMap(101).map;
-			var remade = Request<MapOperation.MapCreateResult>(then => WWWHelper.RequestMapCreate(
-				new MapOperation.MapCreateRequest { mid = baseMap.id, items = new[] { 302 }, isCoin = 0 }, then));
-			Assert.Equal(gem - Settings.map_CreateCost, remade.gem);
-			Assert.Equal(1, remade.result.create.map.reincarnate);
-			User.gem = remade.gem;
-			User.DeletePlayerMap(baseMap.id);
-			User.QuestState_ClearByMapId(baseMap.id);
-			User.SetPlayerMap(remade.result.create);
+			var baseMap = User.GetPlayerMap(101);
+			var remade = MakeMap(server, baseMap, new[] { 302 }, "gemButtonObj");
+			Assert.Contains("GetPrefab: not found: " + ResourceHelper.GetMenuPrefabPath("MapReincarnateView"), remade.log);
+			Assert.Equal((Settings.map_ReincarnateCoinBase.ToString(), Settings.map_ReincarnateCost.ToString(), false), (remade.coin, remade.gem, remade.coinEnabled));
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+			Assert.Equal(gem - int.Parse(remade.gem), User.gem);
 			Assert.Null(User.GetPlayerMap(101));
-			Assert.Null(ServerMap(server, 101));
-			Assert.Equal(baseMap.mapPattern, User.GetPlayerMap(remade.result.create.map.id).map.mapPattern);
+			Assert.Equal(1, User.maps.Last().map.reincarnate);
 
 			// MapDetailListRankersController's refresh: map/get replaces a map the player holds.
-			var got = Single(WWWHelper.RequestMapGet(newId));
-			Assert.Equal(User.GetPlayerMap(newId).map.mapName, got.map.mapName);
+			var got = Single(WWWHelper.RequestMapGet(newMap.map.id));
+			Assert.Equal(User.GetPlayerMap(newMap.map.id).map.mapName, got.map.mapName);
 			// RankingViewController: a ranked friend's map is fetched for its detail, not kept.
 			var ranked = Single(WWWHelper.RequestMapGet(501));
 			Assert.Equal("Friend", ranked.param.rankers.Single().name);
 			Assert.Null(User.GetPlayerMap(501));
 
 			// MapFullDetailViewController.TriggerDelete on the player's own map.
-			Request<WWWModel>(then => WWWHelper.RequestMapDelete(newId, then));
-			User.DeletePlayerMap(newId);
-			User.QuestState_ClearByMapId(newId);
-			Assert.Null(ServerMap(server, newId));
-			Assert.Single(User.maps);
+			Request<WWWModel>(then => WWWHelper.RequestMapDelete(newMap.map.id, then));
+			Assert.Null(ServerMap(server, newMap.map.id));
 
 			// A map item the player no longer has: the stand-in refuses, the game shows its error dialog.
 			var log = ErrorDialog(server, () => Observable.FromCoroutine(() => WWWHelper.RequestMapCreate(
@@ -137,24 +163,21 @@ public class MapServerTests
 			Assert.Equal(new long[] { 501, 502 }, lent.maps.Select(m => m.map.id).ToArray());
 			Assert.Equal("map_count_remain_03", Constants.FriendMapCountRemain_SpriteNames[lent.countRemain]);
 
-			// MapFullDetailViewController.TriggerCopy on the friend's map: the copy is the player's, for gems.
+			// MapFullDetailViewController.TriggerCopy on the friend's map: the copy is the player's, for the gems its dialog names; home
+			// loads it with the player.
 			var gem = User.gem;
 			var copy = Request<MapOperation.MapCopyResult>(then => WWWHelper.RequestMapCopy(lent.maps[0].map.id, then)).result;
-			User.SetPlayerMap(copy);
-			User.gem -= Settings.map_CopyCost;
-			Assert.Equal(501, copy.map.originalId);
-			Assert.Equal(User.id, copy.map.playerId);
-			Assert.Equal((int)server.Player["gem"], User.gem);
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+			var mapModel = User.GetPlayerMap(copy.map.id);
+			Assert.Equal((501, User.id), (mapModel.map.originalId, mapModel.map.playerId));
 			Assert.Equal(gem - Settings.map_CopyCost, User.gem);
 
 			// TriggerSupply on the copy: more plays for gems.
-			var mapModel = User.GetPlayerMap(copy.map.id);
 			var plays = mapModel.map.playCount;
 			Request<WWWModel>(then => WWWHelper.RequestMapSupply(mapModel.map.id, then));
-			mapModel.map.playCount += Settings.map_SupplyPlayCount;
-			User.gem -= Settings.map_SupplyCost;
-			Assert.Equal(plays + Settings.map_SupplyPlayCount, (int)ServerMap(server, copy.map.id)["map"]["playCount"]);
-			Assert.Equal((int)server.Player["gem"], User.gem);
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+			Assert.Equal(plays + Settings.map_SupplyPlayCount, User.GetPlayerMap(copy.map.id).map.playCount);
+			Assert.Equal(gem - Settings.map_CopyCost - Settings.map_SupplyCost, User.gem);
 
 			// The maps of a friend who does not exist: the stand-in's PlayerNotFound and the game's error dialog.
 			var log = ErrorDialog(server, () => Observable.FromCoroutine(() => WWWHelper.RequestMapFriendMap(9999, _ => Assert.Fail("accepted"))).Subscribe());
@@ -204,9 +227,10 @@ public class MapServerTests
 			var progresses = SubInstanceOf<GameRuleManager, IngameProgressManager>.Instance;
 			var view = new QuestStartView();
 
-			// SkipStream on the friend's map: the result scene is asked for with the skip's result.
+			// SkipStream on the friend's map: the result scene is asked for with the skip's result; a home reload finds the stamina taken.
 			var lent = Request<MapOperation.MapFriendMapResult>(then => WWWHelper.RequestMapFriendMap(2001, then));
 			ChooseMap(lent.maps[0], 1);
+			var stamina = User.curStamina;
 			view.Call("SavePreStartInfo", Types.QuestFormatType.Map, true, 0);
 			var info = rules.StagePrepare.progress.preStartInfo;
 			var log = RebootPathTests.CaptureLog(() => {
@@ -222,22 +246,15 @@ public class MapServerTests
 			Assert.Equal(1200, result.scoreResult.highScore);
 			Assert.Equal(User.coin, result.clearResult.afterCoin);
 			Assert.Empty(server.Player["questStates"].AsArray());
+			Assert.Null(GameServerTitleTests.Run(rules.LoadDataForHome()));
+			Assert.Equal(stamina - QuestSelect.selectSector.stamina, User.curStamina);
 
-			// QuestStartStream on the player's own map, deck 1: map/start's sector turned into the in-game
-			// scene's floors by QuestDataHelper.Convert, then the in-game scene is asked for.
+			// QuestStartStream on the player's own map, deck 1, answered Yes at its confirm: map/start's sector turned into the in-game
+			// scene's floors by QuestDataHelper.Convert, the stamina taken, then the in-game scene is asked for.
+			QuestServerTests.MenuScene();
 			ChooseMap(User.GetPlayerMap(101), 1);
-			view.Call("SavePreStartInfo", Types.QuestFormatType.Map, false, 0);
-			info = rules.StagePrepare.progress.preStartInfo;
-			var stamina = User.curStamina;
-			log = RebootPathTests.CaptureLog(() => {
-				var start = Single(WWWHelper.RequestMapStart(info.activeFriend.id, info.deckId, info.mapId, info.sectorId, QuestSelect.isMapGrow, 0));
-				Assert.True(string.IsNullOrEmpty(start.textViewMessage));
-				SingletonMonoBehaviour<UserManager>.Instance.ConsumeStamina(QuestSelect.selectSector.stamina);
-				view.Call("SaveStartBlock", rules.StagePrepare.progress, start);
-				User.QuestState_AddWithAssert(start.playerQuestState);
-				rules.GotoIngame();
-				EngineLoop.RunUntil(() => false, 30);
-			});
+			stamina = User.curStamina;
+			QuestServerTests.StartAfterConfirm(QuestServerTests.StartView(), out log);
 			var ingamePrefab = ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame));
 			Assert.Contains(ingamePrefab, log);
 			var sector = rules.StagePrepare.progress.playSector;
@@ -249,7 +266,9 @@ public class MapServerTests
 			Assert.All(sector.floors, f => Assert.Equal(new[] { 101 }, f.rooms.SelectMany(r => r.normals.items).Select(t => t.itemId).ToArray()));
 			Assert.Equal(stamina - QuestSelect.selectSector.stamina, User.curStamina);
 			Assert.True(User.GetDeck(1).QuestState.IsMapQuest);
-			Assert.Equal(101, (long)server.Player["questStates"][0]["mapId"]);
+			// Home loads the player again: the stamina stays taken.
+			Assert.Null(GameServerTitleTests.Run(rules.LoadDataForHome()));
+			Assert.Equal(stamina - QuestSelect.selectSector.stamina, User.curStamina);
 
 			// QuestRestartStream on deck 2, whose start was answered but whose block was never saved (the app
 			// stopped): after the reboot's reload, map/restart gives the block again.
@@ -276,7 +295,8 @@ public class MapServerTests
 			Assert.Equal(2, rules.StagePrepare.progress.playSector.playerQuestState.deckId);
 			Assert.Equal(3, rules.StagePrepare.progress.playSector.floors.Length);
 
-			// A map that is gone (the stand-in's BadParameter): the game's error path ends at the error dialog.
+			// Deck 1's run reset, a start on it of a map that is gone (the stand-in's BadParameter): the game's error path ends at the error dialog.
+			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestQuestReset(1)));
 			log = ErrorDialog(server, () => WWWHelper.RequestMapStart(2001, 1, 999, 1, 0, 0).Subscribe(_ => Assert.Fail("accepted"), rules.CatchForReboot));
 			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
 			Assert.Equal("map/start 10001", server.Answered.Last());

@@ -116,15 +116,16 @@ public class QuestServerTests
 
 	// ---- the start ----
 
-	/// <summary>The menu scene's object (the quest screens live in it: MenuManager keeps the rescue target), holding only its controller.</summary>
-	static void MenuScene()
+	/// <summary>The menu scene's object (the quest screens live in it: MenuManager keeps the rescue target, MenuUIManager opens the menu
+	/// UIs under it), holding only its controller and its UI manager.</summary>
+	internal static void MenuScene()
 	{
-		new GameObject("MenuScene").AddComponent<MenuSceneController>();
+		new GameObject("MenuScene", typeof(MenuUIManager), typeof(MenuSceneController));
 		Assert.NotNull(SubInstanceOf<MenuSceneController, MenuManager>.Instance);
 	}
 
 	/// <summary>The start screen as QuestStartViewController.OnActivated leaves it: the chosen supporter as its friend unit (its prefab's objects absent, so not activated).</summary>
-	static QuestStartViewController StartView()
+	internal static QuestStartViewController StartView()
 	{
 		var obj = new GameObject("QuestStartView");
 		obj.SetActive(false);
