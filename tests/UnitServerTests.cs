@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using UniRx;
 using UnityEngine;
@@ -17,13 +19,17 @@ public class UnitServerTests
 		return server.Player["units"].AsArray().OfType<JsonObject>().SingleOrDefault(u => (long)u["id"] == uid);
 	}
 
-	/// <summary>A screen's controller as its handlers run, on an inactive object (no prefab: its own fields stay empty).</summary>
-	static T Screen<T>() where T : Component
+	/// <summary>A screen's controller as its handlers run, on an inactive object (no prefab: its own fields stay empty but those given).</summary>
+	static T Screen<T>(params (string name, object value)[] fields) where T : Component
 	{
 		var holder = new GameObject(typeof(T).Name);
 		holder.SetActive(false);
-		return holder.AddComponent<T>();
+		var screen = holder.AddComponent<T>();
+		foreach (var (name, value) in fields) typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screen, value);
+		return screen;
 	}
+
+	static object Call(object target, string method) { return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null); }
 
 	[Fact]
 	public void TheDeckScreenSavesTheEditedDecksAndTheActiveOne()
@@ -43,7 +49,9 @@ public class UnitServerTests
 			var deck = server.Player["decks"].AsArray().OfType<JsonObject>().Single(d => (int)d["deckId"] == 2);
 			Assert.Equal(new long[] { 4, 6, 0, 0 }, Enumerable.Range(0, 4).Select(i => (long)deck["unit" + i]));
 			Assert.Equal(User.unitDecks.Length, server.Player["decks"].AsArray().Count);
-			Assert.Equal(2, User.GetDeckId(4));
+			// Home loads the decks saved.
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+			Assert.Equal((2, 2), (User.activeDeckId, User.GetDeckId(4)));
 		}
 	}
 
@@ -51,24 +59,23 @@ public class UnitServerTests
 	public void ACompoundRaisesTheBaseByTheMaterialsExpForTheCoinsThePreviewShows()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			var baseUnit = User.GetUnit(4);
-			var material = User.GetUnit(6);
-			int coin = User.coin, materialExp = UnitHelper.GetMaterialExp(material);
-			int cost = material.LvInView * SingletonMonoBehaviour<SettingManager>.Instance.Settings.compound_CoinBaseE;
-			int exp = baseUnit.exp + materialExp;
+			// The compound screen with unit 1 as its base and unit 6 chosen: its cost (the bonus event's rate applied) and the materials' exp.
+			var baseUnit = User.GetUnit(1);
+			var screen = Screen<UnitCompoundSelectViewController>(("baseUnit", baseUnit), ("selectedUnits", new List<long> { 6 }));
+			int coin = User.coin, level = baseUnit.level, cost = (int)Call(screen, "GetCost"), exp = baseUnit.exp + (int)Call(screen, "GetMaterialExp");
 
 			UnitCompoundResultModel res = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestCompound(4, new long[] { 6 }), r => res = r));
+			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestCompound(1, new long[] { 6 }), r => res = r));
 			Assert.True(Save.HasIncompletedRequest());
 			Save.FinishRequest();
 
 			Assert.Equal(exp, baseUnit.exp);
 			Assert.Equal(UnitLevelHelper.GetLevelByExp(baseUnit), baseUnit.level);
-			Assert.True(baseUnit.level > 2);
+			Assert.True(baseUnit.level > level);
 			Assert.Equal(coin - cost, User.coin);
 			Assert.Null(User.GetUnit(6));
 			Assert.Null(ServerUnit(server, 6));
-			Assert.Equal(baseUnit.level, (int)ServerUnit(server, 4)["level"]);
+			Assert.Equal(baseUnit.level, (int)ServerUnit(server, 1)["level"]);
 			Assert.Equal(User.coin, (int)server.Player["coin"]);
 		}
 	}
@@ -77,10 +84,15 @@ public class UnitServerTests
 	public void AFusionFillsTheStarSlotWithTheRecipesMaterial()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
+			// The fusion confirm on unit 4 (at its maximum level, as the screen asks) as the base screen leaves it: the cost it shows.
+			QuestServerTests.MenuScene();
+			MenuSceneController.Instance.SelectedFusionBaseUid = 4;
+			var costText = new GameObject("Cost").AddComponent<tk2dTextMesh>();
+			Screen<UnitFusionConfirmViewController>(("cost", costText), ("lackOfCoinObj", new GameObject("LackOfCoin"))).OnCreate();
 			var baseUnit = User.GetUnit(4);
 			var recipe = SingletonMonoBehaviour<UnitManager>.Instance.UnitStarFusionMasters[baseUnit.unitId];
 			Assert.Equal(recipe.fusionUnit1, User.GetUnit(5).unitId);
-			int coin = User.coin, cost = UnitHelper.GetFusionCost(baseUnit);
+			int coin = User.coin, cost = int.Parse(costText.text, System.Globalization.NumberStyles.AllowThousands);
 
 			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestFusion(4, 5, 1)));
 			Save.FinishRequest();
@@ -98,20 +110,27 @@ public class UnitServerTests
 	public void AnEvolveTurnsTheUnitIntoTheRecipesUnitAndTheLibraryOwnsIt()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
+			// Unit 4 at its maximum level, as the evolve screen asks; the coins the screen's coin check shows for its evolved unit.
 			var unit = User.GetUnit(4);
 			var evolved = SingletonMonoBehaviour<UnitManager>.Instance.GetEvolvedUnit(unit.unitId);
 			var recipe = evolved.GetEvoMaster(0);
-			int coin = User.coin, herbs = User.GetItemCount(recipe.evoMaterial1);
+			var coinText = new GameObject("Coin").AddComponent<tk2dTextMesh>();
+			Call(Screen<UnitEvolveConfirmViewController>(("CoinObj", coinText.gameObject), ("CoinLockObj", new GameObject("CoinLock")),
+				("ConfirmGrayout", new GameObject("Confirm").AddComponent<UIButtonGrayout>()), ("evolvedMaster", evolved)), "CheckCoin");
+			int coin = User.coin, herbs = User.GetItemCount(recipe.evoMaterial1), exp = unit.exp;
 			// The library shows the evolved unit as seen, not owned.
 			Assert.Equal(Types.UnitStats.Viewed, User.GetUnitStats(evolved.id));
 
 			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestEvolve(4, recipe.recipeId)));
 			Save.FinishRequest();
 
+			// The unit keeps what the evolve screen's preview shows (SetupEvolve): half its exp, at the level the exp gives.
 			Assert.Equal(evolved.id, unit.unitId);
-			Assert.Equal(1, unit.level);
+			Assert.Equal(exp / 2, unit.exp);
+			Assert.Equal(UnitLevelHelper.GetLevelByExp(unit.exp, evolved.expType), unit.level);
+			Assert.True(unit.level > 1);
 			Assert.Equal(herbs - recipe.evoMaterialCount1, User.GetItemCount(recipe.evoMaterial1));
-			Assert.Equal(coin - UnitHelper.GetEvolveCost(evolved.rarity), User.coin);
+			Assert.Equal(coin - int.Parse(coinText.text, System.Globalization.NumberStyles.AllowThousands), User.coin);
 			Assert.Equal(Types.UnitStats.Owned, User.GetUnitStats(evolved.id));
 			Assert.Equal(evolved.id, (int)ServerUnit(server, 4)["unitId"]);
 			Assert.Contains(evolved.id, server.Player["stats"][1].AsArray().Select(id => (int)id));
@@ -170,13 +189,21 @@ public class UnitServerTests
 	public void TheDetailSavesAChangedFavourite()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			// The detail's heart changes the unit; leaving the detail sends the change.
-			var unit = User.GetUnit(3);
-			unit.isFavorite = 1;
-			Assert.Null(GameServerTitleTests.Run(Observable.FromCoroutine(() => WWWHelper.RequestSetFavorite(unit.id, unit.isFavorite, res => { }))));
+			// The unit detail (its prefab stood in for: the game's UnitDetailUIController with its heart button and fade) as its Setup leaves
+			// it on unit 3; the heart pressed changes the unit, leaving the detail (TriggerBack) sends the change.
+			var holder = new GameObject("UnitDetailUI", typeof(AlphaAnimationController));
+			holder.SetActive(false);
+			var detail = holder.AddComponent<UnitDetailUIController>();
+			var heart = new GameObject("Fav", typeof(tk2dSprite), typeof(BoxCollider), typeof(tk2dUIItem), typeof(UITouchController));
+			var fields = new (string, object)[] { ("favButtonObj", heart), ("unitModel", User.GetUnit(3)), ("lastFavStatus", User.GetUnit(3).isFavorite) };
+			foreach (var (name, value) in fields) typeof(UnitDetailUIController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(detail, value);
+			holder.SetActive(true);
+			Assert.True(heart.GetComponent<tk2dUIItem>().SimulateClick());
+			Call(detail, "TriggerBack");
+			Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("favorite 0"), 1200));
 
 			Assert.Equal(1, (int)ServerUnit(server, 3)["isFavorite"]);
-			Assert.False(unit.IsUnrelated);
+			Assert.False(User.GetUnit(3).IsUnrelated);
 		}
 	}
 
