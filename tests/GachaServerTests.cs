@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UniRx;
 using UnityEngine;
 using Xunit;
@@ -18,62 +19,117 @@ public class GachaServerTests
 		return listed;
 	}
 
+	static void SetFields(object target, params (string name, object value)[] fields)
+	{
+		foreach (var (name, value) in fields) {
+			var type = target.GetType();
+			while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null) type = type.BaseType;
+			type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+		}
+	}
+
+	/// <summary>Stands in for a prefab of the game's, as the host does for the first scene: its controller with the objects its fields name.</summary>
+	static GameObject Prefab<T>(string path, params (string name, object value)[] fields) where T : Component
+	{
+		var prefab = Resources.AddPrefab(path, typeof(T));
+		SetFields(prefab.GetComponent<T>(), fields);
+		return prefab;
+	}
+
+	/// <summary>The gacha's banner as the gacha screen builds it (UIFactory.CreateGachaBannerSingle, its prefab stood in for), drawing through whenDraw.</summary>
+	static GachaBannerController Banner(GachaParamMasterModel gacha, Action<int, int, bool, Action> whenDraw)
+	{
+		GameObject Obj(string name) { return new GameObject(name); }
+		Prefab<GachaBannerController>("Prefabs/UI/GachaBannerSingle", ("bannerText", Obj("BannerText").AddComponent<TextMesh>()),
+			("itemName", Obj("ItemName").AddComponent<TextMesh>()), ("itemCount", Obj("ItemCount").AddComponent<TextMesh>()),
+			("itemIcon", Obj("ItemIcon").AddComponent<tk2dSprite>()), ("recommendButton", Obj("Recommend")), ("buttonSet", Obj("Buttons")));
+		return UIFactory.CreateGachaBannerSingle(Obj("Banners"), gacha, whenDraw);
+	}
+
+	/// <summary>The banner's draw button (TriggerSingle) with the gem draw dialog stood in for, then the dialog's button pressed; the
+	/// single draw's price as the dialog showed it.</summary>
+	static string PressDraw(GachaBannerController banner, string button)
+	{
+		GameObject Obj(string name) { return new GameObject(name); }
+		var single = Obj("Single").AddComponent<TextMesh>();
+		Prefab<GachaGemDialogController>("Prefabs/Dialog/GachaGemDialog", ("text", Obj("Text").AddComponent<TextMesh>()),
+			("singlePrice", single), ("plurPrice", Obj("Plur").AddComponent<TextMesh>()),
+			("plurPriceGray", Obj("PlurGray").AddComponent<TextMesh>()), ("setObj", new[] { Obj("Gray"), Obj("Set") }),
+			("title", Obj("Title").AddComponent<ShadowTextController>()));
+		banner.TriggerSingle();
+		EngineLoop.RunUntil(() => false, 5);
+		var dialog = QuestServerTests.OpenDialog<GachaGemDialogController>();
+		typeof(GachaGemDialogController).GetMethod(button, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, null);
+		return single.text;
+	}
+
 	[Fact]
-	public void TheBannersLineupNamesTheUnitsOfEachRarity()
+	public void TheBannersLineupNamesTheUnitsOfEachRarityAndItsTenDrawsAreRefusedForTooFewGems()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
+			server.Player["tutorialId"] = 9999;
 			var gacha = ListedGachas().Single();
-			GachaLineupOperationResult res = null;
-			Assert.Null(GameServerTitleTests.Run(Observable.FromCoroutine(() => WWWHelper.RequestGachaLineup(gacha.id, r => res = r))));
+			var banner = Banner(gacha, (gid, count, isGem, whenDrawn) => WWWHelper.RequestGachaDraw(gid, count).Subscribe(_ => Assert.Fail("drawn")));
 
-			var lineups = server.Data("gacha").AsArray().Single(g => (int)g["id"] == gacha.id)["lineups"].AsArray();
-			Assert.Equal(lineups.Select(l => (int)l["percent"]), res.lineups.Select(l => l.percent));
-			Assert.Equal(lineups.SelectMany(l => l["units"].AsArray().Select(u => (int)u)), res.lineups.SelectMany(l => l.units));
-			// The banner's lineup text names each unit from the master data.
-			Assert.Equal(new[] { "Swordsman", "Knight", "Archer", "Mage" },
-				res.lineups.SelectMany(l => l.units).Select(id => SingletonMonoBehaviour<UnitManager>.Instance.GetMaster(id).name));
+			// TriggerLineup: the text the lineup dialog shows names each rarity's rate and units, from the master data.
+			QuestServerTests.CommonDialogPrefab();
+			typeof(GachaBannerController).GetMethod("TriggerLineup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(banner, null);
+			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<CommonDialogController>().Any(d => d.gameObject.activeInHierarchy), 1200));
+			var text = QuestServerTests.OpenDialog<CommonDialogController>().transform.Find("Explain").GetComponent<TextMeshController>().Text;
+			var units = text.Split('\n').Where(line => line.StartsWith(string.Format(TextHelper.Get(19009), ""))).ToArray();
+			Assert.Equal(new[] { "Archer", "Mage", "Swordsman", "Knight" }.Select(name => string.Format(TextHelper.Get(19009), name)), units);
+			Assert.Contains(string.Format(TextHelper.Get(19007), Constants.RarityAlphabet[2], 30f), text);
+
+			// Ten draws with gems for fewer (the player loaded with one gem short): the banner checks one draw's price only, the
+			// stand-in refuses, and the request stays pending behind the error dialog.
+			var gems = gacha.price * 10 - 1;
+			server.Player["gem"] = gems;
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+			Assert.Equal(gems, SingletonMonoBehaviour<UserManager>.Instance.User.gem);
+			var log = RebootPathTests.CaptureLog(() => {
+				PressDraw(banner, "TriggerPlurDraw");
+				Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("gacha/draw 10001"), 1200));
+				EngineLoop.RunUntil(() => false, 30);
+			});
+			Assert.Equal(gems, (int)server.Player["gem"]);
+			Assert.True(SingletonMonoBehaviour<SaveManager>.Instance.HasIncompletedRequest());
 		}
 	}
 
 	[Fact]
-	public void ADrawTakesTheGemsAndItsUnitsJoinTheBoxWhileTheRequestIsGuarded()
+	public void ADrawTakesTheGemsAndGoesToTheStageWhileTheRequestIsGuarded()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
+			QuestServerTests.MenuScene();
+			server.Player["tutorialId"] = 9999;
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
 			var user = SingletonMonoBehaviour<UserManager>.Instance.User;
-			user.tutorialId = 9999;
 			var save = SingletonMonoBehaviour<SaveManager>.Instance;
 			var gacha = ListedGachas().Single();
-			int gems = (int)server.Player["gem"], held = user.GetUnitList().Count, total = server.Player["units"].AsArray().Count;
+			var gems = user.gem;
 			Assert.False(save.HasIncompletedRequest());
 
-			// GachaViewController.whenDraw: the gems from the reply, then the stage shows the units and
-			// they join the box; the stage's last reveal finishes the guarded request.
-			GachaDrawOperationResult res = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestGachaDraw(gacha.id, 1), r => res = r));
-			user.gem = res.afterGem;
-			Assert.True(save.HasIncompletedRequest());
-			user.AddUnits(res.units);
-			save.FinishRequest();
-
-			Assert.Equal(gems - gacha.price, user.gem);
-			Assert.Equal(user.gem, (int)server.Player["gem"]);
-			var drawn = Assert.Single(res.units);
-			Assert.Equal(held + 1, user.GetUnitList().Count);
-			Assert.Equal(drawn.unitId, user.GetUnit(drawn.id).unitId);
-			Assert.Contains(drawn.unitId, server.Data("gacha").AsArray()[0]["lineups"].AsArray().SelectMany(l => l["units"].AsArray().Select(u => (int)u)));
-			Assert.False(save.HasIncompletedRequest());
-
-			// Ten draws with gems for fewer: the banner checks one draw's price only, the stand-in refuses,
-			// and the request stays pending behind the error dialog.
-			Assert.True(gacha.price <= user.gem && gacha.price * 10 > user.gem);
+			// The gacha screen (its prefab absent: its banner list and view navigation stood in for) with its banner; the banner's draw
+			// and the gem dialog's single draw: GachaViewController.whenDraw takes the gems from the reply and goes to the stage, whose
+			// last reveal (its prefab absent) would finish the guarded request.
+			var holder = new GameObject("GachaView");
+			holder.SetActive(false);
+			var view = holder.AddComponent<GachaViewController>();
+			var listHolder = new GameObject("BannerList");
+			listHolder.SetActive(false);
+			var list = listHolder.AddComponent<GachaBannerListController>();
+			var navigation = new GameObject("Navigation").AddComponent<MenuViewNavigation>();
+			SetFields(navigation, ("viewRoot", new GameObject("ViewRoot")));
+			SetFields(view, ("banners", list), ("navigation", navigation));
+			var banner = Banner(gacha, (Action<int, int, bool, Action>)Delegate.CreateDelegate(typeof(Action<int, int, bool, Action>), view, "whenDraw"));
+			list.banners = new List<GachaBannerController> { banner };
 			var log = RebootPathTests.CaptureLog(() => {
-				WWWHelper.RequestGachaDraw(gacha.id, 10).Subscribe(_ => Assert.Fail("drawn"));
-				Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("gacha/draw 10001"), 1200));
+				Assert.Equal(string.Format(TextHelper.Get(19000), gacha.price), PressDraw(banner, "TriggerDraw"));
+				Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("gacha/draw 0"), 1200));
 				EngineLoop.RunUntil(() => false, 30);
 			});
-			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
-			Assert.Equal(user.gem, (int)server.Player["gem"]);
-			Assert.Equal(total + 1, server.Player["units"].AsArray().Count);
+			Assert.Contains("GetPrefab: not found: " + ResourceHelper.GetMenuPrefabPath("GachaStageView"), log);
+			Assert.Equal(gems - gacha.price, user.gem);
 			Assert.True(save.HasIncompletedRequest());
 		}
 	}

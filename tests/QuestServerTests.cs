@@ -148,10 +148,9 @@ public class QuestServerTests
 		return log;
 	}
 
-	/// <summary>Stands in for the common dialog's prefab while the action runs, as the host does for the first scene: the game's
-	/// CommonDialogController with the title, text, three buttons and Yes sprite its fields name; then presses the Yes (its TriggerButton2)
-	/// of the dialog the action opened. The log of the action and what followed the Yes.</summary>
-	internal static string AnswerYes(Action action, Func<bool> done)
+	/// <summary>Stands in for the common dialog's prefab, as the host does for the first scene: the game's CommonDialogController with the
+	/// title, text (child "Explain"), three buttons and Yes sprite its fields name. Destroy it to have the prefab missing again.</summary>
+	internal static GameObject CommonDialogPrefab()
 	{
 		var prefab = Resources.AddPrefab("Prefabs/Dialog/CommonDialog", typeof(CommonDialogController));
 		GameObject Child(string name, Type component = null)
@@ -167,12 +166,25 @@ public class QuestServerTests
 			["buttonObjs"] = new[] { Child("No"), yes, Child("Ok") }, ["yesButtonSprite"] = yes.GetComponent<tk2dSlicedSprite>(),
 		};
 		foreach (var field in fields) typeof(CommonDialogController).GetField(field.Key, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<CommonDialogController>(), field.Value);
+		return prefab;
+	}
+
+	/// <summary>The one dialog of the type open now.</summary>
+	internal static T OpenDialog<T>() where T : DialogController
+	{
+		return Assert.Single(UnityEngine.Object.FindObjectsOfType<T>(), d => d.gameObject.activeInHierarchy);
+	}
+
+	/// <summary>With the common dialog stood in for, runs the action and presses the Yes (TriggerButton2) of the dialog it opened, then
+	/// runs until done. The log of the action and what followed the Yes.</summary>
+	internal static string AnswerYes(Action action, Func<bool> done)
+	{
+		var prefab = CommonDialogPrefab();
 		try {
 			return RebootPathTests.CaptureLog(() => {
 				action();
 				EngineLoop.RunUntil(() => false, 30);
-				var dialog = Assert.Single(UnityEngine.Object.FindObjectsOfType<CommonDialogController>(), d => d.gameObject.activeInHierarchy);
-				Call(dialog, "TriggerButton2");
+				Call(OpenDialog<CommonDialogController>(), "TriggerButton2");
 				Assert.True(EngineLoop.RunUntil(done, 1200));
 				EngineLoop.RunUntil(() => false, 30);
 			});
