@@ -261,8 +261,9 @@ public class MapServerTests
 			Assert.Equal("Player's Den", sector.mapName);
 			Assert.Equal(new[] { 1, 2, 3 }, sector.floors.Select(f => f.floorLevel).ToArray());
 			Assert.All(sector.floors, f => Assert.Equal(3, f.rooms.Length));
-			// The map's one enemy kind, the floor's enemyCount of them, and its treasure, spread over the rooms.
-			Assert.All(sector.floors, f => Assert.Equal(3, f.rooms.SelectMany(r => r.normals.enemies).Where(e => e.unitId == 20001).Sum(e => e.pop)));
+			// The map's two enemy kinds, the floor's enemyCount (3) of them in all, and its treasure, spread over the rooms.
+			Assert.All(sector.floors, f => Assert.Equal(3, f.rooms.SelectMany(r => r.normals.enemies).Sum(e => e.pop)));
+			Assert.All(sector.floors, f => Assert.Equal(new[] { 20001, 20002 }, f.rooms.SelectMany(r => r.normals.enemies).Select(e => e.unitId).Distinct().OrderBy(id => id)));
 			Assert.All(sector.floors, f => Assert.Equal(new[] { 101 }, f.rooms.SelectMany(r => r.normals.items).Select(t => t.itemId).ToArray()));
 			Assert.Equal(stamina - QuestSelect.selectSector.stamina, User.curStamina);
 			Assert.True(User.GetDeck(1).QuestState.IsMapQuest);
