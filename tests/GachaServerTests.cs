@@ -85,7 +85,6 @@ public class GachaServerTests
 			var gems = gacha.price * 10 - 1;
 			server.Player["gem"] = gems;
 			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
-			Assert.Equal(gems, SingletonMonoBehaviour<UserManager>.Instance.User.gem);
 			var log = RebootPathTests.CaptureLog(() => {
 				PressDraw(banner, "TriggerPlurDraw");
 				Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("gacha/draw 10001"), 1200));

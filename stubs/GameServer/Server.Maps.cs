@@ -203,7 +203,6 @@ namespace GameServer
 			var mine = (long)map["playerId"] == (long)Player["id"];
 			var owner = mine ? null : MapOwner((long)map["playerId"]);
 			if (owner != null && MapCountRemain(owner) <= 0) throw new ServerError(BadParameter);
-			if (Long(fields, "grow") == 1 && (int)Player["gem"] < Setting("map_GrowCost")) throw new ServerError(BadParameter);
 			TakeStamina(floors.Max(f => (int)f["stamina"]));
 			if (Long(fields, "grow") == 1) MapPay("gem", Setting("map_GrowCost"));
 			if (owner != null) owner["mapCountRemain"] = Num(MapCountRemain(owner) - 1);
