@@ -72,10 +72,10 @@ public class GachaServerTests
 			var banner = Banner(gacha, (gid, count, isGem, whenDrawn) => WWWHelper.RequestGachaDraw(gid, count).Subscribe(_ => Assert.Fail("drawn")));
 
 			// TriggerLineup: the text the lineup dialog shows names each rarity's rate and units, from the master data.
-			QuestServerTests.CommonDialogPrefab();
+			GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
 			typeof(GachaBannerController).GetMethod("TriggerLineup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(banner, null);
 			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<CommonDialogController>().Any(d => d.gameObject.activeInHierarchy), 1200));
-			var text = QuestServerTests.OpenDialog<CommonDialogController>().transform.Find("Explain").GetComponent<TextMeshController>().Text;
+			var text = QuestServerTests.OpenDialog<CommonDialogController>().transform.Find("explainObj").GetComponent<TextMeshController>().Text;
 			var units = text.Split('\n').Where(line => line.StartsWith(string.Format(TextHelper.Get(19009), ""))).ToArray();
 			Assert.Equal(new[] { "Archer", "Mage", "Swordsman", "Knight" }.Select(name => string.Format(TextHelper.Get(19009), name)), units);
 			Assert.Contains(string.Format(TextHelper.Get(19007), Constants.RarityAlphabet[2], 30f), text);

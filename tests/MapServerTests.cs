@@ -227,31 +227,24 @@ public class MapServerTests
 			var progresses = SubInstanceOf<GameRuleManager, IngameProgressManager>.Instance;
 			var view = new QuestStartView();
 
-			// SkipStream on the friend's map: the result scene is asked for with the skip's result; a home reload finds the stamina taken.
+			// SkipStream on the friend's map, answered at its skip dialog: the skip's result kept, the result scene asked for; a home reload
+			// finds the stamina taken.
+			QuestServerTests.MenuScene();
 			var lent = Request<MapOperation.MapFriendMapResult>(then => WWWHelper.RequestMapFriendMap(2001, then));
 			ChooseMap(lent.maps[0], 1);
 			var stamina = User.curStamina;
-			view.Call("SavePreStartInfo", Types.QuestFormatType.Map, true, 0);
-			var info = rules.StagePrepare.progress.preStartInfo;
-			var log = RebootPathTests.CaptureLog(() => {
-				var skipped = Single(WWWHelper.RequestMapSkip(info.activeFriend.id, info.deckId, info.mapId, info.sectorId, QuestSelect.isMapGrow, info.activeFriend, 0, 0));
-				rules.StageResult = new StageResultModel { isCleared = true, isSkiped = true, apiResult = skipped };
-				SingletonMonoBehaviour<SceneManager>.Instance.StartScene(Constants.Scene.Result);
-				EngineLoop.RunUntil(() => false, 30);
-			});
+			var skipped = QuestServerTests.SkipAfterDialog(QuestServerTests.StartView(), out var log);
 			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Result)), log);
-			var result = rules.StageResult.apiResult;
-			Assert.True(result.commonResult.skiped);
-			Assert.Equal(501, result.commonResult.playerMap.map.id);
-			Assert.Equal(1200, result.scoreResult.highScore);
-			Assert.Equal(User.coin, result.clearResult.afterCoin);
+			Assert.Equal("map/skip 0", server.Answered.Last());
+			Assert.True(skipped.isCleared && skipped.isSkiped);
+			Assert.Equal(501, skipped.apiResult.commonResult.playerMap.map.id);
+			Assert.Equal(stamina - QuestSelect.selectSector.stamina, User.curStamina);
 			Assert.Empty(server.Player["questStates"].AsArray());
 			Assert.Null(GameServerTitleTests.Run(rules.LoadDataForHome()));
 			Assert.Equal(stamina - QuestSelect.selectSector.stamina, User.curStamina);
 
 			// QuestStartStream on the player's own map, deck 1, answered Yes at its confirm: map/start's sector turned into the in-game
 			// scene's floors by QuestDataHelper.Convert, the stamina taken, then the in-game scene is asked for.
-			QuestServerTests.MenuScene();
 			ChooseMap(User.GetPlayerMap(101), 1);
 			stamina = User.curStamina;
 			QuestServerTests.StartAfterConfirm(QuestServerTests.StartView(), out log);
@@ -275,7 +268,7 @@ public class MapServerTests
 			// stopped): after the reboot's reload, map/restart gives the block again.
 			ChooseMap(User.GetPlayerMap(101), 2);
 			view.Call("SavePreStartInfo", Types.QuestFormatType.Map, false, 0);
-			info = rules.StagePrepare.progress.preStartInfo;
+			var info = rules.StagePrepare.progress.preStartInfo;
 			Single(WWWHelper.RequestMapStart(info.activeFriend.id, info.deckId, info.mapId, info.sectorId, 0, 0));
 			Assert.Null(GameServerTitleTests.Run(rules.LoadDataForHome()));
 			User.activeDeckId = 2;

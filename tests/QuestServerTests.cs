@@ -148,38 +148,17 @@ public class QuestServerTests
 		return log;
 	}
 
-	/// <summary>Stands in for the common dialog's prefab, as the host does for the first scene: the game's CommonDialogController with the
-	/// title, text (child "Explain"), three buttons and Yes sprite its fields name. Destroy it to have the prefab missing again.</summary>
-	internal static GameObject CommonDialogPrefab()
-	{
-		var prefab = Resources.AddPrefab("Prefabs/Dialog/CommonDialog", typeof(CommonDialogController));
-		GameObject Child(string name, Type component = null)
-		{
-			var child = new GameObject(name);
-			child.transform.SetParent(prefab.transform, false);
-			if (component != null) child.AddComponent(component);
-			return child;
-		}
-		var yes = Child("Yes", typeof(tk2dSlicedSprite));
-		var fields = new Dictionary<string, object> {
-			["titleObj"] = Child("Title", typeof(ShadowTextController)), ["explainObj"] = Child("Explain", typeof(TextMeshController)),
-			["buttonObjs"] = new[] { Child("No"), yes, Child("Ok") }, ["yesButtonSprite"] = yes.GetComponent<tk2dSlicedSprite>(),
-		};
-		foreach (var field in fields) typeof(CommonDialogController).GetField(field.Key, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<CommonDialogController>(), field.Value);
-		return prefab;
-	}
-
 	/// <summary>The one dialog of the type open now.</summary>
 	internal static T OpenDialog<T>() where T : DialogController
 	{
 		return Assert.Single(UnityEngine.Object.FindObjectsOfType<T>(), d => d.gameObject.activeInHierarchy);
 	}
 
-	/// <summary>With the common dialog stood in for, runs the action and presses the Yes (TriggerButton2) of the dialog it opened, then
+	/// <summary>With the common dialog stood in for (its title, text and buttons as labels), runs the action and presses the Yes (TriggerButton2) of the dialog it opened, then
 	/// runs until done. The log of the action and what followed the Yes.</summary>
 	internal static string AnswerYes(Action action, Func<bool> done)
 	{
-		var prefab = CommonDialogPrefab();
+		var prefab = GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
 		try {
 			return RebootPathTests.CaptureLog(() => {
 				action();
@@ -203,6 +182,37 @@ public class QuestServerTests
 		log = AnswerYes(() => ((IObservable<Unit>)Call(view, "QuestStartStream")).Subscribe(_ => started = true, e => error = e), () => started || error != null);
 		Assert.Null(error);
 		return Rules.StagePrepare.progress.playSector;
+	}
+
+	/// <summary>The skip button (QuestStartViewController.TriggerSkip's SkipStream) with the skip dialog's prefab stood in for (the game's
+	/// QuestSkipDialogController with its labels, its three buttons and the item count box its field places), answered at its skip button
+	/// without the item: the game saves the start info, asks for the skip, takes the stamina, keeps the skip as the stage's result and asks
+	/// for the result scene; the log of that. The dialog shows the count of the settings' skip item, which the data leaves at 0 (no item,
+	/// as it leaves the skip off): the gem stands in for it.</summary>
+	internal static StageResultModel SkipAfterDialog(QuestStartViewController view, out string log)
+	{
+		var settings = SingletonMonoBehaviour<SettingManager>.Instance.Settings;
+		var skipItem = settings.root_QuestSkipItemId;
+		settings.root_QuestSkipItemId = 1;
+		var prefab = GameServerTitleTests.StandIn<QuestSkipDialogController>("Prefabs/Dialog/QuestSkipDialog", typeof(ShadowTextController),
+			typeof(TextMeshController), typeof(BoxCollider), typeof(tk2dUIItem), typeof(UITouchController), typeof(UIButtonGrayout));
+		prefab.transform.Find("uiItemCountBoxPrefab").gameObject.AddComponent<UIItemCountBox>();
+		Exception error = null;
+		var skipped = false;
+		try {
+			log = RebootPathTests.CaptureLog(() => {
+				((IObservable<Unit>)Call(view, "SkipStream")).Subscribe(_ => skipped = true, e => error = e);
+				EngineLoop.RunUntil(() => false, 30);
+				Assert.True(OpenDialog<QuestSkipDialogController>().transform.Find("buttonObjs1").GetComponent<tk2dUIItem>().SimulateClick());
+				Assert.True(EngineLoop.RunUntil(() => skipped || error != null, 1200));
+				EngineLoop.RunUntil(() => false, 30);
+			});
+		} finally {
+			UnityEngine.Object.DestroyImmediate(prefab);
+			settings.root_QuestSkipItemId = skipItem;
+		}
+		Assert.Null(error);
+		return Rules.StageResult;
 	}
 
 	/// <summary>Each floor of the reply as the in-game scene's floor start takes it: the rooms joined into one floor, the rooms' enemies made units.</summary>
@@ -432,30 +442,32 @@ public class QuestServerTests
 	{
 		using (var server = BootPastTutorial()) {
 			MenuScene();
-			// The skip (QuestStartViewController.SkipStream after its skip dialog): its request, the stamina, the result scene with no request.
+			// The skip: its request, the stamina, the result scene asked for; the result scene then shows the skip with no request of its own.
 			ChooseStory(Sector);
 			ChooseSupporter(2001);
 			var view = StartView();
 			var stamina = User.curStamina;
-			Call(view, "SavePreStartInfo", Types.QuestFormatType.StoryOrEvent, true, 0);
-			var info = Rules.StagePrepare.progress.preStartInfo;
-			User.SetQuestSectorState(info.sectorId, 1);
-			var skipped = Result(WWWHelper.RequestQuestSkip(info.sectorId, info.activeFriend.id, info.deckId, 0, 0, info.activeFriend, 0, 0));
-			SingletonMonoBehaviour<UserManager>.Instance.ConsumeStamina(Select.selectSector.stamina);
-			Rules.StageResult = new StageResultModel { isCleared = true, isSkiped = true, apiResult = skipped };
+			var skipped = SkipAfterDialog(view, out var log);
+			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Result)), log);
+			Assert.Equal("quest/skip 0", server.Answered.Last());
+			Assert.True(skipped.isCleared);
+			Assert.True(skipped.isSkiped);
+			Assert.Equal(stamina - Select.selectSector.stamina, User.curStamina);
 			var answered = server.Answered.Count;
 			ResultScene();
 			Assert.Equal(answered, server.Answered.Count);
-			Assert.True(Rules.StageResult.isSkiped);
 			Assert.Equal(TextHelper.Get(23004), Rules.StageResult.GetResultText());
-			Assert.Equal(stamina - Select.selectSector.stamina, (int)server.Player["stamina"]);
-			Assert.Equal(2, (int)server.Player["sectors"][0]["state"]);
+			// Home loads the player again: the stamina stays taken, the sector cleared, no quest on the deck.
+			Assert.Null(Run(Rules.LoadDataForHome()));
+			Assert.Equal(stamina - Select.selectSector.stamina, User.curStamina);
+			Assert.Equal(UserModel.QUESTSTATE_CLEAR, User.GetQuestSectorState(Sector));
+			Assert.False(User.GetDeck(1).IsPlaying);
 
 			// A start whose reply was lost (the app stopped): the deck plays on the stand-in and the saved run waits at its pre-start.
 			ChooseStory(Sector);
 			ChooseSupporter(2001);
 			Call(view, "SavePreStartInfo", Types.QuestFormatType.StoryOrEvent, false, 0);
-			info = Rules.StagePrepare.progress.preStartInfo;
+			var info = Rules.StagePrepare.progress.preStartInfo;
 			var lost = Result(WWWHelper.RequestQuestStart(info.sectorId, info.activeFriend.id, info.deckId, 0, 0, 0));
 			Assert.Null(Run(Rules.LoadDataForHome()));
 			Assert.True(User.GetDeck(1).IsPlaying);
@@ -468,7 +480,7 @@ public class QuestServerTests
 			Call(view, "SaveStartBlock", progress, restarted);
 			Rules.StagePrepare.Clear();
 			Rules.StagePrepare.progress = progress;
-			var log = RebootPathTests.CaptureLog(() => { Rules.GotoIngame(); EngineLoop.RunUntil(() => false, 30); });
+			log = RebootPathTests.CaptureLog(() => { Rules.GotoIngame(); EngineLoop.RunUntil(() => false, 30); });
 			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
 			Assert.Equal(lost.floors.Select(f => f.fseed), Rules.StagePrepare.progress.playSector.floors.Select(f => f.fseed));
 			Assert.Equal(IngameProgressStates.StartBlock, progress.State);
