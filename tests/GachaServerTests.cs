@@ -28,39 +28,24 @@ public class GachaServerTests
 		}
 	}
 
-	/// <summary>Stands in for a prefab of the game's, as the host does for the first scene: its controller with the objects its fields name.</summary>
-	static GameObject Prefab<T>(string path, params (string name, object value)[] fields) where T : Component
-	{
-		var prefab = Resources.AddPrefab(path, typeof(T));
-		SetFields(prefab.GetComponent<T>(), fields);
-		return prefab;
-	}
-
 	/// <summary>The gacha's banner as the gacha screen builds it (UIFactory.CreateGachaBannerSingle, its prefab stood in for), drawing through whenDraw.</summary>
 	static GachaBannerController Banner(GachaParamMasterModel gacha, Action<int, int, bool, Action> whenDraw)
 	{
-		GameObject Obj(string name) { return new GameObject(name); }
-		Prefab<GachaBannerController>("Prefabs/UI/GachaBannerSingle", ("bannerText", Obj("BannerText").AddComponent<TextMesh>()),
-			("itemName", Obj("ItemName").AddComponent<TextMesh>()), ("itemCount", Obj("ItemCount").AddComponent<TextMesh>()),
-			("itemIcon", Obj("ItemIcon").AddComponent<tk2dSprite>()), ("recommendButton", Obj("Recommend")), ("buttonSet", Obj("Buttons")));
-		return UIFactory.CreateGachaBannerSingle(Obj("Banners"), gacha, whenDraw);
+		GameServerTitleTests.StandIn<GachaBannerController>("Prefabs/UI/GachaBannerSingle");
+		return UIFactory.CreateGachaBannerSingle(new GameObject("Banners"), gacha, whenDraw);
 	}
 
 	/// <summary>The banner's draw button (TriggerSingle) with the gem draw dialog stood in for, then the dialog's button pressed; the
 	/// single draw's price as the dialog showed it.</summary>
 	static string PressDraw(GachaBannerController banner, string button)
 	{
-		GameObject Obj(string name) { return new GameObject(name); }
-		var single = Obj("Single").AddComponent<TextMesh>();
-		Prefab<GachaGemDialogController>("Prefabs/Dialog/GachaGemDialog", ("text", Obj("Text").AddComponent<TextMesh>()),
-			("singlePrice", single), ("plurPrice", Obj("Plur").AddComponent<TextMesh>()),
-			("plurPriceGray", Obj("PlurGray").AddComponent<TextMesh>()), ("setObj", new[] { Obj("Gray"), Obj("Set") }),
-			("title", Obj("Title").AddComponent<ShadowTextController>()));
+		GameServerTitleTests.StandIn<GachaGemDialogController>("Prefabs/Dialog/GachaGemDialog");
 		banner.TriggerSingle();
 		EngineLoop.RunUntil(() => false, 5);
 		var dialog = QuestServerTests.OpenDialog<GachaGemDialogController>();
+		var single = dialog.transform.Find("singlePrice").GetComponent<TextMesh>().text;
 		typeof(GachaGemDialogController).GetMethod(button, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, null);
-		return single.text;
+		return single;
 	}
 
 	[Fact]

@@ -57,18 +57,14 @@ public class MapServerTests
 		return server.Player["maps"].AsArray().OfType<JsonObject>().FirstOrDefault(m => (long)m["map"]["id"] == id);
 	}
 
-	/// <summary>The map-making confirm's prefab stood in for (the game's MapCreateConfirmUIController with the price texts and the three
-	/// buttons its fields name) while the item screen (MapSelectItemViewController, its prefab absent: the base map, the items its drag area
+	/// <summary>The map-making confirm's prefab stood in for (the game's MapCreateConfirmUIController with the texts and the buttons its
+	/// fields name) while the item screen (MapSelectItemViewController, its prefab absent: the base map, the items its drag area
 	/// reported and a view navigation set on it) opens the confirm as its gauge's OK does; the button named is then pressed, and the screen's
 	/// CreateMap runs until it asks for its next view. The confirm's prices as shown, whether coins could pay, and the log.</summary>
 	static (string coin, string gem, bool coinEnabled, string log) MakeMap(GameServer.Server server, PlayerMapModel baseMap, int[] items, string button)
 	{
-		var prefab = Resources.AddPrefab(ResourceHelper.GetMenuPrefabPath("MapCreateConfirmUI"), typeof(MapCreateConfirmUIController));
-		foreach (var name in new[] { "coinCostTextObj", "gemCostTextObj", "coinButtonObj", "gemButtonObj", "cancelButtonObj" }) {
-			var child = new GameObject(name, name.EndsWith("TextObj") ? new[] { typeof(TextMeshController) } : new[] { typeof(BoxCollider), typeof(tk2dUIItem), typeof(UITouchController) });
-			child.transform.SetParent(prefab.transform, false);
-			typeof(MapCreateConfirmUIController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<MapCreateConfirmUIController>(), child);
-		}
+		var prefab = GameServerTitleTests.StandIn<MapCreateConfirmUIController>(ResourceHelper.GetMenuPrefabPath("MapCreateConfirmUI"),
+			typeof(TextMeshController), typeof(BoxCollider), typeof(tk2dUIItem), typeof(UITouchController));
 		var screen = new GameObject("MapSelectItemView").AddComponent<MapSelectItemViewController>();
 		var fields = new (string, object)[] {
 			("playerMap", baseMap), ("baseMap", baseMap?.map), ("navigation", new GameObject("Navigation").AddComponent<MenuViewNavigation>()),
