@@ -272,15 +272,10 @@ public class MapServerTests
 			var progress = progresses.GetByDeckId(deck.deckId);
 			Assert.True(deck.QuestState.IsMapQuest);
 			Assert.Equal(2, progress.state);
-			log = RebootPathTests.CaptureLog(() => {
-				var restart = Single(WWWHelper.RequestMapRestart(progress.preStartInfo.deckId, true));
-				view.Call("SaveStartBlock", progress, restart);
-				rules.StagePrepare.Clear();
-				rules.StagePrepare.progress = progresses.GetByDeckId(deck.deckId);
-				rules.GotoIngame();
-				EngineLoop.RunUntil(() => false, 30);
-			});
+			log = QuestServerTests.AfterConfirm(QuestServerTests.StartView(), "QuestRestartStream");
 			Assert.Contains(ingamePrefab, log);
+			Assert.Equal("map/restart 0", server.Answered.Last());
+			Assert.Same(progress, rules.StagePrepare.progress);
 			Assert.Equal(IngameProgressStates.StartBlock, rules.StagePrepare.progress.State);
 			Assert.Equal(2, rules.StagePrepare.progress.playSector.playerQuestState.deckId);
 			Assert.Equal(3, rules.StagePrepare.progress.playSector.floors.Length);

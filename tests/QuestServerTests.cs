@@ -172,15 +172,22 @@ public class QuestServerTests
 		}
 	}
 
+	/// <summary>The start screen's stream (QuestStartStream, QuestRestartStream) answered Yes at its confirm dialog and run to its end; the log.</summary>
+	internal static string AfterConfirm(QuestStartViewController view, string stream)
+	{
+		Exception error = null;
+		var done = false;
+		var log = AnswerYes(() => ((IObservable<Unit>)Call(view, stream)).Subscribe(_ => done = true, e => error = e), () => done || error != null);
+		Assert.Null(error);
+		return log;
+	}
+
 	/// <summary>The start button (QuestStartStream) answered Yes at its confirm dialog: the game saves the start info, asks for the start,
 	/// applies the reply (the stamina and the block's play taken, the block of the run saved, the quest state added) and asks for the in-game
 	/// scene; the log of that.</summary>
 	internal static QuestIngameConcepts.StartOperationResult StartAfterConfirm(QuestStartViewController view, out string log)
 	{
-		Exception error = null;
-		var started = false;
-		log = AnswerYes(() => ((IObservable<Unit>)Call(view, "QuestStartStream")).Subscribe(_ => started = true, e => error = e), () => started || error != null);
-		Assert.Null(error);
+		log = AfterConfirm(view, "QuestStartStream");
 		return Rules.StagePrepare.progress.playSector;
 	}
 
@@ -471,18 +478,14 @@ public class QuestServerTests
 			var lost = Result(WWWHelper.RequestQuestStart(info.sectorId, info.activeFriend.id, info.deckId, 0, 0, 0));
 			Assert.Null(Run(Rules.LoadDataForHome()));
 			Assert.True(User.GetDeck(1).IsPlaying);
-			// QuestRestartStream after its confirm: the run's data asked for again, saved with the block, the in-game scene asked for.
-			var progress = Progresses.GetByDeckId(1);
-			var isNeedData = progress.state == 2;
-			Assert.True(isNeedData);
-			Assert.True(User.GetDeck(1).QuestState.IsNormalQuest);
-			var restarted = Result(WWWHelper.RequestQuestRestart(progress.preStartInfo.deckId, isNeedData));
-			Call(view, "SaveStartBlock", progress, restarted);
-			Rules.StagePrepare.Clear();
-			Rules.StagePrepare.progress = progress;
-			log = RebootPathTests.CaptureLog(() => { Rules.GotoIngame(); EngineLoop.RunUntil(() => false, 30); });
+			// QuestRestartStream answered Yes at its confirm: the run's data asked for again, saved with the block, the in-game scene asked for.
+			Assert.Equal(2, Progresses.GetByDeckId(1).state);
+			log = AfterConfirm(view, "QuestRestartStream");
 			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
-			Assert.Equal(lost.floors.Select(f => f.fseed), Rules.StagePrepare.progress.playSector.floors.Select(f => f.fseed));
+			Assert.Equal("quest/restart 0", server.Answered.Last());
+			var progress = Rules.StagePrepare.progress;
+			Assert.Same(Progresses.GetByDeckId(1), progress);
+			Assert.Equal(lost.floors.Select(f => f.fseed), progress.playSector.floors.Select(f => f.fseed));
 			Assert.Equal(IngameProgressStates.StartBlock, progress.State);
 
 			// The reset (the restart whose saved run is gone): the stand-in ends the deck's quest, the game drops the run.
