@@ -30,7 +30,7 @@ public class QuestServerTests
 	}
 
 	/// <summary>Boots with the stand-in, past the tutorial (its last step, as the tutorial sends it), the player loaded as home loads it.</summary>
-	static GameServer.Server BootPastTutorial()
+	internal static GameServer.Server BootPastTutorial()
 	{
 		var server = GameServerTitleTests.BootToHome();
 		Assert.Null(Run(WWWHelper.RequestTutorial(9999)));
@@ -119,7 +119,7 @@ public class QuestServerTests
 	// ---- the start ----
 
 	/// <summary>The menu scene's object (the quest screens live in it: MenuManager keeps the rescue target), holding only its controller.</summary>
-	static void MenuScene()
+	internal static void MenuScene()
 	{
 		new GameObject("MenuScene").AddComponent<MenuSceneController>();
 		Assert.NotNull(SubInstanceOf<MenuSceneController, MenuManager>.Instance);
@@ -257,7 +257,7 @@ public class QuestServerTests
 	// ---- the end ----
 
 	/// <summary>A story quest of the sector started with deck 1 and the supporter (the start screen's flow after its confirm).</summary>
-	static QuestIngameConcepts.StartOperationResult StartStory(int friendId)
+	internal static QuestIngameConcepts.StartOperationResult StartStory(int friendId)
 	{
 		ChooseStory(Sector);
 		ChooseSupporter(friendId);

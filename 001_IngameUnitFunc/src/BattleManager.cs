@@ -7,19 +7,16 @@ using System.Collections.Generic;
 public static class BattleManager
 {
 	/// <summary>
-	/// The own leader unit: its id and its element (attribute), which chooses the map objects of
-	/// the sector.
+	/// The own leader of the sector: attribute is its unit id, the key of its unit master, which
+	/// chooses the map objects of the sector and their search-open config.
 	/// </summary>
 	public class IngameOwnLeaderParam
 	{
-		public readonly int unitId;
-		public readonly Types.ElementType attribute;
+		public readonly int attribute;
 
 		public IngameOwnLeaderParam(int leaderUnitId)
 		{
-			unitId = leaderUnitId;
-			var master = SingletonMonoBehaviour<UnitManager>.Instance.UnitMasters.GetOrNullWithAssert(leaderUnitId);
-			attribute = master != null ? master.Element : Types.ElementType.Undef;
+			attribute = leaderUnitId;
 		}
 	}
 

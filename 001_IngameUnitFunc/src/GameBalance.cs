@@ -4,10 +4,10 @@
 public static class GameBalance
 {
 	/// <summary>
-	/// Resource folder of the map objects (slots, boxes) matching the leader's element.
+	/// Resource folder of the map objects (slots, boxes) of the leader, by its unit id.
 	/// </summary>
-	public static string IngameMapObjectResourcePath(Types.ElementType attribute)
+	public static string IngameMapObjectResourcePath(int attribute)
 	{
-		return "Prefabs/Scene/Ingame/MapObject/" + attribute.ToString();
+		return "Prefabs/Scene/Ingame/MapObject/" + attribute;
 	}
 }

@@ -23,6 +23,8 @@ public partial class IngameSceneController : SceneController
 		stage = new IngameStage();
 		// The stage's tile map is the scene's, also when the quest resumes past its first floor.
 		stage.LoadTileMapAlways(GameObjectHelper.GetComponent<IngameTileMap>(tileMapObj), new int[0]);
+		// The party is placed before the first floor is drawn: until then the map is empty (all wall).
+		stage.tileMap.baseTileMapData = IngameTileImage.CreateEmpty(0, 0);
 		unitManager = IngameUnitManager.Create(this);
 
 		attackRangeMarker.Setup();

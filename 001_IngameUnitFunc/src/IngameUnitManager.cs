@@ -293,7 +293,7 @@ public class IngameUnitManager
 	}
 
 	/// <summary>
-	/// Map objects of the sector (chosen by the own leader's element) and their config, loaded
+	/// Map objects of the sector (chosen by the own leader) and their config, loaded
 	/// when a sector starts.
 	/// </summary>
 	public UnityEngine.GameObject mapObjectPrefab;

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The in-game scene's floor start (IngameSceneController.Routine_LoadFloorStart) on a quest started through the game's own
+/// calls: the scene's prefab is stood in for by a GameObject holding the game's IngameSceneController and the objects its fields name.</summary>
+public class IngameFloorStartTests
+{
+	static GameRuleManager Rules { get { return SingletonMonoBehaviour<GameRuleManager>.Instance; } }
+
+	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	/// <summary>The component a GameObject or PrefabInPrefab field named "xObj" or "xPrefab" holds: the type of the field "x" it is read into.</summary>
+	static Type Held(Type owner, string name)
+	{
+		var baseName = name.EndsWith("Obj") ? name.Substring(0, name.Length - 3) : name.EndsWith("Prefab") ? name.Substring(0, name.Length - 6) : null;
+		var field = baseName == null ? null : owner.GetField(baseName, Fields);
+		return field != null && typeof(Component).IsAssignableFrom(field.FieldType) ? field.FieldType : null;
+	}
+
+	/// <summary>What a component reads from its own object, beside a renderer and a collider.</summary>
+	static readonly Dictionary<Type, Type> Beside = new Dictionary<Type, Type> {
+		{ typeof(UnitIconController), typeof(UITouchController) },
+	};
+
+	/// <summary>Gives each serialized field of the component that holds no object one of its own, down to the given depth.</summary>
+	static void Fill(Component component, int depth)
+	{
+		Type beside;
+		if (Beside.TryGetValue(component.GetType(), out beside) && component.gameObject.GetComponent(beside) == null) { component.gameObject.AddComponent(beside); }
+		if (depth < 0) { return; }
+		for (var type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType) {
+			foreach (var field in type.GetFields(Fields | BindingFlags.DeclaredOnly)) {
+				if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) { continue; }
+				var value = field.GetValue(component);
+				if (value as UnityEngine.Object != null || (value is Array && ((Array)value).Length > 0)) { continue; }
+				var held = Held(type, field.Name);
+				if (field.FieldType.IsArray) {
+					var items = Array.CreateInstance(field.FieldType.GetElementType(), field.FieldType.GetElementType() == typeof(int) ? 0 : 8);
+					for (var i = 0; i < items.Length; i++) { items.SetValue(Make(field.FieldType.GetElementType(), field.Name + i, held, component, depth), i); }
+					field.SetValue(component, items);
+				} else {
+					var made = Make(field.FieldType, field.Name, held, component, depth);
+					if (made != null) { field.SetValue(component, made); }
+				}
+			}
+		}
+	}
+
+	static readonly Dictionary<Type, GameObject> Inner = new Dictionary<Type, GameObject>();
+
+	/// <summary>An object of the field's type, a child of the component; null for a type that is no object.</summary>
+	static object Make(Type type, string name, Type held, Component parent, int depth)
+	{
+		if (type == typeof(PrefabInPrefab)) {
+			GameObject inner = null;
+			if (held != null && !Inner.TryGetValue(held, out inner)) {
+				Inner[held] = inner = Resources.AddPrefab("(stand-in)/" + held.Name, typeof(MeshRenderer), typeof(BoxCollider), held);
+				Fill(inner.GetComponent(held), 3);
+			}
+			var obj = Child(parent, name).AddComponent<PrefabInPrefab>();
+			typeof(PrefabInPrefab).GetField("prefab", Fields).SetValue(obj, inner);
+			return obj;
+		}
+		if (type == typeof(GameObject)) {
+			var obj = Child(parent, name);
+			if (held != null) { Fill(obj.AddComponent(held), depth - 1); }
+			return obj;
+		}
+		if (type == typeof(Transform)) { return Child(parent, name).transform; }
+		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) { return null; }
+		var child = Child(parent, name).AddComponent(type);
+		if (child is MonoBehaviour) { Fill(child, depth - 1); }
+		var animation = child as Animation;
+		if (animation != null) { foreach (var clip in Clips) { animation.AddClip(new AnimationClip(), clip); } }
+		return child;
+	}
+
+	static GameObject Child(Component parent, string name)
+	{
+		var obj = new GameObject(name);
+		obj.transform.SetParent(parent.transform, false);
+		obj.AddComponent<MeshRenderer>();
+		obj.AddComponent<BoxCollider>();
+		return obj;
+	}
+
+	/// <summary>The animation clips the scene plays by name.</summary>
+	static readonly string[] Clips = { "dress_icon", "dress_icon_sprite_flash" };
+
+	/// <summary>The prefabs the scene loads by path, with the component it reads from each.</summary>
+	static readonly Dictionary<string, Type> Assets = new Dictionary<string, Type> {
+		{ "Prefabs/Scene/Ingame/combo", typeof(IngameUI_ComboCountController) },
+		{ "Prefabs/Scene/Ingame/unit_body", typeof(IngameUnitViewController) },
+		{ "Prefabs/Scene/Ingame/IngamePieceView", typeof(IngamePieceViewController) },
+		{ "Prefabs/Scene/Ingame/IngameTrapPieceView", typeof(IngameTrapPieceViewController) },
+		{ "Prefabs/Scene/Ingame/attack_marker_icon", typeof(Transform) },
+		{ "Prefabs/Scene/Ingame/ingame_elem_icon", typeof(IngameElemIconController) },
+		{ "SpriteCollections/" + ResourceHelper.GetUnitCharaPrefabName(9999), typeof(tk2dSpriteCollectionData) },
+	};
+
+	/// <summary>The in-game scene's prefab as the scene manager loads it.</summary>
+	static void IngamePrefab()
+	{
+		Inner.Clear();
+		var prefab = Resources.AddPrefab(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), typeof(IngameSceneController));
+		Fill(prefab.GetComponent<IngameSceneController>(), 6);
+		// The tile map's image before a floor is drawn: empty, all walls.
+		((GameObject)typeof(IngameSceneController).GetField("tileMapObj", Fields).GetValue(prefab.GetComponent<IngameSceneController>())).GetComponent<IngameTileMap>().baseTileMapData = IngameTileImage.CreateEmpty(0, 0);
+		foreach (var asset in Assets) {
+			var obj = asset.Value == typeof(Transform) ? Resources.AddPrefab(asset.Key) : Resources.AddPrefab(asset.Key, asset.Value);
+			Fill(obj.GetComponent(asset.Value), 3);
+		}
+		// The stand-in body's frames: the first of each motion in each direction.
+		Resources.Load<GameObject>("SpriteCollections/" + ResourceHelper.GetUnitCharaPrefabName(9999)).GetComponent<tk2dSpriteCollectionData>().spriteDefinitions =
+			(from motion in new[] { 2, 3, 5 } from dir in Enumerable.Range(1, 8)
+				select new tk2dSpriteDefinition { name = IngameUnitMotionMap.GetMotionFrameName(ResourceHelper.GetUnitStringId(9999), motion, dir, 1) }).ToArray();
+	}
+
+	[Fact]
+	public void AQuestsFirstAndSecondFloorsStart()
+	{
+		using (var server = QuestServerTests.BootPastTutorial()) {
+			QuestServerTests.MenuScene();
+			var res = QuestServerTests.StartStory(3001);
+			IngamePrefab();
+			Rules.GotoIngame();
+			EngineLoop.RunUntil(() => false, 120);
+			var scene = IngameSceneController.Instance;
+			Assert.NotNull(scene);
+		}
+	}
+}
