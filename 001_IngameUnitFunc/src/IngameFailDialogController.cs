@@ -16,7 +16,7 @@ public class IngameFailDialogController : DialogController {
 		None	= 0,
 		Continue	= (1<<0),
 		Rescue		= (1<<1),
-		Resume		= (1<<2),	// the rescue button: ask for a rescue and resume once rescued
+		Resume		= (1<<2),	// a rescue may be asked for and the quest resumed once rescued
 		Recover		= (1<<3),	// a recovery item of the player's is used on continue
 		SelfSale	= (1<<4),	// the player brought an item to sell by oneself
 	}
@@ -29,8 +29,8 @@ public class IngameFailDialogController : DialogController {
 		Rescue,
 		Retire,
 		IndexCount,
-		// The rescue button under the Resume layout: a rescue that already came is taken at once
-		// (RescueContinue), otherwise one is asked for (RescueResume).
+		// Results of the rescue under the Resume layout, which the scene's fail flow handles: a
+		// rescue that already came is taken (RescueContinue), or one is asked for (RescueResume).
 		RescueResume,
 		RescueContinue,
 	}
@@ -138,9 +138,6 @@ public class IngameFailDialogController : DialogController {
 		// The result is sent only once hiding has finished, and completion follows so subscribers
 		// see a single value.
 		this.Hide( () => {
-			if( resultTypeIndex == ResultType.Rescue && this.IsEnableLayout( LayoutFlags.Resume ) ) {
-				resultTypeIndex = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.IsInRescueRecover ? ResultType.RescueContinue : ResultType.RescueResume;
-			}
 			this.clickStream.OnNext( resultTypeIndex );
 			this.clickStream.OnCompleted();
 		} );
@@ -180,7 +177,7 @@ public class IngameFailDialogController : DialogController {
 
 		// 各ボタンの有効無効
 		bool isEnableContinue	= this.IsEnableLayout( LayoutFlags.Continue );
-		bool isEnableRescue		= this.IsEnableLayout( LayoutFlags.Rescue | LayoutFlags.Resume );
+		bool isEnableRescue		= this.IsEnableLayout( LayoutFlags.Rescue );
 		
 		// Each disabled choice shows its mask in place of the button. Graying above is separate
 		// and applies only to shown buttons.

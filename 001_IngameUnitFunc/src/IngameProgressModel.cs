@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using UnityEngine;
 
@@ -149,6 +150,22 @@ public class IngameProgressModel
 	public IngameState.EndRoom endRoom = new IngameState.EndRoom();
 
 	/// <summary>
+	/// The rooms chosen for the floor's treasure in this quest, by slot label (the rule's
+	/// roomHistogram), so a later floor of the same label does not choose them again.
+	/// </summary>
+	public Dictionary<string, List<int>> roomHistogram = new Dictionary<string, List<int>>();
+
+	public Dictionary<string, List<int>> RoomHistogram
+	{
+		get
+		{
+			// Saves made before the rooms were kept load without them.
+			if (roomHistogram == null) { roomHistogram = new Dictionary<string, List<int>>(); }
+			return roomHistogram;
+		}
+	}
+
+	/// <summary>
 	/// Floor index on which the quest's treasure was got; -1 while it has not been.
 	/// </summary>
 	public int treasureGotFloorIndex = -1;
@@ -180,7 +197,6 @@ public class IngameProgressModel
 	public bool IsMapLimitedDrop(int floorIndex)
 	{
 		return preStartInfo.questFormatType == Types.QuestFormatType.Map
-			&& playSector != null && playSector.rItem != null && playSector.rItem.itemId != 0
 			&& !PlayerQuestLog.MapLimitedItemGotRecord.IsCleard(floorIndex);
 	}
 
@@ -204,6 +220,12 @@ public class IngameProgressModel
 	{
 		return playSector != null && playSector.isContinue;
 	}
+
+	/// <summary>
+	/// What a call for rescue costs the player: one of the rescue requests of the period
+	/// (quest_RescueLimit; the fail dialog shows how many are left).
+	/// </summary>
+	public int rescueCost { get { return 1; } }
 
 	/// <summary>
 	/// The unit id of the own party's leader: the first unit of the player's own.

@@ -421,7 +421,7 @@ public partial class IngameSceneController : SceneController
 				var pql = progress.PlayerQuestLog;
 				// The record is written at most once per floor, and floorIndex + 1 is marked as
 				// cleared.
-				if (IsGameResume && !pql.MapLimitedItemGotRecord.IsCleard(floorIndex))
+				if (GameState.StateIngameExit.IsDone && !pql.MapLimitedItemGotRecord.IsCleard(floorIndex))
 				{
 					pql.MapLimitedItemGotRecord.SetGot(floorIndex);
 					progress.ApplyClearedFloor(floorIndex + 1);
@@ -529,7 +529,7 @@ public partial class IngameSceneController : SceneController
 			};
 			// On resume, both slots are built from the end room's button; only the visual differs
 			// (current one against backup).
-			if (IsGameResume) {
+			if (GameState.StateIngameExit.IsDone) {
 				// 再開モードかつ初クリアなら、ポイントに関する演出を開始
 				allowaedGotSlot(
 					endRoom.bonusItemId,
@@ -578,7 +578,7 @@ public partial class IngameSceneController : SceneController
 			// ------------------------------
 			// 友人情報
 			// ------------------------------
-			unitManager.SetUnitCameraRefData(worldCamera.camera, uiCamera);
+			unitManager.SetUnitCameraRefData(unitManager.ownUnit.Leader.UnitBodyEffect.effect2.targetCamera, this.canvasCamera);
 			RefleshUnitHud();
 		}
 		finally
@@ -903,7 +903,7 @@ public partial class IngameSceneController : SceneController
 	IEnumerator Routine_RescueFlow(Action<bool> onComplete)
 	{
 		bool isOk = false;
-		string resumeMessage = string.Format(TextHelper.Get(5100), SingletonMonoBehaviour<UserManager>.Instance.GetRescueRequestRemain());
+		string resumeMessage = string.Format(TextHelper.Get(5100), SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.rescueCost);
 
 		SingletonMonoBehaviour<DialogManager>.Instance.ShowConfirmDialog(
 			true, resumeMessage, 
@@ -1017,8 +1017,8 @@ public partial class IngameSceneController : SceneController
 											RefleshIngameProgress();
 											SaveResumeModel();
 											rule.endFlags &= ~IngameSceneController.EnEndFlags.IsGameOvering;
-											// A continue starts a new turn, as RecoverByContinue does.
-											sm.SwitchStateWithUpdate(EnState.TurnStart);
+											IngameSceneState continueState = new IngameContinueState();
+											sm.SwitchStateWithUpdate(continueState.GetState());
 
 											RefleshUnitHud();
 										}

@@ -488,7 +488,7 @@ public partial class IngameSceneController : SceneController
     foreach(var pp in teams)
     {
       var uiUnit = hud.UINeutralMenu.uiUnitGroup.GetUIUnit(pp.StagePieceId);
-      uiUnit.RefleshDisplayDressIcon(pp, false);    //一旦死んでても常に
+      uiUnit.RefleshDisplayDressIcon(pp, isDead : false);    //一旦死んでても常に
     }
 
     var units = unitManager.GetUnits();

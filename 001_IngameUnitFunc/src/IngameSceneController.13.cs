@@ -407,7 +407,7 @@ public partial class IngameSceneController : SceneController
                     sm.ChangeState(EnState.None);
                     Wait(delegate
                     {
-                        SingletonMonoBehaviour<SceneManager>.Instance.StartScene(Constants.Scene.Menu);
+                        CommonUtility.SafeLoadScene("Menus", true);
                     });
                 }
             }

@@ -682,13 +682,13 @@ public partial class IngameSceneController : SceneController
 				if (dress.dressType == (int)UnitFuncConst.FuncSubType.DressPoison)
 				{
 					int gainValue = dress.gainValue;
-					if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetHp)
+					if (dress.gainRelationType == (int)UnitDressFunc.RelationType.HpMax)
 					{
 						// Percent of current Hp, not max Hp, truncated by integer division: Hp 37
 						// with srcGainValue 10 gives 3.
 						gainValue = unit.Hp * dress.srcGainValue / 100;
 					}
-					else if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetAp)
+					else if (dress.gainRelationType == (int)UnitDressFunc.RelationType.StrAttackSpeed)
 					{
 						gainValue = unit.Ap * dress.srcGainValue / 100;
 					}
@@ -716,11 +716,11 @@ public partial class IngameSceneController : SceneController
 				if (dress.dressType == (int)UnitFuncConst.FuncSubType.DressRegen)
 				{
 					int gainValue = dress.gainValue;
-					if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetHp)
+					if (dress.gainRelationType == (int)UnitDressFunc.RelationType.HpMax)
 					{
 						gainValue = unit.Hp * dress.srcGainValue / 100;
 					}
-					else if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetAp)
+					else if (dress.gainRelationType == (int)UnitDressFunc.RelationType.StrAttackSpeed)
 					{
 						gainValue = unit.Ap * dress.srcGainValue / 100;
 					}
@@ -746,11 +746,11 @@ public partial class IngameSceneController : SceneController
 				if (dress.dressType == (int)UnitFuncConst.FuncSubType.DressApDamageEveryTurn)
 				{
 					int gainValue = dress.gainValue;
-					if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetHp)
+					if (dress.gainRelationType == (int)UnitDressFunc.RelationType.HpMax)
 					{
 						gainValue = unit.Hp * dress.srcGainValue / 100;
 					}
-					else if (dress.gainRelationType == (int)UnitFuncConst.GainRelationType.TargetAp)
+					else if (dress.gainRelationType == (int)UnitDressFunc.RelationType.StrAttackSpeed)
 					{
 						gainValue = unit.Ap * dress.srcGainValue / 100;
 					}

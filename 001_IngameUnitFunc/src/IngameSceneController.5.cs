@@ -197,7 +197,7 @@ public partial class IngameSceneController : SceneController
 		trap.SetRenderFlag(IngamePieceRenderFlags.TrapStealth, true);
 		// Forces the sprite to opaque white before the wakeup animation.
 		trap.TrapView.bodySprite.color = new Color(1, 1, 1, 1);
-		FocusPieceIfFar(trap, 1.5f, 0.5f, true);		// 罠に寄る
+		FocusPieceIfFar(trap, viewAreaRatio: 1.5f);		// 罠に寄る
 		SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(3017);
 		trap.TrapView.TrapWakeup(clip.isFastWakeup);
 
@@ -456,7 +456,7 @@ public partial class IngameSceneController : SceneController
 
 		if (piece.Dresser.HasDress(4014) == false) yield break;
 
-		FireUnitEffect(clip.srcStageUnitId, Defs.EffectId.ChangeElem);
+		FireUnitEffect(clip.srcStageUnitId, (int)IngameUnitFunc.Dress.DressTypes.ELEM_CHANGE);
 
 		var view = piece.AsUnit.UnitBody;
 

@@ -251,6 +251,15 @@ public partial class IngameSceneController : SceneController
         pieceView.SortingOrder = pieceView.focusSortingOrder;
     }
 
+    /// <summary>
+    /// Focuses the piece when it is far, zooming so the view takes in viewAreaRatio times the
+    /// default area, at the speed and with the tracing of a unit's skill focus.
+    /// </summary>
+    public void FocusPieceIfFar(IngamePieceController piece, float viewAreaRatio)
+    {
+        FocusPieceIfFar(piece, viewAreaRatio, 0.5f, true);
+    }
+
     public void Unfocus()
     {
         cameraSecondTarget = null;

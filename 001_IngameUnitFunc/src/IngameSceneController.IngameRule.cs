@@ -37,7 +37,8 @@ public partial class IngameSceneController : SceneController
 		int dropRoomId;
 
 		/// <summary>
-		/// Rooms already used, by slot label (see SectorConceptModel.SlotLabel).
+		/// Rooms already used, by slot label (see SectorConceptModel.SlotLabel); Read takes them
+		/// from the quest's progress, which keeps them.
 		/// </summary>
 		public readonly RoomHistogram roomHistogram = new RoomHistogram();
 
@@ -109,9 +110,10 @@ public partial class IngameSceneController : SceneController
 		}
 
 		/// <summary>
-		/// The floor starts: the stage info lists its rooms, its end room is the room the concept
-		/// ranks highest as exit, and while the floor drops the map's limited item, that item's slot
-		/// is offered (with an empty box as the backup slot) through onGotSlot.
+		/// The floor starts: the stage info lists its rooms and its end room is the room the concept
+		/// ranks highest as exit. No slot is offered through onGotSlot: nothing the quest start gives
+		/// names the map's limited item (the sector's rItem is the rescue reward), so the end room's
+		/// box is only the one a resumed floor kept.
 		/// </summary>
 		public void FloorStart(IngameStage stage, IngameUnitManager unitManager, Action<int, IngameSliceParam, IngameSliceParam> onGotSlot)
 		{
@@ -130,22 +132,6 @@ public partial class IngameSceneController : SceneController
 			{
 				roomsInfo.Add(new StagePrepareModel.RoomInfo { roomId = room.stageRoomId });
 			}
-
-			var item = ConceptModel.Result.rItem;
-			if (!isMapLimitedDrop || item == null || item.itemId == 0) { return; }
-
-			var limited = new BattleManager.BonusButton { itemId = item.itemId, itemNum = 1, bonusKind = MapBonusKind.Item };
-			var backup = new BattleManager.BonusButton { bonusKind = MapBonusKind.None };
-			endRoom.backupVisual = 0;
-			onGotSlot(item.itemId, new IngameSliceParam(limited, Defs.BonusBoxVisual.PLUSV), new IngameSliceParam(backup, endRoom.backupVisual));
-
-			// The box the slot gave is put in the end room as a treasure; its piece is the box's handle.
-			var boxRoom = stage.GetRoomOrNullById(endRoom.uref.roomId);
-			if (boxRoom == null || endRoom.bonusItemId == 0) { return; }
-			var scene = IngameSceneController.Instance;
-			int lastId = lastStagePieceId;
-			scene.AddTreasure(endRoom.bonusItemId, endRoom.bonusItemNum, IngameHelper.GetGridPoses(boxRoom.insideGridRect, scene.IsPiecePutableTile));
-			if (lastStagePieceId != lastId) { endRoom.handleList.Add(lastStagePieceId); }
 		}
 
 		/// <summary>
@@ -153,7 +139,7 @@ public partial class IngameSceneController : SceneController
 		/// </summary>
 		public class RoomHistogram
 		{
-			public readonly Dictionary<string, List<int>> result = new Dictionary<string, List<int>>();
+			public Dictionary<string, List<int>> result = new Dictionary<string, List<int>>();
 
 			public void Add(string label, int roomId)
 			{

@@ -34,6 +34,8 @@ public partial class IngameSceneController : SceneController
     public IngameHudController hud;
     [SerializeField]
     public Camera uiCamera;
+    /// <summary>The camera the units' screen parts are drawn with: the UI camera.</summary>
+    public Camera canvasCamera { get { return uiCamera; } }
 	[SerializeField]
 	GameObject UIRoot = null;
 

@@ -5,6 +5,14 @@ using System.Linq;
 
 public class IngameSceneState
 {
+	/// <summary>
+	/// The scene state (IngameSceneController.EnState) the scene switches to for this state.
+	/// </summary>
+	public virtual int GetState()
+	{
+		return IngameSceneController.EnState.None;
+	}
+
 	public class WaitInputSubState
 	{
 		public class NodeStatus

@@ -697,6 +697,11 @@ public class IngameUnitPieceController : IngamePieceController
 
     private IngameUnitViewController unitBody;
 
+    /// <summary>
+    /// The effects shown over the unit's body.
+    /// </summary>
+    public readonly UnitBodyEffect UnitBodyEffect = new UnitBodyEffect();
+
     public IngameUnitViewController UnitBody
     {
         get

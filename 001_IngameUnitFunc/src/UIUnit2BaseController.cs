@@ -209,11 +209,12 @@ public class UIUnit2BaseController : MonoBehaviour
 		this.CanUnitExchange=unit.CanUnitExchangeSelf && unit.Group.CanUnitExchange;
 	}
 
-	public void RefleshDisplayDressIcon(IngameUnitPieceController unit, bool isLimitMax = false)
+	public void RefleshDisplayDressIcon(IngameUnitPieceController unit, bool isLimitMax = false, bool? isDead = null)
 	{
 		List<IngameUnitFunc.Dress> dressList = new List<IngameUnitFunc.Dress>();
-		// A dead unit keeps an empty list, so all of its icons are removed below.
-		if( unit.IsAlive){
+		// A dead unit keeps an empty list, so all of its icons are removed below. isDead, when
+		// given, decides it in place of the unit's own state (false: the icons stay even if dead).
+		if( !(isDead ?? !unit.IsAlive)){
 			dressList.CopyFrom(unit.Dresser.activeDresses);
 			bool isGroupDressExists=(unit.Leader.Group.Dresser.activeDresses.Count) > 0;
 			if( isGroupDressExists){

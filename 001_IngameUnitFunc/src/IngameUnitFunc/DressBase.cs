@@ -68,6 +68,13 @@ namespace IngameUnitFunc {
 	// 着せ替えクラス
 	//=========================================
 	public class Dress : DressBase {
+		/// <summary>
+		/// Dress types the code names (dress type ids).
+		/// </summary>
+		public enum DressTypes {
+			ELEM_CHANGE = UnitFuncConst.FuncSubType.DressChangeElem,	// 属性チェンジ
+		}
+
 		public static readonly Predicate<Dress> InturnActChangeMatcher = (Dress d) => {
 			switch (d.dressType) {
 			case 1005:
