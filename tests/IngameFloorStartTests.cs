@@ -120,17 +120,60 @@ public class IngameFloorStartTests
 				select new tk2dSpriteDefinition { name = IngameUnitMotionMap.GetMotionFrameName(ResourceHelper.GetUnitStringId(9999), motion, dir, 1) }).ToArray();
 	}
 
+	static object Call(object target, string method)
+	{
+		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
+	}
+
+	/// <summary>Runs frames until the scene's floor of the index has been loaded.</summary>
+	static void RunFloorStart(IngameSceneController scene, int floorIndex)
+	{
+		var loaded = typeof(IngameSceneController).GetField("isEndFloorLoad", BindingFlags.Instance | BindingFlags.NonPublic);
+		RebootPathTests.CaptureLog(() => Assert.True(EngineLoop.RunUntil(() => scene.rule.floorIndex == floorIndex && (bool)loaded.GetValue(scene), 300)));
+	}
+
+	/// <summary>The story quest started with deck 1 (the start screen's flow), the in-game scene shown on the stand-in prefab; its first floor loaded.</summary>
+	static IngameSceneController StartQuest(out QuestIngameConcepts.StartOperationResult res)
+	{
+		QuestServerTests.MenuScene();
+		IngamePrefab();
+		res = QuestServerTests.StartStory(3001);
+		var scene = IngameSceneController.Instance;
+		Assert.NotNull(scene);
+		RunFloorStart(scene, 0);
+		return scene;
+	}
+
+	/// <summary>The floor start ran to its end (the units' cameras set: the leader's body effect's and the scene's UI camera) and left a fresh
+	/// floor as it found it: the map's limited item not got, the quest's floor not moved.</summary>
+	static void AssertFreshFloor(IngameSceneController scene, int floorIndex, int currentFloor)
+	{
+		var progress = Rules.StagePrepare.progress;
+		Assert.Same(scene.worldCamera.camera, scene.unitManager.unitCamera);
+		Assert.Same(scene.uiCamera, scene.unitManager.canvasCamera);
+		Assert.NotEqual(0, IngameState.FloorArguments.endRoom.uref.roomId);
+		Assert.False(progress.PlayerQuestLog.MapLimitedItemGotRecord.IsCleard(floorIndex));
+		Assert.Equal(currentFloor, progress.PlayerQuestState.currentFloor);
+	}
+
 	[Fact]
-	public void AQuestsFirstAndSecondFloorsStart()
+	public void AQuestsFirstAndSecondFloorsStartWithoutTakingTheirBoxOrFloor()
 	{
 		using (var server = QuestServerTests.BootPastTutorial()) {
-			QuestServerTests.MenuScene();
-			var res = QuestServerTests.StartStory(3001);
-			IngamePrefab();
-			Rules.GotoIngame();
-			EngineLoop.RunUntil(() => false, 120);
-			var scene = IngameSceneController.Instance;
-			Assert.NotNull(scene);
+			QuestIngameConcepts.StartOperationResult res;
+			var scene = StartQuest(out res);
+			var currentFloor = res.playerQuestState.currentFloor;
+
+			// The first floor: the sector's first, so the leader's master is read for the map objects.
+			var leader = server.Player["units"].AsArray().Single(u => (long)u["id"] == (long)server.Player["decks"][0]["unit0"]);
+			Assert.Equal((int)leader["unitId"], scene.rule.ownLeaderParam.attribute);
+			Assert.NotEmpty(scene.stage.rooms);
+			AssertFreshFloor(scene, 0, currentFloor);
+
+			// The next floor, as the stairs lead to it.
+			scene.ToWaitRoutine((System.Collections.IEnumerator)Call(scene, "Routine_NextFloor"));
+			RunFloorStart(scene, 1);
+			AssertFreshFloor(scene, 1, currentFloor);
 		}
 	}
 }
