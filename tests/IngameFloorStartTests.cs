@@ -126,14 +126,14 @@ public class IngameFloorStartTests
 	}
 
 	/// <summary>Runs frames until the scene's floor of the index has been loaded.</summary>
-	static void RunFloorStart(IngameSceneController scene, int floorIndex)
+	internal static void RunFloorStart(IngameSceneController scene, int floorIndex)
 	{
 		var loaded = typeof(IngameSceneController).GetField("isEndFloorLoad", BindingFlags.Instance | BindingFlags.NonPublic);
 		RebootPathTests.CaptureLog(() => Assert.True(EngineLoop.RunUntil(() => scene.rule.floorIndex == floorIndex && (bool)loaded.GetValue(scene), 300)));
 	}
 
 	/// <summary>The story quest started with deck 1 (the start screen's flow), the in-game scene shown on the stand-in prefab; its first floor loaded.</summary>
-	static IngameSceneController StartQuest(out QuestIngameConcepts.StartOperationResult res)
+	internal static IngameSceneController StartQuest(out QuestIngameConcepts.StartOperationResult res)
 	{
 		QuestServerTests.MenuScene();
 		IngamePrefab();
@@ -174,6 +174,28 @@ public class IngameFloorStartTests
 			scene.ToWaitRoutine((System.Collections.IEnumerator)Call(scene, "Routine_NextFloor"));
 			RunFloorStart(scene, 1);
 			AssertFreshFloor(scene, 1, currentFloor);
+		}
+	}
+
+	[Fact]
+	public void ARelation7DressIsReckonedFromTheCurrentHpAtTheTurnEnd()
+	{
+		using (var server = QuestServerTests.BootPastTutorial()) {
+			QuestIngameConcepts.StartOperationResult res;
+			var scene = StartQuest(out res);
+			var leader = scene.unitManager.ownUnit;
+			// A poison put on with relation 7 (the HP maximum): its gain as reckoned then, 10 % of the current HP wanted at the turn end.
+			var poison = new IngameUnitFunc.Dress { dressType = UnitFuncConst.FuncSubType.DressPoison, gainRelationType = UnitFuncConst.GainRelationType.TargetHpMax,
+				srcGainValue = 10, gainValue = leader.HpMax / 10, durationType = UnitFuncConst.DressDurationType.AnyActCnt, durationValue = 3, restTime = 3 };
+			leader.Dresser.AddDress(poison);
+			leader.Hp = leader.HpMax / 2;
+
+			// The turn end reckons the dresses, then plays them: the poison's effect, of which this build has no data (m_effects is empty), ends the play.
+			var error = Record.Exception(() => scene.sm.SwitchStateWithUpdate(IngameSceneController.EnState.TurnEnd));
+			Assert.Contains("FireUnitEffect", error.StackTrace);
+
+			Assert.Equal(leader.HpMax / 2 * 10 / 100, leader.NextPoisonDamage);
+			Assert.NotEqual(poison.gainValue, leader.NextPoisonDamage);
 		}
 	}
 }
