@@ -108,8 +108,6 @@ public class IngameFloorStartTests
 		Inner.Clear();
 		var prefab = Resources.AddPrefab(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), typeof(IngameSceneController));
 		Fill(prefab.GetComponent<IngameSceneController>(), 6);
-		// The tile map's image before a floor is drawn: empty, all walls.
-		((GameObject)typeof(IngameSceneController).GetField("tileMapObj", Fields).GetValue(prefab.GetComponent<IngameSceneController>())).GetComponent<IngameTileMap>().baseTileMapData = IngameTileImage.CreateEmpty(0, 0);
 		foreach (var asset in Assets) {
 			var obj = asset.Value == typeof(Transform) ? Resources.AddPrefab(asset.Key) : Resources.AddPrefab(asset.Key, asset.Value);
 			Fill(obj.GetComponent(asset.Value), 3);

@@ -212,8 +212,8 @@ public class UIUnit2BaseController : MonoBehaviour
 	public void RefleshDisplayDressIcon(IngameUnitPieceController unit, bool isLimitMax = false, bool? isDead = null)
 	{
 		List<IngameUnitFunc.Dress> dressList = new List<IngameUnitFunc.Dress>();
-		// A dead unit keeps an empty list, so all of its icons are removed below. isDead, when
-		// given, decides it in place of the unit's own state (false: the icons stay even if dead).
+		// A dead unit keeps an empty list, so all of its icons are removed below.
+		// isDead, when given, is taken in place of the unit's own state (false: listed even if dead).
 		if( !(isDead ?? !unit.IsAlive)){
 			dressList.CopyFrom(unit.Dresser.activeDresses);
 			bool isGroupDressExists=(unit.Leader.Group.Dresser.activeDresses.Count) > 0;
