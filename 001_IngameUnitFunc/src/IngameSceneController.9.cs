@@ -252,8 +252,8 @@ public partial class IngameSceneController : SceneController
     }
 
     /// <summary>
-    /// Focuses the piece when it is far, zooming so the view takes in viewAreaRatio times the
-    /// default area, at the speed and with the tracing of a unit's skill focus.
+    /// Focuses the piece when it is far, the ratio of the view's area to the default being the zoom
+    /// factor, at the speed and with the tracing of a unit's skill focus.
     /// </summary>
     public void FocusPieceIfFar(IngamePieceController piece, float viewAreaRatio)
     {
