@@ -251,6 +251,15 @@ public partial class IngameSceneController : SceneController
         pieceView.SortingOrder = pieceView.focusSortingOrder;
     }
 
+    /// <summary>
+    /// Focuses the piece when it is far, the ratio of the view's area to the default being the zoom
+    /// factor, at the speed and with the tracing of a unit's skill focus.
+    /// </summary>
+    public void FocusPieceIfFar(IngamePieceController piece, float viewAreaRatio)
+    {
+        FocusPieceIfFar(piece, viewAreaRatio, 0.5f, true);
+    }
+
     public void Unfocus()
     {
         cameraSecondTarget = null;
