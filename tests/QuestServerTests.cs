@@ -154,8 +154,8 @@ public class QuestServerTests
 		return Assert.Single(UnityEngine.Object.FindObjectsOfType<T>(), d => d.gameObject.activeInHierarchy);
 	}
 
-	/// <summary>With the common dialog stood in for (its title, text and buttons as labels), runs the action and presses the Yes (TriggerButton2) of the dialog it opened, then
-	/// runs until done. The log of the action and what followed the Yes.</summary>
+	/// <summary>With the common dialog stood in for (the objects its fields name, each with a label), runs the action and presses the Yes
+	/// (TriggerButton2) of the dialog it opened, then runs until done. The log of the action and what followed the Yes.</summary>
 	internal static string AnswerYes(Action action, Func<bool> done)
 	{
 		var prefab = GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
