@@ -194,13 +194,9 @@ public class QuestServerTests
 	/// <summary>The skip button (QuestStartViewController.TriggerSkip's SkipStream) with the skip dialog's prefab stood in for (the game's
 	/// QuestSkipDialogController with its labels, its three buttons and the item count box its field places), answered at its skip button
 	/// without the item: the game saves the start info, asks for the skip, takes the stamina, keeps the skip as the stage's result and asks
-	/// for the result scene; the log of that. The dialog shows the count of the settings' skip item, which the data leaves at 0 (no item,
-	/// as it leaves the skip off): the gem stands in for it.</summary>
+	/// for the result scene; the log of that.</summary>
 	internal static StageResultModel SkipAfterDialog(QuestStartViewController view, out string log)
 	{
-		var settings = SingletonMonoBehaviour<SettingManager>.Instance.Settings;
-		var skipItem = settings.root_QuestSkipItemId;
-		settings.root_QuestSkipItemId = 1;
 		var prefab = GameServerTitleTests.StandIn<QuestSkipDialogController>("Prefabs/Dialog/QuestSkipDialog", typeof(ShadowTextController),
 			typeof(TextMeshController), typeof(BoxCollider), typeof(tk2dUIItem), typeof(UITouchController), typeof(UIButtonGrayout));
 		prefab.transform.Find("uiItemCountBoxPrefab").gameObject.AddComponent<UIItemCountBox>();
@@ -216,7 +212,6 @@ public class QuestServerTests
 			});
 		} finally {
 			UnityEngine.Object.DestroyImmediate(prefab);
-			settings.root_QuestSkipItemId = skipItem;
 		}
 		Assert.Null(error);
 		return Rules.StageResult;
