@@ -24,6 +24,7 @@ public class IngameFloorStartTests
 	/// <summary>What a component reads from its own object, beside a renderer and a collider.</summary>
 	static readonly Dictionary<Type, Type> Beside = new Dictionary<Type, Type> {
 		{ typeof(UnitIconController), typeof(UITouchController) },
+		{ typeof(tk2dSprite), typeof(IngameColorAnimController) },
 	};
 
 	/// <summary>Gives each serialized field of the component that holds no object one of its own, down to the given depth.</summary>
@@ -188,9 +189,12 @@ public class IngameFloorStartTests
 			leader.Dresser.AddDress(poison);
 			leader.Hp = leader.HpMax / 2;
 
-			// The turn end reckons the dresses, then plays them: the poison's effect, of which this build has no data (m_effects is empty), ends the play.
-			var error = Record.Exception(() => scene.sm.SwitchStateWithUpdate(IngameSceneController.EnState.TurnEnd));
-			Assert.Contains("FireUnitEffect", error.StackTrace);
+			// The turn end reckons the dresses, then plays them; the dress icons show from their prefab's sprite collection.
+			foreach (var icon in UnityEngine.Object.FindObjectsOfType<IngameDressIconController>()) {
+				var sprite = (tk2dBaseSprite)typeof(IngameDressIconController).GetField("iconSprite", Fields).GetValue(icon);
+				sprite.Collection = sprite.gameObject.AddComponent<tk2dSpriteCollectionData>();
+			}
+			scene.sm.SwitchStateWithUpdate(IngameSceneController.EnState.TurnEnd);
 
 			Assert.Equal(leader.HpMax / 2 * 10 / 100, leader.NextPoisonDamage);
 			Assert.NotEqual(poison.gainValue, leader.NextPoisonDamage);
