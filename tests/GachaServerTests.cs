@@ -81,7 +81,7 @@ public class GachaServerTests
 	}
 
 	[Fact]
-	public void ADrawTakesTheGemsAndGoesToTheStageWhileTheRequestIsGuarded()
+	public void ADrawTakesTheGemsPutsTheDrawnUnitsInTheBoxAndTheStagesEndFinishesTheGuardedRequest()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			QuestServerTests.MenuScene();
@@ -94,8 +94,8 @@ public class GachaServerTests
 			Assert.False(save.HasIncompletedRequest());
 
 			// The gacha screen (its prefab absent: its banner list and view navigation stood in for) with its banner; the banner's draw
-			// and the gem dialog's single draw: GachaViewController.whenDraw takes the gems from the reply and goes to the stage, whose
-			// last reveal (its prefab absent) would finish the guarded request.
+			// and the gem dialog's single draw: GachaViewController.whenDraw takes the gems from the reply and goes to the stage (its
+			// prefab stood in for, the reveal's result and its start clip in it, and the unit thumbnail it shows).
 			var holder = new GameObject("GachaView");
 			holder.SetActive(false);
 			var view = holder.AddComponent<GachaViewController>();
@@ -107,14 +107,27 @@ public class GachaServerTests
 			SetFields(view, ("banners", list), ("navigation", navigation));
 			var banner = Banner(gacha, (Action<int, int, bool, Action>)Delegate.CreateDelegate(typeof(Action<int, int, bool, Action>), view, "whenDraw"));
 			list.banners = new List<GachaBannerController> { banner };
-			var log = RebootPathTests.CaptureLog(() => {
-				Assert.Equal(string.Format(TextHelper.Get(19000), gacha.price), PressDraw(banner, "TriggerDraw"));
-				Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("gacha/draw 0"), 1200));
-				EngineLoop.RunUntil(() => false, 30);
-			});
-			Assert.Contains("GetPrefab: not found: " + ResourceHelper.GetMenuPrefabPath("GachaStageView"), log);
+			var stagePrefab = GameServerTitleTests.StandIn<GachaStageViewController>(ResourceHelper.GetMenuPrefabPath("GachaStageView"), typeof(tk2dSprite));
+			stagePrefab.AddComponent<Animation>().AddClip(new AnimationClip(), "GachaStageStart");
+			var result = GameServerTitleTests.StandIn<GachaStageResultController>("(stand-in)/GachaStageResult");
+			result.transform.SetParent(stagePrefab.transform, false);
+			SetFields(stagePrefab.GetComponent<GachaStageViewController>(), ("resultController", result.GetComponent<GachaStageResultController>()));
+			GameServerTitleTests.StandIn<tk2dSprite>("Prefabs/UI/UnitThumbnail");
+			Assert.Equal(string.Format(TextHelper.Get(19000), gacha.price), PressDraw(banner, "TriggerDraw"));
+			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<GachaStageViewController>() != null, 1200));
+			EngineLoop.RunUntil(() => false, 30);
 			Assert.Equal(gems - gacha.price, user.gem);
+			Assert.Equal(server.Player["units"].AsArray().Select(u => (long)u["id"]), user.units.Select(u => u.id));
 			Assert.True(save.HasIncompletedRequest());
+
+			// The stage's start tap, its reveal's end (the clip's event, which the engine stand-in does not fire) and the tap after it.
+			var stage = UnityEngine.Object.FindObjectOfType<GachaStageViewController>();
+			var tap = typeof(GachaStageViewController).GetMethod("TriggerStart", BindingFlags.Instance | BindingFlags.NonPublic);
+			tap.Invoke(stage, null);
+			EngineLoop.RunUntil(() => false, 30);
+			stage.transform.Find("GachaStageResult").GetComponent<GachaStageResultController>().OnFinish();
+			tap.Invoke(stage, null);
+			Assert.False(save.HasIncompletedRequest());
 		}
 	}
 }
