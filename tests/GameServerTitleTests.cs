@@ -41,14 +41,21 @@ public class GameServerTitleTests
 	internal static GameObject StandIn<T>(string path, params Type[] parts) where T : Component
 	{
 		var prefab = Resources.AddPrefab(path, typeof(T));
-		var controller = prefab.GetComponent<T>();
-		foreach (var field in Fields(typeof(T))) {
+		Fill(prefab.GetComponent<T>(), prefab, parts);
+		return prefab;
+	}
+
+	/// <summary>The controller's object fields, and those of the serialized classes nested in it, given the parts.</summary>
+	static object Fill(object controller, GameObject prefab, Type[] parts)
+	{
+		foreach (var field in Fields(controller.GetType())) {
 			if (field.FieldType == typeof(GameObject)) field.SetValue(controller, Part(prefab, field.Name, parts));
 			else if (field.FieldType == typeof(Transform)) field.SetValue(controller, Part(prefab, field.Name, parts).transform);
 			else if (field.FieldType == typeof(GameObject[])) field.SetValue(controller, Enumerable.Range(0, 8).Select(i => Part(prefab, field.Name + i, parts)).ToArray());
 			else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract) field.SetValue(controller, Part(prefab, field.Name, field.FieldType).GetComponent(field.FieldType));
+			else if (field.FieldType.IsNested && field.FieldType.IsDefined(typeof(SerializableAttribute), false)) field.SetValue(controller, Fill(Activator.CreateInstance(field.FieldType, true), prefab, parts));
 		}
-		return prefab;
+		return controller;
 	}
 
 	static System.Collections.Generic.IEnumerable<FieldInfo> Fields(Type type)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -32,23 +33,45 @@ public class HomeServerTests
 			Assert.Equal(2, (int)server.Player["theaterStories"].AsArray().Single()["storyId"]);
 			Assert.Empty(User.GetTheaterStoriesForUpdate());
 
-			HomeOperation.HomeResult home = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestHome(), res => home = res));
-			// The day's first visit: day 1 of the bonus, its gift with the four in the box.
-			var bonus = Assert.Single(home.bonus);
-			Assert.Equal(1, bonus.count);
-			Assert.Equal(5, home.message);
-			Assert.Equal(new[] { "gacha", "shop" }, home.banners.Select(b => b.bannerLink));
-			Assert.Equal(1, home.isNeedEmblemNotice);
-			Assert.Null(home.incompletedRequestResult);
-			Assert.Empty(home.rescuedDecks);
+			// The home screen pushed as the menu scene pushes it: the day's first visit sets the stamina that the
+			// reply gives and the gift count, and asks for the login bonus view (its prefab absent).
+			server.Player["stamina"] = User.stamina + 7;
+			var navigation = HomeScene();
+			log = RebootPathTests.CaptureLog(() => {
+				navigation.PushView(MenuFactory.CreateHomeView);
+				EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<HomeViewController>() == null, 1200);
+			});
+			Assert.Equal((int)server.Player["stamina"], User.stamina);
+			Assert.Equal(5, SubInstanceOf<MenuSceneController, MenuManager>.Instance.HomeCount);
+			Assert.Contains("not found: " + ResourceHelper.GetMenuPrefabPath("LoginBonusView"), log);
 
-			// A guarded request left unanswered: the home sends the id that the save data keeps, and is answered for it.
-			SingletonMonoBehaviour<SaveManager>.Instance.SaveRequest(77);
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestHome(SingletonMonoBehaviour<SaveManager>.Instance.RequestSaveData.requestId), res => home = res));
-			Assert.Empty(home.bonus);
-			Assert.NotNull(home.incompletedRequestResult);
+			// A guarded request left unanswered: the home sent back to sends the id that the save data keeps,
+			// applies the player that the reply gives for it and clears the guard.
+			var save = SingletonMonoBehaviour<SaveManager>.Instance;
+			save.SaveRequest(77);
+			server.Player["coin"] = User.coin + 300;
+			navigation.SwapView(MenuFactory.CreateHomeView);
+			Assert.True(EngineLoop.RunUntil(() => !save.HasIncompletedRequest(), 1200));
+			Assert.Equal((int)server.Player["coin"], User.coin);
 		}
+	}
+
+	/// <summary>The menu scene with its header (the user status panel in its title) and background, and its view
+	/// navigation; the home screen's prefab, its sub slots' sprites and its mission count stood in for.</summary>
+	static MenuViewNavigation HomeScene()
+	{
+		QuestServerTests.MenuScene();
+		var header = GameServerTitleTests.StandIn<MenuHeaderController>("(stand-in)/MenuHeader", typeof(PrefabInPrefab), typeof(UserStatusPanelController), typeof(tk2dSprite));
+		foreach (var name in new[] { "name", "coinText", "gemText" }) new GameObject(name, typeof(TextMesh)).transform.SetParent(header.transform.Find("titleObj"), false);
+		var ui = MonoBehaviourSubInstanceOf<MenuSceneController, MenuUIManager>.Instance;
+		typeof(MenuUIManager).GetProperty("MenuHeader").SetValue(ui, UnityEngine.Object.Instantiate(header).GetComponent<MenuHeaderController>());
+		typeof(MenuUIManager).GetProperty("MenuBgInOut").SetValue(ui, new GameObject("MenuBg").AddComponent<UIOnOffController>());
+		var home = GameServerTitleTests.StandIn<HomeViewController>(ResourceHelper.GetMenuPrefabPath("HomeView"), typeof(tk2dSprite), typeof(UITouchController),
+			typeof(UICountJumpController), typeof(UIInfoJumpController), typeof(HomeSubSlotController));
+		foreach (var slot in home.GetComponentsInChildren<HomeSubSlotController>(true))
+			foreach (var name in new[] { "thumbnailObj", "bgSpriteObj" }) typeof(HomeSubSlotController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(slot, slot.gameObject);
+		home.transform.Find("actmissionCountJumpPrefab").gameObject.AddComponent<UICountJumpController>();
+		return UnityEngine.Object.Instantiate(GameServerTitleTests.StandIn<MenuViewNavigation>("(stand-in)/Navigation")).GetComponent<MenuViewNavigation>();
 	}
 
 	/// <summary>The gift box screen as MenuFactory makes it, its prefab and those of its rows and icons stood in for,
