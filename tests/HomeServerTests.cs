@@ -34,7 +34,8 @@ public class HomeServerTests
 			Assert.Empty(User.GetTheaterStoriesForUpdate());
 
 			// The home screen pushed as the menu scene pushes it: the day's first visit sets the stamina that the
-			// reply gives and the gift count, and asks for the login bonus view (its prefab absent).
+			// reply gives and the gift count (the four in the box and the day's bonus), and asks for the login bonus
+			// view (its prefab absent).
 			server.Player["stamina"] = User.stamina + 7;
 			var navigation = HomeScene();
 			log = RebootPathTests.CaptureLog(() => {
