@@ -136,6 +136,20 @@ public class QuestServerTests
 		return view;
 	}
 
+	/// <summary>The start screen as MenuFactory makes it, its prefab stood in for: the buttons, sprites and labels its fields name, and its
+	/// waiting window (the game's QuestStartWaitingController with its own).</summary>
+	static QuestStartViewController StartScreen()
+	{
+		var prefab = GameServerTitleTests.StandIn<QuestStartViewController>(ResourceHelper.GetMenuPrefabPath("QuestStartView"), typeof(tk2dSprite),
+			typeof(TextMesh), typeof(BoxCollider), typeof(tk2dUIItem), typeof(UITouchController), typeof(UIButtonGrayout));
+		var waiting = GameServerTitleTests.StandIn<QuestStartWaitingController>("(stand-in)/QuestStartWaiting", typeof(TextMesh), typeof(tk2dSprite));
+		waiting.transform.SetParent(prefab.transform, false);
+		UnityEngine.Object.DestroyImmediate(prefab.transform.Find("waitingWindow").gameObject);
+		new GameObject("page", typeof(TextMesh)).transform.SetParent(prefab.transform.Find("swipeView"), false);
+		typeof(QuestStartViewController).GetField("waitingWindowObj", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<QuestStartViewController>(), waiting);
+		return MenuFactory.CreateQuestStartView();
+	}
+
 	/// <summary>The start button (QuestStartViewController.TriggerStart's QuestStartStream) up to its checks' dialogs; the log of what it showed.</summary>
 	static string PressStart(GameServer.Server server, QuestStartViewController view)
 	{
@@ -483,10 +497,16 @@ public class QuestServerTests
 			Assert.Equal(lost.floors.Select(f => f.fseed), progress.playSector.floors.Select(f => f.fseed));
 			Assert.Equal(IngameProgressStates.StartBlock, progress.State);
 
-			// The reset (the restart whose saved run is gone): the stand-in ends the deck's quest, the game drops the run.
-			Assert.Null(Run(WWWHelper.RequestQuestReset(1)));
-			Progresses.RemoveByDeckId(1);
+			// The reset: the restart (home's resume route) with the saved run gone (the save data cleared), pressed on the start screen
+			// (MenuFactory's, its prefab stood in for): the game tells it at its notice, has the stand-in end the deck's quest and sets
+			// the waiting window and the buttons again, on the deck as it still holds it (playing: the restart offered again).
+			Rules.ClearSaveData();
+			Select.questStartRoute = Types.QuestStartRoute.Restart;
+			var screen = StartScreen();
+			AnswerYes(() => screen.transform.Find("startButtonObj").GetComponent<tk2dUIItem>().SimulateClick(), () => server.Answered.Last() == "quest/reset 0");
 			Assert.Empty(server.Player["questStates"].AsArray());
+			Assert.Equal("infiltrate_icon_06", screen.transform.Find("startFontObj").GetComponent<tk2dSprite>().CurrentSprite.name);
+			Assert.Equal("unit_organize_icon_07", screen.transform.Find("QuestStartWaiting/WaitingIconObj").GetComponent<tk2dSprite>().CurrentSprite.name);
 			Assert.Null(Run(Rules.LoadDataForHome()));
 			Assert.False(User.GetDeck(1).IsPlaying);
 			// A restart with no quest on the deck: the stand-in's error code, the game's error dialog.
