@@ -106,35 +106,58 @@ public class UnitServerTests
 		}
 	}
 
+	/// <summary>The evolve confirm as the evolve list pushes it on the unit (MenuFactory, then SetupEvolve), its prefab stood in for: the objects
+	/// its fields name, the before and after panels (a PrefabInPrefab holding the unit parameter panel and its unit icon), the material icons.</summary>
+	static UnitEvolveConfirmViewController EvolveConfirm(PlayerUnitModel unit)
+	{
+		void Holds(GameObject slot, GameObject inner) { typeof(PrefabInPrefab).GetField("prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(slot.GetComponent<PrefabInPrefab>(), inner); }
+		var icon = GameServerTitleTests.StandIn<CommonIconController>("Prefabs/UI/CommonIcon", typeof(tk2dSprite), typeof(tk2dTextMesh), typeof(tk2dSlicedSprite),
+			typeof(PrefabInPrefab), typeof(UIUnitIcon1Controller), typeof(TextMeshController));
+		icon.AddComponent<BoxCollider>();
+		icon.AddComponent<ColoredObjectCollection>();
+		// The unit icon's face is the common icon's (a sprite and its UIUnitIcon1Controller).
+		var unitIcon = GameServerTitleTests.StandIn<UnitIconController>("Prefabs/UI/UnitIcon", typeof(tk2dSprite), typeof(MeshRenderer), typeof(tk2dTextMesh));
+		unitIcon.AddComponent<UITouchController>();
+		Holds(unitIcon.transform.Find("uiUnitIconPrefab").gameObject, icon.transform.Find("unitIconObj").gameObject);
+		var panel = GameServerTitleTests.StandIn<UnitParameterController>("(stand-in)/UnitParameter", typeof(tk2dSprite), typeof(tk2dTextMesh), typeof(TextMeshController),
+			typeof(MenuGaugeController), typeof(TextMesh));
+		foreach (var gauge in panel.GetComponentsInChildren<MenuGaugeController>(true)) gauge.gaugeObj = gauge.gameObject;
+		var screen = GameServerTitleTests.StandIn<UnitEvolveConfirmViewController>(ResourceHelper.GetMenuPrefabPath("UnitEvolveConfirmView"), typeof(PrefabInPrefab),
+			typeof(tk2dTextMesh), typeof(UIButtonGrayout), typeof(BoxCollider));
+		foreach (var slot in screen.GetComponentsInChildren<PrefabInPrefab>(true))
+			Holds(slot.gameObject, slot.name.StartsWith("ItemObjects") ? icon : slot.name == "BeforeObj" || slot.name == "AfterObj" ? panel : null);
+		var view = MenuFactory.CreateUnitEvolveConfirmView();
+		view.SetupEvolve(unit);
+		return view;
+	}
+
 	[Fact]
 	public void AnEvolveTurnsTheUnitIntoTheRecipesUnitAndTheLibraryOwnsIt()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			// Unit 4 at its maximum level, as the evolve screen asks; the coins the screen's coin check shows for its evolved unit.
-			var unit = User.GetUnit(4);
-			var evolved = SingletonMonoBehaviour<UnitManager>.Instance.GetEvolvedUnit(unit.unitId);
-			var recipe = evolved.GetEvoMaster(0);
-			var coinText = new GameObject("Coin").AddComponent<tk2dTextMesh>();
-			Call(Screen<UnitEvolveConfirmViewController>(("CoinObj", coinText.gameObject), ("CoinLockObj", new GameObject("CoinLock")),
-				("ConfirmGrayout", new GameObject("Confirm").AddComponent<UIButtonGrayout>()), ("evolvedMaster", evolved)), "CheckCoin");
-			int coin = User.coin, herbs = User.GetItemCount(recipe.evoMaterial1), exp = unit.exp;
+			// The evolve confirm on unit 4 (at its maximum level, as the screen asks): the cost it shows, its confirm left pressable by the
+			// level, material and coin checks, the first material's icon, its preview of the evolved unit.
+			QuestServerTests.MenuScene();
+			var screen = EvolveConfirm(User.GetUnit(4));
+			GameObject Part(string name) { return screen.transform.Find(name).gameObject; }
+			var after = Part("AfterObj").GetComponentInChildren<UnitParameterController>().UnitModel;
+			var material = Part("ItemObjects0").GetComponentInChildren<CommonIconController>();
+			int coin = User.coin, herbs = User.GetItemCount(material.ItemId);
+			int cost = int.Parse(Part("CoinObj").GetComponent<tk2dTextMesh>().text, System.Globalization.NumberStyles.AllowThousands);
+			Assert.True(Part("ConfirmObj").GetComponent<Collider>().enabled);
 			// The library shows the evolved unit as seen, not owned.
-			Assert.Equal(Types.UnitStats.Viewed, User.GetUnitStats(evolved.id));
+			Assert.Equal(Types.UnitStats.Viewed, User.GetUnitStats(after.unitId));
 
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestEvolve(4, recipe.recipeId)));
-			Save.FinishRequest();
-
-			// The unit keeps what the evolve screen's preview shows (SetupEvolve): half its exp, at the level the exp gives.
-			Assert.Equal(evolved.id, unit.unitId);
-			Assert.Equal(exp / 2, unit.exp);
-			Assert.Equal(UnitLevelHelper.GetLevelByExp(unit.exp, evolved.expType), unit.level);
+			// The confirm's Yes sends the evolve; the unit after a reload is what the preview showed.
+			QuestServerTests.AnswerYes(screen.TriggerEvolve, () => server.Answered.Contains("evolve 0"));
+			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.RequestUserData()));
+			var unit = User.GetUnit(4);
+			Assert.Equal((after.unitId, after.exp, after.level), (unit.unitId, unit.exp, unit.level));
 			Assert.True(unit.level > 1);
-			Assert.Equal(herbs - recipe.evoMaterialCount1, User.GetItemCount(recipe.evoMaterial1));
-			Assert.Equal(coin - int.Parse(coinText.text, System.Globalization.NumberStyles.AllowThousands), User.coin);
-			Assert.Equal(Types.UnitStats.Owned, User.GetUnitStats(evolved.id));
-			Assert.Equal(evolved.id, (int)ServerUnit(server, 4)["unitId"]);
-			Assert.Contains(evolved.id, server.Player["stats"][1].AsArray().Select(id => (int)id));
-			Assert.Equal(User.coin, (int)server.Player["coin"]);
+			Assert.Equal(herbs - material.ItemCount, User.GetItemCount(material.ItemId));
+			Assert.Equal(coin - cost, User.coin);
+			Assert.Equal(Types.UnitStats.Owned, User.GetUnitStats(after.unitId));
+			Assert.Contains(after.unitId, server.Player["stats"][1].AsArray().Select(id => (int)id));
 		}
 	}
 
