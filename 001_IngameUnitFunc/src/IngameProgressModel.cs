@@ -155,16 +155,6 @@ public class IngameProgressModel
 	/// </summary>
 	public Dictionary<string, List<int>> roomHistogram = new Dictionary<string, List<int>>();
 
-	public Dictionary<string, List<int>> RoomHistogram
-	{
-		get
-		{
-			// Saves made before the rooms were kept load without them.
-			if (roomHistogram == null) { roomHistogram = new Dictionary<string, List<int>>(); }
-			return roomHistogram;
-		}
-	}
-
 	/// <summary>
 	/// Floor index on which the quest's treasure was got; -1 while it has not been.
 	/// </summary>

@@ -157,7 +157,7 @@ public partial class IngameSceneController : SceneController
       self.lastStagePieceId = baseModel.quest.lastStagePieceId;
       self.lastStageUnitGroupId = baseModel.quest.lastStageUnitGroupId;
       self.ConceptModel = new SectorConceptModel(baseModel.playSector, self);
-      self.roomHistogram.result = baseModel.RoomHistogram;
+      self.roomHistogram.result = baseModel.roomHistogram;
       // Without floor data the defeated-piece list keeps its current contents.
       if (baseModel.floor != null) {
         self.deadPieceIds.CopyFrom(baseModel.floor.deadPieceIds);
