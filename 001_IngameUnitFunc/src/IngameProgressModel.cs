@@ -163,6 +163,14 @@ public class IngameProgressModel
 	public int TreasureGotFloorIndex { get { return treasureGotFloorIndex; } }
 
 	/// <summary>
+	/// The rule's last stage piece and unit group ids when the floor being played was built: a
+	/// resumed floor is built again from them, so its pieces and groups take the ids they were
+	/// saved under.
+	/// </summary>
+	public int floorBaseStagePieceId;
+	public int floorBaseStageUnitGroupId;
+
+	/// <summary>
 	/// The absolute floor number of the quest's first floor (its sector's floorStart).
 	/// </summary>
 	internal int FloorBase

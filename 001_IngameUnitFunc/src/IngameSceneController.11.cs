@@ -395,8 +395,11 @@ public partial class IngameSceneController : SceneController
 			unitManager.LoadUnits(rule.loadUnitResourceSet);
 
 			// フロア生成: a boss floor has its own generation; both build from the floor's seeds
+			// and the ids the floor was first built from; a resumed floor then takes back its save
+			SetFloorBaseIds(pm);
 			var setupFloor = rule.FloorModel.bossFloorIndex > 0 ? SetupBossFloor() : SetupConceptFloor();
 			while (setupFloor.MoveNext()) { yield return setupFloor.Current; }
+			if (GameState.StateIngameExit.IsDone) { ReadIngameProgress(); }
 			rule.rooms.Set(stage.rooms);
 			
 			// ------------------------------

@@ -128,6 +128,130 @@ public partial class IngameSceneController : SceneController
 	}
 
 	/// <summary>
+	/// Before the floor is built: a fresh floor keeps the rule's last ids in the progress; a resumed
+	/// floor is built from the ids it kept, so the same seeds give the same pieces under the same ids.
+	/// </summary>
+	void SetFloorBaseIds(IngameProgressModel progress)
+	{
+		if (GameState.StateIngameExit.IsDone)
+		{
+			rule.lastStagePieceId = progress.floorBaseStagePieceId;
+			rule.lastStageUnitGroupId = progress.floorBaseStageUnitGroupId;
+		}
+		else
+		{
+			progress.floorBaseStagePieceId = rule.lastStagePieceId;
+			progress.floorBaseStageUnitGroupId = rule.lastStageUnitGroupId;
+		}
+	}
+
+	/// <summary>
+	/// The resumed floor, built again, takes back what RefleshIngameProgress wrote of it: the rule's
+	/// last ids, the rooms, each piece by its id (a dead piece is freed; a piece the floor does not
+	/// keep, a grave, stays as built), the treasures and traps made on the floor since, the enemy
+	/// groups, and the own units with the leader's place. Enemies, obstacles and traders made on the
+	/// floor since are not made again.
+	/// </summary>
+	void ReadIngameProgress()
+	{
+		var progress = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress;
+		var floor = progress.floor;
+		rule.lastStagePieceId = progress.quest.lastStagePieceId;
+		rule.lastStageUnitGroupId = progress.quest.lastStageUnitGroupId;
+
+		foreach (var roomModel in floor.rooms)
+		{
+			stage.GetRoomOrNullById(roomModel.stageRoomId).Read(roomModel);
+		}
+
+		var models = new Dictionary<int, IngameProgress.Piece>();
+		floor.enemyUnits.ForEach(model => models[model.stagePieceId] = model);
+		floor.traps.ForEach(model => models[model.stagePieceId] = model);
+		floor.obstacle.ForEach(model => models[model.stagePieceId] = model);
+		floor.treasures.ForEach(model => models[model.stagePieceId] = model);
+		floor.traders.ForEach(model => models[model.stagePieceId] = model);
+		foreach (var piece in new List<IngamePieceController>(unitManager.pieces.Values))
+		{
+			IngameProgress.Piece model;
+			models.TryGetValue(piece.StagePieceId, out model);
+			var isDead = rule.deadPieceIds.Contains(piece.StagePieceId);
+			if (model == null && !isDead) { continue; }
+			var unit = piece.AsUnit;
+			if (unit != null) { stage.unitSheet.RemoveUnit(unit); } else { stage.RemovePiece(piece); }
+			if (isDead)
+			{
+				piece.IsNeedFree = true;
+				continue;
+			}
+			// Each kind's Read; obstacles are saved as plain pieces, and treasures have no Read of
+			// their own.
+			var enemy = piece as IngameEnemyUnitPieceController;
+			var boss = piece as IngameBunitPieceController;
+			var trap = piece as IngameTrapPieceController;
+			var trader = piece as IngameTraderPieceController;
+			if (enemy != null) { enemy.Read((IngameProgress.EnemyUnitPiece)model); }
+			else if (boss != null) { boss.Read((IngameProgress.EnemyUnitPiece)model); }
+			else if (trap != null) { trap.Read((IngameProgress.TrapPiece)model); }
+			else if (trader != null) { trader.Read((IngameProgress.TraderPiece)model); }
+			else { piece.Read(model); }
+			PutReadPiece(piece);
+		}
+		unitManager.FreeFreeables();
+
+		Predicate<IngameProgress.Piece> isMadeSince = model => !unitManager.HasPiece(model.stagePieceId) && !rule.deadPieceIds.Contains(model.stagePieceId);
+		foreach (var model in floor.traps.FindAll(isMadeSince))
+		{
+			var trap = new IngameTrapPieceController();
+			trap.Setup(model);
+			unitManager.RegisterPiece(trap);
+			PutReadPiece(trap);
+		}
+		foreach (var model in floor.treasures.FindAll(isMadeSince))
+		{
+			var treasure = new IngameTreasurePieceController();
+			treasure.Setup(model);
+			unitManager.RegisterPiece(treasure);
+			PutReadPiece(treasure);
+		}
+
+		foreach (var groupModel in floor.enemyUnitGroups)
+		{
+			IngameUnitGroup group;
+			if (unitManager.unitGroups.TryGetValue(groupModel.stageUnitGroupId, out group)) { group.Read(groupModel); }
+		}
+
+		// The own units, in their serial order as RefleshIngameProgress wrote them.
+		var leader = unitManager.ownUnit;
+		stage.unitSheet.RemoveUnit(leader);
+		for (int i = 0; i < progress.quest.playerUnits.Count; i++)
+		{
+			unitManager.GetPlayerUnit(i + 1).Read(progress.quest.playerUnits[i]);
+		}
+		PutReadPiece(leader);
+		unitManager.ownUnitGroup.View.OpenPosition();
+		hud.minimap.SetPlayerGridPosition(leader.GridRect.position);
+	}
+
+	/// <summary>
+	/// A piece read back is put on the stage at its place, its view there.
+	/// </summary>
+	void PutReadPiece(IngamePieceController piece)
+	{
+		var unit = piece.AsUnit;
+		if (unit != null)
+		{
+			stage.unitSheet.PutUnit(unit);
+			unit.Group.View.SyncDir();
+			unit.Group.View.SyncPos();
+		}
+		else
+		{
+			stage.PutPiece(piece);
+			piece.View_MoveToGridCenter();
+		}
+	}
+
+	/// <summary>
 	/// After a debug change to the floor: the progress is rewritten so a resume sees the change.
 	/// </summary>
 	public void RefleshIngameProgressForDebug()

@@ -53,6 +53,18 @@ public class IngameTreasurePieceController : IngamePieceController
 		IngameSceneController.Instance.PutToWorld(BodyObj.transform);
 	}
 
+	/// <summary>
+	/// A treasure saved with the floor, set up again from its model as a trap is: the contents and
+	/// the mimic's unit first, then the shared piece fields read back.
+	/// </summary>
+	public void Setup(IngameProgress.TreasurePiece baseModel)
+	{
+		SummonUnitStageId = baseModel.summonUnitId;
+		Setup(baseModel.itemId, baseModel.itemCount, baseModel.isInBox);
+		Read(baseModel);
+		IsShowMimic = baseModel.isShowMimic;
+	}
+
 	string GetSpriteName()
 	{
 		if (!isInbox)
