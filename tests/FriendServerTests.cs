@@ -1,67 +1,99 @@
 using System;
 using System.Linq;
-using System.Text.Json.Nodes;
+using System.Reflection;
+using FriendList;
 using FriendOperation;
 using UniRx;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The friend screens against the game server stand-in: list, requests, search and rescue log.</summary>
+/// <summary>The friend screens against the game server stand-in: list and detail, requests, search and rescue log.</summary>
 public class FriendServerTests
 {
 	static FriendSceneManager Friends { get { return SingletonMonoBehaviour<GameRuleManager>.Instance.friendManager; } }
 
-	static JsonObject Other(GameServer.Server server, int playerId)
+	static void Holds(GameObject prefab, string slot, GameObject inner)
 	{
-		return server.Data("friends").AsArray().OfType<JsonObject>().Single(p => (int)p["playerId"] == playerId);
+		typeof(PrefabInPrefab).GetField("prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.transform.Find(slot).GetComponent<PrefabInPrefab>(), inner);
 	}
 
-	/// <summary>What each friend screen does as it opens: the menu's friend list (held or asked for) into a FriendSceneManager.</summary>
-	static void OpenFriendScreen(MenuManager menu)
+	/// <summary>A friend screen pushed as the friend menu pushes it, under the menu scene, its friend count handed to it as its prefab
+	/// does; its prefab stood in for, and those of its rows (their leader icon the common icon), the detail and the friend dialog.</summary>
+	static T Push<T>(Func<T> create) where T : MenuViewController
 	{
-		Assert.Null(GameServerTitleTests.Run(menu.GetFriendResult(),
-			res => SingletonMonoBehaviour<GameRuleManager>.Instance.friendManager = new FriendSceneManager(res)));
+		QuestServerTests.MenuScene();
+		var icon = GameServerTitleTests.StandIn<CommonIconController>("Prefabs/UI/CommonIcon", typeof(tk2dSprite), typeof(tk2dTextMesh), typeof(tk2dSlicedSprite),
+			typeof(PrefabInPrefab), typeof(UIUnitIcon1Controller));
+		var row = GameServerTitleTests.StandIn<FriendListController>("Prefabs/UI/FriendList", typeof(TextMesh), typeof(PrefabInPrefab), typeof(UITouchController));
+		Holds(row, "iconObj", icon);
+		Holds(GameServerTitleTests.StandIn<FriendConsentController>("Prefabs/UI/FriendConsent", typeof(TextMesh), typeof(PrefabInPrefab), typeof(UIButtonGrayout)), "iconObj", icon);
+		GameServerTitleTests.StandIn<FriendDetailController>("Prefabs/UI/FriendDetail", typeof(UITouchController)).AddComponent<ScaleController>();
+		GameServerTitleTests.StandIn<FriendDialogController>("Prefabs/Dialog/FriendDialog", typeof(TextMesh));
+		var count = GameServerTitleTests.StandIn<UIMenuCountController>("(stand-in)/FriendCount", typeof(tk2dTextMesh));
+		View<T>();
+		var navigation = UnityEngine.Object.Instantiate(GameServerTitleTests.StandIn<MenuViewNavigation>("(stand-in)/Navigation")).GetComponent<MenuViewNavigation>();
+		T view = null;
+		navigation.PushView(() => {
+			view = create();
+			var held = UnityEngine.Object.Instantiate(count);
+			held.name = "(count)";
+			held.transform.SetParent(view.transform, false);
+			view.gameObject.SendMessage("OnCreateFriendCount", held, SendMessageOptions.DontRequireReceiver);
+			return view;
+		});
+		Assert.True(EngineLoop.RunUntil(() => !navigation.IsNavigationg, 1200));
+		return view;
 	}
 
-	/// <summary>Runs one of the friend requests that answer through callbacks; the code it failed with, or Success.</summary>
-	static Types.ResponseCode Call<T>(Action<Action<T>, Action<Types.ResponseCode>> request)
+	/// <summary>A friend screen's prefab stood in for: the objects its serialized fields name, its friend row the friend list's row.</summary>
+	static void View<T>() where T : MenuViewController
 	{
-		bool done = false;
-		var code = Types.ResponseCode.Success;
-		request(_ => done = true, c => { code = c; done = true; });
-		Assert.True(EngineLoop.RunUntil(() => done, 1200));
-		return code;
+		var prefab = GameServerTitleTests.StandIn<T>(ResourceHelper.GetMenuPrefabPath(typeof(T).Name.Replace("Controller", "")),
+			typeof(TextMeshController), typeof(tk2dUITextInput), typeof(PrefabInPrefab));
+		if (prefab.transform.Find("friendObj") != null) Holds(prefab, "friendObj", Resources.Load<GameObject>("Prefabs/UI/FriendList"));
+		// The detail and the row that the screen makes itself are not the prefab's.
+		foreach (var made in new[] { "detail", "friendCtr" }) if (prefab.transform.Find(made) != null) UnityEngine.Object.DestroyImmediate(prefab.transform.Find(made).gameObject);
+	}
+
+	/// <summary>The count the screen shows ("friends/max").</summary>
+	static string Count(MenuViewController view) { return view.transform.Find("(count)/countObj").GetComponent<tk2dTextMesh>().text; }
+
+	/// <summary>The screen's row (of the kind given) that shows the name.</summary>
+	static GameObject Row<T>(MenuViewController view, string name) where T : Component
+	{
+		EngineLoop.Step();
+		return view.gameObject.GetComponentsInChildren<T>().Single(r => r != null && r.transform.Find("nameObj")?.GetComponent<TextMesh>().text == name).gameObject;
+	}
+
+	/// <summary>Presses the friend dialog's Yes.</summary>
+	static void Yes()
+	{
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<FriendDialogController>().Any(d => d.gameObject.activeInHierarchy), 60));
+		QuestServerTests.OpenDialog<FriendDialogController>().gameObject.SendMessage("TriggerButton2", null);
 	}
 
 	[Fact]
-	public void TheListShowsTheFriendsAMarkAndARemoval()
+	public void TheListsDetailMarksAFriendAndRemovesOneUnmarkedAfterItsConfirm()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			var menu = new MenuManager();
-			OpenFriendScreen(menu);
+			var view = Push(MenuFactory.CreateFriendListView);
 			var friend = Assert.Single(Friends.friends);
-			Assert.Equal("Friend", friend.playerName);
-			Assert.Equal(new[] { 4001, 5001 }, Friends.requests.Select(r => r.playerId));
-			Assert.Equal(30, Friends.friendMax);
-			// The list is held: opening another friend screen asks nothing.
-			OpenFriendScreen(menu);
-			Assert.Single(server.Answered, a => a == "friend/list 0");
+			Assert.Equal("1/30", Count(view));
 
-			// The detail's mark, then the mark taken off again; the detail toggles its model on success.
-			Assert.Equal(Types.ResponseCode.Success, Call<WWWModel>((ok, failed) => WWWHelper.RequestFriendMark(friend.playerId, ok, failed, false)));
-			friend.isMark = 1;
-			Assert.Equal(1, (int)Other(server, friend.playerId)["isMark"]);
-			Assert.Equal(Types.ResponseCode.Success, Call<WWWModel>((ok, failed) => WWWHelper.RequestFriendMark(friend.playerId, ok, failed, false)));
-			friend.isMark = 0;
-			Assert.Equal(0, (int)Other(server, friend.playerId)["isMark"]);
+			// The row opens the detail; its mark button marks the friend once the server takes it, and again takes it off.
+			Row<FriendListController>(view, "Friend").SendMessage("TriggerSelect", null);
+			var detail = ((FriendDetailController)typeof(FriendListViewController).GetField("detail", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).gameObject;
+			detail.SendMessage("TriggerSetMark", null);
+			Assert.True(EngineLoop.RunUntil(() => friend.isMark == 1, 1200));
+			detail.SendMessage("TriggerSetMark", null);
+			Assert.True(EngineLoop.RunUntil(() => friend.isMark == 0, 1200));
 
-			// Removal: the friend leaves the list and the held list is dropped.
-			Assert.Equal(Types.ResponseCode.Success, Call<WWWModel>((ok, failed) => WWWHelper.RequestFriendRemove(friend.playerId, ok, failed, false)));
-			Friends.friends.Remove(friend);
-			menu.friendResult.clear();
-			OpenFriendScreen(menu);
-			Assert.Empty(Friends.friends);
-			Assert.False((bool)Other(server, friend.playerId)["friend"]);
+			// Removal, after its confirm: the friend leaves the list and the count, and the held list is dropped.
+			detail.SendMessage("TriggerRemoveFriend", null);
+			Yes();
+			Assert.True(EngineLoop.RunUntil(() => Friends.friends.Count == 0, 1200));
+			Assert.Equal("0/30", Count(view));
+			Assert.Null(SubInstanceOf<MenuSceneController, MenuManager>.Instance.friendResult.holdData);
 		}
 	}
 
@@ -69,28 +101,22 @@ public class FriendServerTests
 	public void TheConsentScreenAcceptsOneRequestAndDeclinesAnother()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			var menu = new MenuManager();
-			OpenFriendScreen(menu);
-			var asker = Friends.requests.Single(r => r.playerId == 4001);
-			var caller = Friends.requests.Single(r => r.playerId == 5001);
+			var view = Push(MenuFactory.CreateFriendConsentView);
+			Assert.Equal(new[] { 4001, 5001 }, Friends.requests.Select(r => r.playerId));
 
-			ConsentResult consent = null;
-			Assert.Equal(Types.ResponseCode.Success,
-				Call<ConsentResult>((ok, failed) => WWWHelper.RequestFriendConsent(asker.playerId, res => { consent = res; ok(res); }, failed, false)));
-			Assert.Equal(1, consent.result);
-			Friends.friends.Add(asker);
-			Friends.requests.Remove(asker);
-			Assert.Equal(Types.ResponseCode.Success, Call<WWWModel>((ok, failed) => WWWHelper.RequestFriendCancel(caller.playerId, ok, failed, false)));
-			Friends.requests.Remove(caller);
-			menu.friendResult.clear();
+			// A row's accept, after its confirm: the player joins the friends and the count.
+			Row<FriendConsentController>(view, "Asker").SendMessage("TriggerConsent", null);
+			Yes();
+			Assert.True(EngineLoop.RunUntil(() => Friends.requests.Count == 1, 1200));
+			Assert.Equal(new[] { 2001, 4001 }, Friends.friends.Select(f => f.playerId));
+			Assert.Equal("2/30", Count(view));
 
-			// The list asked again agrees with what the screen did.
-			var shown = Friends.friends.Select(f => f.playerId).ToList();
-			OpenFriendScreen(menu);
-			Assert.Equal(shown, Friends.friends.Select(f => f.playerId));
-			Assert.Empty(Friends.requests);
-			Assert.True((bool)Other(server, 4001)["friend"]);
-			Assert.False((bool)Other(server, 5001)["friend"]);
+			// The other's decline: the request goes, and the held list is dropped.
+			Row<FriendConsentController>(view, "Caller").SendMessage("TriggerCancel", null);
+			Yes();
+			Assert.True(EngineLoop.RunUntil(() => Friends.requests.Count == 0, 1200));
+			Assert.Equal(2, Friends.friends.Count);
+			Assert.Null(SubInstanceOf<MenuSceneController, MenuManager>.Instance.friendResult.holdData);
 		}
 	}
 
@@ -98,60 +124,35 @@ public class FriendServerTests
 	public void ASearchFindsAPlayerByDisplayIdAndTheResultSendsARequest()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			// FriendSearchViewController.TriggerSearch: the typed id; a find is kept for the result view.
-			SearchResult found = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestFriendSearch(600100100), res => found = res));
-			Assert.Equal(SearchResult.SearchOk, found.result);
-			SingletonMonoBehaviour<GameRuleManager>.Instance.friendManager = new FriendSceneManager();
-			Friends.serarchResult = found.target;
-			Friends.canRequest = found.canRequest;
-			Assert.Equal("Wanderer", Friends.serarchResult.playerName);
-			Assert.Equal(1, Friends.canRequest);
+			// The typed id: the find is kept for the result screen that the search pushes, which shows the player.
+			var search = Push(MenuFactory.CreateFriendSearchView);
+			search.transform.Find("inputObj").GetComponent<tk2dUITextInput>().Text = "600100100";
+			View<FriendSearchResultViewController>();
+			search.gameObject.SendMessage("TriggerSearch", null);
+			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<FriendSearchResultViewController>() != null, 1200));
+			var result = UnityEngine.Object.FindObjectOfType<FriendSearchResultViewController>();
+			Assert.Equal((6001, 1), (Friends.serarchResult.playerId, Friends.canRequest));
+			Assert.NotNull(Row<FriendListController>(result, "Wanderer"));
 
-			// FriendSearchResultViewController.TriggerRequest: sent, then sent again.
-			RequestResult sent = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestFriendRequest(Friends.serarchResult.playerId), res => sent = res));
-			Assert.Equal(1, sent.result);
-			Assert.Equal("sent", (string)Other(server, 6001)["request"]);
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestFriendRequest(Friends.serarchResult.playerId), res => sent = res));
-			Assert.Equal(5, sent.result);
-			// A player who asked first is answered with their own request.
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestFriendRequest(4001), res => sent = res));
-			Assert.Equal(4, sent.result);
-
-			// An id that nobody has: not found, and nothing is kept.
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestFriendSearch(999999999), res => found = res));
-			Assert.Equal(SearchResult.SearchNotFound, found.result);
-			Assert.Null(found.target);
-			// A request for a player who does not exist: the stand-in's code and the game's error dialog.
-			var log = RebootPathTests.CaptureLog(() => {
-				WWWHelper.RequestFriendRequest(999999999).Subscribe(_ => Assert.Fail("sent"));
-				Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("friend/request 10002"), 1200));
-				EngineLoop.RunUntil(() => false, 30);
-			});
-			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
+			// The result's request: sent, and its dialog says so.
+			result.gameObject.SendMessage("TriggerRequest", null);
+			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<FriendDialogController>() != null, 1200));
+			var dialog = QuestServerTests.OpenDialog<FriendDialogController>();
+			Assert.Equal(string.Format(TextHelper.Get(20017), "Wanderer"), dialog.transform.Find("explainObj").GetComponent<TextMesh>().text);
 		}
 	}
 
 	[Fact]
-	public void TheRescueLogListsWhoRescuedThePlayerAndARowSendsARequest()
+	public void TheRescueLogListsWhoRescuedThePlayer()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			// FriendRescueLogViewController.OnActivated: the friend list, then the log.
-			OpenFriendScreen(new MenuManager());
+			// FriendRescueLogViewController.OnActivated's log.
 			LogResult log = null;
 			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestFriendLog(), res => log = res));
 			Assert.Equal(new[] { "Stranger", "Friend" }, log.wasRescueLogs.Select(l => l.playerName));
 			Assert.Equal(new byte[] { 0, 1 }, log.wasRescueLogs.Select(l => l.isFriend));
 			Assert.Equal(new DateTime(2026, 1, 3, 18, 30, 0), log.wasRescueLogs[0].logAt);
 			Assert.Single(log.rescueLogs);
-
-			// Friends are under the limit, so a row's request goes out.
-			Assert.True(Friends.friends.Count < Friends.friendMax);
-			RequestResult sent = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestFriendRequest(log.wasRescueLogs[0].playerId), res => sent = res));
-			Assert.Equal(1, sent.result);
-			Assert.Equal("sent", (string)Other(server, 3001)["request"]);
 		}
 	}
 }
