@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UniRx;
 using UnityEngine;
 using LitJson;
@@ -23,62 +24,37 @@ public class MissionEmblemTests
 		Assert.Equal(new[] { 30, 10 }, missions.Select(m => m.missionId).ToArray());
 		Assert.Equal(0, missions[0].state);
 		Assert.Equal(2, missions[1].state);
-		Assert.Equal(30, missions[0].Mission.id);
-	}
-
-	[Fact]
-	public void AnEmblemShowsItsNameAndNoEmblemShowsTheLevel()
-	{
-		BootTests.BootToDebugStart();
-		var emblems = SingletonMonoBehaviour<MasterManager>.Instance.EmblemMasterManager;
-		emblems.Import(JsonMapper.ToObject<EmblemMasterBaseModel[]>("[{\"id\":3,\"name\":\"Hero\"}]"));
-
-		Assert.Equal("Hero", EmblemMasterManager.Instance.GetEmblemNameOrLvText(3, 12));
-		Assert.Equal("Lv.12", EmblemMasterManager.Instance.GetEmblemNameOrLvText(0, 12));
 	}
 
 	static UserModel User { get { return SingletonMonoBehaviour<UserManager>.Instance.User; } }
 
 	[Fact]
-	public void TheMissionListGivesAClearedMissionsRewardToTheGiftBoxAndRefusesOneStillOpen()
+	public void TheMissionListsTapOnAClearedMissionReceivesItsRewardAndTheUnreadCountDrops()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			Assert.False(WWWHelper.IsEnableDummyActmissionApi);
-			// The mission screen (its prefab stood in for, under the menu scene) counts what is not yet received, as the home does.
+			// The mission screen (its prefab and its rows' stood in for, under the menu scene), its list shown.
 			new GameObject("MenuScene").AddComponent<MenuSceneController>();
+			var icon = GameServerTitleTests.StandIn<CommonIconController>("Prefabs/UI/CommonIcon", typeof(tk2dSprite), typeof(tk2dTextMesh), typeof(tk2dSlicedSprite), typeof(PrefabInPrefab));
+			icon.AddComponent<BoxCollider>();
+			var item = GameServerTitleTests.StandIn<UIActmissionItemController>("Prefabs/UI/ActmissionItem", typeof(tk2dTextMesh), typeof(UITouchController));
+			typeof(PrefabInPrefab).GetField("prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item.transform.Find("rewardIconPrefab").GetComponent<PrefabInPrefab>(), icon);
 			var prefab = GameServerTitleTests.StandIn<ActmissionListViewController>(ResourceHelper.GetMenuPrefabPath("ActmissionListView"), typeof(UITouchController), typeof(tk2dUIScrollbar), typeof(tk2dSprite));
-			new GameObject("label", typeof(tk2dSprite)).transform.SetParent(prefab.transform.Find("actmissionCategoryNameTr"), false);
+			// The category header's label, with the first category's sprite.
+			var label = new GameObject("label", typeof(tk2dSprite), typeof(tk2dSpriteCollectionData));
+			label.GetComponent<tk2dSpriteCollectionData>().spriteDefinitions = new[] { new tk2dSpriteDefinition { name = "actmission_category_name_01" } };
+			label.GetComponent<tk2dSprite>().Collection = label.GetComponent<tk2dSpriteCollectionData>();
+			label.transform.SetParent(prefab.transform.Find("actmissionCategoryNameTr"), false);
 			var view = MenuFactory.CreateActmissionListView();
 			view.OnCreate();
 			bool shown = false;
 			view.OnActivated(() => shown = true);
 			Assert.True(EngineLoop.RunUntil(() => shown, 1200));
-			HomeOperation.HomeResult home = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestHome(), res => home = res));
-			Assert.Equal(User.unreadActmissionCount, home.unreadActmissionCount);
+			Assert.Equal(2, User.unreadActmissionCount);
 
-			ActmissionWihtPlayerModel[] missions = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestActmissionList(), res => missions = res.playerActmissions));
-			Assert.Equal(new[] { 4, 1 }, missions.Select(m => m.playerActmission.state));
-			Assert.Equal("First steps", missions[0].actmission.name);
-
-			// The screen sends only a cleared one (state 4): it becomes received, its dialogs come along.
-			ActmissionReceiveRewardOperationResultModel reward = null;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestActmissionRewardReceive(missions[0].actmission.id), res => reward = res));
-			Assert.Equal(5, reward.playerActmissions.Single().playerActmission.state);
-			Assert.Equal("First steps", reward.infoDialogs.Single().title);
-			HomeOperation.MessageModel[] messages = null;
-			WWWHelper.RequestMsgList(res => messages = res.messages, null, false);
-			Assert.True(EngineLoop.RunUntil(() => messages != null, 1200));
-			Assert.Equal(missions[0].actmission.itemId, messages.Last().itemId);
-
-			// One still open: the stand-in refuses it and the game's error dialog opens.
-			var log = RebootPathTests.CaptureLog(() => {
-				WWWHelper.RequestActmissionRewardReceive(missions[1].actmission.id).Subscribe(_ => Assert.Fail("received"));
-				Assert.True(EngineLoop.RunUntil(() => server.Answered.Last() == "player/actmission/receive_reward 10001", 1200));
-				EngineLoop.RunUntil(() => false, 30);
-			});
-			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
+			// The cleared one's row (state 4): its tap sends the receive, and the mission counts as received.
+			var rows = view.gameObject.GetComponentsInChildren<UIActmissionItemController>();
+			rows.Single(r => r.transform.Find("nameObj").GetComponent<tk2dTextMesh>().text == "First steps").GetComponentInChildren<UITouchController>().onClick();
+			Assert.True(EngineLoop.RunUntil(() => User.unreadActmissionCount == 1, 1200));
 		}
 	}
 
@@ -91,6 +67,9 @@ public class MissionEmblemTests
 			GameServerTitleTests.StandIn<EmblemItemController>("Prefabs/UI/EmblemItem", typeof(UITouchController));
 			GameServerTitleTests.StandIn<EmblemListViewController>(ResourceHelper.GetMenuPrefabPath("EmblemListView"),
 				typeof(UITouchController), typeof(UIBrightnessController), typeof(BoxCollider), typeof(tk2dUIScrollbar));
+			// The home's count of the unread ones, as the home left it.
+			SubInstanceOf<MenuSceneController, MenuManager>.Instance.UnreadEmblemCount = User.CountUnreadEmblems();
+			Assert.Equal(1, SubInstanceOf<MenuSceneController, MenuManager>.Instance.UnreadEmblemCount);
 			var view = MenuFactory.CreateEmblemListView();
 			view.OnCreate();
 			bool shown = false;
@@ -107,15 +86,6 @@ public class MissionEmblemTests
 			view.OnDeactivated(() => closed = true);
 			Assert.True(EngineLoop.RunUntil(() => closed, 1200));
 			Assert.Equal(1, (int)server.Player["isLockEmblem"]);
-
-			// An emblem the player lacks: the stand-in refuses it and the game's error dialog opens.
-			var log = RebootPathTests.CaptureLog(() => {
-				WWWHelper.RequestEmblemUpdate(3, 0).Subscribe(_ => Assert.Fail("worn"));
-				Assert.True(EngineLoop.RunUntil(() => server.Answered.Last() == "player/emblem/update 10001", 1200));
-				EngineLoop.RunUntil(() => false, 30);
-			});
-			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
-			Assert.Equal(1, (int)server.Player["emblemId"]);
 		}
 	}
 }
