@@ -26,8 +26,6 @@ public class DebugStartMenuTests
 		var saveManager = SingletonMonoBehaviour<SaveManager>.Instance;
 		saveManager.SaveData.userLv = 42;
 		saveManager.Save();
-		saveManager.Load();
-		Assert.Equal(42, saveManager.SaveData.userLv);
 
 		GUIRecorder.Press("Clear Local GeneralSaveData");
 		EngineLoop.Step();

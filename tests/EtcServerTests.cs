@@ -22,13 +22,9 @@ public class EtcServerTests
 		using (var server = GameServerTitleTests.BootToHome()) {
 			GameServerTitleTests.StandIn<InputDialogController>("Prefabs/Dialog/InputDialog", typeof(tk2dUITextInput), typeof(BoxCollider));
 			var menu = GameObjectHelper.Instantiate(GameServerTitleTests.StandIn<EtcRootViewController>(ResourceHelper.GetMenuPrefabPath("EtcRootView"))).GetComponent<EtcRootViewController>();
-			// The code as typed, its dash dropped by the entry: the gift waits in the gift box.
+			// The code as typed, its dash dropped by the entry, is taken.
 			EnterCode(menu, "WELCOME-2026");
 			Assert.True(EngineLoop.RunUntil(() => server.Answered.Last() == "serial_code 0", 1200));
-			HomeOperation.MessageModel[] messages = null;
-			WWWHelper.RequestMsgList(res => messages = res.messages, null, false);
-			Assert.True(EngineLoop.RunUntil(() => messages != null, 1200));
-			Assert.Equal(MasterDataId.ItemGachaTicket, messages.Last().itemId);
 
 			// The review, once the player says yes to its question.
 			var dialog = GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));

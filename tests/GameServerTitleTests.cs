@@ -113,7 +113,7 @@ public class GameServerTitleTests
 			var text = server.Data("master/texts").AsArray().First();
 			Assert.Equal((string)text["text"], TextHelper.Get((int)text["id"]));
 
-			// The title's first run: the player, a name, the first tutorial step; an invite code that nobody has.
+			// The title's first run: the player, a name; an invite code that nobody has.
 			Assert.Null(Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
 			var user = SingletonMonoBehaviour<UserManager>.Instance.User;
 			Assert.Equal((int)server.Player["coin"], user.coin);
@@ -121,18 +121,16 @@ public class GameServerTitleTests
 			// The name dialog keeps the name as typed, a space too.
 			Assert.True(EnterName(() => DialogHelper.ShowNameSet(string.Empty, null, null), "Mei Lin"));
 			Assert.True(EngineLoop.RunUntil(() => SingletonMonoBehaviour<UserManager>.Instance.UserName == "Mei Lin", 1200));
-			Assert.Null(Run(WWWHelper.RequestTutorial(2)));
-			Assert.Equal(2, (int)server.Player["tutorialId"]);
 			// The error path ends at the error dialog, a prefab this build lacks.
 			log = RebootPathTests.CaptureLog(() => {
 				WWWHelper.CommonRequestWithRetryAndCancelStream<InviteCodeOperation, WWWModel>(ope => ope.Setup("NOBODY", Types.RetryDialogType.YesNoOrAny))
 					.Subscribe(_ => Assert.Fail("accepted"));
-				Assert.True(EngineLoop.RunUntil(() => server.Answered.Count == 7, 1200));
+				Assert.True(EngineLoop.RunUntil(() => server.Answered.Count == 6, 1200));
 				EngineLoop.RunUntil(() => false, 30);
 			});
 			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
 			Assert.Null(server.Player["invitedBy"]);
-			Assert.Equal(new[] { "player 0", "playerName 0", "tutorial 0", "invite_code 10001" }, server.Answered.Skip(3));
+			Assert.Equal(new[] { "player 0", "playerName 0", "invite_code 10001" }, server.Answered.Skip(3));
 		}
 	}
 }

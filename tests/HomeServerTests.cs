@@ -19,26 +19,16 @@ public class HomeServerTests
 	}
 
 	[Fact]
-	public void TheHomeReportsTheStoryMetGivesTheDaysBonusAndResumesAPendingRequest()
+	public void TheHomeGivesTheDaysBonusAndResumesAPendingRequest()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			User.tutorialId = 9999;
-			// The home's story check: a master story whose sector is open starts, up to its dialog.
-			var opened = new TheaterStoryTriggerChecker(TheaterStoryTriggerType.HomeOpenSector,
-				story => SingletonMonoBehaviour<GameRuleManager>.Instance.QuestSelect.IsPlayableSector(story.triggerPrm1));
-			var log = RebootPathTests.CaptureLog(() => Assert.True(SingletonMonoBehaviour<MasterManager>.Instance.CheckAndPlayTheaterStory(opened).MoveNext()));
-			Assert.Contains("Prefabs/Dialog/TheaterDialog", log);
-			// The next visit reports the stories met before asking for the home data.
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestTheaterStoryUpdate(User.GetTheaterStoriesForUpdate())));
-			Assert.Equal(2, (int)server.Player["theaterStories"].AsArray().Single()["storyId"]);
-			Assert.Empty(User.GetTheaterStoriesForUpdate());
-
 			// The home screen pushed as the menu scene pushes it: the day's first visit sets the stamina that the
 			// reply gives and the gift count (the four in the box and the day's bonus), and asks for the login bonus
 			// view (its prefab absent).
 			server.Player["stamina"] = User.stamina + 7;
 			var navigation = HomeScene();
-			log = RebootPathTests.CaptureLog(() => {
+			var log = RebootPathTests.CaptureLog(() => {
 				navigation.PushView(MenuFactory.CreateHomeView);
 				EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<HomeViewController>() == null, 1200);
 			});

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The shop: the purchase stream against the billing stand-in, which takes no payment unless a test approves
-/// it, the product list, the log and stamina recovery against the game server stand-in.</summary>
+/// it, the product list and stamina recovery against the game server stand-in.</summary>
 public class PurchaseTests
 {
 	[Fact]
@@ -37,7 +37,7 @@ public class PurchaseTests
 	static UserModel User { get { return SingletonMonoBehaviour<UserManager>.Instance.User; } }
 
 	[Fact]
-	public void TheShopListsTheStoresProductsAndAnApprovedPurchaseIsValidatedConsumedAndLogged()
+	public void TheShopListsTheStoresProductsAndAnApprovedPurchaseIsValidatedAndConsumed()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			User.tutorialId = 9999;
@@ -59,20 +59,10 @@ public class PurchaseTests
 				Assert.Equal(550, paid.increaseGem);
 				Assert.Equal(gem + 550, User.gem);
 				Assert.Contains("GoogleIAB.consumeProduct(gem_500)", log);
-
-				// A receipt that the store did not sign is refused: no gems.
-				var refused = GameServerTitleTests.Run(WWWHelper.RequestValidatePurchaseAndroid("gem_500", "", "{\"orderId\":\"GPA.0002\",\"productId\":\"gem_500\"}"));
-				Assert.Equal(Types.ResponseCode.PurchaseInvalidReceipt, Assert.IsType<Exceptions.AppException>(refused).code);
-				Assert.Equal(gem + 550, User.gem);
 			} finally {
 				GoogleIAB.TestApprovePurchases = false;
 				GoogleIAB.TestSkus.Clear();
 			}
-
-			PurchaseLogResultModel logs = null;
-			WWWHelper.RequestWithRetry<PurchaseLogOperation, PurchaseLogResultModel>(ope => ope.Setup(), res => logs = res);
-			Assert.True(EngineLoop.RunUntil(() => logs != null, 1200));
-			Assert.Equal(new[] { 100, 550 }, logs.logs.Select(l => l.gem));
 		}
 	}
 

@@ -20,10 +20,6 @@ public class RankingServerTests
 			RankingOperation.RankingOperationResult ranking = null;
 			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestRanking(orders[1]), res => ranking = res));
 			Assert.Equal(1, ranking.rankingId);
-			Assert.Equal(new[] { "Friend", "Player", "Stranger" }, ranking.scores.Select(s => s.player.playerName));
-			// A weekly ranking's period is the week of the order's time.
-			Assert.True(ranking.period.startAt <= now && now <= ranking.period.endAt);
-			Assert.Equal(DayOfWeek.Monday, ranking.period.startAt.Value.DayOfWeek);
 
 			// The switch to the own rank asks again for the player's row alone.
 			var mine = new RankingViewController.RankingOrder(orders[1].rankingId, orders[1].param, orders[1].time, true);

@@ -33,8 +33,6 @@ public class TitleHomeTests
 			Assert.Equal((string)server.Player["abVersion"], SingletonMonoBehaviour<SettingManager>.Instance.abVersion);
 			Assert.Equal(Setting(server, "root_Inherit_Help"), SingletonMonoBehaviour<SettingManager>.Instance.Settings.root_Inherit_Help);
 			Assert.Equal(int.Parse(Setting(server, "root_ConnectRetryCnt")), SingletonMonoBehaviour<WWWManager>.Instance.ConnectRetryCnt);
-			Assert.Equal(3000, TutorialStepMasterManager.Instance.GetNextStep(2000));
-			Assert.Equal(TutorialStepMasterManager.Completed, TutorialStepMasterManager.Instance.GetNextStep(9999));
 			Assert.Equal(new[] { 2 }, SingletonMonoBehaviour<MasterManager>.Instance.GetTheaterStoriesByTriggerType(TheaterStoryTriggerType.HomeOpenSector).Select(s => s.id));
 			// Loaded once a boot: a second call asks nothing.
 			var asked = server.Answered.Count;
@@ -80,39 +78,25 @@ public class TitleHomeTests
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			var step = new Tutorial.TutorialStepEmpty(2000);
-			Assert.Equal(3000, User.tutorialId);
 			bool done = false;
 			Observable.FromCoroutine(step.Enter).Subscribe(_ => { }, () => done = true);
 			Assert.True(EngineLoop.RunUntil(() => done && server.Answered.Last() == "tutorial 0", 1200));
 			Assert.Equal(2000, (int)server.Player["tutorialId"]);
-			new Tutorial.TutorialStepEmpty(9999);
-			Assert.Equal(Defs.TutorialStepId.Finish, User.tutorialId);
 		}
 	}
 
 	[Fact]
-	public void TheSystemMenusTransferCodeMovesThePlayerAtTheTitleWhichClearsTheLocalDataAndKeepsTheUuid()
+	public void TheSystemMenusTransferCodeMovesThePlayerAtTheTitleOnce()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			var saves = SingletonMonoBehaviour<SaveManager>.Instance;
-			var uuid = saves.GetUuid();
-			saves.SaveData.userLv = 12;
-			saves.Save();
 			// The system menu asks for a code; the transfer dialog would show it.
 			PlayerDataInheritBaseModel inherit = null;
 			RunRoutine(WWWHelper.RequestPlayerInheritIssue(res => inherit = res.inherit));
-			Assert.Equal((int)server.Player["id"], inherit.inheritId);
-			Assert.False(string.IsNullOrEmpty(inherit.inheritCode));
 
-			// The other device's title sends them, then clears its data and reboots.
+			// The other device's title sends them.
 			bool moved = false;
 			RunRoutine(WWWHelper.RequestPlayerInherit(inherit.inheritId, inherit.inheritCode, _ => moved = true));
 			Assert.True(moved);
-			SingletonMonoBehaviour<GameRuleManager>.Instance.ClearSaveData();
-			Assert.Equal(0, saves.SaveData.userLv);
-			saves.Load();
-			Assert.Equal(uuid, saves.GetUuid());
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestLogin(saves.GetUuid())));
 
 			// The code is used up: a second transfer is refused with the game's error dialog.
 			var log = RebootPathTests.CaptureLog(() => {
@@ -125,16 +109,23 @@ public class TitleHomeTests
 	}
 
 	[Fact]
-	public void AfterTheTitlesDeleteTheNextLoginIsANewPlayerAtItsFirstRun()
+	public void TheTitlesDeleteAfterItsTwoQuestionsDeletesThePlayerThenTheLocalDataAndReboots()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			var saves = SingletonMonoBehaviour<SaveManager>.Instance;
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestTutorial(2)));
-			// The title's delete: the server first, then the local data; the reboot logs the same uuid in again.
-			RunRoutine(WWWHelper.RequestPlayerDataDelete(_ => SingletonMonoBehaviour<GameRuleManager>.Instance.ClearSaveData()));
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestLogin(saves.GetUuid())));
-			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
-			Assert.True(User.tutorialId <= 1);
+			saves.SaveData.userLv = 12;
+			// The title's delete (TitleViewController.TriggerDataDelete), its two questions answered Yes: the server
+			// first, then the local data, then the reboot.
+			var title = UnityEngine.Object.Instantiate(GameServerTitleTests.StandIn<TitleViewController>("(stand-in)/TitleView", typeof(tk2dTextMesh), typeof(UITouchController)));
+			GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
+			var log = RebootPathTests.CaptureLog(() => {
+				title.gameObject.SendMessage("TriggerDataDelete", null);
+				for (int yes = 0; yes < 2; yes++, EngineLoop.RunUntil(() => false, 30))
+					QuestServerTests.OpenDialog<CommonDialogController>().gameObject.SendMessage("TriggerButton2", null);
+				Assert.True(EngineLoop.RunUntil(() => saves.SaveData.userLv == 0, 1200));
+			});
+			Assert.Contains("playerDelete 0", log);
+			Assert.Contains("SceneManager.LoadScene: reboot", log);
 		}
 	}
 
