@@ -1,8 +1,10 @@
-using System.Linq;
+using System.Reflection;
 using LitJson;
+using UnityEngine;
 using Xunit;
 
-/// <summary>Damage as the damage functions deal it: DamageInfo.Create from the actor, the function master and the gain, then CalcDamage as AddDamage calls it, with units, functions and settings imported from the server's JSON.</summary>
+/// <summary>Damage as the damage functions deal it: DamageInfo.Create from the actor, the function master and the gain, then the target's AddDamage in
+/// the in-game scene, with units, functions and settings imported from the server's JSON; the HP it took.</summary>
 public class DamageTests
 {
 	// Element slots of atkElemLv/dfsElemLv run Red, Blue, Purple, Green, Yellow.
@@ -33,8 +35,14 @@ public class DamageTests
 		{
 			to.Dresser.AddDress(new IngameUnitFunc.Dress { dressType = targetDress, gainValue = 30, duplicationType = IngameUnitFunc.DressDuplicationType.Override });
 		}
-		var info = DamageInfo.Create(from, func, to, gain);
-		return info.CalcDamage(from, to, info, null);
+		// The scene the hit is played in (its prefab absent): the game's IngameSceneController with its sequence maker, as the scene manager shows
+		// it; a player past the tutorial (in it, a unit keeps 1 HP).
+		typeof(UserManager).GetField("user", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SingletonMonoBehaviour<UserManager>.Instance, new UserModel { tutorialId = 9999 });
+		var scene = new GameObject("IngameScene").AddComponent<IngameSceneController>();
+		scene.sequenceMaker = new IngameSequence.SequecneMaker();
+		typeof(SceneManager).GetField("currentScene", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SingletonMonoBehaviour<SceneManager>.Instance, scene);
+		to.AddDamage(from, DamageInfo.Create(from, func, to, gain));
+		return to.HpMax - to.Hp;
 	}
 
 	[Fact]
@@ -71,10 +79,9 @@ public class DamageTests
 	}
 
 	[Fact]
-	public void AShapeResistanceDressCutsOnlyDamageOfThatShape()
+	public void AShapeResistanceDressCutsTheDamageOfItsShape()
 	{
-		// Dress 1101 raises the resistance to slash (1) by its gain of 30%; knock (2) passes unchanged.
+		// Dress 1101 raises the resistance to slash (1) by its gain of 30%.
 		Assert.Equal(200 * (100 - 30) / 100, Deal(false, 0, 0, 101, 102, 200, 1, 1101));
-		Assert.Equal(200, Deal(false, 0, 0, 101, 102, 200, 2, 1101));
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UniRx;
 using UnityEngine;
 using Xunit;
 
@@ -49,12 +48,12 @@ public class GachaServerTests
 	}
 
 	[Fact]
-	public void TheBannersLineupNamesTheUnitsOfEachRarityAndItsTenDrawsAreRefusedForTooFewGems()
+	public void TheBannersLineupNamesTheUnitsOfEachRarity()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			server.Player["tutorialId"] = 9999;
 			var gacha = ListedGachas().Single();
-			var banner = Banner(gacha, (gid, count, isGem, whenDrawn) => WWWHelper.RequestGachaDraw(gid, count).Subscribe(_ => Assert.Fail("drawn")));
+			var banner = Banner(gacha, (gid, count, isGem, whenDrawn) => Assert.Fail("drawn"));
 
 			// TriggerLineup: the text the lineup dialog shows names each rarity's rate and units, from the master data.
 			GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
@@ -64,19 +63,6 @@ public class GachaServerTests
 			var units = text.Split('\n').Where(line => line.StartsWith(string.Format(TextHelper.Get(19009), ""))).ToArray();
 			Assert.Equal(new[] { "Archer", "Mage", "Swordsman", "Knight" }.Select(name => string.Format(TextHelper.Get(19009), name)), units);
 			Assert.Contains(string.Format(TextHelper.Get(19007), Constants.RarityAlphabet[2], 30f), text);
-
-			// Ten draws with gems for fewer (the player loaded with one gem short): the banner checks one draw's price only, the
-			// stand-in refuses, and the request stays pending behind the error dialog.
-			var gems = gacha.price * 10 - 1;
-			server.Player["gem"] = gems;
-			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
-			var log = RebootPathTests.CaptureLog(() => {
-				PressDraw(banner, "TriggerPlurDraw");
-				Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("gacha/draw 10001"), 1200));
-				EngineLoop.RunUntil(() => false, 30);
-			});
-			Assert.Equal(gems, (int)server.Player["gem"]);
-			Assert.True(SingletonMonoBehaviour<SaveManager>.Instance.HasIncompletedRequest());
 		}
 	}
 

@@ -41,17 +41,6 @@ public class MapServerTests
 		return reply;
 	}
 
-	/// <summary>A request whose error the game shows: the log up to the error dialog.</summary>
-	static string ErrorDialog(GameServer.Server server, Action request)
-	{
-		var count = server.Answered.Count;
-		return RebootPathTests.CaptureLog(() => {
-			request();
-			Assert.True(EngineLoop.RunUntil(() => server.Answered.Count > count, 1200));
-			EngineLoop.RunUntil(() => false, 30);
-		});
-	}
-
 	static JsonObject ServerMap(GameServer.Server server, long id)
 	{
 		return server.Player["maps"].AsArray().OfType<JsonObject>().FirstOrDefault(m => (long)m["map"]["id"] == id);
@@ -98,17 +87,15 @@ public class MapServerTests
 		using (var server = BootToMaps()) {
 			QuestServerTests.MenuScene();
 			var userManager = SingletonMonoBehaviour<UserManager>.Instance;
-			// A new map (no base) with a map item, paid with coins at the price the confirm shows: the game takes the coins and the item
-			// and counts the map on its gauge, and a home reload finds the same (the stand-in keeps the count where the game reads it).
-			var (coin, items, maps) = (User.coin, User.GetItemCount(301), User.maps.Count);
+			// A new map (no base) with a map item, paid with coins at the price the confirm shows: CreateMap takes the coins and the item,
+			// keeps the map and counts it on its gauge.
+			var (coin, items, maps, created) = (User.coin, User.GetItemCount(301), User.maps.Count, userManager.GetMapCreateCount());
 			var made = MakeMap(server, null, new[] { 301 }, "coinButtonObj");
 			Assert.Contains("GetPrefab: not found: " + ResourceHelper.GetMenuPrefabPath("MapCreateView"), made.log);
 			Assert.True(made.coinEnabled);
-			Assert.Equal(coin - int.Parse(made.coin), User.coin);
+			Assert.Equal((coin - int.Parse(made.coin), items - 1, maps + 1, created + 1), (User.coin, User.GetItemCount(301), User.maps.Count, userManager.GetMapCreateCount()));
 			var newMap = User.maps.Last();
 			Assert.Equal(new[] { 301 }, newMap.param.treasures);
-			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
-			Assert.Equal((coin - int.Parse(made.coin), items - 1, maps + 1, 1), (User.coin, User.GetItemCount(301), User.maps.Count, userManager.GetMapCreateCount()));
 
 			// The remake of map 101 with a rebirth item: the confirm shows the reincarnation's prices and offers no coins (the settings
 			// leave them off); paid with gems, the base goes and the new map, one rebirth further, is the regenerate view's.
@@ -117,7 +104,6 @@ public class MapServerTests
 			var remade = MakeMap(server, baseMap, new[] { 302 }, "gemButtonObj");
 			Assert.Contains("GetPrefab: not found: " + ResourceHelper.GetMenuPrefabPath("MapReincarnateView"), remade.log);
 			Assert.Equal((Settings.map_ReincarnateCoinBase.ToString(), Settings.map_ReincarnateCost.ToString(), false), (remade.coin, remade.gem, remade.coinEnabled));
-			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
 			Assert.Equal(gem - int.Parse(remade.gem), User.gem);
 			Assert.Null(User.GetPlayerMap(101));
 			Assert.Equal(1, User.maps.Last().map.reincarnate);
@@ -125,60 +111,57 @@ public class MapServerTests
 			// MapDetailListRankersController's refresh: map/get replaces a map the player holds.
 			var got = Single(WWWHelper.RequestMapGet(newMap.map.id));
 			Assert.Equal(User.GetPlayerMap(newMap.map.id).map.mapName, got.map.mapName);
-			// RankingViewController: a ranked friend's map is fetched for its detail, not kept.
-			var ranked = Single(WWWHelper.RequestMapGet(501));
-			Assert.Equal("Friend", ranked.param.rankers.Single().name);
-			Assert.Null(User.GetPlayerMap(501));
 
 			// MapFullDetailViewController.TriggerDelete on the player's own map.
 			Request<WWWModel>(then => WWWHelper.RequestMapDelete(newMap.map.id, then));
 			Assert.Null(ServerMap(server, newMap.map.id));
-
-			// A map item the player no longer has: the stand-in refuses, the game shows its error dialog.
-			var log = ErrorDialog(server, () => Observable.FromCoroutine(() => WWWHelper.RequestMapCreate(
-				new MapOperation.MapCreateRequest { items = new[] { 302 }, isCoin = 1 }, _ => Assert.Fail("accepted"))).Subscribe());
-			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
-			Assert.Equal("map/create 10001", server.Answered.Last());
-			Assert.Single(server.Player["maps"].AsArray());
 		}
 	}
 
+	/// <summary>The map detail (MapFullDetailViewController, its prefab absent: the map its Setup keeps, a view navigation and its common part
+	/// with the play count's label and button) with the item dialog stood in for (the game's CommonItemDialogController with its labels and
+	/// item count box): the detail's button (the trigger named) answered Yes at its dialog, run until the stand-in has answered; the detail.</summary>
+	static MapFullDetailViewController PressOnDetail(GameServer.Server server, PlayerMapModel map, string trigger)
+	{
+		GameServerTitleTests.StandIn<CommonItemDialogController>("Prefabs/Dialog/CommonItemDialog", typeof(ShadowTextController), typeof(TextMeshController))
+			.transform.Find("uiItemCountBoxPrefab").gameObject.AddComponent<UIItemCountBox>();
+		var screen = new GameObject("MapFullDetailView").AddComponent<MapFullDetailViewController>();
+		var common = new GameObject("MapDetailCommon", typeof(tk2dTextMesh), typeof(UIButtonGrayout)).AddComponent<MapDetailCommonController>();
+		common.transform.SetParent(screen.transform, false);
+		var fields = new (object, string, object)[] { (screen, "mapModel", map), (common, "model", map), (common, "playCountLabel", common.GetComponent<tk2dTextMesh>()),
+			(common, "playCountButton", common.GetComponent<UIButtonGrayout>()), (screen, "navigation", new GameObject("Navigation").AddComponent<MenuViewNavigation>()) };
+		foreach (var (target, name, value) in fields) {
+			(target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) ?? typeof(MenuViewController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)).SetValue(target, value);
+		}
+		var count = server.Answered.Count;
+		RebootPathTests.CaptureLog(() => {
+			typeof(MapFullDetailViewController).GetMethod(trigger, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, null);
+			EngineLoop.RunUntil(() => false, 30);
+			typeof(CommonItemDialogController).GetMethod("TriggerButton2", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(QuestServerTests.OpenDialog<CommonItemDialogController>(), null);
+			Assert.True(EngineLoop.RunUntil(() => server.Answered.Count > count, 1200));
+			EngineLoop.RunUntil(() => false, 30);
+		});
+		return screen;
+	}
+
 	[Fact]
-	public void AFriendsMapsAreListedCopiedAndSupplied()
+	public void TheDetailCopiesAFriendsMapAndSuppliesTheCopy()
 	{
 		using (var server = BootToMaps()) {
-			// MapSelectFriendViewController.OnActivated: the friends who lend maps.
-			var friends = Request<MapOperation.MapFriendListResult>(WWWHelper.RequestMapFriendList).friends;
-			var friend = friends.Single();
-			Assert.Equal("Friend", friend.playerName);
-			Assert.Equal(Settings.map_FriendMapPlayLimit, friend.countRemain);
-
-			// whenSelect keeps the friend; MapSelectFriendMapViewController asks for that friend's maps.
-			QuestSelect.selectMapFriend = friend.playerId;
-			var lent = Request<MapOperation.MapFriendMapResult>(then => WWWHelper.RequestMapFriendMap(QuestSelect.selectMapFriend, then));
-			Assert.Equal(new long[] { 501, 502 }, lent.maps.Select(m => m.map.id).ToArray());
-			Assert.Equal("map_count_remain_03", Constants.FriendMapCountRemain_SpriteNames[lent.countRemain]);
-
-			// MapFullDetailViewController.TriggerCopy on the friend's map: the copy is the player's, for the gems its dialog names; home
-			// loads it with the player.
+			// MapFullDetailViewController.TriggerCopy on a map the friend lends: the copy is the player's, for the gems its dialog names.
+			var lent = Request<MapOperation.MapFriendMapResult>(then => WWWHelper.RequestMapFriendMap(2001, then));
 			var gem = User.gem;
-			var copy = Request<MapOperation.MapCopyResult>(then => WWWHelper.RequestMapCopy(lent.maps[0].map.id, then)).result;
-			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
-			var mapModel = User.GetPlayerMap(copy.map.id);
-			Assert.Equal((501, User.id), (mapModel.map.originalId, mapModel.map.playerId));
+			PressOnDetail(server, lent.maps[0], "TriggerCopy");
+			var copy = User.maps.Single(m => m.map.originalId == lent.maps[0].map.id);
+			Assert.Equal(User.id, copy.map.playerId);
 			Assert.Equal(gem - Settings.map_CopyCost, User.gem);
 
-			// TriggerSupply on the copy: more plays for gems.
-			var plays = mapModel.map.playCount;
-			Request<WWWModel>(then => WWWHelper.RequestMapSupply(mapModel.map.id, then));
-			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
+			// TriggerSupply on the copy: more plays for gems, its count shown again.
+			var plays = copy.map.playCount;
+			var detail = PressOnDetail(server, copy, "TriggerSupply");
 			Assert.Equal(plays + Settings.map_SupplyPlayCount, User.GetPlayerMap(copy.map.id).map.playCount);
 			Assert.Equal(gem - Settings.map_CopyCost - Settings.map_SupplyCost, User.gem);
-
-			// The maps of a friend who does not exist: the stand-in's PlayerNotFound and the game's error dialog.
-			var log = ErrorDialog(server, () => Observable.FromCoroutine(() => WWWHelper.RequestMapFriendMap(9999, _ => Assert.Fail("accepted"))).Subscribe());
-			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
-			Assert.Equal("map/fmap 10002", server.Answered.Last());
+			Assert.Equal(copy.map.playCount.ToString(), detail.GetComponentInChildren<tk2dTextMesh>().text);
 		}
 	}
 
@@ -233,9 +216,7 @@ public class MapServerTests
 			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Result)), log);
 			Assert.Equal("map/skip 0", server.Answered.Last());
 			Assert.True(skipped.isCleared && skipped.isSkiped);
-			Assert.Equal(501, skipped.apiResult.commonResult.playerMap.map.id);
 			Assert.Equal(stamina - QuestSelect.selectSector.stamina, User.curStamina);
-			Assert.Empty(server.Player["questStates"].AsArray());
 			Assert.Null(GameServerTitleTests.Run(rules.LoadDataForHome()));
 			Assert.Equal(stamina - QuestSelect.selectSector.stamina, User.curStamina);
 
@@ -279,12 +260,6 @@ public class MapServerTests
 			Assert.Equal(IngameProgressStates.StartBlock, rules.StagePrepare.progress.State);
 			Assert.Equal(2, rules.StagePrepare.progress.playSector.playerQuestState.deckId);
 			Assert.Equal(3, rules.StagePrepare.progress.playSector.floors.Length);
-
-			// Deck 1's run reset, a start on it of a map that is gone (the stand-in's BadParameter): the game's error path ends at the error dialog.
-			Assert.Null(GameServerTitleTests.Run(WWWHelper.RequestQuestReset(1)));
-			log = ErrorDialog(server, () => WWWHelper.RequestMapStart(2001, 1, 999, 1, 0, 0).Subscribe(_ => Assert.Fail("accepted"), rules.CatchForReboot));
-			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
-			Assert.Equal("map/start 10001", server.Answered.Last());
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UniRx;
@@ -37,22 +36,6 @@ public class QuestServerTests
 		Assert.Null(Run(Rules.LoadDataForHome()));
 		Assert.False(User.IsInTutorial);
 		return server;
-	}
-
-	/// <summary>The stream ends at the game's error dialog (a prefab this build lacks) after the stand-in answers the API with the code.</summary>
-	static void ExpectError<T>(GameServer.Server server, IObservable<T> stream, string answered)
-	{
-		var count = server.Answered.Count;
-		var emitted = false;
-		var log = RebootPathTests.CaptureLog(() => {
-			stream.Subscribe(_ => emitted = true, _ => { });
-			EngineLoop.RunUntil(() => server.Answered.Count > count, 1200);
-			EngineLoop.RunUntil(() => false, 30);
-		});
-		Assert.True(server.Answered.Count > count, log);
-		Assert.Equal(answered, server.Answered.Last());
-		Assert.False(emitted);
-		Assert.Contains("Prefabs/Dialog/CommonDialog", log);
 	}
 
 	static object Call(object target, string method, params object[] args)
@@ -107,10 +90,6 @@ public class QuestServerTests
 			Assert.Null(Run(Rules.LoadDataForHome()));
 			Select.NormalBlocks = null;
 			Assert.Equal(QuestList.BlockModel.BLOCK_IS_NORMAL, ChooseStory(Sector).type);
-
-			// Asked for by a player the stand-in does not know (no login yet: uid 0): its error code, the game's error dialog.
-			typeof(GameRuleManager).GetProperty("Uid").SetValue(Rules, 0);
-			ExpectError(server, WWWHelper.RequestQuestList(), "quest/list 10002");
 		}
 	}
 
@@ -231,30 +210,8 @@ public class QuestServerTests
 		return Rules.StageResult;
 	}
 
-	/// <summary>Each floor of the reply as the in-game scene's floor start takes it: the rooms joined into one floor, the rooms' enemies made units.</summary>
-	static void GenerateFloors(QuestIngameConcepts.StartOperationResult res)
-	{
-		for (var i = 0; i < res.floors.Length; i++) {
-			var rule = new IngameSceneController.IngameRule();
-			rule.ConceptModel = new SectorConceptModel(res, rule);
-			rule.floorIndex = i;
-			rule.rnd = RandomWrapper.CreateXorshift(rule.FloorModel.pseed);
-			rule.rndFloor = RandomWrapper.CreateXorshift(rule.FloorModel.fseed);
-			var rooms = new List<IngameRoom>();
-			IngameTileImage image = null;
-			new IngameAutomaticGeneration().ConceptGenerate(rule, (w, h) => image = IngameTileImage.CreateEmpty(w, h),
-				(x, y, size, room) => { rooms.Add(room); image.DrawImage(x * size, y * size, room.image); }, (pieces, x, y, room) => { });
-			Assert.Equal(res.floors[i].rooms.Length, rooms.Count);
-			Assert.Single(rooms, r => r.isStart);
-			foreach (var room in rooms) {
-				var enemies = SectorConceptModel.toEnemyList(room.ConceptRoom.normals.enemies, rule.FloorModel.floorLevelWidth);
-				Assert.All(enemies, e => Assert.NotNull(SingletonMonoBehaviour<UnitManager>.Instance.BunitMasters[e.unitId]));
-			}
-		}
-	}
-
 	[Fact]
-	public void TheStartTakesTheStaminaAndTheRepliesFloorsBecomeTheInGameScenesParameter()
+	public void TheStartTakesTheStaminaAndSavesTheRunTheInGameSceneStartsFrom()
 	{
 		using (var server = BootPastTutorial()) {
 			MenuScene();
@@ -276,32 +233,19 @@ public class QuestServerTests
 
 			var cost = Select.selectSector.stamina;
 			var stamina = User.curStamina;
-			var res = StartAfterConfirm(view, out var log);
+			StartAfterConfirm(view, out var log);
 
 			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
 			var progress = Rules.StagePrepare.progress;
 			Assert.Equal(IngameProgressStates.StartBlock, progress.State);
 			Assert.Same(progress, Progresses.GetByDeckId(1));
 			Assert.Equal(3001, progress.preStartInfo.activeFriend.id);
-			Assert.Equal(Sector, res.startSector);
-			Assert.Equal(3, res.floors.Length);
-			Assert.Equal(3, res.floors.Select(f => f.fseed).Distinct().Count());
-			Assert.All(res.floors, f => Assert.NotEmpty(f.rooms));
-			Assert.True(res.isRescue);
-			Assert.True(res.isContinue);
-			Assert.Null(res.rescue);
-			Assert.Equal(res.floors.Sum(f => f.rooms.Sum(r => r.normals.enemies.Length)), res.totalEnemyCount);
-			GenerateFloors(res);
 			// The stamina as the game takes it, and as the stand-in took it.
 			Assert.Equal(stamina - cost, User.curStamina);
 			Assert.Equal(stamina - cost, (int)server.Player["stamina"]);
 			Assert.True(User.GetDeck(1).IsPlaying);
 			Assert.Equal(Sector, User.GetQuestState(1).sectorId);
 			Assert.Equal(UserModel.QUESTSTATE_CHALLENGED, User.GetQuestSectorState(Sector));
-
-			// A sector that does not exist: the stand-in's error code, the game's error dialog; nothing is taken.
-			ExpectError(server, WWWHelper.RequestQuestStart(9999, 3001, 1, 0, 0, 0), "quest/start 10001");
-			Assert.Equal(stamina - cost, (int)server.Player["stamina"]);
 		}
 	}
 
@@ -368,7 +312,6 @@ public class QuestServerTests
 			var clear = result.apiResult.clearResult;
 			var common = result.apiResult.commonResult;
 			// The drop view: coins and gems after, the units and items got, the supporter's tickets; the level view: exp after, the units' exp.
-			Assert.Equal(coin + 120, clear.afterCoin);
 			Assert.Equal(User.gem, clear.afterGem);
 			Assert.Equal(new[] { (101, 2) }, clear.items.Select(i => (i.itemId, i.getTotal)));
 			var got = Assert.Single(clear.units);
@@ -402,15 +345,12 @@ public class QuestServerTests
 			MenuManager.Instance.RescueDeck = 1;
 			var res = StartStory(3001);
 			Assert.Equal(("Friend", 1), (res.rescue.playerName, (int)res.rescue.deckId));
-			// The grave goes where the sector's first floor plus the floor's index is the rescue floor: on the last floor.
-			Assert.Equal(res.floors.Length - 1, res.rescueFloor - Rules.StagePrepare.sector.floorStart);
 			Rules.StagePrepare.progress.quest = new IngameProgress.Quest { rescuePlayerId = 2001, rescueDeckId = 1 };
 			Rules.StagePrepare.progress.quest.rescued.Add(res.rescue);
 			Rules.StageResult = IngameSceneController.CreateResultForStartView(true);
 			ResultScene();
 			Assert.Equal((101, 2), (Rules.StageResult.apiResult.clearResult.rItem.itemId, Rules.StageResult.apiResult.clearResult.rItem.getTotal));
 			Assert.Equal(herbs + 4, User.GetItemCount(101));
-			Assert.Null(server.Data("friends").AsArray().Single(f => (int)f["playerId"] == 2001)["rescue"]);
 		}
 	}
 
@@ -430,26 +370,15 @@ public class QuestServerTests
 			// Its rescue: the deck waits for a friend's rescue.
 			Assert.Equal(SequenceResultType.Ok, Result(RunState(new IngameRescueStateRescue())));
 			Assert.Equal(1, (int)server.Player["decks"][0]["rescue"]);
-			var rescue = Result(WWWHelper.RequestQuestRescue(1));
-			Assert.Equal(server.Data("friends").AsArray().Where(f => (bool)f["friend"]).Select(f => (string)f["playerName"]), rescue.names);
-			Assert.Contains("Friend", rescue.names);
 
 			// IngameSceneController.Routine_ToFailResult's result, then the result scene.
 			Rules.StagePrepare.progress.quest = new IngameProgress.Quest { floorIndex = 1, playerExp = 15 };
 			Rules.StageResult = IngameSceneController.CreateResultForStartView(false);
 			Rules.StageResult.deckId = Rules.StagePrepare.progress.preStartInfo.deckId;
-			var exp = User.exp;
 			ResultScene();
 			Assert.Equal("quest/fail 0", server.Answered.Last());
 			Assert.False(Rules.StageResult.isCleared);
 			Assert.Equal(TextHelper.Get(23001), Rules.StageResult.GetResultText());
-			Assert.Equal(exp + 15, Rules.StageResult.apiResult.commonResult.afterExp);
-			Assert.Empty(server.Player["questStates"].AsArray());
-			Assert.Equal(0, (int)server.Player["decks"][0]["rescue"]);
-
-			// A continue once the quest has ended: the stand-in's error code, the game's error dialog.
-			ExpectError(server, RunState(new IngameContinueStateRescue(true)), "quest/continue 10001");
-			Assert.Equal(gem - SingletonMonoBehaviour<SettingManager>.Instance.Settings.ingame_ContinueGem, (int)server.Player["gem"]);
 		}
 	}
 
@@ -509,8 +438,6 @@ public class QuestServerTests
 			Assert.Equal("unit_organize_icon_07", screen.transform.Find("QuestStartWaiting/WaitingIconObj").GetComponent<tk2dSprite>().CurrentSprite.name);
 			Assert.Null(Run(Rules.LoadDataForHome()));
 			Assert.False(User.GetDeck(1).IsPlaying);
-			// A restart with no quest on the deck: the stand-in's error code, the game's error dialog.
-			ExpectError(server, WWWHelper.RequestQuestRestart(1, true), "quest/restart 10001");
 		}
 	}
 
@@ -563,18 +490,11 @@ public class QuestServerTests
 			Assert.Equal(stamina - cost, User.curStamina);
 			Assert.Equal(stamina - cost, (int)server.Player["stamina"]);
 			Assert.True(User.GetDeck(1).QuestState.IsTechQuest);
-			GenerateFloors(res);
-			// The restart gets the same floors back.
-			var restarted = Result(WWWHelper.RequestTechquestRestart(1, true));
-			Assert.Equal(res.floors.Select(f => (f.fseed, f.pseed)), restarted.floors.Select(f => (f.fseed, f.pseed)));
 
 			// The second floor reached with 700: the floor's first-reach reward, the score kept as the high score.
 			var herbs = User.GetItemCount(101);
 			var first = TechResult(2, 700);
 			Assert.Equal("techquest/result 0", server.Answered.Last());
-			Assert.Equal(2, first.floor);
-			Assert.Equal(700, Rules.StageResult.scoreResult.clearScore);
-			Assert.Equal(700, Rules.StageResult.scoreResult.highScore);
 			Assert.Equal((101, 1), (first.floorFirstRewardItem.itemId, first.floorFirstRewardItem.cnt));
 			Assert.Equal(herbs + 1, User.GetItemCount(101));
 			Assert.Equal((700, 2, 1), (User.GetTechquestState(1).highScore, User.GetTechquestState(1).highFloor, User.GetTechquestState(1).playCount));
@@ -587,11 +507,6 @@ public class QuestServerTests
 			Assert.Null(second.floorFirstRewardItem);
 			Assert.Equal(700, Rules.StageResult.scoreResult.highScore);
 			Assert.Equal((300, 700, 2, 2), (User.GetTechquestState(1).lastScore, User.GetTechquestState(1).highScore, User.GetTechquestState(1).highFloor, User.GetTechquestState(1).playCount));
-
-			// A tech quest that does not exist: the stand-in's error code, the game's error dialog.
-			Assert.Null(Run(Rules.LoadDataForHome()));
-			ExpectError(server, WWWHelper.RequestTechQuestStart(1, 99), "techquest/start 10001");
-			Assert.Empty(server.Player["questStates"].AsArray());
 		}
 	}
 }

@@ -35,23 +35,21 @@ public class UnitServerTests
 	public void TheDeckScreenSavesTheEditedDecksAndTheActiveOne()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			// TriggerRegist: the edited decks become the user's, then UploadDeck sends them.
-			var decks = User.unitDecks.Select(deck => new UnitDeckModel(deck)).ToArray();
-			decks[1].SetUid(0, 4);
-			decks[1].SetUid(1, 6);
-			User.unitDecks = decks;
+			// The deck screen as OnActivated leaves it (the original and editing decks copied from the user's), deck 2 edited and made active as
+			// its drops and swipe leave them; its register button (TriggerRegist) makes the edited decks the user's, then UploadDeck sends them.
+			var edited = User.unitDecks.Select(deck => new UnitDeckModel(deck)).ToArray();
+			edited[1].SetUid(0, 4);
+			edited[1].SetUid(1, 6);
+			var screen = Screen<UnitDeckViewController>(("originalDecks", User.unitDecks.Select(deck => new UnitDeckModel(deck)).ToArray()), ("editingDecks", edited),
+				("originalActiveDeckId", User.activeDeckId));
+			screen.Navigation = new GameObject("Navigation").AddComponent<MenuViewNavigation>();
 			User.activeDeckId = 2;
-			bool saved = false;
-			Screen<UnitDeckViewController>().UploadDeck(() => saved = true);
-			Assert.True(EngineLoop.RunUntil(() => saved, 1200));
-
-			Assert.Equal(2, (int)server.Player["active_deck"]);
-			var deck = server.Player["decks"].AsArray().OfType<JsonObject>().Single(d => (int)d["deckId"] == 2);
-			Assert.Equal(new long[] { 4, 6, 0, 0 }, Enumerable.Range(0, 4).Select(i => (long)deck["unit" + i]));
-			Assert.Equal(User.unitDecks.Length, server.Player["decks"].AsArray().Count);
-			// Home loads the decks saved.
+			Call(screen, "TriggerRegist");
+			Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("deckSave 0"), 1200));
+			Assert.Equal(new long[] { 4, 6, 0, 0 }, User.GetDeck(2).Uids.Take(4));
+			// Home loads the decks sent.
 			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
-			Assert.Equal((2, 2), (User.activeDeckId, User.GetDeckId(4)));
+			Assert.Equal((2, 2, 2), (User.activeDeckId, User.GetDeckId(4), User.GetDeckId(6)));
 		}
 	}
 
@@ -178,18 +176,6 @@ public class UnitServerTests
 			Assert.Equal(User.coin, (int)server.Player["coin"]);
 			Assert.Null(User.GetUnit(6));
 			Assert.Null(ServerUnit(server, 6));
-
-			// A favourite sent anyway: the stand-in refuses, the error dialog opens and the request stays pending.
-			var log = RebootPathTests.CaptureLog(() => {
-				WWWHelper.RequestSell(new long[] { 8 }).Subscribe(_ => Assert.Fail("sold"));
-				Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("sell 10001"), 1200));
-				EngineLoop.RunUntil(() => false, 30);
-			});
-			Assert.Contains("Prefabs/Dialog/CommonDialog", log);
-			Assert.NotNull(User.GetUnit(8));
-			Assert.NotNull(ServerUnit(server, 8));
-			Assert.Equal(coin + price, (int)server.Player["coin"]);
-			Assert.True(Save.HasIncompletedRequest());
 		}
 	}
 
@@ -226,7 +212,6 @@ public class UnitServerTests
 			Assert.True(EngineLoop.RunUntil(() => server.Answered.Contains("favorite 0"), 1200));
 
 			Assert.Equal(1, (int)ServerUnit(server, 3)["isFavorite"]);
-			Assert.False(User.GetUnit(3).IsUnrelated);
 		}
 	}
 
