@@ -25,6 +25,7 @@ public class IngameFloorStartTests
 	static readonly Dictionary<Type, Type> Beside = new Dictionary<Type, Type> {
 		{ typeof(UnitIconController), typeof(UITouchController) },
 		{ typeof(tk2dSprite), typeof(IngameColorAnimController) },
+		{ typeof(IngameFloorNoticeController), typeof(Animation) },
 	};
 
 	/// <summary>Gives each serialized field of the component that holds no object one of its own, down to the given depth.</summary>
@@ -75,6 +76,9 @@ public class IngameFloorStartTests
 		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) { return null; }
 		var child = Child(parent, name).AddComponent(type);
 		if (child is MonoBehaviour) { Fill(child, depth - 1); }
+		// A sprite of a prefab shows one of its own.
+		var sprite = child as tk2dBaseSprite;
+		if (sprite != null) { sprite.SetSprite((tk2dSpriteCollectionData)null, name); }
 		var animation = child as Animation;
 		if (animation != null) { foreach (var clip in Clips) { animation.AddClip(new AnimationClip(), clip); } }
 		return child;
@@ -100,6 +104,12 @@ public class IngameFloorStartTests
 		{ "Prefabs/Scene/Ingame/IngameTrapPieceView", typeof(IngameTrapPieceViewController) },
 		{ "Prefabs/Scene/Ingame/attack_marker_icon", typeof(Transform) },
 		{ "Prefabs/Scene/Ingame/ingame_elem_icon", typeof(IngameElemIconController) },
+		{ "Effects/floor_notice_effect", typeof(IngameFloorNoticeController) },
+		{ "Effects/magic_circle", typeof(Transform) },
+		{ "Effects/effectGameStart", typeof(Transform) },
+		{ "Effects/TreasureOpen", typeof(IngameTreasureOpenController) },
+		{ "Effects/exit_main", typeof(IngameDestroyTimer) },
+		{ "Effects/BossAppear", typeof(IngameDestroyTimer) },
 		{ "SpriteCollections/" + ResourceHelper.GetUnitCharaPrefabName(9999), typeof(tk2dSpriteCollectionData) },
 	};
 
@@ -109,6 +119,8 @@ public class IngameFloorStartTests
 		Inner.Clear();
 		var prefab = Resources.AddPrefab(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), typeof(IngameSceneController));
 		Fill(prefab.GetComponent<IngameSceneController>(), 6);
+		// The world camera is a 2D (orthographic) camera.
+		foreach (var camera in prefab.GetComponentsInChildren<Camera>(true)) { camera.orthographic = true; }
 		foreach (var asset in Assets) {
 			var obj = asset.Value == typeof(Transform) ? Resources.AddPrefab(asset.Key) : Resources.AddPrefab(asset.Key, asset.Value);
 			Fill(obj.GetComponent(asset.Value), 3);

@@ -40,9 +40,10 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 		}
 	}
 
+	/// <summary>True while a dialog is up, or closed and its closing action not yet run.</summary>
 	public bool IsShowing()
 	{
-		return stack.Count > 0;
+		return stack.Count > 0 || IsHiding;
 	}
 
 	/// <summary>

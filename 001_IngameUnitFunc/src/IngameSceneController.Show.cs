@@ -19,6 +19,9 @@ public partial class IngameSceneController : SceneController
 		sequenceMaker = new IngameSequence.SequecneMaker();
 		sequencePlayer = new IngameSequence.SequencePlayer();
 		playerCamera = new PlayerCamera();
+		// The camera's fixed target is the scene's own; the prefab does not hold it.
+		cameraFiexedTarget = new GameObject("CameraFixedTarget").transform;
+		cameraFiexedTarget.parent = transform;
 		waitInputSubState = new IngameSceneState.WaitInputSubState(this);
 		stage = new IngameStage();
 		// The stage's tile map is the scene's, also when the quest resumes past its first floor.

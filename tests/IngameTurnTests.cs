@@ -1,0 +1,105 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The party's turns on a quest's floor in the in-game scene (its prefab stood in for as in IngameFloorStartTests), played through
+/// the game's own input.</summary>
+public class IngameTurnTests
+{
+	/// <summary>Runs frames until the scene waits for the party's input; a question on the way (the stairs') is answered No.</summary>
+	static bool WaitForInput(IngameSceneController scene)
+	{
+		var waits = false;
+		RebootPathTests.CaptureLog(() => waits = EngineLoop.RunUntil(() => {
+			var asked = Object.FindObjectsOfType<CommonDialogController>().FirstOrDefault(d => d.gameObject.activeInHierarchy);
+			if (asked != null && !DialogManager.Instance.IsHiding) { typeof(CommonDialogController).GetMethod("TriggerButton1", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(asked, null); }
+			return scene.sm.StateId == IngameSceneController.EnState.WaitInput2;
+		}, 900));
+		return waits;
+	}
+
+	/// <summary>A tap on the map's cell: pressed for a frame, then released.</summary>
+	static void Tap(IngameSceneController scene, Vector2I cell)
+	{
+		Input.mousePosition = scene.worldCamera.camera.WorldToScreenPoint(scene.stage.tileMap.grid.GetGridCenterWorldPos(cell));
+		Input.SetKey(KeyCode.Mouse0, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.Mouse0, false);
+		RebootPathTests.CaptureLog(() => EngineLoop.RunUntil(() => false, 3));
+	}
+
+	[Fact]
+	public void WalkingIntoARoomWithAnEnemySpawnsItAndGivesTheInputBack()
+	{
+		using (var server = QuestServerTests.BootPastTutorial()) {
+			QuestIngameConcepts.StartOperationResult res;
+			var scene = IngameFloorStartTests.StartQuest(out res);
+			GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
+			// The stand-in's enemies are bosses: entering their room zooms on each (the scene's fixed camera target) before it spawns.
+			var rooms = scene.stage.rooms.Where(r => r.enemyIds.Count > 0 && r.isClosable && !r.isBossRoom).ToList();
+			var from = scene.unitManager.ownUnitGroup.GridPos;
+			var room = rooms.OrderBy(r => System.Math.Abs(r.insideGridRect.x - from.x) + System.Math.Abs(r.insideGridRect.y - from.y)).First();
+			var rect = room.insideGridRect;
+			// The room's cells that no unit stands on (a tap on a unit attacks it), the nearest to the party first.
+			var cells = (from x in Enumerable.Range(rect.x, rect.width) from y in Enumerable.Range(rect.y, rect.height) select new Vector2I(x, y))
+				.Where(c => scene.stage.unitSheet.unitIdGrid.GetOr(ref c, 0) == 0).OrderBy(c => System.Math.Abs(c.x - from.x) + System.Math.Abs(c.y - from.y)).ToList();
+
+			// The party walks there on taps, a tap walking until something stops it; where a cell finds no way, the next is tapped. The way
+			// may lead through another such room first.
+			for (var taps = 0; taps < 60 && rooms.All(r => r.state == IngameRoom.StateReady); taps++) {
+				Assert.True(WaitForInput(scene));
+				Tap(scene, cells[taps % cells.Count]);
+			}
+			room = rooms.Single(r => r.state != IngameRoom.StateReady);
+			Assert.Equal(IngameRoom.StateBattle, room.state);
+			Assert.True(WaitForInput(scene));
+			Assert.All(room.enemyIds, id => Assert.Equal(IngameUnitSpawnState.Spawned, scene.unitManager.GetUnit(id).SpawnState));
+		}
+	}
+
+	/// <summary>The fail dialog as its prefab holds it: its buttons, the texts and its two count boxes.</summary>
+	static GameObject FailDialog()
+	{
+		var prefab = GameServerTitleTests.StandIn<IngameFailDialogController>("Prefabs/Dialog/IngameFailDialog", typeof(UITouchController), typeof(UIButtonGrayout));
+		foreach (var box in new[] { typeof(UIItemCountBox), typeof(UIRescueCountBox) }) {
+			var inner = prefab.transform.Find("ui" + box.Name.Substring(2) + "Prefab").GetComponent<PrefabInPrefab>();
+			typeof(PrefabInPrefab).GetField("prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(inner, Resources.AddPrefab("(stand-in)/" + box.Name, box));
+		}
+		return prefab;
+	}
+
+	[Fact]
+	public void TheFailDialogsContinueAnsweredYesTakesTheGemsAndGoesOnWithTheParty()
+	{
+		using (var server = QuestServerTests.BootPastTutorial()) {
+			QuestIngameConcepts.StartOperationResult res;
+			var scene = IngameFloorStartTests.StartQuest(out res);
+			Assert.True(WaitForInput(scene));
+			var user = SingletonMonoBehaviour<UserManager>.Instance.User;
+			var gem = user.gem;
+			var progress = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress;
+			FailDialog();
+			// The period's calls for rescue are used up, so the fail dialog offers the continue in the rescue's place.
+			user.achievements[PlayerAchievementTimeModel.AchievementRescue] = new PlayerAchievementTimeModel {
+				achievementAt = SingletonMonoBehaviour<DateTimeManager>.Instance.BorderTime, achievementCount = SingletonMonoBehaviour<SettingManager>.Instance.Settings.quest_RescueLimit };
+
+			// The HUD's retire ends the floor in the fail dialog, which offers the continue.
+			RebootPathTests.CaptureLog(() => {
+				((System.Action)typeof(IngameHudController).GetField("whenRetire", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scene.hud))();
+				Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<IngameFailDialogController>().Length > 0, 600));
+			});
+			var dialog = QuestServerTests.OpenDialog<IngameFailDialogController>();
+			var button = dialog.transform.Find("continueBtnObj");
+			Assert.True(button.gameObject.activeSelf);
+
+			// Continue, then Yes at its confirm: the continue is bought and the party plays on.
+			QuestServerTests.AnswerYes(() => button.GetComponent<tk2dUIItem>().SimulateClick(), () => scene.sm.StateId == IngameSceneController.EnState.WaitInput2);
+			Assert.Contains(server.Answered, a => a.StartsWith("quest/continue"));
+			Assert.Equal(gem - SingletonMonoBehaviour<SettingManager>.Instance.Settings.ingame_ContinueGem, user.gem);
+			Assert.Equal(1, progress.continuedCnt);
+			Assert.All(scene.unitManager.ownUnit.GroupMembers, unit => Assert.False(unit.IsDead));
+			Assert.Empty(Object.FindObjectsOfType<IngameFailDialogController>());
+		}
+	}
+}
