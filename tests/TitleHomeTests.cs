@@ -26,7 +26,7 @@ public class TitleHomeTests
 	}
 
 	[Fact]
-	public void TheTitleDataReachesTheSettingsTheTutorialStepsAndTheStoriesOncePerBoot()
+	public void TheTitleDataReachesTheSettingsAndTheStoriesOncePerBoot()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			Assert.Equal((string)server.Player["inviteCode"], SingletonMonoBehaviour<UserManager>.Instance.InviteCode);
