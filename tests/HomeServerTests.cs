@@ -19,10 +19,11 @@ public class HomeServerTests
 	}
 
 	[Fact]
-	public void TheHomeGivesTheDaysBonusAndResumesAPendingRequest()
+	public void TheHomeGivesTheDaysBonusResumesAPendingRequestAndPlaysAndReportsTheStoryMet()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			User.tutorialId = 9999;
+			// The tutorial done, on the player that the game keeps and on the one that a resumed request gives back.
+			server.Player["tutorialId"] = User.tutorialId = 9999;
 			// The home screen pushed as the menu scene pushes it: the day's first visit sets the stamina that the
 			// reply gives and the gift count (the four in the box and the day's bonus), and asks for the login bonus
 			// view (its prefab absent).
@@ -36,6 +37,12 @@ public class HomeServerTests
 			Assert.Equal(5, SubInstanceOf<MenuSceneController, MenuManager>.Instance.HomeCount);
 			Assert.Contains("not found: " + ResourceHelper.GetMenuPrefabPath("LoginBonusView"), log);
 
+			// The common dialog and the theater dialog stood in for (the latter's name labels too).
+			GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
+			var theater = GameServerTitleTests.StandIn<TheaterDialogController>("Prefabs/Dialog/TheaterDialog", typeof(tk2dSprite), typeof(SpriteRenderer));
+			var names = new[] { new GameObject("nameL"), new GameObject("nameR") }.Select(o => { o.transform.SetParent(theater.transform, false); return o.AddComponent<TextMeshController>(); });
+			typeof(TheaterDialogController).GetField("nameLabels", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(theater.GetComponent<TheaterDialogController>(), names.ToArray());
+
 			// A guarded request left unanswered: the home sent back to sends the id that the save data keeps,
 			// applies the player that the reply gives for it and clears the guard.
 			var save = SingletonMonoBehaviour<SaveManager>.Instance;
@@ -44,6 +51,20 @@ public class HomeServerTests
 			navigation.SwapView(MenuFactory.CreateHomeView);
 			Assert.True(EngineLoop.RunUntil(() => !save.HasIncompletedRequest(), 1200));
 			Assert.Equal((int)server.Player["coin"], User.coin);
+
+			// That visit goes on to its story check (the emblem notice it asks answered No): the story of the open
+			// sector plays in the theater dialog to its end, and the next visit reports it played and clears the
+			// stories kept for update.
+			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<CommonDialogController>() != null, 1200));
+			UnityEngine.Object.FindObjectOfType<CommonDialogController>().gameObject.SendMessage("TriggerButton1", null);
+			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<TheaterDialogController>() != null, 1200));
+			var story = UnityEngine.Object.FindObjectOfType<TheaterDialogController>();
+			Assert.Equal("The forest path is open.", story.transform.Find("textLabel").GetComponent<TextMesh>().text);
+			story.gameObject.SendMessage("NextTrigger", null);
+			Assert.True(EngineLoop.RunUntil(() => story == null, 1200));
+			navigation.SwapView(MenuFactory.CreateHomeView);
+			Assert.True(EngineLoop.RunUntil(() => server.Player["theaterStories"].AsArray().Any(s => (int)s["storyId"] == 2 && (int)s["playedCount"] == 1), 1200));
+			Assert.Empty(User.GetTheaterStoriesForUpdate());
 		}
 	}
 
