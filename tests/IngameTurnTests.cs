@@ -13,7 +13,7 @@ public class IngameTurnTests
 		var waits = false;
 		RebootPathTests.CaptureLog(() => waits = EngineLoop.RunUntil(() => {
 			var asked = Object.FindObjectsOfType<CommonDialogController>().FirstOrDefault(d => d.gameObject.activeInHierarchy);
-			if (asked != null && !DialogManager.Instance.IsHiding) { typeof(CommonDialogController).GetMethod("TriggerButton1", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(asked, null); }
+			if (asked != null && !DialogManager.Instance.IsHiding) { asked.gameObject.SendMessage("TriggerButton1", null); }
 			return scene.sm.StateId == IngameSceneController.EnState.WaitInput2;
 		}, 900));
 		return waits;
@@ -39,11 +39,12 @@ public class IngameTurnTests
 			// The stand-in's enemies are bosses: entering their room zooms on each (the scene's fixed camera target) before it spawns.
 			var rooms = scene.stage.rooms.Where(r => r.enemyIds.Count > 0 && r.isClosable && !r.isBossRoom).ToList();
 			var from = scene.unitManager.ownUnitGroup.GridPos;
-			var room = rooms.OrderBy(r => System.Math.Abs(r.insideGridRect.x - from.x) + System.Math.Abs(r.insideGridRect.y - from.y)).First();
+			System.Func<Vector2I, int> distance = c => System.Math.Abs(c.x - from.x) + System.Math.Abs(c.y - from.y);
+			var room = rooms.OrderBy(r => distance(r.insideGridRect.position)).First();
 			var rect = room.insideGridRect;
 			// The room's cells that no unit stands on (a tap on a unit attacks it), the nearest to the party first.
 			var cells = (from x in Enumerable.Range(rect.x, rect.width) from y in Enumerable.Range(rect.y, rect.height) select new Vector2I(x, y))
-				.Where(c => scene.stage.unitSheet.unitIdGrid.GetOr(ref c, 0) == 0).OrderBy(c => System.Math.Abs(c.x - from.x) + System.Math.Abs(c.y - from.y)).ToList();
+				.Where(c => scene.stage.unitSheet.unitIdGrid.GetOr(ref c, 0) == 0).OrderBy(distance).ToList();
 
 			// The party walks there on taps, a tap walking until something stops it; where a cell finds no way, the next is tapped. The way
 			// may lead through another such room first.
