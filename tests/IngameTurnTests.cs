@@ -70,6 +70,37 @@ public class IngameTurnTests
 		return prefab;
 	}
 
+	/// <summary>The HUD's retire, run until it ends the floor in the fail dialog.</summary>
+	static IngameFailDialogController Retire(IngameSceneController scene)
+	{
+		RebootPathTests.CaptureLog(() => {
+			((System.Action)typeof(IngameHudController).GetField("whenRetire", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scene.hud))();
+			Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<IngameFailDialogController>().Length > 0, 600));
+		});
+		return QuestServerTests.OpenDialog<IngameFailDialogController>();
+	}
+
+	[Fact]
+	public void TheFailDialogsRescueWithCallsLeftAsksTheServerAndWaitsForTheRescue()
+	{
+		using (var server = QuestServerTests.BootPastTutorial()) {
+			QuestIngameConcepts.StartOperationResult res;
+			var scene = IngameFloorStartTests.StartQuest(out res);
+			Assert.True(WaitForInput(scene));
+			var progress = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress;
+			FailDialog();
+
+			// The sector allows the rescue and calls are left: the retire's fail dialog offers it, and its tap calls for one.
+			var button = Retire(scene).transform.Find("rescueBtnObj");
+			Assert.True(button.gameObject.activeSelf);
+			RebootPathTests.CaptureLog(() => {
+				button.GetComponent<tk2dUIItem>().SimulateClick();
+				Assert.True(EngineLoop.RunUntil(() => progress.State == IngameProgressStates.WaitRescue, 600));
+			});
+			Assert.Contains(server.Answered, a => a.StartsWith("quest/rescue"));
+		}
+	}
+
 	[Fact]
 	public void TheFailDialogsContinueAnsweredYesTakesTheGemsAndGoesOnWithTheParty()
 	{
@@ -86,12 +117,7 @@ public class IngameTurnTests
 				achievementAt = SingletonMonoBehaviour<DateTimeManager>.Instance.BorderTime, achievementCount = SingletonMonoBehaviour<SettingManager>.Instance.Settings.quest_RescueLimit };
 
 			// The HUD's retire ends the floor in the fail dialog, which offers the continue.
-			RebootPathTests.CaptureLog(() => {
-				((System.Action)typeof(IngameHudController).GetField("whenRetire", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scene.hud))();
-				Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<IngameFailDialogController>().Length > 0, 600));
-			});
-			var dialog = QuestServerTests.OpenDialog<IngameFailDialogController>();
-			var button = dialog.transform.Find("continueBtnObj");
+			var button = Retire(scene).transform.Find("continueBtnObj");
 			Assert.True(button.gameObject.activeSelf);
 
 			// Continue, then Yes at its confirm: the continue is bought and the party plays on.

@@ -672,11 +672,16 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 
 	/// <summary>
 	/// The fail menu with a callback. The dialog has no auto-sale part of its own, so the setting
-	/// is not shown.
+	/// is not shown. Resume shows the dialog's rescue, whose choice comes back as RescueContinue
+	/// while a rescue that came is being taken, else as RescueResume.
 	/// </summary>
 	public void ShowFailDialog(IngameFailDialogController.LayoutFlags layoutFlags, object autoSaleSetting, Action<IngameFailDialogController.ResultType> onComplete)
 	{
-		ShowIngameFailDialog(layoutFlags).Subscribe(onComplete);
+		bool isResume = (layoutFlags & IngameFailDialogController.LayoutFlags.Resume) != 0;
+		ShowIngameFailDialog(isResume ? layoutFlags | IngameFailDialogController.LayoutFlags.Rescue : layoutFlags).Select(type =>
+			!isResume || type != IngameFailDialogController.ResultType.Rescue ? type
+			: SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress.IsInRescueRecover ? IngameFailDialogController.ResultType.RescueContinue
+			: IngameFailDialogController.ResultType.RescueResume).Subscribe(onComplete);
 	}
 
 	/// <summary>An item received from a trader; closing it runs whenEnd.</summary>

@@ -16,7 +16,7 @@ public class IngameFailDialogController : DialogController {
 		None	= 0,
 		Continue	= (1<<0),
 		Rescue		= (1<<1),
-		Resume		= (1<<2),	// a rescue may be asked for and the quest resumed once rescued
+		Resume		= (1<<2),	// the fail flow's Rescue layout: DialogManager.ShowFailDialog shows the rescue for it
 		Recover		= (1<<3),	// a recovery item of the player's is used on continue
 		SelfSale	= (1<<4),	// the player brought an item to sell by oneself
 	}
@@ -29,8 +29,8 @@ public class IngameFailDialogController : DialogController {
 		Rescue,
 		Retire,
 		IndexCount,
-		// Results of the rescue under the Resume layout, which the scene's fail flow handles: a
-		// rescue that already came is taken (RescueContinue), or one is asked for (RescueResume).
+		// Rescue under the Resume layout, as DialogManager.ShowFailDialog hands it on to the scene's
+		// fail flow: a rescue that already came is taken (RescueContinue), or one is asked for (RescueResume).
 		RescueResume,
 		RescueContinue,
 	}
