@@ -70,9 +70,15 @@ public class IngameTurnTests
 		return prefab;
 	}
 
-	/// <summary>The HUD's retire, run until it ends the floor in the fail dialog.</summary>
-	static IngameFailDialogController Retire(IngameSceneController scene)
+	/// <summary>A quest started up to the party's input, with the fail dialog stood in for; after the action, the HUD's retire runs until it
+	/// ends the floor in the fail dialog.</summary>
+	static IngameFailDialogController Retire(out IngameSceneController started, System.Action action)
 	{
+		QuestIngameConcepts.StartOperationResult res;
+		var scene = started = IngameFloorStartTests.StartQuest(out res);
+		Assert.True(WaitForInput(scene));
+		FailDialog();
+		action();
 		RebootPathTests.CaptureLog(() => {
 			((System.Action)typeof(IngameHudController).GetField("whenRetire", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scene.hud))();
 			Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<IngameFailDialogController>().Length > 0, 600));
@@ -84,14 +90,10 @@ public class IngameTurnTests
 	public void TheFailDialogsRescueWithCallsLeftAsksTheServerAndWaitsForTheRescue()
 	{
 		using (var server = QuestServerTests.BootPastTutorial()) {
-			QuestIngameConcepts.StartOperationResult res;
-			var scene = IngameFloorStartTests.StartQuest(out res);
-			Assert.True(WaitForInput(scene));
-			var progress = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress;
-			FailDialog();
-
 			// The sector allows the rescue and calls are left: the retire's fail dialog offers it, and its tap calls for one.
-			var button = Retire(scene).transform.Find("rescueBtnObj");
+			IngameSceneController scene;
+			var button = Retire(out scene, () => { }).transform.Find("rescueBtnObj");
+			var progress = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress;
 			Assert.True(button.gameObject.activeSelf);
 			RebootPathTests.CaptureLog(() => {
 				button.GetComponent<tk2dUIItem>().SimulateClick();
@@ -105,19 +107,14 @@ public class IngameTurnTests
 	public void TheFailDialogsContinueAnsweredYesTakesTheGemsAndGoesOnWithTheParty()
 	{
 		using (var server = QuestServerTests.BootPastTutorial()) {
-			QuestIngameConcepts.StartOperationResult res;
-			var scene = IngameFloorStartTests.StartQuest(out res);
-			Assert.True(WaitForInput(scene));
+			// The period's calls for rescue are used up, so the retire's fail dialog offers the continue in the rescue's place.
+			IngameSceneController scene;
+			var button = Retire(out scene, () => SingletonMonoBehaviour<UserManager>.Instance.User.achievements[PlayerAchievementTimeModel.AchievementRescue] = new PlayerAchievementTimeModel {
+				achievementAt = SingletonMonoBehaviour<DateTimeManager>.Instance.BorderTime, achievementCount = SingletonMonoBehaviour<SettingManager>.Instance.Settings.quest_RescueLimit }
+			).transform.Find("continueBtnObj");
 			var user = SingletonMonoBehaviour<UserManager>.Instance.User;
 			var gem = user.gem;
 			var progress = SingletonMonoBehaviour<GameRuleManager>.Instance.StagePrepare.progress;
-			FailDialog();
-			// The period's calls for rescue are used up, so the fail dialog offers the continue in the rescue's place.
-			user.achievements[PlayerAchievementTimeModel.AchievementRescue] = new PlayerAchievementTimeModel {
-				achievementAt = SingletonMonoBehaviour<DateTimeManager>.Instance.BorderTime, achievementCount = SingletonMonoBehaviour<SettingManager>.Instance.Settings.quest_RescueLimit };
-
-			// The HUD's retire ends the floor in the fail dialog, which offers the continue.
-			var button = Retire(scene).transform.Find("continueBtnObj");
 			Assert.True(button.gameObject.activeSelf);
 
 			// Continue, then Yes at its confirm: the continue is bought and the party plays on.
