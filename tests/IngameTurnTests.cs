@@ -19,11 +19,13 @@ public class IngameTurnTests
 		return waits;
 	}
 
-	/// <summary>A tap on the map's cell: pressed for a frame, then released.</summary>
+	/// <summary>A tap on the map's cell: pressed for two frames, then released. The scene reads the touch on its fixed steps, and one frame
+	/// in six has none, so a touch of one frame may go unseen.</summary>
 	static void Tap(IngameSceneController scene, Vector2I cell)
 	{
 		Input.mousePosition = scene.worldCamera.camera.WorldToScreenPoint(scene.stage.tileMap.grid.GetGridCenterWorldPos(cell));
 		Input.SetKey(KeyCode.Mouse0, true);
+		EngineLoop.Step();
 		EngineLoop.Step();
 		Input.SetKey(KeyCode.Mouse0, false);
 		RebootPathTests.CaptureLog(() => EngineLoop.RunUntil(() => false, 3));
