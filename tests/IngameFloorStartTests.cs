@@ -119,9 +119,9 @@ public class IngameFloorStartTests
 		Inner.Clear();
 		var prefab = Resources.AddPrefab(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), typeof(IngameSceneController));
 		Fill(prefab.GetComponent<IngameSceneController>(), 6);
-		// The world camera is a 2D (orthographic) camera, looking down on the floor (its x and z).
+		// The world camera is a 2D (orthographic) camera, looking down on the floor (its x and z); the scene reads it from worldCameraObj.
 		foreach (var camera in prefab.GetComponentsInChildren<Camera>(true)) { camera.orthographic = true; }
-		prefab.GetComponent<IngameSceneController>().worldCamera.camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+		foreach (var world in prefab.GetComponentsInChildren<IngameWorldCameraController>(true)) { world.camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f); }
 		foreach (var asset in Assets) {
 			var obj = asset.Value == typeof(Transform) ? Resources.AddPrefab(asset.Key) : Resources.AddPrefab(asset.Key, asset.Value);
 			Fill(obj.GetComponent(asset.Value), 3);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -7,14 +8,16 @@ using Xunit;
 /// the game's own input.</summary>
 public class IngameTurnTests
 {
-	/// <summary>Runs frames until the scene waits for the party's input; a question on the way (the stairs') is answered No.</summary>
+	/// <summary>Runs frames until the scene waits for the party's input, a tap's walk over; a question on the way (the stairs') is answered No.</summary>
 	static bool WaitForInput(IngameSceneController scene)
 	{
+		var input = typeof(IngameSceneController).GetField("waitInputSubState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scene);
+		var walks = typeof(IngameSceneState.WaitInputSubState).GetField("isTapMove", BindingFlags.Instance | BindingFlags.NonPublic);
 		var waits = false;
 		RebootPathTests.CaptureLog(() => waits = EngineLoop.RunUntil(() => {
 			var asked = Object.FindObjectsOfType<CommonDialogController>().FirstOrDefault(d => d.gameObject.activeInHierarchy);
 			if (asked != null && !DialogManager.Instance.IsHiding) { asked.gameObject.SendMessage("TriggerButton1", null); }
-			return scene.sm.StateId == IngameSceneController.EnState.WaitInput2;
+			return scene.sm.StateId == IngameSceneController.EnState.WaitInput2 && !(bool)walks.GetValue(input);
 		}, 900));
 		return waits;
 	}
@@ -31,6 +34,23 @@ public class IngameTurnTests
 		RebootPathTests.CaptureLog(() => EngineLoop.RunUntil(() => false, 3));
 	}
 
+	/// <summary>The shortest way the unit can step from where it stands to a goal cell: its cells, the goal last.</summary>
+	static List<Vector2I> Way(IngameSceneController scene, IngameUnitPieceController unit, System.Func<Vector2I, bool> goal)
+	{
+		var from = new Dictionary<Vector2I, Vector2I> { { unit.GridPos, unit.GridPos } };
+		var open = new Queue<Vector2I>(from.Keys);
+		while (open.Peek() == unit.GridPos || !goal(open.Peek())) {
+			var cell = open.Dequeue();
+			foreach (var dir in IngameDir8.idToXY_Dict.Skip(1).Where(d => scene.stage.CanForward(unit, cell, d) && !from.ContainsKey(cell + d))) {
+				from[cell + dir] = cell;
+				open.Enqueue(cell + dir);
+			}
+		}
+		var way = new List<Vector2I>();
+		for (var cell = open.Peek(); cell != unit.GridPos; cell = from[cell]) { way.Insert(0, cell); }
+		return way;
+	}
+
 	[Fact]
 	public void WalkingIntoARoomWithAnEnemySpawnsItAndGivesTheInputBack()
 	{
@@ -40,21 +60,16 @@ public class IngameTurnTests
 			GameServerTitleTests.StandIn<CommonDialogController>("Prefabs/Dialog/CommonDialog", typeof(ShadowTextController), typeof(TextMeshController));
 			// The stand-in's enemies are bosses: entering their room zooms on each (the scene's fixed camera target) before it spawns.
 			var rooms = scene.stage.rooms.Where(r => r.enemyIds.Count > 0 && r.isClosable && !r.isBossRoom).ToList();
-			var from = scene.unitManager.ownUnitGroup.GridPos;
-			System.Func<Vector2I, int> distance = c => System.Math.Abs(c.x - from.x) + System.Math.Abs(c.y - from.y);
-			var room = rooms.OrderBy(r => distance(r.insideGridRect.position)).First();
-			var rect = room.insideGridRect;
-			// The room's cells that no unit stands on (a tap on a unit attacks it), the nearest to the party first.
-			var cells = (from x in Enumerable.Range(rect.x, rect.width) from y in Enumerable.Range(rect.y, rect.height) select new Vector2I(x, y))
-				.Where(c => scene.stage.unitSheet.unitIdGrid.GetOr(ref c, 0) == 0).OrderBy(distance).ToList();
+			var unit = scene.unitManager.ownUnit;
 
-			// The party walks there on taps, a tap walking until something stops it; where a cell finds no way, the next is tapped. The way
-			// may lead through another such room first.
-			for (var taps = 0; taps < 60 && rooms.All(r => r.state == IngameRoom.StateReady); taps++) {
+			// The party walks to the nearest such room as a player does: it taps a cell of the way a few steps ahead, near enough for the
+			// game's own search, and taps on once the party has stopped and waits for input.
+			for (var taps = 0; taps < 30 && rooms.All(r => r.state == IngameRoom.StateReady); taps++) {
 				Assert.True(WaitForInput(scene));
-				Tap(scene, cells[taps % cells.Count]);
+				var way = Way(scene, unit, c => rooms.Any(r => r.insideGridRect.Contains(c)));
+				Tap(scene, way[System.Math.Min(5, way.Count - 1)]);
 			}
-			room = rooms.Single(r => r.state != IngameRoom.StateReady);
+			var room = rooms.Single(r => r.state != IngameRoom.StateReady);
 			Assert.Equal(IngameRoom.StateBattle, room.state);
 			Assert.True(WaitForInput(scene));
 			Assert.All(room.enemyIds, id => Assert.Equal(IngameUnitSpawnState.Spawned, scene.unitManager.GetUnit(id).SpawnState));
