@@ -46,6 +46,10 @@ public class ActmissionListViewController : MenuViewController
 
     float contentLength;
 
+    Vector2 scrollBarBackBaseDimensions;
+
+    Vector2 scrollBarBtnBaseDimensions;
+
     SortType selectedSortType;
 
     [SerializeField]
@@ -78,6 +82,8 @@ public class ActmissionListViewController : MenuViewController
         selectedSortType = SortType.RewardUnreceived;
 
         scrollBar = scrollBarObj.GetComponent<tk2dUIScrollbar>();
+        scrollBarBackBaseDimensions = scrollBarBackSprite.dimensions;
+        scrollBarBtnBaseDimensions = scrollBarBtnSprite.dimensions;
 
         anchorObj.SetActive(false);
     }
@@ -325,12 +331,12 @@ public class ActmissionListViewController : MenuViewController
 
             scrollBarBackSprite.dimensions = new Vector2(
             scrollBarBackSprite.dimensions.x,
-            scrollBarBackSprite.dimensions.y + SingletonMonoBehaviour<ScreenManager>.Instance.IncreasedHeight
+            scrollBarBackBaseDimensions.y + SingletonMonoBehaviour<ScreenManager>.Instance.IncreasedHeight
             );
 
             scrollBarBtnSprite.dimensions = new Vector2(
                 scrollBarBtnSprite.dimensions.x,
-                scrollBarBtnSprite.dimensions.y + SingletonMonoBehaviour<ScreenManager>.Instance.IncreasedHeight
+                scrollBarBtnBaseDimensions.y + SingletonMonoBehaviour<ScreenManager>.Instance.IncreasedHeight
                 );
 
             scrollBar.scrollBarLength = scrollArea.VisibleAreaLength;
