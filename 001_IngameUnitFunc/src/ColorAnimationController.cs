@@ -24,8 +24,8 @@ public class ColorAnimationController : MonoBehaviour {
 		whenEnd = _whenEnd;
 		// On an inactive object nothing runs and whenEnd is not called.
 		if (gameObject.activeInHierarchy) {
-			// The fields are shared, so a new change started while one runs makes both coroutines
-			// read the new values.
+			// The fields are shared, so a running change is stopped before the new one starts.
+			StopCoroutine("ChangeAction");
 			StartCoroutine("ChangeAction");
 		}
 	}
@@ -36,6 +36,7 @@ public class ColorAnimationController : MonoBehaviour {
 		productionTime = time;
 		whenEnd = _whenEnd;
 		if (gameObject.activeInHierarchy) {
+			StopCoroutine("ChangeAction");
 			StartCoroutine("ChangeAction");
 		}
 	}
