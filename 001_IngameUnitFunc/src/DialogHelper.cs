@@ -69,7 +69,7 @@ public static class DialogHelper
                     // On a request error, the name dialog is shown again with the entered name
                     // already filled in, so the flow repeats until it succeeds or the player
                     // cancels.
-                    ShowNameChange(_name, onChanged, onCanceled);
+                    ShowNameSet(_name, onChanged, onCanceled);
                 });
             });
         }, onCanceled);
