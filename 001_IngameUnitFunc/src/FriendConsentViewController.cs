@@ -211,6 +211,7 @@ public class FriendConsentViewController : MenuViewController
 				}, delegate
 				{
 					SingletonMonoBehaviour<OperationManager>.Instance.Clear();
+					target = null;
 				}, true);
 			}, retry);
 		};
@@ -242,6 +243,7 @@ public class FriendConsentViewController : MenuViewController
 				}, delegate
 				{
 					SingletonMonoBehaviour<OperationManager>.Instance.Clear();
+					target = null;
 				}, true);
 			}, retry);
 		};
