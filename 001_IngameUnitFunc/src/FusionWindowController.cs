@@ -88,8 +88,8 @@ public class FusionSlotController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// No setup method re-enables the collider. A slot disabled once stays untargetable when the
-	/// window is set up again.
+	/// The collider is re-enabled here when the slot is at a fusion-eligible level, so a slot
+	/// disabled earlier becomes targetable again when the window is set up again.
 	/// </summary>
 	public void SetupUnselected(UnitMasterModel unitMaster, bool blinking, bool fusionOk) {
 		backSprite.SetSprite("fusion_icon_star_01");
@@ -99,6 +99,7 @@ public class FusionSlotController : MonoBehaviour {
 		
 		// 合成可能レベルならば「ここ」表示
 		if (fusionOk) {
+			GetComponent<Collider>().enabled = true;
 			fontObj.SetActive(true);
 			// With fusionOk but no blinking, the text is hidden again. "Here" therefore shows only
 			// when both are true.
