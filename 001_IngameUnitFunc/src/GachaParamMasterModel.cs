@@ -22,7 +22,7 @@ public class GachaParamMasterModel : GachaParamMasterBaseModel
 
 			// With no startAt it is always on. Otherwise startAt is inclusive and endAt exclusive,
 			// both in JST.
-			if(!startAt.HasValue || (startAt.Value <= now && now < endAt.Value)){
+			if(!startAt.HasValue || (startAt.Value <= now && (!endAt.HasValue || now < endAt.Value))){
 				return true;
 			}
 			return false;
