@@ -1140,7 +1140,9 @@ public class HomeViewController : MenuViewController
     {
         if (UserManager.Instance.User.IsInTutorial)
         {
+            MonoBehaviourSubInstanceOf<MenuSceneController, MenuUIManager>.Instance.GlobalTab.ClearActiveTab();
             this.navigation.PushView(MenuFactory.CreateQuestSelectView);
+            return;
         }
 
         // Each check stops the chain by returning an empty observable, which completes without a
