@@ -66,6 +66,10 @@ public class IngameArrangeImage
     public virtual List<UO_XY> GetArrangeTargets(int t)//t属性
     {
         List<UO_XY> result = new List<UO_XY>();
+        if (arranges == null)
+        {
+            return result;
+        }
         arranges.Foreach(pair =>
          {
              if (pair.Value == t)
