@@ -20,8 +20,8 @@ namespace IngameAutomaticRoom {
             this.partitionStarts = new List<Vector2I>();
             this.partitionSize   = _partitionSize;
 
-            // A width of 9 with cells 3 wide gives 9 / 4 = 2 columns starting at x 1 and 4. The
-            // first cell is shifted 1 off the room border.
+            // A width of 9 with cells 3 wide gives 9 / 4 = 2 columns starting at x 1 and 5. Every
+            // cell is shifted 1, so the first sits off the room border.
             var partitionCountX =
                 roomRect.width / (partitionSize.x + 1);
             var partitionCountY =
@@ -31,9 +31,9 @@ namespace IngameAutomaticRoom {
                 for (int x2 = 0; x2 < partitionCountX; ++x2) {
                     this.partitionStarts.Add(
                         new Vector2I(x2 * (partitionSize.x + 1) +
-                                    (x2 != 0 ? 0 : 1),
+                                    1,
                                      y2 * (partitionSize.y + 1) +
-                                    (y2 != 0 ? 0 : 1)));
+                                    1));
                 }
             }
 
