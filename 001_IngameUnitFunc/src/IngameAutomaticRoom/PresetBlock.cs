@@ -39,8 +39,8 @@ namespace IngameAutomaticRoom {
 
             IsPreset = true;
             this.linkSelector.SelectTopX = GetRoomRectCenterX;
-            this.linkSelector.SelectBottomX = GetRoomRectCenterX;
-            this.linkSelector.SelectRightY = GetRoomRectCenterY;
+            this.linkSelector.SelectBottomX = () => xOffset + image.width / 2;
+            this.linkSelector.SelectRightY = () => yOffset + image.height / 2;
             this.linkSelector.SelectLeftY = GetRoomRectCenterY;
         }
 
