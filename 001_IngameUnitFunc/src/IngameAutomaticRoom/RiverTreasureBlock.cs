@@ -76,7 +76,7 @@ namespace IngameAutomaticRoom
             treasurePos = new Vector2I(0, 0);
             
             // randomSelect left
-            if ((this.roomRect.x + this.roomRect.width - 1 - (this.roomRect.x + 1)) / 2 > riverStartPos.x) {
+            if (this.roomRect.x + 1 + (this.roomRect.x + this.roomRect.width - 1 - (this.roomRect.x + 1)) / 2 > riverStartPos.x) {
                 for (var x = riverStartPos.x - 1; x > 0; x--) {
                     if (res[riverStartPos.y, x] != 1) {
                         // Records the column of the last water tile of this run.
@@ -102,7 +102,7 @@ namespace IngameAutomaticRoom
             }
 
             // randomSelect top
-            if ((this.roomRect.y + this.roomRect.height - 1 - (this.roomRect.y + 1)) / 2 > riverStartPos.y) {
+            if (this.roomRect.y + 1 + (this.roomRect.y + this.roomRect.height - 1 - (this.roomRect.y + 1)) / 2 > riverStartPos.y) {
                 for (var y = riverStartPos.y - 1; y > 0; y--) {
                     if (res[y, riverStartPos.x] != 1) {
                         this.treasurePos.y = y + 1;
