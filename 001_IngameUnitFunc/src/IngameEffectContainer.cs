@@ -422,8 +422,8 @@ public class IngameEffectContainer : MonoBehaviour {
         {
             //ふわんと上に
             int frame = IngameHelper.SecToFxFrame(0.2f);
-            Vector3 startPos = soulCont.transform.localPosition;
-            Vector3 endPos = soulCont.transform.localPosition + Vector3.forward * 250f;
+            Vector3 startPos = soulCont.transform.position;
+            Vector3 endPos = soulCont.transform.position + Vector3.forward * 250f;
             // These loops stop at frame - 1, so rate never reaches 1. Each phase starts from
             // wherever the previous last frame left the object.
             for (int frameI = 0; frameI < frame; frameI++) {
@@ -448,8 +448,8 @@ public class IngameEffectContainer : MonoBehaviour {
             ParticleSystem[] pses = soulCont.gameObject.GetComponentsInChildren<ParticleSystem>();
             bool isErase = false;
             frame = IngameHelper.SecToFxFrame(0.2f);
-            startPos = soulCont.transform.localPosition;
-            endPos = soulCont.transform.localPosition + Vector3.forward * 300f;
+            startPos = soulCont.transform.position;
+            endPos = soulCont.transform.position + Vector3.forward * 300f;
             for (int frameI = 0; frameI < frame; frameI++) {
                 float rate = (float)frameI / frame;
                 soulCont.transform.position = VectorHelper.Lerp(startPos, endPos, rate, EasingFuncs.EaseOutSine);
