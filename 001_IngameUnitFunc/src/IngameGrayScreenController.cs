@@ -48,6 +48,7 @@ public class IngameGrayScreenController : MonoBehaviour {
             // Unity cannot start a coroutine on an inactive object, so activation must come first.
             this.gameObject.SetActive(true);
         }
+        StopAllCoroutines();
         StartCoroutine(Routine_Fade(time));
     }
 
