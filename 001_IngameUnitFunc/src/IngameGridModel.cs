@@ -75,7 +75,7 @@ public class IngameGridModel
 
 
 	/// <summary>座標の小数部を切り捨てて、グリッド座標として返す</summary>
-	public Vector2I SnapGridPos(Vector2 v) { return new Vector2I((int)v.x, (int)v.y); }
+	public Vector2I SnapGridPos(Vector2 v) { return new Vector2I(Mathf.FloorToInt(v.x), Mathf.FloorToInt(v.y)); }
 
 	/// <summary>
 	/// ワールド上のピクセル位置を、それを含むグリッドセルの番号に変換する
