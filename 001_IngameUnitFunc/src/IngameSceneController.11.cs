@@ -98,6 +98,7 @@ public partial class IngameSceneController : SceneController
 			// returns before parenting or playing the effect.
 			if (StringHelper.isNullOrEmpty(animeName)
 			&& StringHelper.isNullOrEmpty(spriteName)) {
+				UnityEngine.Object.Destroy(textEffect);
 				yield break;
 			}
 
@@ -128,7 +129,7 @@ public partial class IngameSceneController : SceneController
 		var target = this.unitManager.GetUnitWithAssert(evt.srcStageUnitId);
 
 		//アビリティが発動しなくなる所
-		if (evt.turnValue <= 1)
+		if (target != null && evt.turnValue <= 1)
 		{
 			if (target.UnitBody.countDownEffectObj != null)
 			{
