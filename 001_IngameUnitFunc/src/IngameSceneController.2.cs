@@ -290,7 +290,7 @@ public partial class IngameSceneController : SceneController {
 
 		//モンスターの生成
 
-			List<EnemyUnitModel>	enemyUnitModels = SectorConceptModel.toEnemyList(
+			List<EnemyUnitModel>	enemyUnitModels = ( null == room.ConceptRoom.normals ) ? new List<EnemyUnitModel>() : SectorConceptModel.toEnemyList(
 					room.ConceptRoom.normals.enemies, floorModel.floorLevelWidth
 				);
 
@@ -415,7 +415,7 @@ public partial class IngameSceneController : SceneController {
 				poses.Remove( room.startGridPos ?? room.insideGridRect.center);
 			}
 
-			if( 0 == poses.Count ){ break; }	// 配置できる場所がなくなったら抜ける
+			if( 0 == poses.Count ){ continue; }	// 配置できる場所がなくなったら抜ける
 
 			foreach( var enemyUnitModel in enemyUnitModels ){
 				if( MasterDataId.TypeEq( enemyUnitModel.unitId, 20000 ) ){
