@@ -388,7 +388,7 @@ public partial class IngameSceneController : SceneController
 			if (textEffectPrefab != null)
 			{
 				var textEffect = GameObjectHelper.Instantiate(textEffectPrefab);
-				IngameHelper.SetLayerParams2(textEffect, "Ingame", "Ingame", (int)IngameRenderOrder.OverviewEffect);
+				IngameHelper.SetLayerParams2(textEffect, "Ingame", "Ingame", (int)IngameRenderOrder.OverViewEffect);
 
 				var animBase = textEffect.GetComponentWithAssert<AnimationBaseController>();
 				var effectSprite = textEffect.GetComponent<tk2dSprite>();
