@@ -557,7 +557,9 @@ public partial class IngameSceneController : SceneController
 		{
 			var attackedUnit = unitManager.GetPiece(attackedId);
 			var atkInfo = attackedUnit.TakeDamageInfo;
-			atkInfo.ClearInfo ();
+			if(atkInfo != null) {
+				atkInfo.ClearInfo ();
+			}
 		}
 		
 		rule.playerAttackedIds.Clear();
