@@ -140,7 +140,7 @@ public partial class IngameSceneController : SceneController
 
         if (targetPiece.AsUnit != null) {
             var isDropFromBoss = targetPiece.AsUnit.IsBoss;
-            while (isDropFromBoss) {
+            while (isDropFromBoss && !targetPiece.AsUnit.IsNeedFree) {
                 yield return null;
             }
         }
@@ -243,8 +243,8 @@ public partial class IngameSceneController : SceneController
             worldCamera.targetZoomFactor = 1;
         }
 
-        if(isTraceTarget) {
-            cameraSecondTarget = null;
+        if(isTraceTarget && isNeedCameraMove) {
+            cameraSecondTarget = pieceView.transform;
         }
 
         focusedUnit = piece;
@@ -675,7 +675,7 @@ public partial class IngameSceneController : SceneController
         }
 
         int soundId = unit.unitWithLv.GetImg().atkSoundId;
-        bool isRepeat = (evt.repeatTime > 0);
+        bool isRepeat = (evt.repeatTime > 1);
         IngameUnitViewController unitView = unit.UnitBody;
         for (int i = 0; i < evt.repeatTime; ++i) {
             unitView.Attack(soundId, isRepeat);
