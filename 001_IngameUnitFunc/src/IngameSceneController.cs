@@ -307,6 +307,7 @@ public partial class IngameSceneController : SceneController
             puttablePoses.Clear();
             IngameHelper.GetGridPoses(room.insideGridRect, IsPiecePutableTile, puttablePoses);
 
+            if ((puttablePoses.Count <= 0 || room.isStart || room.IsHouse) && !this.stage.rooms.Any(rm => !rm.isStart && !rm.IsHouse && IngameHelper.GetGridPoses(rm.insideGridRect, IsPiecePutableTile).Count > 0)) return;
             if (puttablePoses.Count <= 0) continue;
 			if (room.isStart || room.IsHouse)
 			{
@@ -341,6 +342,7 @@ public partial class IngameSceneController : SceneController
 
 		while (0 < restPieceCount)
 		{
+            puttablePoses.Clear();
             IngameHelper.GetGridPoses(room.insideGridRect, IsPiecePutableTile, puttablePoses);
 
 			if (puttablePoses.Count <= 0)
@@ -505,6 +507,7 @@ public partial class IngameSceneController : SceneController
                 var puttablePosesUnit = IngameHelper.GetGridPoses(roomRect, IsPiecePutableTile);
                 if (room.isStart) puttablePosesUnit.Remove(room.startGridPos ?? room.insideGridRect.center);
                 rnd.ShuffleList(puttablePosesUnit);
+                if (puttablePosesUnit.Count <= 0) continue;
                 startGridPos = puttablePosesUnit[0];
 
                 var trap = new IngameTrapPieceController();
