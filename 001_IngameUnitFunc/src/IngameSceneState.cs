@@ -228,8 +228,8 @@ public class IngameSceneState
 							var firstFormIndex = ownUnitGroup.Leader.ingroupFirstIndex + 1;
 							for (var i = 0; i < ownUnitGroup.units.Count; i++)
 							{
-								firstFormIndex = (firstFormIndex + i) % ownUnitGroup.units.Count;
-								var u = ownUnitGroup.firstForm[firstFormIndex];
+								var formIndex = (firstFormIndex + i) % ownUnitGroup.units.Count;
+								var u = ownUnitGroup.firstForm[formIndex];
 								if (!u.IsAlive) continue;
 
 								targetUnit = u;
