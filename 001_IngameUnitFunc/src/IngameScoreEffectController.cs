@@ -214,6 +214,7 @@ public class IngameScoreEffectController : MonoBehaviour
 
 	/// <summary>
 	/// Hides the counter only after the end clip finishes, then drops any counts still queued.
+	/// Does nothing more if a new count replaced the end clip.
 	/// </summary>
 	private IEnumerator Routine_EndCombo()
 	{
@@ -221,6 +222,9 @@ public class IngameScoreEffectController : MonoBehaviour
 
 		while (comboCountAnimation.IsPlaying("combo_end_anim"))
 			yield return null;
+
+		if (comboCountAnimation.isPlaying || comboCountList.Count > 0)
+			yield break;
 
 		IsComboCountEffectActive = false;
 
