@@ -94,6 +94,7 @@ public class IngameUI_ComboCountController : MonoBehaviour
 			// progress restarts the slide from the off-screen position.
 			if(sm.StateId == StateId.Inactive || sm.StateId == StateId.StartHide){
 				killFrameCount = 0;
+				comboCountTr.gameObject.SetActive(true);
 				sm.SwitchState(StateId.StartShow);
 			}
 		}
