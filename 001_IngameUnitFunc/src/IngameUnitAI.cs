@@ -385,7 +385,7 @@ public partial class IngameUnitAI {
         // goalに到達。またはgoalに戻れなくなった時にクリア
         bool isArriveGoal = selfUnit.GridPos == goalPosToRoom && scene.stage.IsInRoom( selfUnit.GridPos );
         var goalRelPos = (goalPosToRoom - selfUnit.GridPos);
-        bool canGoalForward = goalRelPos.GetAbsMax() == 1 && this.CanForwardTo(goalRelPos);
+        bool canGoalForward = goalRelPos.GetAbsMax() != 1 || this.CanForwardTo(goalRelPos);
         if (isArriveGoal || ! canGoalForward) {
             isSetGoalToRoom = false;
         }
@@ -475,6 +475,7 @@ public partial class IngameUnitAI {
         else {
             // Blocked: turn around and start counting back toward the leg's start.
             selfUnit.GridDir = selfUnit.GridDir * -1;
+            nextPos = selfUnit.GridPos + selfUnit.GridDir;
             isReturnForCrossWalk = true;
         }
 
