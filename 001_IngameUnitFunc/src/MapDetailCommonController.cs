@@ -199,8 +199,9 @@ public class MapDetailCommonController : MonoBehaviour
 		{
 			var exp = SingletonMonoBehaviour<MasterManager>.Instance.GetMapGrowthPattern(before.map.patternGrowth, before.map.reincarnate);
 			int expNext = exp.FindFirst(growth => growth.level == before.map.mapLevel + 1).exp;
-			// Unlike the other Setup, there is no fallback when the table lacks the current level.
-			int expLast = exp.FindFirst(growth => growth.level == before.map.mapLevel).exp;
+			// As in the other Setup, the gauge starts from the lowest level's exp when the table lacks the current level.
+			MapGrowthMasterModel findLast = exp.FindFirst(growth => growth.level == before.map.mapLevel);
+			int expLast = (findLast == null) ? exp.GetMinItem(item => item.level, null).exp : findLast.exp;
 			mapExpLabel.text = (expNext - before.map.mapExp).ToString();
 			expGauge.transform.SetLocalScaleX(1 - ((float)(expNext - before.map.mapExp) / (expNext - (float)expLast)));
 		}
@@ -345,7 +346,8 @@ public class MapDetailCommonController : MonoBehaviour
 					SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(SoundManager.SEID.INGAME_UI_UPGAUGE);
 				}
 			}
-			if (mapLevelMax == level)
+			MapGrowthMasterModel nextGrowth = growthMaster.FindFirst(growth => growth.level == level + 1);
+			if (mapLevelMax == level || nextGrowth == null)
 			{
 				mapExpLabel.text = "0";
 				expGauge.transform.SetLocalScaleX(1);
@@ -353,7 +355,7 @@ public class MapDetailCommonController : MonoBehaviour
 			else
 			{
 				// サーバーから受け取った増加量によって計算した今の値から、実際のマスターデータの上昇値を
-				int nextExp = growthMaster.FindFirst(growth => growth.level == level + 1).exp;
+				int nextExp = nextGrowth.exp;
 				mapExpLabel.color = upColor;
 				mapExpLabel.text = (nextExp - (int)exp).ToString();
 				// Same gauge rule as Setup, with the interpolated exp in place of mapExp.
@@ -406,7 +408,8 @@ public class MapDetailCommonController : MonoBehaviour
 			// サーバーから受け取った増加量のマスターデータ値でレベル計算
 			var level = expToLevel((int)exp, mapLevelMax);
 			// レベルから必要経験値取得
-			int nextExp = growthMaster.FindFirst(growth => growth.level == level + 1).exp;
+			MapGrowthMasterModel nextGrowth = growthMaster.FindFirst(growth => growth.level == level + 1);
+			int nextExp = (nextGrowth == null) ? 0 : nextGrowth.exp;
 			int nowExp = growthMaster.FindFirst(growth => growth.level == level).exp;
 
 			//表示更新
@@ -421,7 +424,7 @@ public class MapDetailCommonController : MonoBehaviour
 				SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(SoundManager.SEID.INGAME_UI_UP_LVUP);
 				SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(SoundManager.SEID.INGAME_UI_UPGAUGE);
 			}
-			if (mapLevelMax == level)
+			if (mapLevelMax == level || nextGrowth == null)
 			{
 				mapExpLabel.text = "0";
 				expGauge.transform.SetLocalScaleX(1);
