@@ -34,6 +34,7 @@ public class MenuListItemController : MonoBehaviour {
 
 			System.Action whenSelect;
 			bool actionEnable;
+			bool isSelecting;
 
 			void Awake() {
 						if (countObj != null) {
@@ -42,6 +43,10 @@ public class MenuListItemController : MonoBehaviour {
 						if (uiTouchController == null) {
 									uiTouchController = GameObjectHelper.GetComponentWithAssert<UITouchController>(this.gameObject);
 						}
+			}
+
+			void OnDisable() {
+						isSelecting = false;
 			}
 
 			/// <summary>
@@ -127,7 +132,8 @@ public class MenuListItemController : MonoBehaviour {
 		    {
 						// whenSelect runs only after the select animation stops playing, not on
 						// the tap itself.
-						if (!actionEnable) { return; }
+						if (!actionEnable || isSelecting) { return; }
+						isSelecting = true;
 						StartCoroutine(Routine_SelectAnimation());
 		    }
 
@@ -161,6 +167,7 @@ public class MenuListItemController : MonoBehaviour {
 			    	while (menuAnimation.isPlaying) {
 			        	yield return null;
 			    	}
+						isSelecting = false;
 						if (whenSelect != null) {
 									whenSelect();
 						}
