@@ -139,7 +139,10 @@ public class MenuUnitController : MonoBehaviour
         }
         set
         {
-            unitIcon.SortingOrder = value;
+            if (unitIcon != null)
+            {
+                unitIcon.SortingOrder = value;
+            }
 
             if (raritySprite != null)
             {
