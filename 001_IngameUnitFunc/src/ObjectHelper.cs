@@ -48,7 +48,7 @@ public static class ObjectHelper
         return (int)valueOrig;
       }
       if (valueOrig is float) {
-        return (int)valueOrig;
+        return (int)(float)valueOrig;
       }
     }
     return defaultValue;
