@@ -342,7 +342,13 @@ public static class QuestDataHelper
 						}
 					});
 
-				// Everything still left goes to randomly chosen zero-weight rooms.
+				if (targets.Count == 0)
+				{
+					works.Foreach(work => targets.Add(work.treasures));
+				}
+
+				// Everything still left goes to randomly chosen zero-weight rooms, or to any room
+				// when there are none.
 				do
 				{
 					MapOperation.MapTreasureModel t = treasures.Pop();
