@@ -104,7 +104,7 @@ public static class QuestEnemySetting
 		new EnemyProbability(6, 400000011, 10),
 		new EnemyProbability(6, 400000012, 10),
 		new EnemyProbability(6, 400000013, 10),
-		new EnemyProbability(6, 400000075, 6),
+		new EnemyProbability(7, 400000075, 6),
 		new EnemyProbability(7, 400000077, 6),
 		new EnemyProbability(7, 400000079, 6),
 		new EnemyProbability(7, 400000081, 6),
