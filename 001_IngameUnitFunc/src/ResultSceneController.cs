@@ -80,7 +80,7 @@ public class ResultSceneController : SceneController
 					SingletonMonoBehaviour<UserManager>.Instance.User.UpdateTechquestState(techResult.commonResult.techquestState);
 					return Unit.Default;
 				});
-			observer = observer.SelectMany(techResObserver);
+			observer = techResObserver;
 		}
 		else if(SingletonMonoBehaviour<GameRuleManager>.Instance.StageResult.isCleared)
 		{
@@ -101,7 +101,7 @@ public class ResultSceneController : SceneController
 					}
 					return Unit.Default;
 				});
-			observer = observer.SelectMany(clearResObserver);
+			observer = clearResObserver;
 		}
 		else
 		{
