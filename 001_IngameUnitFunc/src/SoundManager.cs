@@ -481,7 +481,10 @@ public partial class SoundManager : SingletonMonoBehaviour<SoundManager>
 	/// <param name="soundId">サウンドID</param>
 	public void PlayMusic(int soundId) { PlayMusic(soundId, true, false); }
 	public void PlayMusic(AudioClip clip) {
-		PlayMusic(ClipWrapper.CreateForLocal(-1, clip), 1f, true, false);
+		BgmChannel.soundId = -1;
+		var wrapper = ClipWrapper.CreateForLocal(-1, clip);
+		var track = BgmChannel.FindTrack(wrapper);
+		PlayMusic(wrapper, 1f, true, track == null || track.Clip.clip != clip);
 	}
 	public void PlayOneShotMusic(int soundId) { PlayMusic(soundId, false, true); }
 
