@@ -636,7 +636,7 @@ public class TheaterDialogController : DialogController
                 StartCoroutine(Routine_Event(script, eventType));
                 break;
             default:
-                SpriteVisible(script.cmdInt1, true);
+                SpriteVisible(script.cmdInt1, false);
                 break;
         }
     }
