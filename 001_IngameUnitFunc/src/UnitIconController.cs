@@ -680,6 +680,7 @@ public class UnitIconController : MonoBehaviour
 		// 汎用情報(プラスアイコン)を表示
 		if (miscIcon != null)
 		{
+			MiscIcon = false;
 			miscIconObj.SetActive(true);
 			miscIcon.SetSprite(ResourceHelper.LoadCommonSpriteCollectionData(), "unit_organize_icon_07");
 		}
@@ -796,6 +797,7 @@ public class UnitIconController : MonoBehaviour
 		// 汎用情報(X印アイコン)を表示
 		if (miscIcon != null)
 		{
+			MiscIcon = false;
 			miscIconObj.SetActive(true);
 			miscIcon.SetSprite(ResourceHelper.LoadMenu2SpriteCollectionData(), "common_icon_04_07");
 		}
@@ -940,6 +942,7 @@ public class UnitIconController : MonoBehaviour
 		if (bEnable)
 		{
 			labelChanger = BlinkLvStar;
+			Util.Dispose(labelChangerCancel);
 			labelChangerCancel = LabelPingPong.Subscribe(val => LabelChanger(val));
 		}
 		else
@@ -950,6 +953,10 @@ public class UnitIconController : MonoBehaviour
 			labelChanger = null;
 			Util.Dispose(labelChangerCancel);
 		}
+	}
+	private void OnDestroy()
+	{
+		Util.Dispose(labelChangerCancel);
 	}
 	/// <summary>
 	/// 合成進化表示設定
