@@ -354,6 +354,26 @@ public class QuestServerTests
 		}
 	}
 
+	/// <summary>A player still in the tutorial who clears the quest: the result scene sends the tutorial's step once, then the result once.</summary>
+	[Fact]
+	public void ATutorialPlayersClearSendsTheTutorialStepAndTheResultOnceEach()
+	{
+		using (var server = BootPastTutorial()) {
+			MenuScene();
+			StartStory(3001);
+			// The player at the tutorial's quest step, set and sent as the tutorial's scenes do (the quest list shows a tutorial player only
+			// the tutorial's block, which the data lacks, so the run was started first).
+			User.tutorialId = 4000;
+			Assert.Null(Run(WWWHelper.RequestTutorial(User.tutorialId)));
+			Assert.True(User.IsInTutorial);
+			Rules.StagePrepare.progress.quest = new IngameProgress.Quest { floorIndex = 2 };
+			Rules.StageResult = IngameSceneController.CreateResultForStartView(true);
+			var answered = server.Answered.Count;
+			ResultScene();
+			Assert.Equal(new[] { "tutorial 0", "quest/result 0" }, server.Answered.Skip(answered));
+		}
+	}
+
 	[Fact]
 	public void AFailedQuestContinuesForGemsAsksForRescueAndEndsInTheFailResult()
 	{
