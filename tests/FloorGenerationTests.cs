@@ -193,4 +193,23 @@ public class FloorGenerationTests
 		Assert.Equal(boss.insideGridRect.position + new Vector2I(0, 4), Assert.Single(rocks));
 		Assert.Same(exit, floorRoom);
 	}
+
+	/// <summary>QuestDataHelper.Convert (a map start's reply made into the run's floors, before the scene generates them) with every room of the floor
+	/// weighted for treasures: what the weighted rooms leave over still goes to the floor's rooms.</summary>
+	[Fact]
+	public void TreasuresTheWeightedRoomsLeaveOverGoToTheFloorsRooms()
+	{
+		BootTests.StartFresh();
+		var masters = SingletonMonoBehaviour<MasterManager>.Instance;
+		masters.ImportMapFloorMasters(JsonMapper.ToObject<MapFloorMasterBaseModel[]>("[{\"version\":1,\"floor\":1,\"floorSize\":2,\"level\":1,\"trapLevel\":1}]"));
+		masters.ImportMapConceptMasters(JsonMapper.ToObject<MapConceptMasterBaseModel[]>("[{\"id\":1,\"patternId\":1,\"treasureWeight\":300},{\"id\":2,\"patternId\":1,\"treasureWeight\":200}]"));
+		// Five treasures: the first room takes ceil(5 * 0.3) = 2, the second ceil(3 * 0.2) = 1, two are left over.
+		var treasures = string.Join(",", Enumerable.Range(101, 5).Select(id => "{\"iid\":" + id + ",\"c\":1}"));
+		var reply = JsonMapper.ToObject<MapOperation.MapStartResult>("{\"sectorId\":1,\"floorVersion\":1,\"sector\":{\"lim\":1,\"ts\":[],\"tc\":0,\"tr\":0,\"fs\":[{\"f\":1,\"lv\":1,"
+			+ "\"rs\":[{\"cid\":1,\"es\":[]},{\"cid\":2,\"es\":[]}],\"es\":[],\"ces\":[],\"its\":[" + treasures + "],\"parts\":[],\"fseed\":5,\"pseed\":6,\"floorId\":0,\"specialItems\":[]}]}}");
+
+		var floor = Assert.Single(QuestDataHelper.Convert(reply).floors);
+		Assert.Equal(2, floor.rooms.Length);
+		Assert.Equal(Enumerable.Range(101, 5), floor.rooms.SelectMany(r => r.normals.items).Select(t => t.itemId).OrderBy(id => id));
+	}
 }
