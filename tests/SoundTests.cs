@@ -56,12 +56,24 @@ public class SoundTests
 		Sound.PlayMusic(clip);
 		Assert.Equal(played, track.audio.time);
 
+		// A different clip takes over the track.
+		var other = new AudioClip();
+		Sound.PlayMusic(other);
+		Assert.Same(other, track.audio.clip);
+		Assert.True(Sound.IsPlaying);
+
 		// A scene's music whose clip is in neither Resources nor an asset bundle.
 		SingletonMonoBehaviour<MasterManager>.Instance.ImportSounds(
 			JsonMapper.ToObject<SoundMasterBaseModel[]>("[{\"id\":1001,\"path\":\"bgm/bgm_missing\",\"volume\":80}]"));
 		Sound.PlayMusic(1001);
 		Assert.False(Sound.IsPlaying);
 		Assert.Equal(1001, Sound.LastPlayBgmId);
+
+		// A clip after it, then that music again: the clip stops.
+		Sound.PlayMusic(clip);
+		Assert.True(Sound.IsPlaying);
+		Sound.PlayMusic(1001);
+		Assert.False(Sound.IsPlaying);
 	}
 
 	[Fact]
