@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +46,17 @@ public class GachaServerTests
 		var single = dialog.transform.Find("singlePrice").GetComponent<TextMesh>().text;
 		typeof(GachaGemDialogController).GetMethod(button, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, null);
 		return single;
+	}
+
+	/// <summary>A gacha that has started and has no end is listed with the others.</summary>
+	[Fact]
+	public void AStartedGachaWithoutAnEndIsListed()
+	{
+		using (var server = GameServerTitleTests.BootToHome()) {
+			SingletonMonoBehaviour<MasterManager>.Instance.ImportGachaParamMasters(JsonMapper.ToObject<GachaParamMasterBaseModel[]>(
+				"[{\"id\":2,\"gachaTitle\":\"Open Gacha\",\"startAt\":\"2020-01-01 00:00:00\",\"endAt\":null,\"itemId\":1,\"price\":5,\"itemUnit\":\"gems\"}]"));
+			Assert.Equal(new[] { 1, 2 }, ListedGachas().Select(g => g.id));
+		}
 	}
 
 	[Fact]
