@@ -143,4 +143,28 @@ public class IngameTurnTests
 			Assert.Empty(Object.FindObjectsOfType<IngameFailDialogController>());
 		}
 	}
+
+	[Fact]
+	public void TheHudsUnitChangeHandsTheLeadToTheNextAliveMemberPastTheDead()
+	{
+		using (var server = QuestServerTests.BootPastTutorial()) {
+			// Deck 1 filled with two more of the player's units: with the supporter, a party of five.
+			var deck = SingletonMonoBehaviour<UserManager>.Instance.User.GetDeck(1);
+			deck.SetUid(2, 4);
+			deck.SetUid(3, 5);
+			QuestIngameConcepts.StartOperationResult res;
+			var scene = IngameFloorStartTests.StartQuest(out res);
+			Assert.True(WaitForInput(scene));
+			var group = scene.unitManager.ownUnitGroup;
+			Assert.Equal(5, group.firstForm.Count);
+
+			// All but the leader and the fourth member fallen; the HUD's unit change button names no member, so the game picks the next alive one.
+			foreach (var i in new[] { 1, 2, 4 }) { group.firstForm[i].Hp = 0; }
+			scene.hud.gameObject.SendMessage("OnTapUnitChangeBtn", null);
+			RebootPathTests.CaptureLog(() => EngineLoop.RunUntil(() => false, 60));
+			Assert.Empty(scene.hud.requests);
+			Assert.Same(group.firstForm[3], group.Leader);
+			Assert.Same(group.firstForm[3], scene.unitManager.ownUnit);
+		}
+	}
 }
