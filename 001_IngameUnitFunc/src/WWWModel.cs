@@ -1,23 +1,38 @@
-public class PlayerNameResultModel : WWWModel
-{
-    public string name;
-}
-
-public class PlayerInheritIssueResultModel : WWWModel
-{
-    public PlayerDataInheritBaseModel inherit;
-}
+using System;
 
 /// <summary>
-/// Entry in the purchase history list returned in PurchaseLogResultModel.
+/// レスポンスヘッダモデル
 /// </summary>
-public class PurchaseLogModel
+public class WWWModel
 {
-    public System.DateTime date; // 購入日
-    public int gem; // 消化ジェム数
-}
+    // 0 で正常
+    public int code;
 
-public class PurchaseLogResultModel : WWWModel
-{
-    public PurchaseLogModel[] logs;
+    // 実行日時
+    public DateTime? time;
+
+    // エラーメッセージ
+    public string errMsg;
+
+    // デバッグ用メッセージ
+    public string debugMsg;
+
+    public WWWModel()
+    {
+    }
+
+    /// <summary>
+    /// Cast without a range check, so a code missing from Types.ResponseCode comes through as its
+    /// raw number.
+    /// </summary>
+    public Types.ResponseCode ResponseCode
+    {
+        get { return (Types.ResponseCode)code; }
+    }
+
+    public string ErrorMessage
+    {
+        // Never null, so it can be displayed directly.
+        get { return errMsg == null ? String.Empty : errMsg; }
+    }
 }
