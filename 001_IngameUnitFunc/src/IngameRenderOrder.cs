@@ -1,11 +1,9 @@
 /// <summary>
-/// Sorting orders of world effects, taken from IngameLayerSortOrder. OverViewEffect is a second
-/// spelling of OverviewEffect.
+/// Sorting orders of world effects, taken from IngameLayerSortOrder.
 /// </summary>
 public enum IngameRenderOrder
 {
 	Effect = IngameLayerSortOrder.UnitParticle,
 	ShootingEffect = IngameLayerSortOrder.UnitParticle,
-	OverviewEffect = IngameLayerSortOrder.DamageNumber,
-	OverViewEffect = OverviewEffect,
+	OverViewEffect = IngameLayerSortOrder.DamageNumber,
 }
