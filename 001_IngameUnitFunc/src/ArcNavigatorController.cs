@@ -10,9 +10,9 @@ public class ArcNavigatorController : MonoBehaviour {
 	/// IncreasedHeight are not picked up.
 	/// </summary>
 	void Awake() {
-		float ogyou = SingletonMonoBehaviour<ScreenManager>.Instance.IncreasedHeight;
+		float increasedHeight = SingletonMonoBehaviour<ScreenManager>.Instance.IncreasedHeight;
 		var s = BackGround.dimensions;
-		s.y += ogyou;
+		s.y += increasedHeight;
 		BackGround.dimensions = s;
 	}
 	

@@ -38,7 +38,7 @@ public class GachaViewController : MenuViewController
 
     public override void OnActivated(Action whenFinished)
     {
-        GachaInfo(brb);
+        GachaInfo(CreateBanners);
 
         base.OnActivated(whenFinished);
     }
@@ -72,7 +72,7 @@ public class GachaViewController : MenuViewController
                                 this.banners.gameObject.SetActive (false);
                                 GachaResultManager manager;
                                 GameRuleManager.Instance.GetInstance(out manager);
-                                // brb reads this on the next visit to reopen the same banner, then
+                                // CreateBanners reads this on the next visit to reopen the same banner, then
                                 // resets it to 0.
                                 manager.StartBannerId = this.banners.GetNowBannerId();
 
@@ -139,7 +139,7 @@ public class GachaViewController : MenuViewController
 
 
     //ガチャバナーインスタンスを生成
-    private void brb(List<GachaParamMasterModel> gachaParams)
+    private void CreateBanners(List<GachaParamMasterModel> gachaParams)
     {
         this.gachaIdToIndex.Clear();
         var i = 0;

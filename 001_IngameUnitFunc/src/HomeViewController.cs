@@ -187,7 +187,7 @@ public class HomeViewController : MenuViewController
 
     // 追加分
 
-    public IEnumerator Routine_ShowBanner(Action completa, float waitTime = 0.8f)
+    public IEnumerator Routine_ShowBanner(Action onComplete, float waitTime = 0.8f)
     {
         float totalTime = 0;
         float maxTime = 0.2f;
@@ -211,7 +211,7 @@ public class HomeViewController : MenuViewController
         }
         // Enabled only after the scale reaches 1.
         this.uiHomeBanner.bannerBtn.enabled = true;
-        completa();
+        onComplete();
     }
 
     public IEnumerator Routine_ShowNextBanner()

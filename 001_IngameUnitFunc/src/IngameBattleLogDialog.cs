@@ -114,11 +114,11 @@ public class IngameBattleLogDialog : DialogController {
 			scrollBarObj.SetActive(true);
 			
 			// 比率.
-			float scarpe = scrollArea.VisibleAreaLength / scrollArea.ContentLength;
+			float visibleRatio = scrollArea.VisibleAreaLength / scrollArea.ContentLength;
 			// スクロールバーのサイズを変動する.
-			scrollBar.thumbLength *= scarpe;
+			scrollBar.thumbLength *= visibleRatio;
 			// スクロールバーの見た目のサイズを変動する.
-			scrollBarBtnSprite.dimensions = new Vector2(scrollBarBtnSprite.dimensions.x , scrollBarBtnSprite.dimensions.y * scarpe);
+			scrollBarBtnSprite.dimensions = new Vector2(scrollBarBtnSprite.dimensions.x , scrollBarBtnSprite.dimensions.y * visibleRatio);
 
 			// Clamped to scrollBarBtnDefaultSize so a long log still leaves a thumb that can be
 			// grabbed.

@@ -345,8 +345,8 @@ public class IngameMiniMapController : MonoBehaviour
 
 		if (time >= 0.5f)
 		{
-			var ministop = scene.unitManager.ownUnit;
-			FlashingPiece(ministop, MiniMapTileIdFloor, MiniMapTileIdPlayer);
+			var ownUnit = scene.unitManager.ownUnit;
+			FlashingPiece(ownUnit, MiniMapTileIdFloor, MiniMapTileIdPlayer);
 
 			foreach (var rescue in rescuePieces)
 			{
