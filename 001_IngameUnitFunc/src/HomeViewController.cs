@@ -353,7 +353,7 @@ public class HomeViewController : MenuViewController
 
     private IEnumerator Routine_Tutorial(Action<bool> onComplete)
     {
-        if (UserManager.Instance.User.tutorialId < 9999)
+        if (UserManager.Instance.User.tutorialId < Defs.TutorialStepId.Finish)
         {
             if (UserManager.Instance.User.tutorialId == 2000)
             {
@@ -460,12 +460,12 @@ public class HomeViewController : MenuViewController
 
             // The outer check requires tutorialId below 9999. This inner branch is reached only if
             // one of the steps above raised tutorialId to 9999 while it ran.
-            if (UserManager.Instance.User.tutorialId == 9999)
+            if (UserManager.Instance.User.tutorialId == Defs.TutorialStepId.Finish)
             {
                 //チュートリアルステップを最後までプレイした場合にチュートリアル完了させる
                 Exception ex = null;
                 bool isNeedWait = true;
-                UserManager.Instance.User.tutorialId = 9999;
+                UserManager.Instance.User.tutorialId = Defs.TutorialStepId.Finish;
                 FoxSdkHelper.TutorialFinish();
                 WWWHelper.RequestTutorial(UserManager.Instance.User.tutorialId)
                     .Subscribe(
@@ -497,7 +497,7 @@ public class HomeViewController : MenuViewController
 
         // Reports true only once the tutorial is finished. False makes Routine_AfterActivated stop
         // after the entry animations, with no home request, banners or dialogs.
-        onComplete(9999 <= UserManager.Instance.User.tutorialId);
+        onComplete(Defs.TutorialStepId.Finish <= UserManager.Instance.User.tutorialId);
     }
 
     private void startSubSlotAnimation(int idx, Vector3 pos)
@@ -754,7 +754,7 @@ public class HomeViewController : MenuViewController
         // for the tutorial.
         if (homeResultData == null || hasIncompletedRequestId)
         {
-            if (UserManager.Instance.User.tutorialId < 9999)
+            if (UserManager.Instance.User.tutorialId < Defs.TutorialStepId.Finish)
             {
                 // Empty result for the tutorial. bonus is set to an empty array so the Length
                 // check below is safe, and the other fields keep their defaults.

@@ -241,7 +241,7 @@ public class QuestSelectSceneModel
         ListHelper.Filter<QuestList.BlockModel>(blocks, delegate (QuestList.BlockModel block)
         {
             UserModel user = SingletonMonoBehaviour<UserManager>.Instance.User;
-            if (user.tutorialId < 9999)
+            if (user.tutorialId < Defs.TutorialStepId.Finish)
             {
                 return block.id == 999;
             }

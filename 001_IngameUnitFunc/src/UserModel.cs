@@ -131,7 +131,7 @@ public class UserModel : UserBaseModel
         // 6130 becomes 6000, 3050 becomes 3000, 700 becomes 2. Ids below 500 are left unchanged.
         // Afterwards any id at or below 6000, including those left unchanged, also has gem set to
         // 0; 7000 keeps its gems.
-        if (9999 <= tutorialId)
+        if (Defs.TutorialStepId.Finish <= tutorialId)
         {
             // 全チュートリアル完了済み
         }
@@ -335,7 +335,7 @@ public class UserModel : UserBaseModel
     public UnitDeckModel GetTutorialDeck(int _tutorialId)
     {
         // 通常時
-        if (9999 <= _tutorialId) return ActiveDeck;
+        if (Defs.TutorialStepId.Finish <= _tutorialId) return ActiveDeck;
 
         // ユニットHIDへの導線完了前はミニキャラだけを編成している(コンパスを取る関係)
         if (4000 <= _tutorialId)
@@ -745,7 +745,7 @@ public class UserModel : UserBaseModel
     public bool IsInTutorial
     {
         // Any id below 9999, including 0, counts as in progress.
-        get { return tutorialId < 9999; }
+        get { return tutorialId < Defs.TutorialStepId.Finish; }
     }
 
     #endregion

@@ -50,7 +50,7 @@ namespace QuestSelect
 			this.model = _model;
 
 			// チュートリアル進行中断なら進行可能クエストを先頭にもってきて開く
-			if (SingletonMonoBehaviour<UserManager>.Instance.User.tutorialId < 9999 && offset == 0) {
+			if (SingletonMonoBehaviour<UserManager>.Instance.User.tutorialId < Defs.TutorialStepId.Finish && offset == 0) {
 				this.model.questState = 2; // 0:new, 1:open, 2:clear
 			}
 
