@@ -4,12 +4,11 @@ using System.Linq;
 using LitJson;
 using UnityEngine;
 using Xunit;
+using static IngameTileMap.SimpleTileId;
 
 /// <summary>Floor generation as IngameSceneController joins it: the quest start result and the masters as the server's JSON gives them, then IngameAutomaticGeneration / IngameBossFloorGeneration drawing rooms into one floor image.</summary>
 public class FloorGenerationTests
 {
-	const int Wall = 0, River = 3, Stair = 2;
-
 	class Floor
 	{
 		public IngameTileImage image;
@@ -122,10 +121,10 @@ public class FloorGenerationTests
 			var exit = floor.rooms.Single(r => r.ConceptRoom.exitP == 9);
 			Assert.True(exit.outsideGridRect.Contains(stair), "seed " + seed + ": the stair lies outside the exit room");
 			var preset = floor.rooms.Single(r => r.isPreset);
-			var trap = Assert.Single(floor.extras, p => p.pieceTypeId == 5);
+			var trap = Assert.Single(floor.extras, p => p.pieceTypeId == IngamePieceTypeIds.Trap);
 			Assert.Equal(3001, trap.pieceId);
 			Assert.Equal(preset.insideGridRect.position + new Vector2I(0, 2), trap.pos);
-			Assert.Equal(1, floor.image.GetTileId(trap.pos.x, trap.pos.y));
+			Assert.Equal(Plane, floor.image.GetTileId(trap.pos.x, trap.pos.y));
 		}
 	}
 
