@@ -37,7 +37,7 @@ public class DamageTests
 		}
 		// The scene the hit is played in (its prefab absent): the game's IngameSceneController with its sequence maker, as the scene manager shows
 		// it; a player past the tutorial (in it, a unit keeps 1 HP).
-		typeof(UserManager).GetField("user", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SingletonMonoBehaviour<UserManager>.Instance, new UserModel { tutorialId = 9999 });
+		typeof(UserManager).GetField("user", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SingletonMonoBehaviour<UserManager>.Instance, new UserModel { tutorialId = Defs.TutorialStepId.Finish });
 		var scene = new GameObject("IngameScene").AddComponent<IngameSceneController>();
 		scene.sequenceMaker = new IngameSequence.SequecneMaker();
 		typeof(SceneManager).GetField("currentScene", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SingletonMonoBehaviour<SceneManager>.Instance, scene);

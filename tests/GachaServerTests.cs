@@ -63,7 +63,7 @@ public class GachaServerTests
 	public void TheBannersLineupNamesTheUnitsOfEachRarity()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			server.Player["tutorialId"] = 9999;
+			server.Player["tutorialId"] = Defs.TutorialStepId.Finish;
 			var gacha = ListedGachas().Single();
 			var banner = Banner(gacha, (gid, count, isGem, whenDrawn) => Assert.Fail("drawn"));
 
@@ -83,7 +83,7 @@ public class GachaServerTests
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			QuestServerTests.MenuScene();
-			server.Player["tutorialId"] = 9999;
+			server.Player["tutorialId"] = Defs.TutorialStepId.Finish;
 			Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
 			var user = SingletonMonoBehaviour<UserManager>.Instance.User;
 			var save = SingletonMonoBehaviour<SaveManager>.Instance;

@@ -23,7 +23,7 @@ public class HomeServerTests
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
 			// The tutorial done, on the player that the game keeps and on the one that a resumed request gives back.
-			server.Player["tutorialId"] = User.tutorialId = 9999;
+			server.Player["tutorialId"] = User.tutorialId = Defs.TutorialStepId.Finish;
 			// The home screen pushed as the menu scene pushes it: the day's first visit sets the stamina that the
 			// reply gives and the gift count (the four in the box and the day's bonus), and asks for the login bonus
 			// view (its prefab absent).

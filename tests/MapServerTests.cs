@@ -19,7 +19,7 @@ public class MapServerTests
 	static GameServer.Server BootToMaps()
 	{
 		var server = GameServerTitleTests.BootToHome();
-		server.Player["tutorialId"] = 9999;
+		server.Player["tutorialId"] = Defs.TutorialStepId.Finish;
 		Assert.Null(GameServerTitleTests.Run(SingletonMonoBehaviour<GameRuleManager>.Instance.LoadDataForHome()));
 		Assert.Equal((int)server.Player["gem"], User.gem);
 		return server;

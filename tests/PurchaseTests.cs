@@ -40,7 +40,7 @@ public class PurchaseTests
 	public void TheShopListsTheStoresProductsAndAnApprovedPurchaseIsValidatedAndConsumed()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			User.tutorialId = 9999;
+			User.tutorialId = Defs.TutorialStepId.Finish;
 			var purchases = SingletonMonoBehaviour<PurchaseManager>.Instance;
 			// The store sells one of the server's two products.
 			GoogleIAB.TestSkus.Add(new GoogleSkuInfo(new Dictionary<string, object> { { "productId", "gem_500" }, { "price", "¥1,200" } }));

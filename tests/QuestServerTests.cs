@@ -32,7 +32,7 @@ public class QuestServerTests
 	internal static GameServer.Server BootPastTutorial()
 	{
 		var server = GameServerTitleTests.BootToHome();
-		Assert.Null(Run(WWWHelper.RequestTutorial(9999)));
+		Assert.Null(Run(WWWHelper.RequestTutorial(Defs.TutorialStepId.Finish)));
 		Assert.Null(Run(Rules.LoadDataForHome()));
 		Assert.False(User.IsInTutorial);
 		return server;

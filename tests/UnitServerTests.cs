@@ -219,7 +219,7 @@ public class UnitServerTests
 	public void TheShopWidensTheBoxForGems()
 	{
 		using (var server = GameServerTitleTests.BootToHome()) {
-			User.tutorialId = 9999;
+			User.tutorialId = Defs.TutorialStepId.Finish;
 			var settings = SingletonMonoBehaviour<SettingManager>.Instance.Settings;
 			int box = User.unitBox, gems = (int)server.Player["gem"];
 			int oldBox = 0, newBox = 0;
