@@ -188,11 +188,11 @@ public class MapServerTests
 	static void ChooseMap(PlayerMapModel map, int deckId)
 	{
 		QuestSelect.Clear();
-		QuestSelect.questType = 3;
+		QuestSelect.questType = QuestType.RAID;
 		QuestSelect.activeMapData = map;
 		QuestSelect.isMapGrow = 0;
 		var floors = SingletonMonoBehaviour<MasterManager>.Instance.GetMapFloorSectorMasters(1).Values.First();
-		QuestSelect.selectSector = new QuestList.SectorModel { questType = 1, id = floors[0].sectorId, blockId = map.map.id, stamina = floors.Max(f => f.stamina) };
+		QuestSelect.selectSector = new QuestList.SectorModel { questType = QuestType.normalQuest, id = floors[0].sectorId, blockId = map.map.id, stamina = floors.Max(f => f.stamina) };
 		QuestSelect.friendList = new[] { new QuestList.FriendModel { id = 2001, name = "Friend", leaderId = 2, leaderLevel = 5, level = 8, friend = true, lastLogin = DateTime.Now } };
 		QuestSelect.selectFriend = 2001;
 		User.activeDeckId = deckId;

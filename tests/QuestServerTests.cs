@@ -289,7 +289,7 @@ public class QuestServerTests
 			var coin = User.coin;
 			var exp = User.exp;
 			var herbs = User.GetItemCount(101);
-			var tickets = User.GetItemCount(12);
+			var tickets = User.GetItemCount(MasterDataId.ItemGachaTicket);
 			var unit1 = User.GetUnit(1);
 			var (unit1Exp, unit1Level) = (unit1.exp, unit1.level);
 			StartStory(3001);
@@ -316,14 +316,14 @@ public class QuestServerTests
 			Assert.Equal(new[] { (101, 2) }, clear.items.Select(i => (i.itemId, i.getTotal)));
 			var got = Assert.Single(clear.units);
 			Assert.Equal((10201, 2), (got.unitId, got.level));
-			Assert.Equal(11, clear.sItem.itemId);
+			Assert.Equal(MasterDataId.ItemSupportTicket, clear.sItem.itemId);
 			Assert.True(clear.canRequest);
 			Assert.Equal(exp + 40, common.afterExp);
 			Assert.Equal(unit1Exp + 30, common.earnedUnits.Single(u => u.id == 1).exp);
 			Assert.Equal(500, result.scoreResult.clearScore);
 			// Applied by the result scene: the items after (the floor mission's reward, a gacha ticket, the herbs), the run's progress gone.
 			Assert.Equal(herbs + 2, User.GetItemCount(101));
-			Assert.Equal(tickets + 1, User.GetItemCount(12));
+			Assert.Equal(tickets + 1, User.GetItemCount(MasterDataId.ItemGachaTicket));
 			Assert.Null(Progresses.GetByDeckId(1));
 
 			// Home loads the player again: the deck is free, the sector marked cleared in the list, and the units at the levels their exp
