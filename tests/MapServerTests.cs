@@ -252,7 +252,7 @@ public class MapServerTests
 			var deck = User.ActiveDeck;
 			var progress = progresses.GetByDeckId(deck.deckId);
 			Assert.True(deck.QuestState.IsMapQuest);
-			Assert.Equal(2, progress.state);
+			Assert.Equal(IngameProgressStates.PreStart, progress.State);
 			log = QuestServerTests.AfterConfirm(QuestServerTests.StartView(), "QuestRestartStream");
 			Assert.Contains(ingamePrefab, log);
 			Assert.Equal("map/restart 0", server.Answered.Last());

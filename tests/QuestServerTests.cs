@@ -437,7 +437,7 @@ public class QuestServerTests
 			Assert.Null(Run(Rules.LoadDataForHome()));
 			Assert.True(User.GetDeck(1).IsPlaying);
 			// QuestRestartStream answered Yes at its confirm: the run's data asked for again, saved with the block, the in-game scene asked for.
-			Assert.Equal(2, Progresses.GetByDeckId(1).state);
+			Assert.Equal(IngameProgressStates.PreStart, Progresses.GetByDeckId(1).State);
 			log = AfterConfirm(view, "QuestRestartStream");
 			Assert.Contains(ResourceHelper.GetScenePrefabPath(SceneHelper.GetPrefabName(Constants.Scene.Ingame)), log);
 			Assert.Equal("quest/restart 0", server.Answered.Last());
