@@ -190,7 +190,7 @@ public class IngameFloorStartTests
 	}
 
 	[Fact]
-	public void ARelation7DressIsReckonedFromTheCurrentHpAtTheTurnEnd()
+	public void ATargetHpMaxPoisonIsReckonedFromTheCurrentHpAtTheTurnEnd()
 	{
 		using (var server = QuestServerTests.BootPastTutorial()) {
 			QuestIngameConcepts.StartOperationResult res;
