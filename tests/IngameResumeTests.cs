@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>What the in-game scene's floor start takes back when a quest left in the scene is loaded again: its floor as it was left (the
 /// pieces, the chests, the party's HP and place), its bonus box through the resume branch, and the treasure rooms already chosen, which a
 /// new rule must not choose again.</summary>
-public class IngameUndoneTests
+public class IngameResumeTests
 {
 	static GameRuleManager Rules { get { return SingletonMonoBehaviour<GameRuleManager>.Instance; } }
 
