@@ -78,7 +78,7 @@ public class IngameFloorStartTests
 		if (child is MonoBehaviour) { Fill(child, depth - 1); }
 		// A sprite of a prefab shows one of its own.
 		var sprite = child as tk2dBaseSprite;
-		if (sprite != null) { sprite.SetSprite((tk2dSpriteCollectionData)null, name); }
+		if (sprite != null) { sprite.SetSprite(null, name); }
 		var animation = child as Animation;
 		if (animation != null) { foreach (var clip in Clips) { animation.AddClip(new AnimationClip(), clip); } }
 		return child;
