@@ -103,6 +103,8 @@ public class FriendServerTests
 		using (var server = GameServerTitleTests.BootToHome()) {
 			var view = Push(MenuFactory.CreateFriendConsentView);
 			Assert.Equal(new[] { 4001, 5001 }, Friends.requests.Select(r => r.playerId));
+			// The asker's leader icon holds the leader's fusion.
+			Assert.Equal(1, Row<FriendConsentController>(view, "Asker").GetComponentInChildren<CommonIconController>().UnitFusion);
 
 			// A row's accept, after its confirm: the player joins the friends and the count.
 			Row<FriendConsentController>(view, "Asker").SendMessage("TriggerConsent", null);

@@ -143,7 +143,7 @@ public class CommonIconController : MonoBehaviour {
 		//UnitId、UnitLevelを保持
 		UnitId	=	unitModel.unitId;
 		UnitLevel	=	unitModel.level;
-		UnitFusion = UnitFusion;
+		UnitFusion = unitModel.StarCnt;
 
 		//基本レイヤーはゲーム以外の設定に一致
 		IngameHelper.SetLayerParams(this.gameObject, this.gameObject.layer, "Menu", 0);
