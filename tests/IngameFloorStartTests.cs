@@ -181,6 +181,9 @@ public class IngameFloorStartTests
 			Assert.Equal((int)leader["unitId"], scene.rule.ownLeaderParam.attribute);
 			Assert.NotEmpty(scene.stage.rooms);
 			AssertFreshFloor(scene, 0, currentFloor);
+			// A unit's skill focuses the camera on it at the zoom it asks for.
+			scene.FocusPieceIfFar(scene.unitManager.ownUnit, 2f);
+			Assert.Equal(2f, scene.worldCamera.targetZoomFactor);
 
 			// The next floor, as the stairs lead to it.
 			scene.ToWaitRoutine((System.Collections.IEnumerator)Call(scene, "Routine_NextFloor"));

@@ -240,7 +240,7 @@ public partial class IngameSceneController : SceneController
 
         worldCamera.speed = speed; // SmoothDampのspeedの値は移動完了までにかける秒数なので小さい値にすると早く移動します.
         if(0 < zoomFactor) {
-            worldCamera.targetZoomFactor = 1;
+            worldCamera.targetZoomFactor = zoomFactor;
         }
 
         if(isTraceTarget && isNeedCameraMove) {
