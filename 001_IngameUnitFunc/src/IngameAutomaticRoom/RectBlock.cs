@@ -385,11 +385,11 @@ namespace IngameAutomaticRoom
             var remainCount = (int) Mathf.Ceil(shuffled.Count * (percent / 100.0f));
 
             foreach (var pos in shuffled) {
-                res[pos.y, pos.x] = target;
-
                 if (remainCount-- <= 0) {
                     break;
                 }
+
+                res[pos.y, pos.x] = target;
             }
         }
 
